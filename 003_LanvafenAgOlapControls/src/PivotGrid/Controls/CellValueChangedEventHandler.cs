@@ -1,0 +1,7 @@
+namespace Lanvafen.AgOlap.Controls.PivotGrid.Controls
+{
+    /// <summary>
+    /// A custom delegate, so handlers must match this exact signature.
+    /// </summary>
+    public delegate void CellValueChangedEventHandler(object sender, CellValueChangedEventArgs e);
+}

@@ -1,0 +1,14 @@
+using garsaNex.PresentationCore.Theming;
+
+namespace garsaNex.Theming
+{
+    /// <summary>
+    /// Theme type argument shared by both the dark and light themes.
+    /// </summary>
+    public sealed class MetroUIThemeDictionary : ThemeResourceDictionary
+    {
+        public MetroUIThemeDictionary()
+        {
+        }
+    }
+}

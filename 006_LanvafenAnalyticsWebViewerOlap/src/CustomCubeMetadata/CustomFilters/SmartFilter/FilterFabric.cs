@@ -1,0 +1,5 @@
+using Lanvafen.Analytics.WebViewer.Olap.Utility;
+
+namespace Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata.CustomFilters.SmartFilter
+{
+}

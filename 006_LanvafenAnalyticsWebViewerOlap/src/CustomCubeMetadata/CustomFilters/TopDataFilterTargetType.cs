@@ -1,0 +1,23 @@
+namespace Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata.CustomFilters
+{
+    /// <summary>
+    /// Тип статистики для фильтрации по N-первым значениям
+    /// </summary>
+    public enum TopDataFilterTargetType
+    {
+        /// <summary>
+        /// Кол-во элементов
+        /// </summary>
+        Items,
+
+        /// <summary>
+        /// Проценты
+        /// </summary>
+        Percent,
+
+        /// <summary>
+        /// Суммарное значение меры
+        /// </summary>
+        Sum
+    }
+}

@@ -1,0 +1,16 @@
+using Newtonsoft.Json;
+
+namespace Lanvafen.Analytics.PivotGrid.Server.Types.Models
+{
+    public class UpdateDataRequestModel
+    {
+        [JsonProperty("connection")]
+        public string Connection { get; set; }
+
+        [JsonProperty("contextId")]
+        public string ContextId { get; set; }
+
+        [JsonProperty("updateScript")]
+        public string UpdateScript { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+using garsaNex.Core.Monads;
+
+namespace garsaNex.XamlCore.Interactivity
+{
+  /// <summary>
+  /// Stops storyboard specified by <see cref="ControllableStoryboardAction.BeginStoryboardName"/> property.
+  /// <remarks><see cref="ControllableStoryboardAction.BeginStoryboardName"/> property must be specified.</remarks>
+  /// </summary>
+  public class StopStoryboard : ControllableStoryboardAction
+  {
+    /// <summary>
+    /// Does nothing when the named storyboard is not found or is already stopped.
+    /// </summary>
+    public override void Invoke()
+    {
+        Stop();
+    }
+  }
+}
