@@ -23,11 +23,11 @@ namespace CassiniWebServerStarter
 
         private string GetCassiniWebServer()
         { 
-            // CodeBase is a file URI, so the directory comes back prefixed with "file:\", which is
+            // CodeBase is a file URI, so the directory comes back prefixed with "file:", which is
             // stripped to get a plain path.
             string cassiniWebServer = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
             if (cassiniWebServer != null)
-                cassiniWebServer = cassiniWebServer.Replace("file:\\", "");
+                cassiniWebServer = cassiniWebServer.Replace("file:", "");
 
             return cassiniWebServer;
         }   

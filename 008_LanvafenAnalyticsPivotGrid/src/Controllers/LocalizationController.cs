@@ -315,7 +315,8 @@ namespace Lanvafen.Analytics.PivotGrid.Controllers
                 "MdxDesigner_ContextMenu_TabItem_CreateCopy",
             };
             var complete = true;
-            var dict = keys.ToDictionary(key => key, key =>
+            // A key that no resource holds (its neutral text is not known) is left out.
+            var dict = keys.Where(key => map.ContainsKey(key) || fallbackMap.ContainsKey(key)).ToDictionary(key => key, key =>
             {
                 if (!map.ContainsKey(key))
                     complete = false;

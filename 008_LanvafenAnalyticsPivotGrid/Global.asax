@@ -1,0 +1,1 @@
+<%@ Application Codebehind="src/Global.asax.cs" Inherits="Lanvafen.Analytics.PivotGrid.Global" Language="C#" %>
