@@ -29,7 +29,7 @@ namespace Lanvafen.Analytics.PivotGrid.Server.Mvc
                 .AppendLine("calculatedMembers: [ {5} ],")
                 .AppendLine("calculatedNamedSets: [ {6} ],")
                 .AppendLine("showMetadataAndQueryDesigner: {7},")
-                .AppendLine("queryDesignerSetting: {8} }}, ");
+                .Append("queryDesignerSetting: {8} }}, ");
 
             var builder = new StringBuilder();
             foreach (var page in allPages)
@@ -48,8 +48,7 @@ namespace Lanvafen.Analytics.PivotGrid.Server.Mvc
                     GetQueryDesignerSetting(page.QueryDesignerSettings));
             }
 
-            // Removes only the trailing ", " of the last page. AppendLine puts a newline before
-            // it, so the text that is left ends with "}}" plus a newline.
+            // Removes only the trailing ", " of the last page, so the text that is left ends with "}".
             const string closeQuote = ", ";
             // With no pages nothing was appended, so trimming would give a negative length; the
             // guard skips the Remove call.
