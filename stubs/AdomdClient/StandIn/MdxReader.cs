@@ -1,0 +1,382 @@
+// Part of the stand-in OLAP server behind the ADOMD.NET stand-in: reads the MDX that the server takes.
+//   SELECT [[NON EMPTY] set [DIMENSION PROPERTIES name, …] ON n|COLUMNS|ROWS|PAGES, …]
+//       FROM cube|(SELECT …) [WHERE set] [CELL PROPERTIES name, …]
+//   DRILLTHROUGH [MAXROWS n] SELECT …
+//   UPDATE [CUBE] cube SET tuple = number [allocation], …
+//   BEGIN|COMMIT|ROLLBACK TRAN[SACTION]
+// A set is a unique name, with .Members, .AllMembers or .Children after it or not, {set, …}, (set, …), CrossJoin(set, …)
+// or set * set. Any other function, and any other statement, is answered with an AdomdErrorResponseException naming it.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+
+namespace Microsoft.AnalysisServices.AdomdClient
+{
+    internal sealed class MdxReader
+    {
+        private static readonly string[] SetFunctions = { "MEMBERS", "ALLMEMBERS", "CHILDREN" };
+        private static readonly string[] AxisNames = { "COLUMNS", "ROWS", "PAGES", "SECTIONS", "CHAPTERS" };
+
+        private readonly List<MdxToken> _tokens;
+        private int _next;
+
+        private MdxReader(string text)
+        {
+            _tokens = Tokenize(text ?? string.Empty);
+        }
+
+        private MdxToken Peek
+        {
+            get { return _tokens[_next]; }
+        }
+
+        public static MdxStatement ReadStatement(string text)
+        {
+            var reader = new MdxReader(text);
+            var statement = reader.ReadStatement();
+            reader.Skip(";");
+            reader.ExpectEnd();
+            return statement;
+        }
+
+        /// <summary>Reads the expression of a named set.</summary>
+        public static MdxExpression ReadSet(string text)
+        {
+            var reader = new MdxReader(text);
+            var set = reader.ReadSet();
+            reader.ExpectEnd();
+            return set;
+        }
+
+        public static AdomdErrorResponseException Error(string format, params object[] args)
+        {
+            return new AdomdErrorResponseException(string.Format(format, args));
+        }
+
+        private static AdomdErrorResponseException Unsupported(string function)
+        {
+            return Error("The {0} function is not supported by the stand-in OLAP server.", function.ToUpperInvariant());
+        }
+
+        private MdxStatement ReadStatement()
+        {
+            if (IsWord("SELECT"))
+                return new MdxStatement { Kind = "SELECT", Select = ReadSelect() };
+            if (Skip("DRILLTHROUGH"))
+            {
+                int? maxRows = null;
+                if (Skip("MAXROWS"))
+                    maxRows = (int)ReadNumber();
+                return new MdxStatement { Kind = "DRILLTHROUGH", MaxRows = maxRows, Select = ReadSelect() };
+            }
+            if (Skip("UPDATE"))
+                return ReadUpdate();
+            foreach (var kind in new[] { "BEGIN", "COMMIT", "ROLLBACK" })
+            {
+                if (Skip(kind))
+                {
+                    if (!Skip("TRANSACTION"))
+                        Expect("TRAN");
+                    return new MdxStatement { Kind = kind };
+                }
+            }
+            if (Peek.Kind == MdxToken.Word)
+                throw Error("The {0} statement is not supported by the stand-in OLAP server.", Peek.Text.ToUpperInvariant());
+            throw Unexpected();
+        }
+
+        private MdxSelect ReadSelect()
+        {
+            Expect("SELECT");
+            var select = new MdxSelect { Axes = new List<MdxAxis>() };
+            if (!IsWord("FROM"))
+            {
+                do
+                    select.Axes.Add(ReadAxis());
+                while (Skip(","));
+            }
+            Expect("FROM");
+            if (Skip("("))
+            {
+                select.SubSelect = ReadSelect();
+                Expect(")");
+            }
+            else
+                select.CubeName = ReadCubeName();
+            if (Skip("WHERE"))
+                select.Where = ReadSet();
+            if (Skip("CELL"))
+            {
+                Expect("PROPERTIES");
+                select.CellProperties = new List<string>();
+                do
+                {
+                    if (Peek.Kind != MdxToken.Word)
+                        throw Unexpected();
+                    select.CellProperties.Add(_tokens[_next++].Text.ToUpperInvariant());
+                }
+                while (Skip(","));
+            }
+            return select;
+        }
+
+        private MdxAxis ReadAxis()
+        {
+            var axis = new MdxAxis { DimensionProperties = new List<MdxExpression>() };
+            if (Skip("NON"))
+            {
+                Expect("EMPTY");
+                axis.NonEmpty = true;
+            }
+            axis.Set = ReadSet();
+            if (Skip("DIMENSION"))
+            {
+                Expect("PROPERTIES");
+                do
+                    axis.DimensionProperties.Add(ReadName());
+                while (Skip(","));
+            }
+            Expect("ON");
+            if (Peek.Kind == MdxToken.Number)
+                axis.Ordinal = (int)ReadNumber();
+            else
+            {
+                axis.Ordinal = Array.FindIndex(AxisNames, name => IsWord(name));
+                if (axis.Ordinal < 0)
+                    throw Unexpected();
+                _next++;
+            }
+            return axis;
+        }
+
+        private MdxStatement ReadUpdate()
+        {
+            Skip("CUBE");
+            var statement = new MdxStatement
+            {
+                Kind = "UPDATE",
+                CubeName = ReadCubeName(),
+                Assignments = new List<KeyValuePair<MdxExpression, double>>()
+            };
+            Expect("SET");
+            do
+            {
+                var tuple = ReadSet();
+                Expect("=");
+                var negative = Skip("-");
+                var value = ReadNumber();
+                statement.Assignments.Add(new KeyValuePair<MdxExpression, double>(tuple, negative ? -value : value));
+
+                // The allocation (USE_EQUAL_ALLOCATION … [BY weight]) decides how a value is spread below a tuple; the
+                // stand-in writes leaf cells only, so it is passed over.
+                var depth = 0;
+                while (Peek.Kind != MdxToken.End && !(depth == 0 && (IsSymbol(",") || IsSymbol(";"))))
+                {
+                    if (IsSymbol("(") || IsSymbol("{"))
+                        depth++;
+                    else if (IsSymbol(")") || IsSymbol("}"))
+                        depth--;
+                    _next++;
+                }
+            }
+            while (Skip(","));
+            return statement;
+        }
+
+        private MdxExpression ReadSet()
+        {
+            var first = ReadTerm();
+            if (!IsSymbol("*"))
+                return first;
+            var items = new List<MdxExpression> { first };
+            while (Skip("*"))
+                items.Add(ReadTerm());
+            return new MdxExpression(false, items);
+        }
+
+        private MdxExpression ReadTerm()
+        {
+            if (Skip("{"))
+            {
+                var items = IsSymbol("}") ? new List<MdxExpression>() : ReadList();
+                Expect("}");
+                return new MdxExpression(true, items);
+            }
+            if (Skip("("))
+            {
+                var items = ReadList();
+                Expect(")");
+                return items.Count == 1 ? items[0] : new MdxExpression(false, items);
+            }
+            if (Peek.Kind == MdxToken.Word && _tokens[_next + 1].Text == "(")
+            {
+                var function = _tokens[_next++].Text;
+                if (!string.Equals(function, "CROSSJOIN", StringComparison.OrdinalIgnoreCase))
+                    throw Unsupported(function);
+                Expect("(");
+                var items = ReadList();
+                Expect(")");
+                return new MdxExpression(false, items);
+            }
+            return ReadName();
+        }
+
+        private List<MdxExpression> ReadList()
+        {
+            var items = new List<MdxExpression>();
+            do
+                items.Add(ReadSet());
+            while (Skip(","));
+            return items;
+        }
+
+        /// <summary>
+        /// A name's parts after the first are [names] or &amp;[keys]; a plain word after a dot is a function, of which
+        /// only Members, AllMembers and Children (at the end) are taken.
+        /// </summary>
+        private MdxExpression ReadName()
+        {
+            if (Peek.Kind != MdxToken.Word && Peek.Kind != MdxToken.Name)
+                throw Unexpected();
+            var parts = new List<string> { SampleHierarchy.Bracket(_tokens[_next++].Text) };
+            string function = null;
+            while (function == null && Skip("."))
+            {
+                var token = _tokens[_next++];
+                if (token.Kind == MdxToken.Name)
+                    parts.Add(SampleHierarchy.Bracket(token.Text));
+                else if (token.Kind == MdxToken.Key)
+                    parts.Add("&" + SampleHierarchy.Bracket(token.Text));
+                else if (token.Kind == MdxToken.Word && SetFunctions.Contains(token.Text.ToUpperInvariant()) && Peek.Text != "(")
+                    function = token.Text.ToUpperInvariant();
+                else if (token.Kind == MdxToken.Word)
+                    throw Unsupported(token.Text);
+                else
+                {
+                    _next--;
+                    throw Unexpected();
+                }
+            }
+            if (IsSymbol(".") && _tokens[_next + 1].Kind == MdxToken.Word)
+                throw Unsupported(_tokens[_next + 1].Text);
+            return new MdxExpression(parts, function);
+        }
+
+        private string ReadCubeName()
+        {
+            if (Peek.Kind != MdxToken.Word && Peek.Kind != MdxToken.Name)
+                throw Unexpected();
+            return _tokens[_next++].Text;
+        }
+
+        private double ReadNumber()
+        {
+            if (Peek.Kind != MdxToken.Number)
+                throw Unexpected();
+            return double.Parse(_tokens[_next++].Text, NumberStyles.Float, CultureInfo.InvariantCulture);
+        }
+
+        private bool IsWord(string word)
+        {
+            return Peek.Kind == MdxToken.Word && string.Equals(Peek.Text, word, StringComparison.OrdinalIgnoreCase);
+        }
+
+        private bool IsSymbol(string symbol)
+        {
+            return Peek.Kind == MdxToken.Symbol && Peek.Text == symbol;
+        }
+
+        private bool Skip(string wordOrSymbol)
+        {
+            if (!IsWord(wordOrSymbol) && !IsSymbol(wordOrSymbol))
+                return false;
+            _next++;
+            return true;
+        }
+
+        private void Expect(string wordOrSymbol)
+        {
+            if (!Skip(wordOrSymbol))
+                throw Unexpected();
+        }
+
+        private void ExpectEnd()
+        {
+            if (Peek.Kind != MdxToken.End)
+                throw Unexpected();
+        }
+
+        private AdomdErrorResponseException Unexpected()
+        {
+            return Peek.Kind == MdxToken.End
+                ? Error("Parser: the statement ends too early.")
+                : Error("Parser: the syntax for '{0}' at position {1} is incorrect.", Peek.Text, Peek.Position);
+        }
+
+        private static List<MdxToken> Tokenize(string text)
+        {
+            var tokens = new List<MdxToken>();
+            var i = 0;
+            while (true)
+            {
+                while (i < text.Length)
+                {
+                    if (char.IsWhiteSpace(text[i]))
+                        i++;
+                    else if (string.CompareOrdinal(text, i, "--", 0, 2) == 0 || string.CompareOrdinal(text, i, "//", 0, 2) == 0)
+                        i = text.IndexOf('\n', i) < 0 ? text.Length : text.IndexOf('\n', i);
+                    else if (string.CompareOrdinal(text, i, "/*", 0, 2) == 0)
+                        i = text.IndexOf("*/", i + 2, StringComparison.Ordinal) < 0 ? text.Length : text.IndexOf("*/", i + 2, StringComparison.Ordinal) + 2;
+                    else
+                        break;
+                }
+                if (i >= text.Length)
+                {
+                    // Two end tokens, so that a look one past the end stays in the list.
+                    tokens.Add(new MdxToken(MdxToken.End, string.Empty, i));
+                    tokens.Add(new MdxToken(MdxToken.End, string.Empty, i));
+                    return tokens;
+                }
+
+                var start = i;
+                var c = text[i];
+                if (c == '[' || (c == '&' && i + 1 < text.Length && text[i + 1] == '['))
+                {
+                    var kind = c == '&' ? MdxToken.Key : MdxToken.Name;
+                    i += c == '&' ? 2 : 1;
+                    var name = new StringBuilder();
+                    while (true)
+                    {
+                        if (i >= text.Length)
+                            throw Error("Parser: the name in brackets at position {0} is not closed.", start);
+                        if (text[i] == ']' && (i + 1 >= text.Length || text[i + 1] != ']'))
+                            break;
+                        name.Append(text[i]);
+                        i += text[i] == ']' ? 2 : 1;
+                    }
+                    i++;
+                    tokens.Add(new MdxToken(kind, name.ToString(), start));
+                }
+                else if (char.IsLetter(c) || c == '_')
+                {
+                    while (i < text.Length && (char.IsLetterOrDigit(text[i]) || text[i] == '_'))
+                        i++;
+                    tokens.Add(new MdxToken(MdxToken.Word, text.Substring(start, i - start), start));
+                }
+                else if (char.IsDigit(c))
+                {
+                    while (i < text.Length && (char.IsDigit(text[i]) || text[i] == '.'))
+                        i++;
+                    tokens.Add(new MdxToken(MdxToken.Number, text.Substring(start, i - start), start));
+                }
+                else
+                {
+                    i++;
+                    tokens.Add(new MdxToken(MdxToken.Symbol, c.ToString(), start));
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,20 @@
+// Part of the stand-in OLAP server behind the ADOMD.NET stand-in: a SELECT.
+using System.Collections.Generic;
+
+namespace Microsoft.AnalysisServices.AdomdClient
+{
+    internal sealed class MdxSelect
+    {
+        public List<MdxAxis> Axes { get; set; }
+
+        /// <summary>Null when FROM holds a sub-select.</summary>
+        public string CubeName { get; set; }
+
+        public MdxSelect SubSelect { get; set; }
+
+        public MdxExpression Where { get; set; }
+
+        /// <summary>Null without a CELL PROPERTIES clause.</summary>
+        public List<string> CellProperties { get; set; }
+    }
+}

@@ -1,0 +1,292 @@
+// Part of the stand-in OLAP server behind the ADOMD.NET stand-in: a SELECT run on a cube of the session's database.
+// A cell is the sum of the facts under its tuple, the slicer (WHERE) and the sub-selects of FROM, with the default
+// member of each hierarchy that none of them names.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
+using System.Linq;
+
+namespace Microsoft.AnalysisServices.AdomdClient
+{
+    internal sealed class SampleQuery
+    {
+        private static readonly string[] DefaultCellProperties = { "VALUE", "FORMATTED_VALUE", "CELL_ORDINAL" };
+        private static readonly string[] IntrinsicProperties =
+        {
+            "KEY0", "MEMBER_KEY", "HIERARCHY_UNIQUE_NAME", "LEVEL_UNIQUE_NAME", "PARENT_UNIQUE_NAME", "LEVEL_NUMBER",
+            "CHILDREN_CARDINALITY", "MEMBER_TYPE", "CUSTOM_ROLLUP", "UNARY_OPERATOR"
+        };
+
+        private readonly SampleSession _session;
+        private readonly MdxSelect _select;
+        private readonly List<MdxAxis> _axes;
+        private readonly List<MdxSet> _axisSets;
+        private readonly MdxSet _slicer;
+        private readonly List<MdxSet> _subcube = new List<MdxSet>();
+        private readonly SampleMember[] _defaults;
+
+        public SampleQuery(SampleSession session, MdxSelect select)
+        {
+            _session = session;
+            _select = select;
+
+            var from = select;
+            while (from.SubSelect != null)
+                from = from.SubSelect;
+            Cube = session.Database.FindCube(from.CubeName);
+            if (Cube == null)
+                throw MdxReader.Error("The cube '{0}' does not exist in the database '{1}'.", from.CubeName, session.Database.Name);
+
+            for (var sub = select.SubSelect; sub != null; sub = sub.SubSelect)
+            {
+                _subcube.AddRange(sub.Axes.Select(a => Evaluate(a.Set)));
+                if (sub.Where != null)
+                    _subcube.Add(Evaluate(sub.Where));
+            }
+
+            _axes = select.Axes.OrderBy(a => a.Ordinal).ToList();
+            if (_axes.Where((a, i) => a.Ordinal != i).Any())
+                throw MdxReader.Error("The axes of a query must be numbered from 0 without gaps.");
+            _axisSets = _axes.Select(a => Evaluate(a.Set)).ToList();
+            _slicer = select.Where == null ? null : Evaluate(select.Where);
+
+            var repeated = _axisSets.SelectMany(s => s.Hierarchies).Concat(_slicer == null ? new SampleHierarchy[0] : _slicer.Hierarchies.ToArray())
+                .GroupBy(h => h).FirstOrDefault(g => g.Count() > 1);
+            if (repeated != null)
+                throw MdxReader.Error("The {0} hierarchy is used more than once in the axes and the slicer.", repeated.Key.UniqueName);
+
+            _defaults = Cube.Hierarchies.Select(h => h.DefaultMember).ToArray();
+            if (_slicer != null && _slicer.Tuples.Count > 0)
+                foreach (var member in _slicer.Tuples[0].Where(m => m.Hierarchy.IsMeasures))
+                    _defaults[0] = member;
+        }
+
+        public SampleCube Cube { get; private set; }
+
+        public MdxSet Evaluate(MdxExpression expression)
+        {
+            if (expression.Parts == null)
+            {
+                var sets = expression.Items.Select(Evaluate).ToList();
+                return expression.IsSet ? MdxSet.Union(sets) : sets.Aggregate(MdxSet.CrossJoin);
+            }
+
+            var found = Cube.Find(expression.UniqueName);
+            var member = found as SampleMember;
+            var level = found as SampleLevel;
+            var hierarchy = found as SampleHierarchy;
+            var namedSet = found as SampleNamedSet;
+            if (found == null)
+                throw MdxReader.Error("The object {0} was not found in the cube {1}.", expression.UniqueName, Cube.Name);
+
+            switch (expression.Function)
+            {
+                case null:
+                    if (namedSet != null)
+                        return Evaluate(MdxReader.ReadSet(namedSet.Expression));
+                    if (member != null)
+                        return MdxSet.Of(member.Hierarchy, new[] { member });
+                    // A level stands for its members, a hierarchy for its default member.
+                    return level != null
+                        ? MdxSet.Of(level.Hierarchy, level.Members)
+                        : MdxSet.Of(hierarchy, new[] { hierarchy.DefaultMember });
+                case "CHILDREN":
+                    if (member == null)
+                        throw MdxReader.Error("The CHILDREN function expects a member: {0} is not one.", expression.UniqueName);
+                    return MdxSet.Of(member.Hierarchy, member.Children);
+                default:
+                    if (level != null)
+                        return MdxSet.Of(level.Hierarchy, level.Members);
+                    if (hierarchy != null)
+                        return MdxSet.Of(hierarchy, hierarchy.Members);
+                    throw MdxReader.Error("The {0} function expects a hierarchy or a level: {1} is not one.", expression.Function, expression.UniqueName);
+            }
+        }
+
+        /// <summary>The default members, with those given in their hierarchies' places.</summary>
+        public SampleMember[] Coordinate(IEnumerable<SampleMember> members)
+        {
+            var coordinate = (SampleMember[])_defaults.Clone();
+            foreach (var member in members)
+                coordinate[member.Hierarchy.Index] = member;
+            return coordinate;
+        }
+
+        /// <summary>The sum of the coordinate's measure over its facts (an int for an Integer measure); null without any.</summary>
+        public object Value(SampleMember[] coordinate)
+        {
+            var measure = coordinate[0];
+            double? sum = null;
+            foreach (var fact in FactsUnder(coordinate))
+            {
+                var value = fact.Values[measure.MeasureIndex];
+                if (value.HasValue)
+                    sum = (sum ?? 0) + value.Value;
+            }
+            if (sum == null)
+                return null;
+            return measure.IsInteger ? (object)(int)Math.Round(sum.Value) : sum.Value;
+        }
+
+        public CellSet ToCellSet()
+        {
+            var sizes = _axisSets.Select(s => s.Tuples.Count).ToArray();
+            var count = sizes.Aggregate(1, (product, size) => product * size);
+            var coordinates = new SampleMember[count][];
+            var values = new object[count];
+            for (var ordinal = 0; ordinal < count; ordinal++)
+            {
+                coordinates[ordinal] = Coordinate(_axisSets.SelectMany((s, a) => s.Tuples[PositionOf(ordinal, sizes, a)]));
+                values[ordinal] = Value(coordinates[ordinal]);
+            }
+
+            // NON EMPTY keeps the positions that have a value against some position of the other axes.
+            var kept = _axes.Select((axis, a) => Enumerable.Range(0, sizes[a])
+                .Where(p => !axis.NonEmpty || Enumerable.Range(0, count).Any(o => values[o] != null && PositionOf(o, sizes, a) == p))
+                .ToList()).ToList();
+
+            var axes = _axes.Select((axis, a) => BuildAxis("Axis" + a, _axisSets[a].Hierarchies,
+                kept[a].Select(p => _axisSets[a].Tuples[p]).ToList(), axis.DimensionProperties)).ToList();
+
+            var keptSizes = kept.Select(k => k.Count).ToArray();
+            var keptCount = keptSizes.Aggregate(1, (product, size) => product * size);
+            var cells = new List<Cell>(keptCount);
+            for (var ordinal = 0; ordinal < keptCount; ordinal++)
+            {
+                var source = 0;
+                for (int a = 0, stride = 1; a < sizes.Length; stride *= sizes[a], a++)
+                    source += kept[a][PositionOf(ordinal, keptSizes, a)] * stride;
+                cells.Add(BuildCell(ordinal, coordinates[source][0], values[source]));
+            }
+
+            return new CellSet(Cube.Name, new AxisCollection(axes), BuildFilterAxis(), new CellCollection(cells));
+        }
+
+        /// <summary>The fact rows under the one cell of the query, as columns of the leaf levels and the measures.</summary>
+        public DataTable ToDrillthroughTable(int? maxRows)
+        {
+            if (_axisSets.Any(s => s.Tuples.Count != 1))
+                throw MdxReader.Error("DRILLTHROUGH needs a query of one cell.");
+            var coordinate = Coordinate(_axisSets.SelectMany(s => s.Tuples[0]));
+
+            var table = new DataTable("DRILLTHROUGH");
+            var dimensions = Cube.Hierarchies.Where(h => !h.IsMeasures).ToList();
+            foreach (var hierarchy in dimensions)
+                table.Columns.Add("[$" + hierarchy.DimensionName + "]." + SampleHierarchy.Bracket(hierarchy.LeafLevel.Name), typeof(string));
+            foreach (var measure in Cube.Measures.Members)
+                table.Columns.Add(SampleHierarchy.Bracket(Cube.MeasureGroupName) + "." + SampleHierarchy.Bracket(measure.Caption),
+                    measure.IsInteger ? typeof(int) : typeof(double));
+
+            foreach (var fact in FactsUnder(coordinate).Take(maxRows ?? int.MaxValue))
+            {
+                var row = dimensions.Select(h => (object)fact.Leaves[h.Index].Caption)
+                    .Concat(Cube.Measures.Members.Select(m => fact.Values[m.MeasureIndex] == null ? DBNull.Value
+                        : m.IsInteger ? (object)(int)Math.Round(fact.Values[m.MeasureIndex].Value) : fact.Values[m.MeasureIndex].Value));
+                table.Rows.Add(row.ToArray());
+            }
+            return table;
+        }
+
+        private IEnumerable<SampleFact> FactsUnder(SampleMember[] coordinate)
+        {
+            return _session.Facts(Cube).Where(f => Matches(f, coordinate)
+                && (_slicer == null || _slicer.Tuples.Any(t => Matches(f, t)))
+                && _subcube.All(s => s.Tuples.Any(t => Matches(f, t))));
+        }
+
+        private static bool Matches(SampleFact fact, IEnumerable<SampleMember> members)
+        {
+            return members.All(m => m.Hierarchy.IsMeasures || m.IsAll || m.Contains(fact.Leaves[m.Hierarchy.Index]));
+        }
+
+        /// <summary>The position on an axis of a cell's ordinal: axis 0 varies fastest.</summary>
+        private static int PositionOf(int ordinal, int[] sizes, int axis)
+        {
+            var stride = 1;
+            for (var a = 0; a < axis; a++)
+                stride *= sizes[a];
+            return ordinal / stride % sizes[axis];
+        }
+
+        private Cell BuildCell(int ordinal, SampleMember measure, object value)
+        {
+            var formatted = value == null ? string.Empty : ((IFormattable)value).ToString(measure.FormatString, CultureInfo.InvariantCulture);
+            var properties = (_select.CellProperties ?? DefaultCellProperties.ToList()).Select(name =>
+            {
+                switch (name)
+                {
+                    case "VALUE": return new CellProperty(name, value);
+                    case "FORMATTED_VALUE": return new CellProperty(name, formatted);
+                    case "FORMAT_STRING": return new CellProperty(name, measure.FormatString);
+                    case "CELL_ORDINAL": return new CellProperty("CellOrdinal", ordinal);
+                    // Colours, fonts, UPDATEABLE and the like: the sample cube defines none.
+                    default: return new CellProperty(name, null);
+                }
+            }).ToList();
+            return new Cell(value, formatted, new CellPropertyCollection(properties));
+        }
+
+        /// <summary>The slicer's tuples, with the default member of each hierarchy on no axis.</summary>
+        private Axis BuildFilterAxis()
+        {
+            var slicerHierarchies = _slicer == null ? new List<SampleHierarchy>() : _slicer.Hierarchies;
+            var rest = Cube.Hierarchies.Except(_axisSets.SelectMany(s => s.Hierarchies)).Except(slicerHierarchies).ToList();
+            var tuples = _slicer == null ? new List<SampleMember[]> { new SampleMember[0] } : _slicer.Tuples;
+            return BuildAxis("SlicerAxis", slicerHierarchies.Concat(rest).ToList(),
+                tuples.Select(t => t.Concat(rest.Select(h => h.DefaultMember)).ToArray()).ToList(), new List<MdxExpression>());
+        }
+
+        private Axis BuildAxis(string name, List<SampleHierarchy> hierarchies, List<SampleMember[]> tuples, List<MdxExpression> dimensionProperties)
+        {
+            var properties = dimensionProperties.Select(ResolveProperty).ToList();
+            var positions = tuples.Select((tuple, p) => new Position(new MemberCollection(tuple.Select((member, k) => new Member(member,
+                p + 1 < tuples.Count && tuples[p + 1][k].Parent == member,
+                p > 0 && member.Parent != null && tuples[p - 1][k].Parent == member.Parent,
+                properties.Where(pr => pr.Value == null || pr.Value.Hierarchy == member.Hierarchy)
+                    .Select(pr => MemberPropertyOf(member, pr.Key, pr.Value)).ToList())).ToList()))).ToList();
+            return new Axis(name, new HierarchyCollection(hierarchies.Select(h => new Hierarchy(h)).ToList()), new PositionCollection(positions));
+        }
+
+        /// <summary>A dimension property: its name, and its level (null for KEY0 and the other properties of every member).</summary>
+        private KeyValuePair<string, SampleLevel> ResolveProperty(MdxExpression expression)
+        {
+            var last = expression.Parts.Last();
+            var name = last.Substring(1, last.Length - 2).Replace("]]", "]");
+            if (expression.Parts.Count == 1 && IntrinsicProperties.Contains(name.ToUpperInvariant()))
+                return new KeyValuePair<string, SampleLevel>(name.ToUpperInvariant(), null);
+
+            var level = Cube.Find(string.Join(".", expression.Parts.Take(expression.Parts.Count - 1))) as SampleLevel;
+            var property = level == null ? null : level.PropertyNames.FirstOrDefault(p => string.Equals(p, name, StringComparison.OrdinalIgnoreCase));
+            if (property == null)
+                throw MdxReader.Error("The dimension property {0} was not found in the cube {1}.", expression.UniqueName, Cube.Name);
+            return new KeyValuePair<string, SampleLevel>(property, level);
+        }
+
+        private static MemberProperty MemberPropertyOf(SampleMember member, string name, SampleLevel level)
+        {
+            if (level != null)
+            {
+                string value;
+                member.Properties.TryGetValue(name, out value);
+                return new MemberProperty(name, level.UniqueName + "." + SampleHierarchy.Bracket(name), member.Level == level ? value : null);
+            }
+
+            object intrinsic;
+            switch (name)
+            {
+                case "KEY0":
+                case "MEMBER_KEY": intrinsic = member.Key; break;
+                case "HIERARCHY_UNIQUE_NAME": intrinsic = member.Hierarchy.UniqueName; break;
+                case "LEVEL_UNIQUE_NAME": intrinsic = member.Level.UniqueName; break;
+                case "PARENT_UNIQUE_NAME": intrinsic = member.Parent == null ? null : member.Parent.UniqueName; break;
+                case "LEVEL_NUMBER": intrinsic = member.Level.Depth; break;
+                case "CHILDREN_CARDINALITY": intrinsic = member.Children.Count; break;
+                case "MEMBER_TYPE": intrinsic = member.IsAll ? 2 : member.Hierarchy.IsMeasures ? 3 : 1; break;
+                // CUSTOM_ROLLUP, UNARY_OPERATOR: the sample cube has no custom rollups.
+                default: intrinsic = null; break;
+            }
+            return new MemberProperty(name, member.Level.UniqueName + "." + SampleHierarchy.Bracket(name), intrinsic);
+        }
+    }
+}
