@@ -1,0 +1,9 @@
+namespace Lanvafen.Olap.Mdx
+{
+    /// <summary>
+    /// WITH SET Name AS Expression.
+    /// </summary>
+    public class MdxWithSetItem : MdxWithClauseItem
+    {
+    }
+}
