@@ -104,7 +104,7 @@ namespace Lanvafen.Olap.Core.Common
       CellSetSortInfo.SetMemberSortDescriptor(areaType, memberInfo, sortDescriptor);
     }
 
-    public AxisTransformInfo GetAxisActionInfo(AxisType axisType, bool useRotateFlag)
+    public AxisTransformInfo GetAxisActionInfo(AxisType axisType, bool useRotateFlag = false)
     {
       AxisType type = axisType;
 

@@ -380,7 +380,7 @@ namespace Lanvafen.Olap.Core.Data
                             var value = celldata.Value.Value;
                             var formattedValue = celldata.Value.DisplayValue;
 
-                            var props = new AdomdCellPropsObjCSD(celldata.Value.PropertyCollection);
+                            var props = new AdomdCellPropsObjCSD(celldata.Value.Properties);
                             int cpIdx;
                             if (!hash.TryGetValue(props, out cpIdx))
                             {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Lanvafen.Olap.Mdx;
-using Lanvafen.Olap.Mdx.MdxTransform;
 using Lanvafen.Olap.Core.Data;
 using Lanvafen.Olap.Core.Helpers;
 using Lanvafen.Olap.Core.Interfaces;
@@ -44,7 +43,7 @@ namespace Lanvafen.Olap.Core.Managers
         /// Appends the hierarchies one area item stands for. Item types not matched below add
         /// nothing.
         /// </summary>
-        private static void LoadHierarchies(List<string> hierarchies, AreaItemWrapper areaItemWrapper, QueryBuilderParameters queryBuilderParameters)
+        internal static void LoadHierarchies(List<string> hierarchies, AreaItemWrapper areaItemWrapper, QueryBuilderParameters queryBuilderParameters)
         {
             if (areaItemWrapper is Hierarchy_AreaItemWrapper)
             {

@@ -1,0 +1,8 @@
+namespace Lanvafen.Olap.Core.Common
+{
+    public enum ExcelExportDeliveryKind
+    {
+        Content,
+        Link
+    }
+}

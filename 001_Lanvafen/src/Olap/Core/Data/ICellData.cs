@@ -1,0 +1,7 @@
+namespace Lanvafen.Olap.Core.Data
+{
+    public interface ICellData
+    {
+        CellValueData Value { get; }
+    }
+}

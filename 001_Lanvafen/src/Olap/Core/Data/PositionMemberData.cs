@@ -1,0 +1,17 @@
+namespace Lanvafen.Olap.Core.Data
+{
+    /// <summary>
+    /// One member of a position: the key of the member in its axis's Members.
+    /// </summary>
+    public class PositionMemberData
+    {
+        public PositionMemberData(int id)
+        {
+            Id = id;
+        }
+
+        public int Id { get; private set; }
+
+        public bool DrilledDown { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lanvafen.Olap.Core.Exceptions
+{
+    public enum ADOMDCustomErrorCode
+    {
+        OutOfMemoryException
+    }
+}

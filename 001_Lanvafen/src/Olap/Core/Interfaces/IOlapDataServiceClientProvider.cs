@@ -1,0 +1,7 @@
+namespace Lanvafen.Olap.Core.Interfaces
+{
+    public interface IOlapDataServiceClientProvider
+    {
+        IOlapDataLoaderServiceClient GetLoaderService();
+    }
+}

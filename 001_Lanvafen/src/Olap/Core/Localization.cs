@@ -1,0 +1,55 @@
+namespace Lanvafen.Olap.Core
+{
+    /// <summary>
+    /// The strings of the OLAP core, from the resource Localization.resx beside this class. A key
+    /// that the resource does not hold reads as null.
+    /// </summary>
+    public class Localization
+    {
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        private static global::System.Globalization.CultureInfo resourceCulture;
+
+        internal Localization()
+        {
+        }
+
+        public static global::System.Resources.ResourceManager ResourceManager
+        {
+            get
+            {
+                if (object.ReferenceEquals(resourceMan, null))
+                {
+                    resourceMan = new global::System.Resources.ResourceManager("Lanvafen.Olap.Core.Localization", typeof(Localization).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+
+        public static global::System.Globalization.CultureInfo Culture
+        {
+            get { return resourceCulture; }
+            set { resourceCulture = value; }
+        }
+
+        public static string ExcelExportError
+        {
+            get { return ResourceManager.GetString("ExcelExportError", resourceCulture); }
+        }
+
+        public static string MdxDesigner_ActiveFilters
+        {
+            get { return ResourceManager.GetString("MdxDesigner_ActiveFilters", resourceCulture); }
+        }
+
+        public static string QueryOutOfMemory
+        {
+            get { return ResourceManager.GetString("QueryOutOfMemory", resourceCulture); }
+        }
+
+        public static string VisualTotal
+        {
+            get { return ResourceManager.GetString("VisualTotal", resourceCulture); }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace Lanvafen.Olap.Core.Metadata
+{
+    /// <summary>
+    /// A member property of a level.
+    /// </summary>
+    public class LevelPropertyInfo : InfoBase
+    {
+        /// <summary>
+        /// The unique name of the level that has the property.
+        /// </summary>
+        public string ParentLevelId { get; set; }
+
+        /// <summary>
+        /// True for the properties that every level has (caption, key and the like).
+        /// </summary>
+        public bool IsSystem { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using Lanvafen.Olap.Core.Data;
+using Lanvafen.Olap.Core.Metadata;
+
+namespace Lanvafen.Olap.Core.PivotEditor
+{
+    /// <summary>
+    /// The members of one hierarchy whose properties are asked for.
+    /// </summary>
+    public class CustomPropertiesHierarchy
+    {
+        public string Hierarchy { get; set; }
+
+        public List<MemberData> Members { get; set; }
+
+        public List<LevelPropertyInfo> Properties { get; set; }
+    }
+}

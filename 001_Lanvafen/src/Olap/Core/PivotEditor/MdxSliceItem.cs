@@ -1,0 +1,11 @@
+using System.Runtime.Serialization;
+
+namespace Lanvafen.Olap.Core.PivotEditor
+{
+    [DataContract]
+    public class MdxSliceItem
+    {
+        [DataMember]
+        public string MemberUniqueName { get; set; }
+    }
+}

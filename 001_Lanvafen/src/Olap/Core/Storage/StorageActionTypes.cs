@@ -1,0 +1,19 @@
+namespace Lanvafen.Olap.Core.Storage
+{
+    public enum StorageActionTypes
+    {
+        Save,
+        Load,
+        Import,
+        Export,
+        GetList,
+        Clear,
+        Delete,
+        Hide,
+        HideAll,
+        DeleteFolder,
+        SaveFolderStructure,
+        LoadFolderStructure,
+        MoveFileToFolder
+    }
+}

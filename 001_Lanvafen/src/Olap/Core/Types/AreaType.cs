@@ -1,0 +1,9 @@
+namespace Lanvafen.Olap.Core.Types
+{
+    public enum AreaType
+    {
+        ColumnsArea,
+        RowsArea,
+        CellsArea
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lanvafen.Olap.Core.Types
+{
+    public enum DataReorganizationTypes
+    {
+        MergeHeader
+    }
+}

@@ -1,0 +1,10 @@
+namespace Lanvafen.Olap.Core.Types
+{
+    public enum DimensionInfoTypeEnum
+    {
+        Unknown,
+        Time,
+        Measures,
+        Other
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lanvafen.Olap.Core.Types
+{
+    public enum HierarchyInfoOrigin
+    {
+        UserHierarchy,
+        AttributeHierarchy,
+        ParentChildHierarchy
+    }
+}

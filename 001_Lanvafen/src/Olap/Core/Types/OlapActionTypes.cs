@@ -1,0 +1,13 @@
+namespace Lanvafen.Olap.Core.Types
+{
+    public enum OlapActionTypes
+    {
+        GetMetadata,
+        ExecuteQuery,
+        ExportExcel,
+        StorageAction,
+        LoadActions,
+        ProcessCubeAction,
+        CheckConnectionString
+    }
+}

@@ -1,0 +1,10 @@
+namespace Lanvafen.Olap.Core.Types
+{
+    public enum OperationTypes
+    {
+        And,
+        Or,
+        Except,
+        Intercect
+    }
+}

@@ -1,0 +1,10 @@
+namespace Lanvafen.Olap.Core.Types
+{
+    public enum QueryBuilderKind
+    {
+        Default,
+        Excel,
+        Nested,
+        Improved
+    }
+}

@@ -1,0 +1,8 @@
+namespace Lanvafen.Olap.Core.Types
+{
+    public enum SelectStates
+    {
+        Selected_Self,
+        Include
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lanvafen.Olap.Core.Types
+{
+    public enum SubsetTypes
+    {
+        All,
+        Top,
+        Bottom
+    }
+}

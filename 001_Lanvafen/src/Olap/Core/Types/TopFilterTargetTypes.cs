@@ -1,0 +1,12 @@
+namespace Lanvafen.Olap.Core.Types
+{
+    public enum TopFilterTargetTypes
+    {
+        Items,
+        Percent,
+        Sum,
+        AllRows,
+        CurrentRow,
+        LastMember
+    }
+}

@@ -1,0 +1,8 @@
+namespace Lanvafen.Olap.Core.Types
+{
+    public enum WritebackMethodAllocationType
+    {
+        Equal,
+        Weighted
+    }
+}

@@ -1,0 +1,24 @@
+using System.Xml.Serialization;
+using Lanvafen.Olap.Core.Types;
+
+namespace Lanvafen.Olap.Core.Wrappers
+{
+    /// <summary>
+    /// One item of a layout area (rows, columns, data or filters). Subclasses say what the item
+    /// stands for; AreaItemType names the kind in the JSON form of a layout.
+    /// </summary>
+    [XmlInclude(typeof(Hierarchy_AreaItemWrapper))]
+    [XmlInclude(typeof(Level_AreaItemWrapper))]
+    [XmlInclude(typeof(Measure_AreaItemWrapper))]
+    [XmlInclude(typeof(Kpi_AreaItemWrapper))]
+    [XmlInclude(typeof(NamedSet_AreaItemWrapper))]
+    [XmlInclude(typeof(CalculatedMember_AreaItemWrapper))]
+    [XmlInclude(typeof(CalculatedNamedSet_AreaItemWrapper))]
+    [XmlInclude(typeof(Values_AreaItemWrapper))]
+    public abstract class AreaItemWrapper
+    {
+        public string Caption { get; set; }
+
+        public AreaItemWrapperType AreaItemType { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+using Lanvafen.Olap.Core.Data;
+
+namespace Lanvafen.Olap.Core.Wrappers
+{
+    /// <summary>
+    /// A calculated member of the layout, found by Name in the layout's calculated member list.
+    /// </summary>
+    public class CalculatedMember_AreaItemWrapper : AreaItemWrapper
+    {
+        public CalculatedMember_AreaItemWrapper()
+        {
+        }
+
+        public CalculatedMember_AreaItemWrapper(CalcMemberInfo memberInfo)
+        {
+            Name = memberInfo.Name;
+            Caption = memberInfo.Name;
+        }
+
+        public string Name { get; set; }
+    }
+}

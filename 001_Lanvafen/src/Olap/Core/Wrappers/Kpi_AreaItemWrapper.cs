@@ -1,0 +1,21 @@
+using Lanvafen.Olap.Core.Types;
+
+namespace Lanvafen.Olap.Core.Wrappers
+{
+    /// <summary>
+    /// One part (value, goal, status or trend) of a KPI; the Custom_Kpi* property of that part holds
+    /// its MDX.
+    /// </summary>
+    public class Kpi_AreaItemWrapper : AreaItemWrapper
+    {
+        public KpiControlType Type { get; set; }
+
+        public string Custom_KpiValue { get; set; }
+
+        public string Custom_KpiGoal { get; set; }
+
+        public string Custom_KpiStatus { get; set; }
+
+        public string Custom_KpiTrend { get; set; }
+    }
+}
