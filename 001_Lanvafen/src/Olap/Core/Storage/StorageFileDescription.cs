@@ -15,5 +15,10 @@ namespace Lanvafen.Olap.Core.Storage
         public string User { get; set; }
 
         public string ContentFileName { get; set; }
+
+        /// <summary>
+        /// The id of the user's folder that the object lies in.
+        /// </summary>
+        public string FolderId { get; set; }
     }
 }
