@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ClosedXML.Excel;
+using garsaNex.Core.Extensions;
 using Microsoft.AnalysisServices.AdomdClient;
 using Lanvafen.Analytics.WebViewer.Olap.CustomCellSetData;
 using Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata.Sorting;
+using Axis = Lanvafen.Analytics.WebViewer.Olap.CustomCellSetData.Axis;
 
 namespace Lanvafen.Analytics.WebViewer.Olap.Utility
 {

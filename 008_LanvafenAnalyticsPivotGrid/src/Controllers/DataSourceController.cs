@@ -23,6 +23,9 @@ using System.Linq;
 using System.Web;
 using System.Web.Http;
 using System.Web.Http.Cors;
+using Axis = Microsoft.AnalysisServices.AdomdClient.Axis;
+using CellSetData = Lanvafen.Analytics.WebViewer.Olap.CustomCellSetData.CellSetData;
+using Hierarchy = Microsoft.AnalysisServices.AdomdClient.Hierarchy;
 
 namespace Lanvafen.Analytics.PivotGrid.Controllers
 {

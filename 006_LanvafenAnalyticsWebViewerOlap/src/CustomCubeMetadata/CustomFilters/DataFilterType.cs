@@ -19,5 +19,12 @@ namespace Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata.CustomFilters
         /// Фильтр по N-первых значений
         /// </summary>
         TopFilter,
+
+        /// <summary>
+        /// The names that the filter panel's parser uses for the same kinds.
+        /// </summary>
+        Label = LabelFilter,
+        Value = ValueFilter,
+        Top = TopFilter
     }
 }

@@ -85,5 +85,14 @@ namespace Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata.CustomFilters
         /// </summary>
         NotContain,
 
+        /// <summary>
+        /// The names that the query designer's converter uses for the same kinds.
+        /// </summary>
+        GreaterThan = Greater,
+        GreaterThanOrEqual = GreaterOrEqual,
+        LessThan = Less,
+        LessThanOrEqual = LessOrEqual,
+        BetweenEx = BetweenNotIncluding,
+        NotBetweenEx = NotBetweenNotIncluding
     }
 }

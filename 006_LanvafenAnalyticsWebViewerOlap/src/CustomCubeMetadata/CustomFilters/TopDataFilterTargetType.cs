@@ -18,6 +18,14 @@ namespace Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata.CustomFilters
         /// <summary>
         /// Суммарное значение меры
         /// </summary>
-        Sum
+        Sum,
+
+        /// <summary>
+        /// Whose members are ranked (the query designer's converter reads these): all rows,
+        /// the current row, or the last member.
+        /// </summary>
+        AllRows,
+        CurrentRow,
+        LastMember
     }
 }

@@ -53,6 +53,16 @@ namespace Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata.CustomFilters
         /// <summary>
         /// Не в диапазоне (не включая)
         /// </summary>
-        NotBetweenNotIncluding
+        NotBetweenNotIncluding,
+
+        /// <summary>
+        /// The names that the query designer's converter uses for the same kinds.
+        /// </summary>
+        GreaterThan = Greater,
+        GreaterThanOrEqual = GreaterOrEqual,
+        LessThan = Less,
+        LessThanOrEqual = LessOrEqual,
+        BetweenEx = BetweenNotIncluding,
+        NotBetweenEx = NotBetweenNotIncluding
     }
 }

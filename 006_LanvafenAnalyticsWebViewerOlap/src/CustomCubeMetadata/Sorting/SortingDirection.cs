@@ -10,6 +10,11 @@ namespace Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata.Sorting
         /// </summary>
         Descending = 0,
         Ascending = 1,
-        None = 2
+        None = 2,
+
+        /// <summary>
+        /// The name that the sorting by measure uses for Descending.
+        /// </summary>
+        Desc = Descending
     }
 }

@@ -23,6 +23,15 @@ namespace Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata.CustomFilters.Sma
         /// <summary>
         /// ИЛИ НЕ
         /// </summary>
-        NotOr
+        NotOr,
+
+        /// <summary>
+        /// The names that the filter panel's parser (AndNot, OrNot) and the query designer's
+        /// converter (Except, Intercept) use for the same operations.
+        /// </summary>
+        AndNot = NotAnd,
+        OrNot = NotOr,
+        Except = NotAnd,
+        Intercept = NotOr
     }
 }

@@ -106,7 +106,7 @@ namespace Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata.CustomFilters.Sma
 			}
 
 			// ToLower uses the current culture, so the operator reads as part of a sentence.
-			text += string.Format(" {0}", operation.ToLower());
+			text += string.Format(" {0}", operation).ToLower();
 
 			// значения для фильтрации
 			switch (FilterType)

@@ -59,7 +59,7 @@ namespace Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata.CustomFilters.Sma
 				default:
 					throw new NotImplementedException();
 			}
-			text += string.Format(" {0}", targetType.ToLower());
+			text += string.Format(" {0}", targetType).ToLower();
 
 			// по мере
 			text += string.Format(" {0} {1}", manager.GetString("Filter_Label_By"), MeasureUniqueName);

@@ -73,7 +73,7 @@ namespace Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata.CustomFilters.Sma
 					throw new ArgumentOutOfRangeException();
 			}
 			
-			text += string.Format(" {0}", operation.ToLower());
+			text += string.Format(" {0}", operation).ToLower();
 
 			// значения для фильтрации
 			switch (FilterType)
