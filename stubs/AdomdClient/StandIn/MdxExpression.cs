@@ -1,6 +1,8 @@
-// Part of the stand-in OLAP server behind the ADOMD.NET stand-in: a set expression of an MDX statement. It is one of:
-// a name (a unique name, with .Members, .AllMembers or .Children after it or not); a {…} set of the items; or the
-// cross join of the items, which (…) tuples, CrossJoin(…) and * give.
+// Part of the stand-in OLAP server behind the ADOMD.NET stand-in: an expression of an MDX statement. It is one of:
+// a name (a unique name, with .Members, .AllMembers or .Children after it or not); a {…} set of the items; the cross
+// join of the items, which (…) tuples, CrossJoin(…) and * give; a call of a set function (Hierarchize, DrillDownMember,
+// Descendants, Order) or of an operator (- between sets; + - * / between the values of a calculated member) on the
+// items; or a number.
 using System.Collections.Generic;
 
 namespace Microsoft.AnalysisServices.AdomdClient
@@ -19,19 +21,44 @@ namespace Microsoft.AnalysisServices.AdomdClient
             Items = items;
         }
 
+        /// <summary>A call: the function's name in upper case or the operator, and its arguments (null for one left out).</summary>
+        public MdxExpression(string function, List<MdxExpression> arguments)
+        {
+            Function = function;
+            Items = arguments;
+        }
+
+        public MdxExpression(double number)
+        {
+            Number = number;
+        }
+
         /// <summary>The parts of a name, each bracketed as in a unique name ("[Date]", "&amp;[2023]"); null otherwise.</summary>
         public List<string> Parts { get; private set; }
 
-        /// <summary>MEMBERS, ALLMEMBERS, CHILDREN or null.</summary>
+        /// <summary>Of a name: MEMBERS, ALLMEMBERS, CHILDREN or null. Of a call: its function or operator.</summary>
         public string Function { get; private set; }
 
         public bool IsSet { get; private set; }
 
         public List<MdxExpression> Items { get; private set; }
 
+        public double? Number { get; private set; }
+
+        public bool IsCall
+        {
+            get { return Parts == null && Function != null; }
+        }
+
         public string UniqueName
         {
             get { return string.Join(".", Parts); }
+        }
+
+        /// <summary>A keyword argument such as RECURSIVE or DESC, read as a name of one part: the word; null otherwise.</summary>
+        public string Keyword
+        {
+            get { return Parts != null && Parts.Count == 1 && Function == null ? Parts[0].Trim('[', ']').ToUpperInvariant() : null; }
         }
     }
 }

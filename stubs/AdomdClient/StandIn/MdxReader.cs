@@ -1,11 +1,14 @@
 // Part of the stand-in OLAP server behind the ADOMD.NET stand-in: reads the MDX that the server takes.
+//   [WITH MEMBER name AS value [, property = value …] …]
 //   SELECT [[NON EMPTY] set [DIMENSION PROPERTIES name, …] ON n|COLUMNS|ROWS|PAGES, …]
 //       FROM cube|(SELECT …) [WHERE set] [CELL PROPERTIES name, …]
 //   DRILLTHROUGH [MAXROWS n] SELECT …
 //   UPDATE [CUBE] cube SET tuple = number [allocation], …
 //   BEGIN|COMMIT|ROLLBACK TRAN[SACTION]
-// A set is a unique name, with .Members, .AllMembers or .Children after it or not, {set, …}, (set, …), CrossJoin(set, …)
-// or set * set. Any other function, and any other statement, is answered with an AdomdErrorResponseException naming it.
+// A set is a unique name, with .Members, .AllMembers or .Children after it or not, {set, …}, (set, …), CrossJoin(set, …),
+// set * set, set - set, or a call of Hierarchize, DrillDownMember, Descendants or Order. A value (of a calculated member)
+// is a number, a member or tuple, or values joined by + - * /. Any other function, and any other statement, is answered
+// with an AdomdErrorResponseException naming it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -18,6 +21,7 @@ namespace Microsoft.AnalysisServices.AdomdClient
     {
         private static readonly string[] SetFunctions = { "MEMBERS", "ALLMEMBERS", "CHILDREN" };
         private static readonly string[] AxisNames = { "COLUMNS", "ROWS", "PAGES", "SECTIONS", "CHAPTERS" };
+        private static readonly string[] CallFunctions = { "HIERARCHIZE", "DRILLDOWNMEMBER", "DESCENDANTS", "ORDER" };
 
         private readonly List<MdxToken> _tokens;
         private int _next;
@@ -62,7 +66,7 @@ namespace Microsoft.AnalysisServices.AdomdClient
 
         private MdxStatement ReadStatement()
         {
-            if (IsWord("SELECT"))
+            if (IsWord("SELECT") || IsWord("WITH"))
                 return new MdxStatement { Kind = "SELECT", Select = ReadSelect() };
             if (Skip("DRILLTHROUGH"))
             {
@@ -89,8 +93,15 @@ namespace Microsoft.AnalysisServices.AdomdClient
 
         private MdxSelect ReadSelect()
         {
-            Expect("SELECT");
             var select = new MdxSelect { Axes = new List<MdxAxis>() };
+            if (Skip("WITH"))
+            {
+                select.CalculatedMembers = new List<MdxCalculatedMember>();
+                do
+                    select.CalculatedMembers.Add(ReadCalculatedMember());
+                while (IsWord("MEMBER") || IsWord("SET"));
+            }
+            Expect("SELECT");
             if (!IsWord("FROM"))
             {
                 do
@@ -120,6 +131,32 @@ namespace Microsoft.AnalysisServices.AdomdClient
                 while (Skip(","));
             }
             return select;
+        }
+
+        private MdxCalculatedMember ReadCalculatedMember()
+        {
+            if (IsWord("SET"))
+                throw Error("WITH SET is not supported by the stand-in OLAP server.");
+            Expect("MEMBER");
+            var member = new MdxCalculatedMember { Name = ReadName() };
+            Expect("AS");
+            member.Value = ReadValue();
+            while (Skip(","))
+            {
+                if (Peek.Kind != MdxToken.Word)
+                    throw Unexpected();
+                var property = _tokens[_next++].Text.ToUpperInvariant();
+                Expect("=");
+                if (property == "FORMAT_STRING" && Peek.Kind == MdxToken.String)
+                {
+                    member.FormatString = _tokens[_next++].Text;
+                    continue;
+                }
+                // Other properties (colours, NON_EMPTY_BEHAVIOR, SOLVE_ORDER…) change no value here: passed over.
+                for (var depth = 0; Peek.Kind != MdxToken.End && (depth > 0 || !(IsSymbol(",") || IsWord("MEMBER") || IsWord("SET") || IsWord("SELECT"))); _next++)
+                    depth += IsSymbol("(") || IsSymbol("{") ? 1 : IsSymbol(")") || IsSymbol("}") ? -1 : 0;
+            }
+            return member;
         }
 
         private MdxAxis ReadAxis()
@@ -187,6 +224,14 @@ namespace Microsoft.AnalysisServices.AdomdClient
 
         private MdxExpression ReadSet()
         {
+            var set = ReadProduct();
+            while (Skip("-"))
+                set = new MdxExpression("-", new List<MdxExpression> { set, ReadProduct() });
+            return set;
+        }
+
+        private MdxExpression ReadProduct()
+        {
             var first = ReadTerm();
             if (!IsSymbol("*"))
                 return first;
@@ -212,14 +257,60 @@ namespace Microsoft.AnalysisServices.AdomdClient
             }
             if (Peek.Kind == MdxToken.Word && _tokens[_next + 1].Text == "(")
             {
-                var function = _tokens[_next++].Text;
-                if (!string.Equals(function, "CROSSJOIN", StringComparison.OrdinalIgnoreCase))
-                    throw Unsupported(function);
+                var function = _tokens[_next++].Text.ToUpperInvariant();
                 Expect("(");
-                var items = ReadList();
+                if (function == "CROSSJOIN")
+                {
+                    var items = ReadList();
+                    Expect(")");
+                    return new MdxExpression(false, items);
+                }
+                if (!CallFunctions.Contains(function))
+                    throw Unsupported(function);
+                var arguments = new List<MdxExpression>();
+                do
+                    arguments.Add(IsSymbol(",") || IsSymbol(")") ? null : ReadSet());
+                while (Skip(","));
                 Expect(")");
-                return new MdxExpression(false, items);
+                return new MdxExpression(function, arguments);
             }
+            return ReadName();
+        }
+
+        /// <summary>A value: terms joined by + and -, factors by * and /; a factor is a number, a name or (value, …).</summary>
+        private MdxExpression ReadValue()
+        {
+            var value = ReadValueTerm();
+            while (IsSymbol("+") || IsSymbol("-"))
+                value = new MdxExpression(_tokens[_next++].Text, new List<MdxExpression> { value, ReadValueTerm() });
+            return value;
+        }
+
+        private MdxExpression ReadValueTerm()
+        {
+            var value = ReadValueFactor();
+            while (IsSymbol("*") || IsSymbol("/"))
+                value = new MdxExpression(_tokens[_next++].Text, new List<MdxExpression> { value, ReadValueFactor() });
+            return value;
+        }
+
+        private MdxExpression ReadValueFactor()
+        {
+            if (Peek.Kind == MdxToken.Number)
+                return new MdxExpression(ReadNumber());
+            if (Skip("-"))
+                return new MdxExpression("-", new List<MdxExpression> { new MdxExpression(0), ReadValueFactor() });
+            if (Skip("("))
+            {
+                var items = new List<MdxExpression>();
+                do
+                    items.Add(ReadValue());
+                while (Skip(","));
+                Expect(")");
+                return items.Count == 1 ? items[0] : new MdxExpression(false, items);
+            }
+            if (Peek.Kind == MdxToken.Word && _tokens[_next + 1].Text == "(")
+                throw Unsupported(Peek.Text);
             return ReadName();
         }
 
@@ -342,7 +433,16 @@ namespace Microsoft.AnalysisServices.AdomdClient
 
                 var start = i;
                 var c = text[i];
-                if (c == '[' || (c == '&' && i + 1 < text.Length && text[i + 1] == '['))
+                if (c == '"' || c == '\'')
+                {
+                    var value = new StringBuilder();
+                    for (i++; i < text.Length && (text[i] != c || (i + 1 < text.Length && text[i + 1] == c)); i += text[i] == c ? 2 : 1)
+                        value.Append(text[i]);
+                    if (i++ >= text.Length)
+                        throw Error("Parser: the string at position {0} is not closed.", start);
+                    tokens.Add(new MdxToken(MdxToken.String, value.ToString(), start));
+                }
+                else if (c == '[' || (c == '&' && i + 1 < text.Length && text[i + 1] == '['))
                 {
                     var kind = c == '&' ? MdxToken.Key : MdxToken.Name;
                     i += c == '&' ? 2 : 1;

@@ -5,6 +5,9 @@ namespace Microsoft.AnalysisServices.AdomdClient
 {
     internal sealed class MdxSelect
     {
+        /// <summary>The calculated members of WITH; null without a WITH clause.</summary>
+        public List<MdxCalculatedMember> CalculatedMembers { get; set; }
+
         public List<MdxAxis> Axes { get; set; }
 
         /// <summary>Null when FROM holds a sub-select.</summary>

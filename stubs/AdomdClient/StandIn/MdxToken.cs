@@ -3,11 +3,12 @@ namespace Microsoft.AnalysisServices.AdomdClient
 {
     internal sealed class MdxToken
     {
-        // Kinds: a word, a [bracketed name], an &[key], a number, a symbol, the end.
+        // Kinds: a word, a [bracketed name], an &[key], a number, a "string", a symbol, the end.
         public const char Word = 'W';
         public const char Name = 'B';
         public const char Key = 'K';
         public const char Number = 'N';
+        public const char String = 'Q';
         public const char Symbol = 'S';
         public const char End = 'E';
 
@@ -20,7 +21,7 @@ namespace Microsoft.AnalysisServices.AdomdClient
 
         public char Kind { get; private set; }
 
-        /// <summary>Names and keys without their brackets.</summary>
+        /// <summary>Names and keys without their brackets, strings without their quotes.</summary>
         public string Text { get; private set; }
 
         public int Position { get; private set; }

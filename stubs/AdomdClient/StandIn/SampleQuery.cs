@@ -1,6 +1,6 @@
 // Part of the stand-in OLAP server behind the ADOMD.NET stand-in: a SELECT run on a cube of the session's database.
 // A cell is the sum of the facts under its tuple, the slicer (WHERE) and the sub-selects of FROM, with the default
-// member of each hierarchy that none of them names.
+// member of each hierarchy that none of them names; a cell of a calculated measure (WITH MEMBER) is its value there.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -25,6 +25,8 @@ namespace Microsoft.AnalysisServices.AdomdClient
         private readonly MdxSet _slicer;
         private readonly List<MdxSet> _subcube = new List<MdxSet>();
         private readonly SampleMember[] _defaults;
+        private readonly Dictionary<string, SampleMember> _calculatedByName = new Dictionary<string, SampleMember>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<SampleMember, MdxExpression> _calculations = new Dictionary<SampleMember, MdxExpression>();
 
         public SampleQuery(SampleSession session, MdxSelect select)
         {
@@ -38,6 +40,24 @@ namespace Microsoft.AnalysisServices.AdomdClient
             if (Cube == null)
                 throw MdxReader.Error("The cube '{0}' does not exist in the database '{1}'.", from.CubeName, session.Database.Name);
 
+            foreach (var calculated in select.CalculatedMembers ?? new List<MdxCalculatedMember>())
+            {
+                if (calculated.Name.Parts.Count != 2 || !string.Equals(calculated.Name.Parts[0], "[Measures]", StringComparison.OrdinalIgnoreCase))
+                    throw MdxReader.Error("The stand-in OLAP server takes calculated measures only: {0} is not one.", calculated.Name.UniqueName);
+                var name = calculated.Name.Parts[1];
+                var member = new SampleMember(Cube.Measures.Levels[0], null, null, name.Substring(1, name.Length - 2).Replace("]]", "]"),
+                    calculated.Name.UniqueName) { FormatString = calculated.FormatString };
+                _calculatedByName[member.UniqueName] = member;
+                _calculations[member] = calculated.Value;
+            }
+
+            // The slicer and the default members come first: Order asks for cell values while the axes are evaluated.
+            _slicer = select.Where == null ? null : Evaluate(select.Where);
+            _defaults = Cube.Hierarchies.Select(h => h.DefaultMember).ToArray();
+            if (_slicer != null && _slicer.Tuples.Count > 0)
+                foreach (var member in _slicer.Tuples[0].Where(m => m.Hierarchy.IsMeasures))
+                    _defaults[0] = member;
+
             for (var sub = select.SubSelect; sub != null; sub = sub.SubSelect)
             {
                 _subcube.AddRange(sub.Axes.Select(a => Evaluate(a.Set)));
@@ -49,30 +69,29 @@ namespace Microsoft.AnalysisServices.AdomdClient
             if (_axes.Where((a, i) => a.Ordinal != i).Any())
                 throw MdxReader.Error("The axes of a query must be numbered from 0 without gaps.");
             _axisSets = _axes.Select(a => Evaluate(a.Set)).ToList();
-            _slicer = select.Where == null ? null : Evaluate(select.Where);
 
             var repeated = _axisSets.SelectMany(s => s.Hierarchies).Concat(_slicer == null ? new SampleHierarchy[0] : _slicer.Hierarchies.ToArray())
                 .GroupBy(h => h).FirstOrDefault(g => g.Count() > 1);
             if (repeated != null)
                 throw MdxReader.Error("The {0} hierarchy is used more than once in the axes and the slicer.", repeated.Key.UniqueName);
-
-            _defaults = Cube.Hierarchies.Select(h => h.DefaultMember).ToArray();
-            if (_slicer != null && _slicer.Tuples.Count > 0)
-                foreach (var member in _slicer.Tuples[0].Where(m => m.Hierarchy.IsMeasures))
-                    _defaults[0] = member;
         }
 
         public SampleCube Cube { get; private set; }
 
         public MdxSet Evaluate(MdxExpression expression)
         {
+            if (expression.IsCall)
+                return MdxSetFunctions.Call(this, expression);
+            if (expression.Number != null)
+                throw MdxReader.Error("A number is not a set.");
             if (expression.Parts == null)
             {
                 var sets = expression.Items.Select(Evaluate).ToList();
                 return expression.IsSet ? MdxSet.Union(sets) : sets.Aggregate(MdxSet.CrossJoin);
             }
 
-            var found = Cube.Find(expression.UniqueName);
+            SampleMember calculatedMember;
+            var found = _calculatedByName.TryGetValue(expression.UniqueName, out calculatedMember) ? calculatedMember : Cube.Find(expression.UniqueName);
             var member = found as SampleMember;
             var level = found as SampleLevel;
             var hierarchy = found as SampleHierarchy;
@@ -117,6 +136,9 @@ namespace Microsoft.AnalysisServices.AdomdClient
         public object Value(SampleMember[] coordinate)
         {
             var measure = coordinate[0];
+            MdxExpression calculation;
+            if (_calculations.TryGetValue(measure, out calculation))
+                return Calculate(calculation, coordinate);
             double? sum = null;
             foreach (var fact in FactsUnder(coordinate))
             {
@@ -127,6 +149,40 @@ namespace Microsoft.AnalysisServices.AdomdClient
             if (sum == null)
                 return null;
             return measure.IsInteger ? (object)(int)Math.Round(sum.Value) : sum.Value;
+        }
+
+        /// <summary>
+        /// A calculated measure's value at a coordinate: a member or tuple is the cell there (its members in their
+        /// hierarchies' places); with + - * / an empty operand counts as 0, and both empty give an empty value.
+        /// </summary>
+        private double? Calculate(MdxExpression value, SampleMember[] coordinate)
+        {
+            if (value.Number != null)
+                return value.Number;
+            if (value.IsCall)
+            {
+                var left = Calculate(value.Items[0], coordinate);
+                var right = Calculate(value.Items[1], coordinate);
+                if (left == null && right == null)
+                    return null;
+                double l = left ?? 0, r = right ?? 0;
+                switch (value.Function)
+                {
+                    case "+": return l + r;
+                    case "-": return l - r;
+                    case "*": return l * r;
+                    default: return l / r;
+                }
+            }
+
+            var set = Evaluate(value);
+            if (set.Tuples.Count != 1)
+                throw MdxReader.Error("A value of a calculated member must name one member or tuple.");
+            var cell = (SampleMember[])coordinate.Clone();
+            foreach (var member in set.Tuples[0])
+                cell[member.Hierarchy.Index] = member;
+            var result = Value(cell);
+            return result == null ? (double?)null : Convert.ToDouble(result, CultureInfo.InvariantCulture);
         }
 
         public CellSet ToCellSet()

@@ -1,0 +1,176 @@
+// Part of the stand-in OLAP server behind the ADOMD.NET stand-in: the set functions and the set operator - that a query
+// may call.
+//   Hierarchize(set): the tuples in the hierarchies' order, by the first hierarchy, then the next... (calculated
+//     members after the others)
+//   DrillDownMember(set1, set2 [, hierarchy] [, RECURSIVE] [, INCLUDE_CALC_MEMBERS]): each tuple of set1 whose members
+//     on set2's hierarchies form a tuple of set2 is followed by its children on the hierarchy (set1's first by default),
+//     unless a child already follows it; with RECURSIVE the children are drilled the same way.
+//   Descendants(member, , SELF|AFTER|SELF_AND_AFTER): the member, or the members below it, or both.
+//   Order(set, member or tuple [, ASC|DESC|BASC|BDESC]): by the value of the tuple with the set's; BASC and BDESC sort
+//     the tuples alone, ASC and DESC keep each member under its parent and order the siblings.
+//   set1 - set2: the tuples of set1 that are not in set2, without repeats.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Microsoft.AnalysisServices.AdomdClient
+{
+    internal static class MdxSetFunctions
+    {
+        public static MdxSet Call(SampleQuery query, MdxExpression call)
+        {
+            switch (call.Function)
+            {
+                case "-":
+                    return Except(query.Evaluate(call.Items[0]), query.Evaluate(call.Items[1]));
+                case "HIERARCHIZE":
+                    if (call.Items.Count > 1)
+                        throw MdxReader.Error("The stand-in OLAP server takes Hierarchize with a set only.");
+                    var set = query.Evaluate(Argument(call, 0));
+                    return new MdxSet(set.Hierarchies, set.Tuples.OrderBy(t => t, Comparer<SampleMember[]>.Create(HierarchyOrder)).ToList());
+                case "DRILLDOWNMEMBER":
+                    return DrillDownMember(query, call);
+                case "DESCENDANTS":
+                    return Descendants(query, call);
+                case "ORDER":
+                    return Order(query, call);
+                default:
+                    throw MdxReader.Error("The {0} operator is not supported between sets by the stand-in OLAP server.", call.Function);
+            }
+        }
+
+        private static MdxExpression Argument(MdxExpression call, int index)
+        {
+            if (call.Items.Count <= index || call.Items[index] == null)
+                throw MdxReader.Error("The {0} function expects an argument at position {1}.", call.Function, index + 1);
+            return call.Items[index];
+        }
+
+        private static int HierarchyOrder(SampleMember[] left, SampleMember[] right)
+        {
+            for (var k = 0; k < left.Length; k++)
+            {
+                var compared = Place(left[k]).CompareTo(Place(right[k]));
+                if (compared != 0)
+                    return compared;
+            }
+            return 0;
+        }
+
+        /// <summary>A member's place in its hierarchy; calculated members come after the hierarchy's own.</summary>
+        private static int Place(SampleMember member)
+        {
+            var index = member.Hierarchy.Members.IndexOf(member);
+            return index < 0 ? int.MaxValue : index;
+        }
+
+        private static MdxSet Except(MdxSet left, MdxSet right)
+        {
+            if (right.Tuples.Count > 0 && !right.Hierarchies.SequenceEqual(left.Hierarchies))
+                throw MdxReader.Error("The sets of the - operator must use the same hierarchies, in the same order.");
+            var seen = new HashSet<string>();
+            return new MdxSet(left.Hierarchies, left.Tuples
+                .Where(t => !right.Tuples.Any(r => r.SequenceEqual(t)) && seen.Add(string.Join(",", t.Select(m => m.UniqueName))))
+                .ToList());
+        }
+
+        private static MdxSet DrillDownMember(SampleQuery query, MdxExpression call)
+        {
+            var set = query.Evaluate(Argument(call, 0));
+            var targets = query.Evaluate(Argument(call, 1));
+            var options = call.Items.Skip(2).Where(a => a != null).ToList();
+            var recursive = options.Any(a => a.Keyword == "RECURSIVE");
+            var hierarchyName = options.FirstOrDefault(a => a.Keyword != "RECURSIVE" && a.Keyword != "INCLUDE_CALC_MEMBERS");
+            var hierarchy = hierarchyName == null ? set.Hierarchies.FirstOrDefault() : query.Cube.Find(hierarchyName.UniqueName) as SampleHierarchy;
+
+            var k = set.Hierarchies.IndexOf(hierarchy);
+            var positions = targets.Hierarchies.Select(h => set.Hierarchies.IndexOf(h)).ToList();
+            if (k < 0 || positions.Contains(-1))
+                throw MdxReader.Error("The hierarchies of the second set and the target of DrillDownMember must be in the first set.");
+
+            var result = new List<SampleMember[]>();
+            Action<SampleMember[], bool> add = null;
+            add = (tuple, drill) =>
+            {
+                result.Add(tuple);
+                if (!drill || !targets.Tuples.Any(t => positions.Select((p, j) => tuple[p] == t[j]).All(same => same)))
+                    return;
+                foreach (var child in tuple[k].Children)
+                {
+                    var drilled = (SampleMember[])tuple.Clone();
+                    drilled[k] = child;
+                    add(drilled, recursive);
+                }
+            };
+            for (var i = 0; i < set.Tuples.Count; i++)
+            {
+                var tuple = set.Tuples[i];
+                var next = i + 1 < set.Tuples.Count ? set.Tuples[i + 1] : null;
+                var childFollows = next != null && next[k].Parent == tuple[k]
+                    && Enumerable.Range(0, tuple.Length).All(j => j == k || next[j] == tuple[j]);
+                add(tuple, !childFollows);
+            }
+            return new MdxSet(set.Hierarchies, result);
+        }
+
+        private static MdxSet Descendants(SampleQuery query, MdxExpression call)
+        {
+            var members = query.Evaluate(Argument(call, 0));
+            var flag = Argument(call, 2).Keyword;
+            if ((call.Items[1] != null) || (flag != "SELF" && flag != "AFTER" && flag != "SELF_AND_AFTER") || members.Hierarchies.Count != 1)
+                throw MdxReader.Error("The stand-in OLAP server takes Descendants(member, , SELF|AFTER|SELF_AND_AFTER) only.");
+            return MdxSet.Of(members.Hierarchies[0], members.Tuples.SelectMany(t => t[0].Hierarchy.Members
+                .Where(m => t[0].Contains(m) && (m == t[0] ? flag != "AFTER" : flag != "SELF"))));
+        }
+
+        private static MdxSet Order(SampleQuery query, MdxExpression call)
+        {
+            var set = query.Evaluate(Argument(call, 0));
+            var by = query.Evaluate(Argument(call, 1));
+            if (by.Tuples.Count != 1)
+                throw MdxReader.Error("The stand-in OLAP server orders by the value of one member or tuple.");
+            var flag = call.Items.Count > 2 && call.Items[2] != null ? call.Items[2].Keyword : "ASC";
+            var direction = flag == "DESC" || flag == "BDESC" ? -1 : 1;
+            Func<IEnumerable<SampleMember>, double> valueOf = members =>
+                Convert.ToDouble(query.Value(query.Coordinate(members.Concat(by.Tuples[0]))) ?? 0.0);
+
+            Comparison<SampleMember[]> compare;
+            if (flag == "BASC" || flag == "BDESC")
+                compare = (left, right) => direction * valueOf(left).CompareTo(valueOf(right));
+            else
+            {
+                // Hierarchy by hierarchy, the paths from the top down to the two members: at the first place they part,
+                // the two ancestors (with the tuple's members before them) compare by value, then by hierarchy order; a
+                // member comes before its descendants.
+                compare = (left, right) =>
+                {
+                    for (var k = 0; k < left.Length; k++)
+                    {
+                        var leftPath = Path(left[k]);
+                        var rightPath = Path(right[k]);
+                        for (var d = 0; d < Math.Min(leftPath.Count, rightPath.Count); d++)
+                        {
+                            if (leftPath[d] == rightPath[d])
+                                continue;
+                            var compared = direction * valueOf(left.Take(k).Concat(new[] { leftPath[d] }))
+                                .CompareTo(valueOf(right.Take(k).Concat(new[] { rightPath[d] })));
+                            return compared != 0 ? compared : HierarchyOrder(new[] { leftPath[d] }, new[] { rightPath[d] });
+                        }
+                        if (leftPath.Count != rightPath.Count)
+                            return leftPath.Count.CompareTo(rightPath.Count);
+                    }
+                    return 0;
+                };
+            }
+            return new MdxSet(set.Hierarchies, set.Tuples.OrderBy(t => t, Comparer<SampleMember[]>.Create(compare)).ToList());
+        }
+
+        private static List<SampleMember> Path(SampleMember member)
+        {
+            var path = new List<SampleMember>();
+            for (var m = member; m != null; m = m.Parent)
+                path.Insert(0, m);
+            return path;
+        }
+    }
+}
