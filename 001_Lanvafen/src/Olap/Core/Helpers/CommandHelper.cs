@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using Lanvafen.Olap.Core.Common;
+using Lanvafen.Olap.Core.Data;
 using Lanvafen.Olap.Core.Types;
 
 namespace Lanvafen.Olap.Core.Helpers
@@ -15,6 +17,18 @@ namespace Lanvafen.Olap.Core.Helpers
                 Connection = connection,
                 Query = query,
                 Type = QueryTypes.Select
+            };
+        }
+
+        public static PerformMemberActionArgs CreatePerformMemberActionArgs(MemberInfo member, int axis,
+            MemberActionType action, List<MemberInfo> ancestors)
+        {
+            return new PerformMemberActionArgs
+            {
+                Member = member,
+                Axis = axis,
+                Action = action,
+                Ancestors = ancestors
             };
         }
     }

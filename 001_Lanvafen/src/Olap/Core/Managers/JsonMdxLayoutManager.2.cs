@@ -1,18 +1,6 @@
-using Lanvafen.Olap.Core.Dimension;
 using Lanvafen.Olap.Core.Providers;
 using Lanvafen.Olap.Core.Wrappers;
-using Lanvafen.Olap.Mdx.Extensions;
-using Lanvafen.Olap.Mdx.MdxFunctions.Commands;
-using Lanvafen.Olap.Mdx.MdxFunctions.Contracts;
-using Lanvafen.Olap.Mdx.MdxFunctions.Extensions;
-using Lanvafen.Olap.Mdx.MdxFunctions.MdxExpTree;
-using Lanvafen.Olap.Mdx.MdxFunctions.Mql;
-using Lanvafen.Olap.Mdx.MdxFunctions.Tree;
-using Lanvafen.Olap.Mdx.MdxQueryDom;
-using Lanvafen.Olap.Mdx.MetadataAccess;
-using Lanvafen.Olap.Core.Json;
 using Newtonsoft.Json;
-using Lanvafen.Olap.Core.Managers.Interfaces;
 
 namespace Lanvafen.Olap.Core.Managers
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Web.Script.Serialization;
 using Lanvafen.Olap.Core.Wrappers;
 using Newtonsoft.Json.Linq;
-using Lanvafen.Olap.Core.DimExpressions;
 using Lanvafen.Olap.Core.Types;
 using Lanvafen.Olap.Core.Metadata;
 using Newtonsoft.Json;

@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ude = garsaNex.Util.Discovery;
-using utc = garsaNex.Util.TypeConverter;
-using Lanvafen.Olap.Core.Converters;
 using Lanvafen.Olap.Core.Types;
 using Lanvafen.Olap.Core.Providers;
-using Lanvafen.Olap.Core.Converters.Text.Html;
-using Lanvafen.Olap.Core.Converters.Data;
 using System.Web;
 using Lanvafen.Olap.Core.Wrappers;
 
