@@ -36,9 +36,8 @@ namespace CassiniWebServerStarter
         {
             bool bExists = false;
 
-            // Matching is by substring on the process name; if several match, the last one found
-            // is kept.
-            foreach (Process clsProcess in Process.GetProcesses().Where(clsProcess => clsProcess.ProcessName.Contains("CassiniDev4")))
+            // Matching is by the process name; if several match, the last one found is kept.
+            foreach (Process clsProcess in Process.GetProcessesByName("CassiniDev4"))
             {
                 _pCassiniWebServer = clsProcess;
                 bExists = true;
