@@ -25,6 +25,12 @@ namespace Microsoft.AnalysisServices.AdomdClient
             get { return _session == null ? null : _session.Database.Name; }
         }
 
+        /// <summary>The id of the connection's session on the server; null before the first Open.</summary>
+        public string SessionID
+        {
+            get { return _session == null ? null : _session.Id; }
+        }
+
         public CubeCollection Cubes
         {
             get { return new CubeCollection(OpenSession().Database); }
@@ -71,11 +77,11 @@ namespace Microsoft.AnalysisServices.AdomdClient
 
         public DataSet GetSchemaDataSet(Guid schema, object[] restrictions)
         {
-            var session = OpenSession();
-            if (schema != AdomdSchemaGuid.Cubes)
+            var table = SampleRowsets.Get(OpenSession(), schema, restrictions);
+            if (table == null)
                 throw new AdomdErrorResponseException(string.Format("The schema rowset {0} is not known to the stand-in OLAP server.", schema));
             var dataSet = new DataSet();
-            dataSet.Tables.Add(session.GetCubesRowset(restrictions));
+            dataSet.Tables.Add(table);
             return dataSet;
         }
 

@@ -1,5 +1,5 @@
 // Part of the stand-in OLAP server behind the ADOMD.NET stand-in: a cube of SampleDatabase.xml, with its hierarchies
-// (the measures first), named sets and fact rows, and its objects by unique name.
+// (the measures first), named sets, KPIs and fact rows, and its objects by unique name.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,8 +31,10 @@ namespace Microsoft.AnalysisServices.AdomdClient
                 foreach (var member in hierarchy.Members)
                     _objects[member.UniqueName] = member;
             }
-            foreach (var namedSet in element.Elements("NamedSet"))
-                _objects[SampleHierarchy.Bracket((string)namedSet.Attribute("Name"))] = new SampleNamedSet((string)namedSet.Attribute("Expression"));
+            NamedSets = element.Elements("NamedSet").Select(n => new SampleNamedSet((string)n.Attribute("Name"), (string)n.Attribute("Expression"))).ToList();
+            foreach (var namedSet in NamedSets)
+                _objects[SampleHierarchy.Bracket(namedSet.Name)] = namedSet;
+            Kpis = element.Elements("Kpi").Select(k => new SampleKpi(k)).ToList();
 
             Facts = measureGroup.Elements("Row").Select(r => SampleFact.Read(this, r)).ToList();
         }
@@ -52,6 +54,10 @@ namespace Microsoft.AnalysisServices.AdomdClient
         }
 
         public List<SampleFact> Facts { get; private set; }
+
+        public List<SampleNamedSet> NamedSets { get; private set; }
+
+        public List<SampleKpi> Kpis { get; private set; }
 
         /// <summary>
         /// The hierarchy, level, member or named set of that unique name (a dimension's name gives its hierarchy), or

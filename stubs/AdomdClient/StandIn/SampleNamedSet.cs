@@ -4,10 +4,13 @@ namespace Microsoft.AnalysisServices.AdomdClient
 {
     internal sealed class SampleNamedSet
     {
-        public SampleNamedSet(string expression)
+        public SampleNamedSet(string name, string expression)
         {
+            Name = name;
             Expression = expression;
         }
+
+        public string Name { get; private set; }
 
         public string Expression { get; private set; }
     }

@@ -23,6 +23,8 @@ namespace Microsoft.AnalysisServices.AdomdClient
 
         public SampleDatabase Database { get; private set; }
 
+        public string Id { get; } = Guid.NewGuid().ToString();
+
         /// <summary>A CellSet for SELECT, an AdomdDataReader for DRILLTHROUGH, null for the others.</summary>
         public object Execute(string text)
         {

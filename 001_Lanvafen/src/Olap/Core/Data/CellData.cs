@@ -17,5 +17,13 @@ namespace Lanvafen.Olap.Core.Data
         public int CellOrdinal { get; private set; }
 
         public CellValueData Value { get; private set; }
+
+        /// <summary>
+        /// The cell's FORMAT_STRING property; null when the query did not ask for it.
+        /// </summary>
+        public string FormatString
+        {
+            get { return Value.GetPropertyValue("FORMAT_STRING") as string; }
+        }
     }
 }

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace Lanvafen.Olap.Core.Data
 {
@@ -37,5 +39,23 @@ namespace Lanvafen.Olap.Core.Data
         public Dictionary<string, PropertyData> Properties { get; set; }
 
         public Dictionary<string, PropertyData> MemberProperties { get; set; }
+
+        /// <summary>
+        /// The DIMENSION PROPERTIES that are the level's own properties, not those every member has.
+        /// </summary>
+        public List<PropertyData> GetUserProperties()
+        {
+            return MemberProperties.Values
+                .Where(p => !IntrinsicProperties.Contains(p.Name.ToUpperInvariant()) && !Regex.IsMatch(p.Name, "^KEY[0-9]*$", RegexOptions.IgnoreCase))
+                .ToList();
+        }
+
+        private static readonly string[] IntrinsicProperties =
+        {
+            "CATALOG_NAME", "CHILDREN_CARDINALITY", "CUBE_NAME", "CUSTOM_ROLLUP", "DESCRIPTION", "DIMENSION_UNIQUE_NAME",
+            "HIERARCHY_UNIQUE_NAME", "LEVEL_NUMBER", "LEVEL_UNIQUE_NAME", "MEMBER_CAPTION", "MEMBER_KEY", "MEMBER_NAME",
+            "MEMBER_TYPE", "MEMBER_UNIQUE_NAME", "NAME", "PARENT_COUNT", "PARENT_LEVEL", "PARENT_UNIQUE_NAME",
+            "SKIPPED_LEVELS", "UNARY_OPERATOR", "UNIQUE_NAME"
+        };
     }
 }

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
 
 namespace Lanvafen.Olap.Core.Data
 {
@@ -6,6 +8,7 @@ namespace Lanvafen.Olap.Core.Data
     /// A member as a node of a grid's header tree: Parent is the node it stands under (the member
     /// of the outer hierarchy, or the member it was drilled down from), Children the nodes under it.
     /// </summary>
+    [Serializable]
     public class MemberInfo
     {
         public MemberInfo()
@@ -52,6 +55,7 @@ namespace Lanvafen.Olap.Core.Data
 
         public Dictionary<string, object> PropertiesDictionary { get; set; }
 
+        [JsonIgnore]
         public MemberInfo Parent { get; set; }
 
         public List<MemberInfo> Children { get; set; }

@@ -120,9 +120,8 @@ namespace Lanvafen.Olap.Core.Managers
                 // End font initialization
                 var fill = new Fill();
                 var patternFill = new PatternFill { PatternType = PatternValues.Solid };
-                // WPF colour strings have the form "#AARRGGBB". Dropping the "#" leaves the ARGB
-                // hex form that the Rgb attribute takes.
-                var hexColor = System.Windows.Media.Colors.LightGray.ToString().Substring(1);
+                // The colour as ARGB hex ("FFD3D3D3"), the form that the Rgb attribute takes.
+                var hexColor = System.Drawing.Color.LightGray.ToArgb().ToString("X8");
                 var foregroundColor = new ForegroundColor { Rgb = hexColor };
                 var backgroundColor = new BackgroundColor { Indexed = 64 };
                 patternFill.Append(foregroundColor);

@@ -637,18 +637,14 @@ namespace Lanvafen.Olap.Core.Providers
         }
 
         /// <summary>
-        /// Only moves the column cursor. It writes no cells.
+        /// Writes the cells of the row at that position of the rows axis.
         /// </summary>
         private void WriteCellDataRow(int rowIndex)
         {
-            foreach (PivotMemberItem memberItem in _columnsMemberItems)
-            {
-                _cellDataColIndex++;
-            }
-            this._cellDataColIndex = 0;
+            WriteDataRow(rowIndex);
         }
 
-        private void WriteDataRow()
+        private void WriteDataRow(int? rowIndex = null)
         {
             // With no column members, a single cell is read using -1 for both axes.
             if (_columnsMemberItems.Count == 0)
@@ -716,8 +712,13 @@ namespace Lanvafen.Olap.Core.Providers
             {
                 int columnMemberIndex = columnMemberItem.Member.MemberIndexInAxis;
                 int rowMemberIndex;
-                // Uses the last written row member, or -1 when no row member was written.
-                if (this._rowMemberItem != null)
+                // Uses the given row, else the last written row member, or -1 when no row member
+                // was written.
+                if (rowIndex.HasValue)
+                {
+                    rowMemberIndex = rowIndex.Value;
+                }
+                else if (this._rowMemberItem != null)
                 {
                     rowMemberIndex = this._rowMemberItem.Member.MemberIndexInAxis;
                 }

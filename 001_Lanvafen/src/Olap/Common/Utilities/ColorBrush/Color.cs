@@ -3,6 +3,7 @@ namespace Lanvafen.Olap.Common.Utilities.ColorBrush
     /// <summary>
     /// An ARGB colour of a calculated member or a cell.
     /// </summary>
+    [System.Serializable]
     public class Color
     {
         public Color()
