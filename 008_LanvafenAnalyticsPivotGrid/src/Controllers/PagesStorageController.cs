@@ -9,11 +9,9 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Lanvafen.Analytics.PivotGrid.Server.Storage;
 using Lanvafen.Analytics.PivotGrid.Server.Storage.BLL.Client;
-using Lanvafen.Analytics.PivotGrid.Server.Storage.BLL.Client.Messages;
 using Lanvafen.Analytics.PivotGrid.Server.Storage.BLL.Server;
 using Lanvafen.Analytics.PivotGrid.Server.Utility;
 using Lanvafen.Analytics.PivotGrid.Server.Types.Models.Report;
-using Lanvafen.Analytics.WebViewer.Olap.Commands;
 using Lanvafen.Olap.Common.Utilities.Serialization;
 using System.Web.Http.Cors;
 

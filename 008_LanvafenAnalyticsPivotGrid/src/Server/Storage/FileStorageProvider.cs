@@ -112,11 +112,11 @@ namespace Lanvafen.Analytics.PivotGrid.Server.Storage
 
             if (item is DescriptionStorageEntry)
             {
-                string pathContent = EnsureInFolder(pathDescriptionsRootDir, string.Format("{0}\\{1}{2}", pathDescriptionsRootDir, item.Id, ExtDescriptionEntry));
-                string pathDescription = EnsureInFolder(pathDescriptionsRootDir, string.Format("{0}\\{1}{2}", pathDescriptionsRootDir, item.Id, ExtContentEntry));
+                string pathContent = EnsureInFolder(pathDescriptionsRootDir, string.Format("{0}/{1}{2}", pathDescriptionsRootDir, item.Id, ExtDescriptionEntry));
+                string pathDescription = EnsureInFolder(pathDescriptionsRootDir, string.Format("{0}/{1}{2}", pathDescriptionsRootDir, item.Id, ExtContentEntry));
 
-                string destPathContent = EnsureInFolder(deletedFolder, string.Format("{0}\\{1}{2}", deletedFolder, item.Id, ExtDescriptionEntry));
-                string destPathDescription = EnsureInFolder(deletedFolder, string.Format("{0}\\{1}{2}", deletedFolder, item.Id, ExtContentEntry));
+                string destPathContent = EnsureInFolder(deletedFolder, string.Format("{0}/{1}{2}", deletedFolder, item.Id, ExtDescriptionEntry));
+                string destPathDescription = EnsureInFolder(deletedFolder, string.Format("{0}/{1}{2}", deletedFolder, item.Id, ExtContentEntry));
 
                 lock (_syncRoot)
                 {
@@ -126,8 +126,8 @@ namespace Lanvafen.Analytics.PivotGrid.Server.Storage
             } else
             if (item is DescriptionStorageFolder)
             {
-                string pathDescription = EnsureInFolder(pathDescriptionsRootDir, string.Format("{0}\\{1}{2}", pathDescriptionsRootDir, item.Id, ExtDescriptionFolder));
-                string destPathDescription = EnsureInFolder(deletedFolder, string.Format("{0}\\{1}{2}", deletedFolder, item.Id, ExtDescriptionEntry));
+                string pathDescription = EnsureInFolder(pathDescriptionsRootDir, string.Format("{0}/{1}{2}", pathDescriptionsRootDir, item.Id, ExtDescriptionFolder));
+                string destPathDescription = EnsureInFolder(deletedFolder, string.Format("{0}/{1}{2}", deletedFolder, item.Id, ExtDescriptionEntry));
 
                 lock (_syncRoot)
                 {

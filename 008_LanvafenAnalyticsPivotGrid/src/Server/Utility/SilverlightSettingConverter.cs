@@ -16,7 +16,6 @@ using FilterWrapperBase = Lanvafen.Olap.Core.Wrappers.FilterWrapperBase;
 using Level = Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata.Level;
 using Measure = Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata.Measure;
 
-using Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata.Other;
 using KpiType = Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata.KpiType;
 using Lanvafen.Analytics.PivotGrid.Server.Storage.BLL.Client.Settings;
 namespace Lanvafen.Analytics.PivotGrid.Server.Utility

@@ -1,0 +1,143 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Formatting;
+using System.Web;
+using System.Web.Hosting;
+using System.Web.Http;
+using Lanvafen.Analytics.PivotGrid;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Lanvafen.Tests
+{
+    public class StorageControllersTests : IDisposable
+    {
+        // The site's own Web.config, which the build copies into site/ beside the tests.
+        private static readonly string Site = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "site");
+
+        static StorageControllersTests()
+        {
+            // This domain marked as the site's application the way Mono's ApplicationHost marks the
+            // domains it creates. The application path is the site's own, so no configuration cached
+            // for another test's "/" context stands in for the site's.
+            AppDomain.CurrentDomain.SetData(".appVPath", "/lanvafen");
+            AppDomain.CurrentDomain.SetData(".appPath", Site + "/");
+            AppDomain.CurrentDomain.SetData(".:!MonoAspNetHostedApp!:.", "yes");
+        }
+
+        public StorageControllersTests()
+        {
+            HttpContext.Current = new HttpContext(new SimpleWorkerRequest("page", "", TextWriter.Null));
+        }
+
+        public void Dispose()
+        {
+            HttpContext.Current = null;
+            Directory.Delete(Path.Combine(Site, "App_Data"), true);
+        }
+
+        private static string Reports(string path)
+        {
+            return Path.Combine(Site, "App_Data/Storage/Reports", path);
+        }
+
+        private static HttpResponseMessage Post(string url, object body)
+        {
+            var config = new HttpConfiguration();
+            WebApiConfig.Register(config);
+            config.EnsureInitialized();
+            using (var client = new HttpClient(new HttpServer(config)))
+                return client.PostAsync("http://localhost/" + url, body, new JsonMediaTypeFormatter()).Result;
+        }
+
+        private static JToken PostOk(string url, object body)
+        {
+            var response = Post(url, body);
+            var text = response.Content == null ? "" : response.Content.ReadAsStringAsync().Result;
+            Assert.True(response.IsSuccessStatusCode, url + ": " + response.StatusCode + " " + text);
+            return text == "" ? null : JToken.Parse(text);
+        }
+
+        private static object SalesPage()
+        {
+            return new
+            {
+                id = "6f1c2a52-0d7e-4f57-9d43-2f4f4b1f7a10",
+                cubeName = "Sales",
+                caption = "Sales by product",
+                layout = new
+                {
+                    filters = new object[0],
+                    rows = new object[] { new { type = "hierarchy", uniqueName = "[Product].[Products]" } },
+                    columns = new object[] { new { type = "values" } },
+                    data = new object[] { new { type = "measure", uniqueName = "[Measures].[Sales Amount]" } }
+                }
+            };
+        }
+
+        [Fact]
+        public void Report_IsSavedListedReadAndDeleted()
+        {
+            PostOk("api/reportsStorage/saveReport", new { id = "r1", caption = "Sales", isPublic = true, content = new { pages = new[] { SalesPage() } } });
+
+            var tree = PostOk("api/reportsStorage/getReports", new { });
+            Assert.Equal(new[] { "Public", "User" }, tree.Select(folder => (string)folder["caption"]));
+            Assert.Equal("Sales", (string)tree[0]["items"].Single()["caption"]);
+
+            var report = PostOk("api/reportsStorage/getReport", new { id = "r1", isPublic = true });
+            var page = report["content"]["pages"].Single();
+            Assert.Equal("1.0", (string)report["version"]);
+            Assert.Equal("[Product].[Products]", (string)page["layout"]["rows"].Single()["uniqueName"]);
+            Assert.Equal("values", (string)page["layout"]["columns"].Single()["type"]);
+            Assert.Equal("[Measures].[Sales Amount]", (string)page["layout"]["data"].Single()["uniqueName"]);
+
+            PostOk("api/reportsStorage/deleteReport", new { id = "r1", isPublic = true });
+            Assert.Empty(PostOk("api/reportsStorage/getReports", new { })[0]["items"]);
+            Assert.True(File.Exists(Reports("public/deleted/r1.entry.content")));
+        }
+
+        [Fact]
+        public void Page_ExportedAsXml_IsImportedIntoAFolderUnderANewId()
+        {
+            PostOk("api/pagesStorage/saveFolder", new { id = "f1", caption = "Imported", isPublic = true });
+            PostOk("api/pagesStorage/savePage", new { id = "p1", caption = "Sales by product", isPublic = true, content = SalesPage() });
+
+            var xml = (string)PostOk("api/pagesStorage/convertPageOfReportToXmlFile", new { id = "p1", isPublic = true });
+            Assert.Contains("<UniqueName>[Measures].[Sales Amount]</UniqueName>", xml);
+            PostOk("api/pagesStorage/convertXmlFileToPageOfReport", new { content = xml, folder = new { id = "f1", isPublic = true } });
+
+            var items = PostOk("api/pagesStorage/getPages", new { })[0]["items"];
+            var imported = items[0]["items"].Single();
+            Assert.Equal("Sales by product", (string)imported["caption"]);
+            Assert.NotEqual("p1", (string)imported["id"]);
+            var page = PostOk("api/pagesStorage/getPage", new { id = (string)imported["id"], isPublic = true });
+            Assert.Equal("f1", (string)page["parentId"]);
+            Assert.Equal("[Product].[Products]", (string)page["content"]["layout"]["rows"].Single()["uniqueName"]);
+        }
+
+        [Fact]
+        public void DeletedFolder_IsMovedIntoTheDeletedFolder()
+        {
+            PostOk("api/reportsStorage/saveFolder", new { id = "f1", caption = "Old", isPublic = true });
+            Assert.Equal("folder", (string)PostOk("api/reportsStorage/getReports", new { })[0]["items"].Single()["type"]);
+
+            PostOk("api/reportsStorage/deleteFolder", new { id = "f1", isPublic = true });
+
+            Assert.Empty(PostOk("api/reportsStorage/getReports", new { })[0]["items"]);
+            Assert.False(File.Exists(Reports("public/f1.folder.description")));
+            Assert.Contains("<Caption>Old</Caption>", File.ReadAllText(Reports("public/deleted/f1.entry.description")));
+        }
+
+        [Fact]
+        public void IdLeavingTheStorageFolder_IsRefused()
+        {
+            var response = Post("api/reportsStorage/saveReport", new { id = "../escaped", caption = "Out", isPublic = true, content = new { pages = new object[0] } });
+
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+            Assert.False(File.Exists(Reports("escaped.entry.description")));
+        }
+    }
+}
