@@ -10,6 +10,11 @@ namespace Lanvafen.Olap.Core.Common
     /// </summary>
     public class MdxLayoutBody : IDisposable
     {
+        public MdxLayoutBody()
+        {
+            CustomCellsConditions = new List<string>();
+        }
+
         public string CubeName { get; set; }
 
         public string SubCubeGlobal { get; set; }

@@ -141,10 +141,11 @@ namespace Lanvafen.Olap.Core.Managers
         private static string GenerateNewFileNameUPG()
         {
             // The name is the current time in the current culture's format plus the millisecond.
-            // Dots, colons and spaces are then replaced so it is a valid file name, so 13:45:07
-            // becomes 13_45_07.
+            // Dots, slashes, colons and spaces are then replaced so it is a valid file name, so
+            // 13:45:07 becomes 13_45_07.
             string result = String.Concat(DateTime.Now, DateTime.Now.Millisecond.ToString(System.Globalization.CultureInfo.InvariantCulture));
             result = result.Replace('.', '_');
+            result = result.Replace('/', '_');
             result = result.Replace(':', '_');
             result = result.Replace(' ', '_');
             return result;
