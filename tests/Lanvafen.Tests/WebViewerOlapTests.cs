@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Lanvafen.Analytics.PivotGrid.Resource.AdditionallyClient;
+using Lanvafen.Analytics.PivotGrid.Server.Storage.BLL.Client;
 using Lanvafen.Analytics.WebViewer.Olap;
 using Lanvafen.Analytics.WebViewer.Olap.CustomCellSetData;
 using Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata;
@@ -134,19 +135,11 @@ namespace Lanvafen.Tests
             { 'type': 'calculatedNamedSet', 'name': '[Top Bikes]' },
             { 'type': 'values' } ]";
 
-        // The classes that LayoutMetadataConverter (008) picks by "type".
-        private static readonly Dictionary<string, Type> ItemTypes = new Dictionary<string, Type>
-        {
-            { "hierarchy", typeof(Hierarchy) }, { "level", typeof(Level) }, { "measure", typeof(Measure) }, { "namedSet", typeof(SetInfo) },
-            { "kpiItem", typeof(KpiItem) }, { "calculatedMember", typeof(CalculatedMember) }, { "calculatedNamedSet", typeof(CalculatedNamedSet) },
-            { "values", typeof(ValuesItemQueryDesigner) },
-        };
-
         [Fact]
         public void LayoutItems_KeepTheirTypeAndFiltersThroughJsonAndPageXml()
         {
             var json = JArray.Parse(Layout);
-            var items = json.Select(j => (BaseItemMetadata)j.ToObject(ItemTypes[(string)j["type"]])).ToList();
+            var items = JsonConvert.DeserializeObject<Layout>("{ 'rows': " + Layout + " }").Rows;
 
             Assert.Equal(json.Select(j => (string)j["type"]), JArray.FromObject(items).Select(j => (string)j["type"]));
             var stored = XmlSerializationUtility.XmlStr2Obj<List<BaseItemMetadata>>(XmlSerializationUtility.Obj2XmlStr(items));
@@ -162,9 +155,10 @@ namespace Lanvafen.Tests
             Assert.Equal(LabelDataFilterType.Contain, Assert.IsType<LabelFilter>(group.Filters[0]).FilterType);
             Assert.Equal(20.0, Assert.IsType<ValueFilter>(group.Filters[1]).Num2);
 
-            // A filter kind that the converter does not know fails the whole list.
+            // A filter kind or an item type that the converters do not know fails the whole list.
             var unknown = "{ 'level': null, 'filters': [ { 'typeName': 'dateFilter' } ] }";
             Assert.Throws<InvalidOperationException>(() => JsonConvert.DeserializeObject<LevelFilterDescription>(unknown));
+            Assert.Throws<InvalidOperationException>(() => JsonConvert.DeserializeObject<Layout>("{ 'rows': [ { 'type': 'chart' } ] }"));
         }
 
         [Fact]

@@ -6,7 +6,6 @@ using Lanvafen.Analytics.PivotGrid.Server.Storage.BLL.Client.Actions;
 using Lanvafen.Analytics.PivotGrid.Server.Types.Models;
 using Lanvafen.Analytics.WebViewer.Olap.CustomCellSetData;
 using Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata;
-using Lanvafen.Analytics.WebViewer.Olap.CustomCellSetData.Drilling;
 using Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata.Sorting;
 using Lanvafen.Olap.Core.Common;
 using Lanvafen.Olap.Core.Data;
@@ -301,7 +300,7 @@ namespace Lanvafen.Analytics.PivotGrid.Controllers
             DateTime start = DateTime.Now;
             try
             {
-                this.Save(request.Connection, request.Connection);
+                this.Save(request.Connection, request.ContextId);
                 MappedDiagnosticsContext.Set("Execution time", (DateTime.Now - start).ToString());
                 Log.Info("commit transaction");
             }
@@ -373,7 +372,7 @@ namespace Lanvafen.Analytics.PivotGrid.Controllers
 
                 var additionalRequestPart = string.Empty;
 
-                if (calculatedNamedSets != null || calculatedMembers != null)
+                if ((calculatedNamedSets != null && calculatedNamedSets.Any()) || (calculatedMembers != null && calculatedMembers.Any()))
                 {
                     additionalRequestPart = "WITH" + Environment.NewLine;
                     if (calculatedMembers != null)

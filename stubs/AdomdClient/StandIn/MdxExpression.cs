@@ -1,8 +1,9 @@
 // Part of the stand-in OLAP server behind the ADOMD.NET stand-in: an expression of an MDX statement. It is one of:
-// a name (a unique name, with .Members, .AllMembers or .Children after it or not); a {…} set of the items; the cross
-// join of the items, which (…) tuples, CrossJoin(…) and * give; a call of a set function (Hierarchize, DrillDownMember,
-// Descendants, Order) or of an operator (- between sets; + - * / between the values of a calculated member) on the
-// items; or a number.
+// a name (a unique name, or a hierarchy's with .Levels(n), with .Members, .AllMembers, .Children or .CurrentMember after
+// it or not); a {…} set of the items; the cross join of the items, which (…) tuples, CrossJoin(…) and * give; a call of
+// a set function (Hierarchize, DrillDownMember, Descendants, Order, Extract, Generate, Ascendants,
+// StripCalculatedMembers, Iif), of COUNT or of an operator (- + between sets; + - * / and comparisons between values) on
+// the items; or a number.
 using System.Collections.Generic;
 
 namespace Microsoft.AnalysisServices.AdomdClient
@@ -36,8 +37,11 @@ namespace Microsoft.AnalysisServices.AdomdClient
         /// <summary>The parts of a name, each bracketed as in a unique name ("[Date]", "&amp;[2023]"); null otherwise.</summary>
         public List<string> Parts { get; private set; }
 
-        /// <summary>Of a name: MEMBERS, ALLMEMBERS, CHILDREN or null. Of a call: its function or operator.</summary>
+        /// <summary>Of a name: MEMBERS, ALLMEMBERS, CHILDREN, CURRENTMEMBER or null. Of a call: its function or operator.</summary>
         public string Function { get; private set; }
+
+        /// <summary>Of a hierarchy's name with .Levels(n) after it: n, the level's depth; null otherwise.</summary>
+        public int? LevelNumber { get; set; }
 
         public bool IsSet { get; private set; }
 

@@ -1,14 +1,16 @@
 // Part of the stand-in OLAP server behind the ADOMD.NET stand-in: reads the MDX that the server takes.
-//   [WITH MEMBER name AS value [, property = value …] …]
+//   [WITH MEMBER name AS value [, property = value …] | SET name AS set …]
 //   SELECT [[NON EMPTY] set [DIMENSION PROPERTIES name, …] ON n|COLUMNS|ROWS|PAGES, …]
 //       FROM cube|(SELECT …) [WHERE set] [CELL PROPERTIES name, …]
 //   DRILLTHROUGH [MAXROWS n] SELECT …
 //   UPDATE [CUBE] cube SET tuple = number [allocation], …
 //   BEGIN|COMMIT|ROLLBACK TRAN[SACTION]
-// A set is a unique name, with .Members, .AllMembers or .Children after it or not, {set, …}, (set, …), CrossJoin(set, …),
-// set * set, set - set, or a call of Hierarchize, DrillDownMember, Descendants or Order. A value (of a calculated member)
-// is a number, a member or tuple, or values joined by + - * /. Any other function, and any other statement, is answered
-// with an AdomdErrorResponseException naming it.
+// A set is a unique name (a hierarchy's may go on with .Levels(n)), with .Members, .AllMembers, .Children or
+// .CurrentMember after it or not, {set, …}, (set, …), CrossJoin(set, …), set * set, set - set, set + set, or a call of
+// Hierarchize, DrillDownMember, Descendants, Order, Extract, Generate, Ascendants, StripCalculatedMembers or
+// Iif(condition, set, set). A value (of a calculated member) is a number, a member or tuple, Count(set) or set.Count,
+// or values joined by + - * /; a condition is two values compared by = <> < > <= >=. Any other function, and any other
+// statement, is answered with an AdomdErrorResponseException naming it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,9 +21,13 @@ namespace Microsoft.AnalysisServices.AdomdClient
 {
     internal sealed class MdxReader
     {
-        private static readonly string[] SetFunctions = { "MEMBERS", "ALLMEMBERS", "CHILDREN" };
+        private static readonly string[] SetFunctions = { "MEMBERS", "ALLMEMBERS", "CHILDREN", "CURRENTMEMBER" };
         private static readonly string[] AxisNames = { "COLUMNS", "ROWS", "PAGES", "SECTIONS", "CHAPTERS" };
-        private static readonly string[] CallFunctions = { "HIERARCHIZE", "DRILLDOWNMEMBER", "DESCENDANTS", "ORDER" };
+        private static readonly string[] CallFunctions =
+        {
+            "HIERARCHIZE", "DRILLDOWNMEMBER", "DESCENDANTS", "ORDER", "EXTRACT", "GENERATE", "ASCENDANTS", "STRIPCALCULATEDMEMBERS", "IIF"
+        };
+        private static readonly string[] Comparisons = { "=", "<>", "<", ">", "<=", ">=" };
 
         private readonly List<MdxToken> _tokens;
         private int _next;
@@ -97,8 +103,18 @@ namespace Microsoft.AnalysisServices.AdomdClient
             if (Skip("WITH"))
             {
                 select.CalculatedMembers = new List<MdxCalculatedMember>();
+                select.NamedSets = new Dictionary<string, MdxExpression>(StringComparer.OrdinalIgnoreCase);
                 do
-                    select.CalculatedMembers.Add(ReadCalculatedMember());
+                {
+                    if (Skip("SET"))
+                    {
+                        var name = ReadName().UniqueName;
+                        Expect("AS");
+                        select.NamedSets[name] = ReadSet();
+                    }
+                    else
+                        select.CalculatedMembers.Add(ReadCalculatedMember());
+                }
                 while (IsWord("MEMBER") || IsWord("SET"));
             }
             Expect("SELECT");
@@ -135,8 +151,6 @@ namespace Microsoft.AnalysisServices.AdomdClient
 
         private MdxCalculatedMember ReadCalculatedMember()
         {
-            if (IsWord("SET"))
-                throw Error("WITH SET is not supported by the stand-in OLAP server.");
             Expect("MEMBER");
             var member = new MdxCalculatedMember { Name = ReadName() };
             Expect("AS");
@@ -225,8 +239,8 @@ namespace Microsoft.AnalysisServices.AdomdClient
         private MdxExpression ReadSet()
         {
             var set = ReadProduct();
-            while (Skip("-"))
-                set = new MdxExpression("-", new List<MdxExpression> { set, ReadProduct() });
+            while (IsSymbol("-") || IsSymbol("+"))
+                set = new MdxExpression(_tokens[_next++].Text, new List<MdxExpression> { set, ReadProduct() });
             return set;
         }
 
@@ -268,6 +282,11 @@ namespace Microsoft.AnalysisServices.AdomdClient
                 if (!CallFunctions.Contains(function))
                     throw Unsupported(function);
                 var arguments = new List<MdxExpression>();
+                if (function == "IIF")
+                {
+                    arguments.Add(ReadCondition());
+                    Expect(",");
+                }
                 do
                     arguments.Add(IsSymbol(",") || IsSymbol(")") ? null : ReadSet());
                 while (Skip(","));
@@ -277,7 +296,19 @@ namespace Microsoft.AnalysisServices.AdomdClient
             return ReadName();
         }
 
-        /// <summary>A value: terms joined by + and -, factors by * and /; a factor is a number, a name or (value, …).</summary>
+        /// <summary>Two values compared: a call of the comparison on them.</summary>
+        private MdxExpression ReadCondition()
+        {
+            var left = ReadValue();
+            var comparison = string.Empty;
+            while (IsSymbol("=") || IsSymbol("<") || IsSymbol(">"))
+                comparison += _tokens[_next++].Text;
+            if (!Comparisons.Contains(comparison))
+                throw Unexpected();
+            return new MdxExpression(comparison, new List<MdxExpression> { left, ReadValue() });
+        }
+
+        /// <summary>A value: terms joined by + and -, factors by * and /; a factor is a number, a name, Count(set) or (value, …).</summary>
         private MdxExpression ReadValue()
         {
             var value = ReadValueTerm();
@@ -309,6 +340,13 @@ namespace Microsoft.AnalysisServices.AdomdClient
                 Expect(")");
                 return items.Count == 1 ? items[0] : new MdxExpression(false, items);
             }
+            if (IsWord("COUNT") && _tokens[_next + 1].Text == "(")
+            {
+                _next += 2;
+                var set = ReadSet();
+                Expect(")");
+                return new MdxExpression("COUNT", new List<MdxExpression> { set });
+            }
             if (Peek.Kind == MdxToken.Word && _tokens[_next + 1].Text == "(")
                 throw Unsupported(Peek.Text);
             return ReadName();
@@ -325,7 +363,8 @@ namespace Microsoft.AnalysisServices.AdomdClient
 
         /// <summary>
         /// A name's parts after the first are [names] or &amp;[keys]; a plain word after a dot is a function, of which
-        /// only Members, AllMembers and Children (at the end) are taken.
+        /// only Levels(n) and Members, AllMembers, Children and CurrentMember (at the end) are taken; .Count after it makes
+        /// the name a call of COUNT.
         /// </summary>
         private MdxExpression ReadName()
         {
@@ -333,10 +372,17 @@ namespace Microsoft.AnalysisServices.AdomdClient
                 throw Unexpected();
             var parts = new List<string> { SampleHierarchy.Bracket(_tokens[_next++].Text) };
             string function = null;
-            while (function == null && Skip("."))
+            int? levelNumber = null;
+            while (function == null && IsSymbol(".") && !IsCount(_next + 1))
             {
+                _next++;
                 var token = _tokens[_next++];
-                if (token.Kind == MdxToken.Name)
+                if (levelNumber == null && token.Kind == MdxToken.Word && token.Text.ToUpperInvariant() == "LEVELS" && Skip("("))
+                {
+                    levelNumber = (int)ReadNumber();
+                    Expect(")");
+                }
+                else if (token.Kind == MdxToken.Name)
                     parts.Add(SampleHierarchy.Bracket(token.Text));
                 else if (token.Kind == MdxToken.Key)
                     parts.Add("&" + SampleHierarchy.Bracket(token.Text));
@@ -350,9 +396,15 @@ namespace Microsoft.AnalysisServices.AdomdClient
                     throw Unexpected();
                 }
             }
+            var name = new MdxExpression(parts, function) { LevelNumber = levelNumber };
+            if (IsSymbol(".") && IsCount(_next + 1))
+            {
+                _next += 2;
+                return new MdxExpression("COUNT", new List<MdxExpression> { name });
+            }
             if (IsSymbol(".") && _tokens[_next + 1].Kind == MdxToken.Word)
                 throw Unsupported(_tokens[_next + 1].Text);
-            return new MdxExpression(parts, function);
+            return name;
         }
 
         private string ReadCubeName()
@@ -372,6 +424,12 @@ namespace Microsoft.AnalysisServices.AdomdClient
         private bool IsWord(string word)
         {
             return Peek.Kind == MdxToken.Word && string.Equals(Peek.Text, word, StringComparison.OrdinalIgnoreCase);
+        }
+
+        private bool IsCount(int index)
+        {
+            return _tokens[index].Kind == MdxToken.Word && string.Equals(_tokens[index].Text, "COUNT", StringComparison.OrdinalIgnoreCase)
+                && _tokens[index + 1].Text != "(";
         }
 
         private bool IsSymbol(string symbol)

@@ -8,6 +8,9 @@ namespace Microsoft.AnalysisServices.AdomdClient
         /// <summary>The calculated members of WITH; null without a WITH clause.</summary>
         public List<MdxCalculatedMember> CalculatedMembers { get; set; }
 
+        /// <summary>The named sets of WITH by unique name; null without a WITH clause.</summary>
+        public Dictionary<string, MdxExpression> NamedSets { get; set; }
+
         public List<MdxAxis> Axes { get; set; }
 
         /// <summary>Null when FROM holds a sub-select.</summary>

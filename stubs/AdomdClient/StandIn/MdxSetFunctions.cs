@@ -8,7 +8,13 @@
 //   Descendants(member, , SELF|AFTER|SELF_AND_AFTER): the member, or the members below it, or both.
 //   Order(set, member or tuple [, ASC|DESC|BASC|BDESC]): by the value of the tuple with the set's; BASC and BDESC sort
 //     the tuples alone, ASC and DESC keep each member under its parent and order the siblings.
-//   set1 - set2: the tuples of set1 that are not in set2, without repeats.
+//   Extract(set, hierarchy, …): the tuples of the set's members on those hierarchies, in their order, without repeats.
+//   Generate(set1, set2): set2 evaluated with each tuple of set1 as the current members, the results joined without
+//     repeats.
+//   Ascendants(member): the member, its parent and so on up to the top.
+//   StripCalculatedMembers(set): the tuples without calculated members.
+//   Iif(condition, set1, set2): set1 when the condition (with the current members) holds, else set2.
+//   set1 - set2: the tuples of set1 that are not in set2, without repeats; set1 + set2: those of both, without repeats.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,6 +29,8 @@ namespace Microsoft.AnalysisServices.AdomdClient
             {
                 case "-":
                     return Except(query.Evaluate(call.Items[0]), query.Evaluate(call.Items[1]));
+                case "+":
+                    return Distinct(MdxSet.Union(new List<MdxSet> { query.Evaluate(call.Items[0]), query.Evaluate(call.Items[1]) }));
                 case "HIERARCHIZE":
                     if (call.Items.Count > 1)
                         throw MdxReader.Error("The stand-in OLAP server takes Hierarchize with a set only.");
@@ -34,6 +42,24 @@ namespace Microsoft.AnalysisServices.AdomdClient
                     return Descendants(query, call);
                 case "ORDER":
                     return Order(query, call);
+                case "EXTRACT":
+                    return Extract(query, call);
+                case "GENERATE":
+                    if (call.Items.Count > 2)
+                        throw MdxReader.Error("The stand-in OLAP server takes Generate with two sets only.");
+                    var source = query.Evaluate(Argument(call, 0));
+                    return Distinct(MdxSet.Union(source.Tuples.Select(t => query.InContext(t, Argument(call, 1))).ToList()));
+                case "ASCENDANTS":
+                    var member = query.Evaluate(Argument(call, 0));
+                    if (member.Tuples.Count != 1 || member.Hierarchies.Count != 1)
+                        throw MdxReader.Error("The ASCENDANTS function expects one member.");
+                    return MdxSet.Of(member.Hierarchies[0], Path(member.Tuples[0][0]).AsEnumerable().Reverse());
+                case "STRIPCALCULATEDMEMBERS":
+                    var stripped = query.Evaluate(Argument(call, 0));
+                    return new MdxSet(stripped.Hierarchies, stripped.Tuples.Where(t => t.All(m => Place(m) != int.MaxValue)).ToList());
+                case "IIF":
+                    var condition = query.Calculate(call.Items[0], query.Coordinate(new SampleMember[0]));
+                    return query.Evaluate(Argument(call, condition != null && condition != 0 ? 1 : 2));
                 default:
                     throw MdxReader.Error("The {0} operator is not supported between sets by the stand-in OLAP server.", call.Function);
             }
@@ -62,6 +88,22 @@ namespace Microsoft.AnalysisServices.AdomdClient
         {
             var index = member.Hierarchy.Members.IndexOf(member);
             return index < 0 ? int.MaxValue : index;
+        }
+
+        private static MdxSet Distinct(MdxSet set)
+        {
+            var seen = new HashSet<string>();
+            return new MdxSet(set.Hierarchies, set.Tuples.Where(t => seen.Add(string.Join(",", t.Select(m => m.UniqueName)))).ToList());
+        }
+
+        private static MdxSet Extract(SampleQuery query, MdxExpression call)
+        {
+            var set = query.Evaluate(Argument(call, 0));
+            var hierarchies = call.Items.Skip(1).Select(a => a == null ? null : query.Cube.Find(a.UniqueName) as SampleHierarchy).ToList();
+            var positions = hierarchies.Select(h => set.Hierarchies.IndexOf(h)).ToList();
+            if (hierarchies.Count == 0 || positions.Contains(-1))
+                throw MdxReader.Error("The hierarchies to extract must be hierarchies of the set.");
+            return Distinct(new MdxSet(hierarchies, set.Tuples.Select(t => positions.Select(p => t[p]).ToArray()).ToList()));
         }
 
         private static MdxSet Except(MdxSet left, MdxSet right)

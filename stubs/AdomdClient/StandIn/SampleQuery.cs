@@ -1,6 +1,8 @@
 // Part of the stand-in OLAP server behind the ADOMD.NET stand-in: a SELECT run on a cube of the session's database.
 // A cell is the sum of the facts under its tuple, the slicer (WHERE) and the sub-selects of FROM, with the default
 // member of each hierarchy that none of them names; a cell of a calculated measure (WITH MEMBER) is its value there.
+// On a hierarchy of a sub-select's axis, the axes show only the members of its set, their ascendants and descendants.
+// A named set of WITH SET is its set wherever the query names it.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -24,7 +26,9 @@ namespace Microsoft.AnalysisServices.AdomdClient
         private readonly List<MdxSet> _axisSets;
         private readonly MdxSet _slicer;
         private readonly List<MdxSet> _subcube = new List<MdxSet>();
+        private readonly List<MdxSet> _subAxes = new List<MdxSet>();
         private readonly SampleMember[] _defaults;
+        private SampleMember[] _current;
         private readonly Dictionary<string, SampleMember> _calculatedByName = new Dictionary<string, SampleMember>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<SampleMember, MdxExpression> _calculations = new Dictionary<SampleMember, MdxExpression>();
 
@@ -60,7 +64,9 @@ namespace Microsoft.AnalysisServices.AdomdClient
 
             for (var sub = select.SubSelect; sub != null; sub = sub.SubSelect)
             {
-                _subcube.AddRange(sub.Axes.Select(a => Evaluate(a.Set)));
+                var sets = sub.Axes.Select(a => Evaluate(a.Set)).ToList();
+                _subAxes.AddRange(sets);
+                _subcube.AddRange(sets);
                 if (sub.Where != null)
                     _subcube.Add(Evaluate(sub.Where));
             }
@@ -68,7 +74,7 @@ namespace Microsoft.AnalysisServices.AdomdClient
             _axes = select.Axes.OrderBy(a => a.Ordinal).ToList();
             if (_axes.Where((a, i) => a.Ordinal != i).Any())
                 throw MdxReader.Error("The axes of a query must be numbered from 0 without gaps.");
-            _axisSets = _axes.Select(a => Evaluate(a.Set)).ToList();
+            _axisSets = _axes.Select(a => Visible(Evaluate(a.Set))).ToList();
 
             var repeated = _axisSets.SelectMany(s => s.Hierarchies).Concat(_slicer == null ? new SampleHierarchy[0] : _slicer.Hierarchies.ToArray())
                 .GroupBy(h => h).FirstOrDefault(g => g.Count() > 1);
@@ -90,8 +96,19 @@ namespace Microsoft.AnalysisServices.AdomdClient
                 return expression.IsSet ? MdxSet.Union(sets) : sets.Aggregate(MdxSet.CrossJoin);
             }
 
+            MdxExpression withSet;
+            if (expression.Function == null && _select.NamedSets != null && _select.NamedSets.TryGetValue(expression.UniqueName, out withSet))
+                return Evaluate(withSet);
+
             SampleMember calculatedMember;
             var found = _calculatedByName.TryGetValue(expression.UniqueName, out calculatedMember) ? calculatedMember : Cube.Find(expression.UniqueName);
+            if (expression.LevelNumber != null)
+            {
+                var levels = found is SampleHierarchy ? ((SampleHierarchy)found).Levels : null;
+                if (levels == null || expression.LevelNumber >= levels.Count)
+                    throw MdxReader.Error("The LEVELS function has no level {0} of {1}.", expression.LevelNumber, expression.UniqueName);
+                found = levels[expression.LevelNumber.Value];
+            }
             var member = found as SampleMember;
             var level = found as SampleLevel;
             var hierarchy = found as SampleHierarchy;
@@ -114,6 +131,10 @@ namespace Microsoft.AnalysisServices.AdomdClient
                     if (member == null)
                         throw MdxReader.Error("The CHILDREN function expects a member: {0} is not one.", expression.UniqueName);
                     return MdxSet.Of(member.Hierarchy, member.Children);
+                case "CURRENTMEMBER":
+                    if (hierarchy == null)
+                        throw MdxReader.Error("The CURRENTMEMBER function expects a hierarchy: {0} is not one.", expression.UniqueName);
+                    return MdxSet.Of(hierarchy, new[] { Coordinate(new SampleMember[0])[hierarchy.Index] });
                 default:
                     if (level != null)
                         return MdxSet.Of(level.Hierarchy, level.Members);
@@ -123,10 +144,32 @@ namespace Microsoft.AnalysisServices.AdomdClient
             }
         }
 
-        /// <summary>The default members, with those given in their hierarchies' places.</summary>
+        /// <summary>The set evaluated with the tuple's members as the current members of their hierarchies (Generate).</summary>
+        public MdxSet InContext(SampleMember[] tuple, MdxExpression set)
+        {
+            var outer = _current;
+            _current = Coordinate(tuple);
+            try
+            {
+                return Evaluate(set);
+            }
+            finally
+            {
+                _current = outer;
+            }
+        }
+
+        /// <summary>The tuples whose members the sub-selects' axes leave visible.</summary>
+        private MdxSet Visible(MdxSet set)
+        {
+            return new MdxSet(set.Hierarchies, set.Tuples.Where(t => t.All(m => _subAxes.All(s => !s.Hierarchies.Contains(m.Hierarchy)
+                || s.Tuples.Any(st => st[s.Hierarchies.IndexOf(m.Hierarchy)].Contains(m) || m.Contains(st[s.Hierarchies.IndexOf(m.Hierarchy)]))))).ToList());
+        }
+
+        /// <summary>The current members (the default members outside Generate), with those given in their hierarchies' places.</summary>
         public SampleMember[] Coordinate(IEnumerable<SampleMember> members)
         {
-            var coordinate = (SampleMember[])_defaults.Clone();
+            var coordinate = (SampleMember[])(_current ?? _defaults).Clone();
             foreach (var member in members)
                 coordinate[member.Hierarchy.Index] = member;
             return coordinate;
@@ -138,7 +181,11 @@ namespace Microsoft.AnalysisServices.AdomdClient
             var measure = coordinate[0];
             MdxExpression calculation;
             if (_calculations.TryGetValue(measure, out calculation))
-                return Calculate(calculation, coordinate);
+            {
+                // Count gives a whole number, as the server's does.
+                var calculated = Calculate(calculation, coordinate);
+                return calculation.Function == "COUNT" && calculated != null ? (object)(int)calculated.Value : calculated;
+            }
             double? sum = null;
             foreach (var fact in FactsUnder(coordinate))
             {
@@ -153,19 +200,31 @@ namespace Microsoft.AnalysisServices.AdomdClient
 
         /// <summary>
         /// A calculated measure's value at a coordinate: a member or tuple is the cell there (its members in their
-        /// hierarchies' places); with + - * / an empty operand counts as 0, and both empty give an empty value.
+        /// hierarchies' places); COUNT is the number of tuples of its set; with + - * / an empty operand counts as 0, and
+        /// both empty give an empty value; a comparison (empty as 0) gives 1 when it holds, else 0.
         /// </summary>
-        private double? Calculate(MdxExpression value, SampleMember[] coordinate)
+        public double? Calculate(MdxExpression value, SampleMember[] coordinate)
         {
             if (value.Number != null)
                 return value.Number;
+            if (value.IsCall && value.Function == "COUNT")
+                return Evaluate(value.Items[0]).Tuples.Count;
             if (value.IsCall)
             {
                 var left = Calculate(value.Items[0], coordinate);
                 var right = Calculate(value.Items[1], coordinate);
+                double l = left ?? 0, r = right ?? 0;
+                switch (value.Function)
+                {
+                    case "=": return l == r ? 1 : 0;
+                    case "<>": return l != r ? 1 : 0;
+                    case "<": return l < r ? 1 : 0;
+                    case ">": return l > r ? 1 : 0;
+                    case "<=": return l <= r ? 1 : 0;
+                    case ">=": return l >= r ? 1 : 0;
+                }
                 if (left == null && right == null)
                     return null;
-                double l = left ?? 0, r = right ?? 0;
                 switch (value.Function)
                 {
                     case "+": return l + r;

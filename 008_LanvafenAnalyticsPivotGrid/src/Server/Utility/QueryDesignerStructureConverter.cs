@@ -14,7 +14,6 @@ using Lanvafen.Olap.Core.Wrappers;
 using Lanvafen.Analytics.PivotGrid.Server.Types.Models;
 using System.Web;
 using Lanvafen.Olap.Core;
-using Lanvafen.Analytics.PivotGrid.Server.Storage.BLL.Client.Common;
 
 namespace Lanvafen.Analytics.PivotGrid.Server.Utility
 {

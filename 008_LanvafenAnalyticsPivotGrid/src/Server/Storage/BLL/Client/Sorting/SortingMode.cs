@@ -3,15 +3,12 @@ using Lanvafen.Analytics.WebViewer.Olap;
 using Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata;
 using Lanvafen.Olap.Mdx;
 using DataAccess = Lanvafen.Analytics.PivotGrid.Server.Storage.BLL;
-using Fields = Lanvafen.Analytics.PivotGrid.Server.Storage.BLL.Client.Fields;
 using Newtonsoft.Json;
 using Lanvafen.Analytics.PivotGrid.Server.Storage.BLL.Client.Extensions;
 using Actions = Lanvafen.Analytics.PivotGrid.Server.Storage.BLL.Client.Actions;
 using Lanvafen.Analytics.PivotGrid.Server.Storage.BLL.Client.CustomCellsConditions;
 using Lanvafen.Olap.Core.Metadata;
 using Lanvafen.Analytics.PivotGrid.Server.Storage.BLL.Client.Sorting;
-using Lanvafen.Analytics.PivotGrid.Server.Storage.BLL.Client.Filters;
-using Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata.Interfaces;
 
 namespace Lanvafen.Analytics.PivotGrid.Server.Storage.BLL.Client.Sorting
 {
