@@ -4,7 +4,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using Lanvafen.AgOlap.Themes;
 using Lanvafen.Olap.Core.Common;
 using Lanvafen.Olap.Core.Data;
 using Lanvafen.Olap.Core.Providers;
@@ -161,10 +160,10 @@ namespace Lanvafen.Olap.Core.Managers.Svg {
 
                 var text = new SvgText
                                {
-                                X = i*CellWidth + 6.5f, 
-                                Y = (ColumnMembersRowsCount - 1)*CellHeight + CellHeight/1.5f,
+                                X = { i*CellWidth + 6.5f },
+                                Y = { (ColumnMembersRowsCount - 1)*CellHeight + CellHeight/1.5f },
                                 Text = captions[i],
-                                Font = new Font(GridOptions.FontName, 1),
+                                FontFamily = GridOptions.FontName,
                                 FontSize = GridOptions.FontSize
                                 };
 
@@ -321,11 +320,11 @@ namespace Lanvafen.Olap.Core.Managers.Svg {
                     }
 
                     var text = new SvgText {
-                                    X = ((RowMembersColumnsCount + i))*CellWidth + (CellWidth/12f), 
-                                    Y = j*CellHeight + CellHeight/1.5f,
+                                    X = { ((RowMembersColumnsCount + i))*CellWidth + (CellWidth/12f) },
+                                    Y = { j*CellHeight + CellHeight/1.5f },
                                     Text = caption,
                                     FontSize = GridOptions.FontSize,
-                                    Font = new Font(GridOptions.FontName, 1),
+                                    FontFamily = GridOptions.FontName,
                                 };
 
                     SvgDocument.Children.Add(text);
@@ -407,11 +406,11 @@ namespace Lanvafen.Olap.Core.Managers.Svg {
                     
 
                     var text = new SvgText {
-                                                  X = (i*CellWidth) + dispatcherX*rectDispathx + (CellWidth/12f),
-                                                  Y = (ColumnMembersRowsCount + j)*CellHeight + CellHeight/1.5f,
+                                                  X = { (i*CellWidth) + dispatcherX*rectDispathx + (CellWidth/12f) },
+                                                  Y = { (ColumnMembersRowsCount + j)*CellHeight + CellHeight/1.5f },
                                                   Text = caption,
                                                   FontSize = GridOptions.FontSize,
-                                                  Font = new Font(GridOptions.FontName, 1),
+                                                  FontFamily = GridOptions.FontName,
                                               };
                     SvgDocument.Children.Add(text);
 
@@ -467,7 +466,7 @@ namespace Lanvafen.Olap.Core.Managers.Svg {
                         // it always wins over BACK_COLOR and FORE_COLOR.
                         if (cellMember.CellAppearance != null)
                         {
-                            Lanvafen.Olap.Common.Utilities.Color color = cellMember.CellAppearance.BackColor;
+                            var color = cellMember.CellAppearance.BackColor;
                             backColorServer = new SvgColourServer(System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B));
                             color = cellMember.CellAppearance.ForeColor;
                             foreColorServer = new SvgColourServer(System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B));
@@ -493,11 +492,11 @@ namespace Lanvafen.Olap.Core.Managers.Svg {
                     // right edge minus a twelfth of the width, about 8.67 in from the edge for a
                     // 104-wide cell.
                     var text = new SvgText {
-                                                  X = (float) ((RowMembersColumnsCount + i + 1)
-                                                               *CellWidth - CellWidth/12f),
-                                                  Y = (ColumnMembersRowsCount + j)*CellHeight + CellHeight/1.5f,
+                                                  X = { (float) ((RowMembersColumnsCount + i + 1)
+                                                               *CellWidth - CellWidth/12f) },
+                                                  Y = { (ColumnMembersRowsCount + j)*CellHeight + CellHeight/1.5f },
                                                   Text = displayValue,
-                                                  Font = new Font(GridOptions.FontName, 1),
+                                                  FontFamily = GridOptions.FontName,
                                                   FontSize = GridOptions.FontSize,
                                                   Fill = foreColorServer,
                                                   TextAnchor = SvgTextAnchor.End
@@ -546,7 +545,7 @@ namespace Lanvafen.Olap.Core.Managers.Svg {
         /// <summary>
         /// Returns null for None, so callers must check before adding the result to the document.
         /// </summary>
-        SvgGraphicsElement CreateIcon(RowColMember rowColMember, int centerX, int centerY, int radius = 4 )
+        SvgVisualElement CreateIcon(RowColMember rowColMember, int centerX, int centerY, int radius = 4 )
         {
             var iconType = GetRowColMemberIconType(rowColMember);
             

@@ -7,8 +7,11 @@ using DocumentFormat.OpenXml.Spreadsheet;
 using Lanvafen.Olap.Core.Common;
 using Lanvafen.Olap.Core.Helpers;
 using Lanvafen.Olap.Core.Managers;
+using Lanvafen.Olap.Core.Managers.Svg;
 using Lanvafen.Olap.Core.Providers;
 using Lanvafen.Olap.Core.Wrappers;
+using Svg;
+using UILibrary.Olap.UITestApplication.Web.Svg;
 using AdomdConnection = Microsoft.AnalysisServices.AdomdClient.AdomdConnection;
 using Xunit;
 
@@ -19,7 +22,7 @@ namespace Lanvafen.Tests
         /// <summary>
         /// Each row of the first sheet as the texts and numbers of its cells.
         /// </summary>
-        private static List<string[]> ReadRows(byte[] xlsx, out string sheetName)
+        internal static List<string[]> ReadRows(byte[] xlsx, out string sheetName)
         {
             using (var document = SpreadsheetDocument.Open(new MemoryStream(xlsx), false))
             {
@@ -78,6 +81,24 @@ namespace Lanvafen.Tests
             Assert.Equal(table.Columns.Count, rows[3].Length);
             Assert.Equal(6, rows.Count - 4);
             Assert.Equal(27000, rows.Skip(4).Sum(r => double.Parse(r[Array.IndexOf(rows[3], "[Sales Facts].[Sales Amount]")], System.Globalization.CultureInfo.InvariantCulture)));
+        }
+
+        [Fact]
+        public void PivotGrid_DrawnAsSvg_HasACellForEachHeaderAndValue()
+        {
+            using (var provider = new PivotGridModelProvider(PivotGridModelProviderTests.Execute(), false))
+            {
+                var svg = new SvgBuilder(new PivotGridOptions()).GenerateSvgDocument(provider);
+
+                // Two header rows over four rows, one header column beside four values, in cells of 104 x 22.
+                Assert.Equal(new[] { 5 * 104f, 6 * 22f }, new[] { svg.Width.Value, svg.Height.Value });
+                var texts = svg.Descendants().OfType<SvgText>().ToList();
+                Assert.Subset(new HashSet<string>(texts.Select(t => t.Text)), new HashSet<string> { "Product.Products", "2023", "Sales Amount", "Mountain Bike" });
+                var value = texts.Single(t => t.Text == "24,000.00");
+                Assert.Equal(new[] { 2 * 104 - 104 / 12f, 2 * 22 + 22 / 1.5f }, new[] { value.X[0].Value, value.Y[0].Value });
+                using (var bitmap = svg.Draw())
+                    Assert.Equal(new System.Drawing.Size(520, 132), bitmap.Size);
+            }
         }
 
         [Theory]

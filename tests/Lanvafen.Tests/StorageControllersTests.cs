@@ -132,6 +132,36 @@ namespace Lanvafen.Tests
         }
 
         [Fact]
+        public void Report_IsExportedToExcelPageByPage()
+        {
+            Func<string, string, object> page = (id, level) => new
+            {
+                id, cubeName = "[Sales]", caption = level,
+                layout = new
+                {
+                    filters = new object[0],
+                    rows = new object[] { new { type = "level", uniqueName = level, parentHirerachyId = level.Substring(0, level.LastIndexOf('.')) } },
+                    columns = new object[] { new { type = "values" } },
+                    data = new object[] { new { type = "measure", uniqueName = "[Measures].[Sales Amount]" } }
+                },
+                queryDesignerSetting = new { hideEmptyRows = true }
+            };
+            PostOk("api/reportsStorage/saveReport", new { id = "r1", caption = "Sales", isPublic = true, content = new { pages = new[] {
+                page("6f1c2a52-0d7e-4f57-9d43-2f4f4b1f7a11", "[Product].[Products].[Category]"),
+                page("6f1c2a52-0d7e-4f57-9d43-2f4f4b1f7a12", "[Geography].[Geography].[Country]") } } });
+
+            var ids = PostOk("api/exportReport/reportContent/xls", new { reportId = "r1", connectionString = "Data Source=localhost;Catalog=Sample", isPublic = true });
+            Assert.Equal(2, ids.Count());
+
+            string sheetName;
+            var categories = ExportTests.ReadRows(ExportRoutesTests.Download((string)ids[0]), out sheetName);
+            Assert.Contains(categories, r => r.SequenceEqual(new[] { "Bikes", "42600" }));
+            Assert.Contains(categories, r => r.SequenceEqual(new[] { "Clothing", "1175" }));
+            var countries = ExportTests.ReadRows(ExportRoutesTests.Download((string)ids[1]), out sheetName);
+            Assert.Contains(countries, r => r.SequenceEqual(new[] { "Germany", "15884" }));
+        }
+
+        [Fact]
         public void IdLeavingTheStorageFolder_IsRefused()
         {
             var response = Post("api/reportsStorage/saveReport", new { id = "../escaped", caption = "Out", isPublic = true, content = new { pages = new object[0] } });

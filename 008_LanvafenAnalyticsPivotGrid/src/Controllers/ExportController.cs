@@ -191,7 +191,7 @@ namespace Lanvafen.Analytics.PivotGrid.Controllers
                 float ratio = (float)svgDocument.Height / (float)svgDocument.Width;
                 var bitmap = svgDocument.Draw(2000, Convert.ToInt32(2000 * ratio));
                 var memoryStream = new MemoryStream();
-                var path = HttpContext.Current.Server.MapPath("/");
+                var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
                 bitmap.Save(path + "temporaryImage.png", ImageFormat.Png);
                 page.Orientation = PageOrientation.Landscape;
                 page.Height = (((page.Width - 40) * ratio) + 40);
