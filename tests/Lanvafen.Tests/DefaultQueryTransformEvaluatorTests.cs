@@ -20,7 +20,7 @@ namespace Lanvafen.Tests
 
         internal static CellSet Run(string mdx)
         {
-            using (var connection = new AdomdConnection("Data Source=localhost;Catalog=Sample"))
+            using (var connection = new AdomdConnection(OlapCoreTests.SampleConnection))
             {
                 connection.Open();
                 return new AdomdCommand(mdx, connection).ExecuteCellSet();

@@ -10,9 +10,7 @@ using System.Net.Http.Formatting;
 using System.Text;
 using System.Web;
 using System.Web.Hosting;
-using System.Web.Http;
 using System.Xml.Linq;
-using Lanvafen.Analytics.PivotGrid;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -31,13 +29,7 @@ namespace Lanvafen.Tests
         /// <summary>A POST of the body as JSON, or a GET without one.</summary>
         private static HttpResponseMessage Send(string url, object body = null)
         {
-            var config = new HttpConfiguration();
-            WebApiConfig.Register(config);
-            config.EnsureInitialized();
-            using (var client = new HttpClient(new HttpServer(config)))
-                return body == null
-                    ? client.GetAsync("http://localhost/" + url).Result
-                    : client.PostAsync("http://localhost/" + url, body, new JsonMediaTypeFormatter()).Result;
+            return WebApiHost.Send(url, body == null ? null : new ObjectContent<object>(body, new JsonMediaTypeFormatter()));
         }
 
         private static byte[] Bytes(string url, object body = null)

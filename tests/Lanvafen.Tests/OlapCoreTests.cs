@@ -14,7 +14,6 @@ using Lanvafen.Olap.Core.Types;
 using Lanvafen.Olap.Core.Wrappers;
 using Lanvafen.Web.Olap;
 using Lanvafen.ZipLib;
-using Microsoft.AnalysisServices.AdomdClient;
 using Newtonsoft.Json;
 using Xunit;
 
@@ -23,13 +22,6 @@ namespace Lanvafen.Tests
     public class OlapCoreTests
     {
         internal const string SampleConnection = "Data Source=localhost;Catalog=Sample";
-
-        internal static CellSet Execute(string mdx)
-        {
-            var connection = new AdomdConnection(SampleConnection);
-            connection.Open();
-            return new AdomdCommand(mdx, connection).ExecuteCellSet();
-        }
 
         [Fact]
         public void MdxLayoutWrapper_WithEveryWrapperKind_SurvivesXmlAndJson()
@@ -131,7 +123,7 @@ namespace Lanvafen.Tests
         [Fact]
         public void CellSetData_OfThreeAxes_FindsCellsByCoordinatesAndSurvivesSerialisation()
         {
-            var cellSet = new CellSetData(Execute(
+            var cellSet = new CellSetData(DefaultQueryTransformEvaluatorTests.Run(
                 "SELECT {[Measures].[Sales Amount], [Measures].[Order Count]} ON 0, " +
                 "{[Date].[Calendar].[Year].Members} ON 1, {[Product].[Products].[Category].Members} ON 2 FROM [Sales]"))
             {
@@ -189,7 +181,7 @@ namespace Lanvafen.Tests
             var mdx = generator.GetMdxDesignColumns();
 
             Assert.Contains("FROM (SELECT", mdx);
-            var cellSet = Execute(mdx);
+            var cellSet = DefaultQueryTransformEvaluatorTests.Run(mdx);
             Assert.Equal(18600.0, Convert.ToDouble(cellSet.Cells[0].Value));
         }
     }

@@ -6,9 +6,7 @@ using System.Net.Http;
 using System.Text;
 using System.Web;
 using System.Web.Hosting;
-using System.Web.Http;
 using System.Web.SessionState;
-using Lanvafen.Analytics.PivotGrid;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -30,11 +28,7 @@ namespace Lanvafen.Tests
 
         private static HttpResponseMessage Post(string url, string body)
         {
-            var config = new HttpConfiguration();
-            WebApiConfig.Register(config);
-            config.EnsureInitialized();
-            using (var client = new HttpClient(new HttpServer(config)))
-                return client.PostAsync("http://localhost/" + url, new StringContent("{" + body + "}", Encoding.UTF8, "application/json")).Result;
+            return WebApiHost.Send(url, new StringContent("{" + body + "}", Encoding.UTF8, "application/json"));
         }
 
         private static JToken Call(string url, string body)

@@ -6,8 +6,6 @@ using System.Net.Http;
 using System.Net.Http.Formatting;
 using System.Web;
 using System.Web.Hosting;
-using System.Web.Http;
-using Lanvafen.Analytics.PivotGrid;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -46,11 +44,7 @@ namespace Lanvafen.Tests
 
         private static HttpResponseMessage Post(string url, object body)
         {
-            var config = new HttpConfiguration();
-            WebApiConfig.Register(config);
-            config.EnsureInitialized();
-            using (var client = new HttpClient(new HttpServer(config)))
-                return client.PostAsync("http://localhost/" + url, body, new JsonMediaTypeFormatter()).Result;
+            return WebApiHost.Send(url, new ObjectContent<object>(body, new JsonMediaTypeFormatter()));
         }
 
         private static JToken PostOk(string url, object body)
