@@ -85,6 +85,12 @@ namespace Lanvafen.Tests
             Assert.Equal(new[] { "Germany / Mountain Bike", "Germany / Road Bike" }, Captions(data["rows"]));
             Assert.Equal("[[6000.0],[9000.0]]", data["cells"]["values"].ToString(Formatting.None));
 
+            // A member whose children follow it is drilled down.
+            var rows = Select(@"SELECT {[Measures].[Sales Amount]} ON 0, DrillDownMember(DrillDownMember({[Product].[Products].[All]},
+                {[Product].[Products].[All]}), {[Product].[Products].[Category].&[Bikes]}) ON 1 FROM [Sales]")["rows"];
+            Assert.Equal(new[] { "All Products", "Bikes" }, rows["positions"].Select(p => p["positions"].Single())
+                .Where(m => (bool)m["DrilledDown"]).Select(m => (string)rows["members"][(string)m["Id"]]["caption"]));
+
             var actions = Call("api/olap/getActualActions", Connection + @", 'cubeName': '[Sales]', 'axisType': 'rows',
                 'set': '{[Product].[Products].[Category].&[Bikes], [Product].[Products].[Category].&[Clothing]}',
                 'actions': [

@@ -115,7 +115,7 @@ namespace Lanvafen.Analytics.WebViewer.Olap.CustomCellSetData
                             MemberProperties = member.MemberProperties
                         });
                     }
-                    position.Positions.Add(new PositionMemberData(key));
+                    position.Positions.Add(new PositionMemberData(key) { DrilledDown = member.DrilledDown });
                 }
                 axis.Positions.Add(position);
             }

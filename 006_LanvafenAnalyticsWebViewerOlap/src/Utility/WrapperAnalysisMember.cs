@@ -123,5 +123,7 @@ namespace Lanvafen.Analytics.WebViewer.Olap.Utility
         }
 
         public int LevelDepth { get { return this._member.LevelDepth; } }
+
+        public bool DrilledDown { get { return this._member.DrilledDown; } }
     }
 }
