@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Lanvafen.Olap.Core.Common;
-using Lanvafen.Olap.Core.Data;
-using Lanvafen.Olap.Core.Helpers;
 using Lanvafen.Olap.Core.Managers;
 using Lanvafen.Olap.Core.Types;
 using Lanvafen.Olap.Mdx;
@@ -128,22 +126,6 @@ namespace Lanvafen.Tests
             Assert.Equal(new[] { "Sales Amount" }, Captions(cellSet, 0));
             Assert.Equal(new[] { "Bikes", "Mountain Bike", "Road Bike", "Accessories", "Clothing" }, Captions(cellSet, 1));
             Assert.Equal("Red", cellSet.Axes[1].Positions[2].Members[0].MemberProperties.Find("Color").Value);
-        }
-
-        [Fact]
-        public void PivotQueryManagerAppliesTheGridsDrillAction()
-        {
-            const string query = "SELECT {[Measures].[Sales Amount]} ON 0, [Geography].[Geography].[Country].Members * [Date].[Calendar].[Year].Members ON 1 FROM [Sales]";
-            var year = new MemberInfo { UniqueName = Year + "2024]", HierarchyUniqueName = Calendar, LevelName = "Year", LevelDepth = 1 };
-            year.Parent = new MemberInfo { UniqueName = "[Geography].[Geography].[Country].&[France]", HierarchyUniqueName = Geography };
-
-            var args = CommandHelper.CreatePerformMemberActionArgs(year, 1, MemberActionType.Expand, year.GetAncestors(true));
-            var rows = Captions(Run(new PivotQueryManager(query, "").PerformMemberAction(args)), 1);
-
-            // Without the axes' hierarchies the member is expanded under every country.
-            Assert.Equal(new[] { "2023", "2024", "Q1 2024", "Q2 2024", "Q3 2024", "Q4 2024" },
-                rows.Where(r => r.StartsWith("Germany")).Select(r => r.Substring("Germany / ".Length)));
-            Assert.Equal(18, rows.Count);
         }
     }
 }

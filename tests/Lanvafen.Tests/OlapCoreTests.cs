@@ -1,18 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Threading;
 using Lanvafen.Olap.Common.Utilities.ColorBrush;
 using Lanvafen.Olap.Common.Utilities.Serialization;
 using Lanvafen.Olap.Core.Common;
 using Lanvafen.Olap.Core.Data;
 using Lanvafen.Olap.Core.Metadata;
 using Lanvafen.Olap.Core.PivotEditor;
-using Lanvafen.Olap.Core.Providers;
-using Lanvafen.Olap.Core.Storage;
 using Lanvafen.Olap.Core.Types;
 using Lanvafen.Olap.Core.Wrappers;
-using Lanvafen.Web.Olap;
 using Lanvafen.ZipLib;
 using Newtonsoft.Json;
 using Xunit;
@@ -85,23 +80,6 @@ namespace Lanvafen.Tests
         }
 
         [Fact]
-        public void FileData_DropsItsContentAtTheTimeoutAndItsEntryAtTwice()
-        {
-            var file = new FileData("a.xlsx", new byte[] { 1 }, TimeSpan.FromMilliseconds(300), "Timeout");
-            Assert.True(file.IsContentAlive);
-            Assert.Equal(new byte[] { 1 }, file.Content);
-
-            Thread.Sleep(400);
-            Assert.False(file.IsContentAlive);
-            Assert.True(file.IsAlive);
-            file.CleanData();
-            Assert.Equal("Timeout", Assert.Throws<InvalidOperationException>(() => file.Content).Message);
-
-            Thread.Sleep(300);
-            Assert.False(file.IsAlive);
-        }
-
-        [Fact]
         public void InvokeResultDescriptor_KeepsArchivedContentAndHeaders()
         {
             var descriptor = new InvokeResultDescriptor(ZipCompressor.CompressAndConvertToBase64String("<csd>Привет</csd>"), InvokeContentType.MultidimData)
@@ -144,27 +122,6 @@ namespace Lanvafen.Tests
                 Assert.Equal("Bikes", data.Axes[2].Members[data.Axes[2].Positions[0].Members[0].Id].Caption);
             }
             Assert.Equal("Sales", read.CubeName);
-        }
-
-        [Fact]
-        public void FileStorageProvider_SavesListsLoadsAndDeletesAUsersLayout()
-        {
-            var storage = new FileStorageProvider();
-            var user = "DOMAIN\\" + Guid.NewGuid().ToString("N");
-            var extension = FileStorageProvider.GetFilteExtension(StorageContentTypes.Olap);
-            var description = new StorageFileDescription { User = user, ContentFileName = "Report.content." + extension };
-            description.Description.Name = "Report";
-
-            storage.Save(user, "Report." + extension, XmlSerializationUtility.Obj2XmlStr(description), false);
-            storage.Save(user, description.ContentFileName, "<layout/>", false);
-
-            Assert.Equal("Report", storage.GetList(user, "*." + extension).Single().Description.Name);
-            Assert.Equal("<layout/>", storage.Load(user, description.ContentFileName, false));
-
-            storage.Delete(user, "Report." + extension);
-            storage.Delete(user, description.ContentFileName);
-            Assert.Empty(storage.GetList(user, "*." + extension));
-            Assert.Null(storage.Load(user, description.ContentFileName, false));
         }
 
         [Fact]

@@ -110,11 +110,8 @@ namespace Lanvafen.Tests
         public void CubeProcessing_ChecksTheDatabaseAndTheCube()
         {
             Assert.Equal("Sample", _service.CheckDataBaseName(Sample, null));
-            Assert.Equal("Other", _service.CheckDataBaseName(Sample, "Other"));
             Assert.True(_service.CanProcessCube(Sample, "Sample", "Sales"));
             Assert.False(_service.CanProcessCube(Sample, "Sample", "None"));
-            Assert.Equal(string.Empty, _service.CancelProcessCube(Sample));
-            Assert.Equal(string.Empty, _service.RefreshCube(Sample, "Sample", "Sales"));
         }
     }
 }

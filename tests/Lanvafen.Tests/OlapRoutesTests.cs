@@ -174,13 +174,77 @@ namespace Lanvafen.Tests
         }
 
         [Fact]
-        public void Errors_AMissingCatalogOrConnectionAndAMalformedQuery()
+        public void Cubes_AreListedOnAConnectionThatChecksOut()
         {
             var check = Call("api/olap/checkConnection", "'connection': 'Data Source=localhost;Catalog=Nope'");
             Assert.Equal(0, (int)check["status"]);
             Assert.Contains("'Nope' does not exist", (string)check["exception"]);
             Assert.Equal(1, (int)Call("api/olap/checkConnection", Connection)["status"]);
 
+            var cube = Call("api/olap/getCubes", Connection).Single();
+            Assert.Equal(new[] { "Sales", "[Sales]" }, new[] { (string)cube["caption"], (string)cube["name"] });
+        }
+
+        [Fact]
+        public void Metadata_GroupsTheMeasuresAndNumbersTheTreeInOneRun()
+        {
+            var metadata = Call("api/olap/getMetadata", Connection + ", 'cubeName': '[Sales]'");
+            var tree = metadata["treeMetadata"];
+
+            // Measures under their group, by caption; ids run through measures, the KPI and its four
+            // indicators, the set, then each dimension before its hierarchy and levels.
+            Assert.Equal("Sales Facts", (string)tree[0]["caption"]);
+            Assert.Equal(new[] { "1 Order Count", "0 Sales Amount" }, tree[0]["children"].Select(m => m["id"] + " " + m["caption"]));
+            Assert.Equal(new[] { "2", "3 Value", "4 Goal", "5 Status", "6 Trend" },
+                new[] { (string)tree[1]["id"] }.Concat(tree[1]["indicators"].Select(i => i["id"] + " " + i["caption"])));
+            Assert.Equal("7 [Product].[Products]", tree[2]["id"] + " " + tree[2]["dimensions"].Single());
+            Assert.Equal(new[] { "8 Date", "14 Product", "19 Geography" }, tree.Skip(3).Select(d => d["id"] + " " + d["caption"]));
+            var calendar = tree[3]["hierarchies"].Single();
+            Assert.Equal(new[] { "9 Calendar", "10 (All)", "11 Year", "12 Quarter", "13 Month" },
+                new[] { calendar }.Concat(calendar["levels"]).Select(n => n["id"] + " " + n["caption"]));
+            Assert.Equal("Sales Facts", (string)metadata["measureGroups"].Single()["name"]);
+
+            var unknown = Post("api/olap/getMetadata", Connection + ", 'cubeName': '[Nope]'");
+            Assert.Equal(HttpStatusCode.InternalServerError, unknown.StatusCode);
+            Assert.Contains("can't find cube '[Nope]'", unknown.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
+        public void Member_GivesItsPlaceAndTheAskedProperties_AlsoOfACalculatedMember()
+        {
+            var bike = Call("api/olap/getMember", Connection + @", 'cubeName': '[Sales]', 'uniqueName': '[Product].[Products].[Product].&[Road Bike]',
+                'customMemberPropsUniqueNames': ['[Product].[Products].[Product].[Color]']");
+            Assert.Equal(new[] { "Road Bike", "[Product].[Products].[Product]", "2", "[Product].[Products].[Category].&[Bikes]" },
+                new[] { (string)bike["caption"], (string)bike["levelName"], (string)bike["levelDepth"], (string)bike["parentUniqueName"] });
+            Assert.Equal("Red", (string)bike["memberProperties"].Single(p => (string)p["name"] == "Color")["value"]);
+
+            var calculated = Call("api/olap/getMember", Connection + @", 'cubeName': '[Sales]', 'uniqueName': '[Measures].[Double]',
+                'calculatedMembers': [ { 'name': '[Measures].[Double]', 'expression': '[Measures].[Sales Amount] * 2' } ]");
+            Assert.Equal("Double", (string)calculated["caption"]);
+        }
+
+        [Fact]
+        public void CustomCalculationSet_GivesTheHierarchiesOfItsExpression()
+        {
+            var hierarchies = Call("api/olap/getHierarchiesForCustomCalculationSet", Connection + @", 'cubeName': '[Sales]', 'name': '[Years By Category]',
+                'expression': '[Date].[Calendar].[Year].Members * [Product].[Products].[Category].Members'");
+
+            Assert.Equal(new[] { "[Date].[Calendar]", "[Product].[Products]" }, hierarchies.Values<string>());
+        }
+
+        [Fact]
+        public void ActiveFilters_GetTheCaptionsOfTheirMembers_LongestNameFirst()
+        {
+            var captions = Call("api/olap/getCaptionsActiveFilters", Connection + @", 'mdxQuery': 'SELECT {[Product].[Products].[Category].&[Bikes],
+                [Product].[Products].[Product].&[Helmet]} ON 0, [Geography].[Geography].[Country].&[Germany] ON 1 FROM [Sales]'");
+
+            Assert.Equal(new[] { "[Geography].[Geography].[Country].&[Germany] Germany", "[Product].[Products].[Category].&[Bikes] Bikes",
+                "[Product].[Products].[Product].&[Helmet] Helmet" }, captions.Select(c => c["Key"] + " " + c["Value"]));
+        }
+
+        [Fact]
+        public void Errors_AMissingConnectionAndAMalformedQuery()
+        {
             var noConnection = Post("api/olap/transformStateToMdx", "'state': { 'cubeName': '[Sales]' }");
             Assert.Equal(HttpStatusCode.InternalServerError, noConnection.StatusCode);
             Assert.Equal("Connection is null.", noConnection.Content.ReadAsStringAsync().Result);

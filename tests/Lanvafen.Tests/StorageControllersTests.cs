@@ -113,6 +113,46 @@ namespace Lanvafen.Tests
         }
 
         [Fact]
+        public void Report_IsValidatedAsStored_AndExportedAsXmlImportedIntoAFolderUnderANewId()
+        {
+            // Read back as from the storage: an unversioned report loses its pages' old extension placement.
+            Func<string, JToken> validate = version => PostOk("api/reportsStorage/validateReport", new { id = "r1", caption = "Sales", version,
+                content = new { pages = new[] { new { cubeName = "Sales", caption = "Sales", placementLayoutModeDataViewer = 2 } } } })["content"]["pages"].Single();
+            Assert.Equal(2, (int)validate("1.0")["placementLayoutModeDataViewer"]);
+            Assert.Equal(0, (int)validate(null)["placementLayoutModeDataViewer"]);
+
+            PostOk("api/reportsStorage/saveFolder", new { id = "f1", caption = "Imported", isPublic = true });
+            PostOk("api/reportsStorage/saveReport", new { id = "r1", caption = "Sales", isPublic = true, content = new { pages = new[] { SalesPage() } } });
+
+            var xml = (string)PostOk("api/reportsStorage/convertReportToXmlFile", new { id = "r1", isPublic = true });
+            Assert.Contains("<UniqueName>[Measures].[Sales Amount]</UniqueName>", xml);
+            PostOk("api/reportsStorage/convertXmlFileToReport", new { content = xml, folder = new { id = "f1", isPublic = true } });
+
+            var imported = PostOk("api/reportsStorage/getReports", new { })[0]["items"][0]["items"].Single();
+            Assert.Equal("Sales", (string)imported["caption"]);
+            Assert.NotEqual("r1", (string)imported["id"]);
+            var report = PostOk("api/reportsStorage/getReport", new { id = (string)imported["id"], isPublic = true });
+            Assert.Equal("f1", (string)report["parentId"]);
+            Assert.Equal("[Product].[Products]", (string)report["content"]["pages"].Single()["layout"]["rows"].Single()["uniqueName"]);
+        }
+
+        [Fact]
+        public void DeletedPageAndPagesFolder_AreMovedIntoTheDeletedFolder()
+        {
+            PostOk("api/pagesStorage/saveFolder", new { id = "f1", caption = "Old", isPublic = true });
+            PostOk("api/pagesStorage/savePage", new { id = "p1", caption = "Sales by product", isPublic = true, content = SalesPage() });
+
+            PostOk("api/pagesStorage/deletePage", new { id = "p1", isPublic = true });
+            Assert.Equal("folder", (string)PostOk("api/pagesStorage/getPages", new { })[0]["items"].Single()["type"]);
+            PostOk("api/pagesStorage/deleteFolder", new { id = "f1", isPublic = true });
+
+            Assert.Empty(PostOk("api/pagesStorage/getPages", new { })[0]["items"]);
+            var deleted = Path.Combine(Site, "App_Data/Storage/Pages/public/deleted");
+            Assert.Contains("<Caption>Sales by product</Caption>", File.ReadAllText(Path.Combine(deleted, "p1.entry.description")));
+            Assert.Contains("<Caption>Old</Caption>", File.ReadAllText(Path.Combine(deleted, "f1.entry.description")));
+        }
+
+        [Fact]
         public void DeletedFolder_IsMovedIntoTheDeletedFolder()
         {
             PostOk("api/reportsStorage/saveFolder", new { id = "f1", caption = "Old", isPublic = true });
