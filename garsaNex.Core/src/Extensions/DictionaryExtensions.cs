@@ -29,5 +29,13 @@ namespace garsaNex.Core.Extensions
             }
             return value;
         }
+
+        /// <summary>
+        /// The value under key; when there is none, the one that create makes from the key, added under key first.
+        /// </summary>
+        public static TValue GetValueOrCreate<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, Func<TKey, TValue> create)
+        {
+            return dictionary.GetValueOrCreate(key, () => create(key));
+        }
     }
 }

@@ -1,0 +1,15 @@
+namespace garsaNex.Core
+{
+    /// <summary>
+    /// Event data that carries one value.
+    /// </summary>
+    public class EventArgs<T> : System.EventArgs
+    {
+        public EventArgs(T value)
+        {
+            this.Value = value;
+        }
+
+        public T Value { get; private set; }
+    }
+}
