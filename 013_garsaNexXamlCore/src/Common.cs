@@ -1,0 +1,78 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace garsaNex.XamlCore
+{
+    /// <summary>
+    /// Geometry helpers for boxes and points.
+    /// </summary>
+    public static class Common
+    {
+        /// <summary>
+        /// Places a box of the client's size inside the host by the two alignments; Stretch takes the
+        /// host's extent on that axis.
+        /// </summary>
+        public static Rect CalcAlignBox(Rect host, Rect client, HorizontalAlignment horizontalAlignment, VerticalAlignment verticalAlignment)
+        {
+            double x = host.X, width = client.Width;
+            switch (horizontalAlignment)
+            {
+                case HorizontalAlignment.Center:
+                    x += (host.Width - width) / 2;
+                    break;
+                case HorizontalAlignment.Right:
+                    x += host.Width - width;
+                    break;
+                case HorizontalAlignment.Stretch:
+                    width = host.Width;
+                    break;
+            }
+
+            double y = host.Y, height = client.Height;
+            switch (verticalAlignment)
+            {
+                case VerticalAlignment.Center:
+                    y += (host.Height - height) / 2;
+                    break;
+                case VerticalAlignment.Bottom:
+                    y += host.Height - height;
+                    break;
+                case VerticalAlignment.Stretch:
+                    height = host.Height;
+                    break;
+            }
+            return new Rect(x, y, width, height);
+        }
+
+        public static Point GetTopLeft(this Rect rect)
+        {
+            return rect.TopLeft;
+        }
+
+        /// <summary>
+        /// Grows the box by dx on the left and right and by dy on the top and bottom.
+        /// </summary>
+        public static Rect Inflate(Rect rect, double dx, double dy)
+        {
+            return Rect.Inflate(rect, dx, dy);
+        }
+
+        public static Point Offset(this Point point, Point offset)
+        {
+            return new Point(point.X + offset.X, point.Y + offset.Y);
+        }
+
+        /// <summary>
+        /// The coordinate along the orientation: X for Horizontal, Y for Vertical.
+        /// </summary>
+        public static double GetSizePart(this Point point, Orientation orientation)
+        {
+            return orientation == Orientation.Horizontal ? point.X : point.Y;
+        }
+
+        public static Point ChangeSizePart(this Point point, Orientation orientation, double value)
+        {
+            return orientation == Orientation.Horizontal ? new Point(value, point.Y) : new Point(point.X, value);
+        }
+    }
+}
