@@ -160,11 +160,11 @@ namespace garsaNex.XamlCore.Input
 
             /// <summary>
             /// Runs every frame so that popups opened later start reporting within one frame.
-            /// SkipNull drops popups with no child and a RootVisual that is not yet set.
+            /// The roots are those of every window, popups' included; SkipNull drops roots that are not UIElements.
             /// </summary>
             private static void CompositionTargetOnRendering(object sender, EventArgs eventArgs)
             {
-                foreach (var v in VisualTreeHelper.GetOpenPopups().Select(p => p.Child).Concat(Application.Current.RootVisual).SkipNull())
+                foreach (var v in PresentationSource.CurrentSources.OfType<PresentationSource>().Select(s => s.RootVisual as UIElement).SkipNull())
                 {
                     v.GetServiceOrCreate(() => new MouseService());
                 }
@@ -172,9 +172,9 @@ namespace garsaNex.XamlCore.Input
             private static void OnMouseMove(object sender, MouseEventArgs mouseEventArgs)
             {
                 var instance = Instance;
-                // Positions from every popup are converted to RootVisual coordinates, so all roots
+                // Positions from every popup are converted to host coordinates, so all roots
                 // share one coordinate space.
-                instance.HostPoint = mouseEventArgs.GetPosition(Application.Current.RootVisual);
+                instance.HostPoint = mouseEventArgs.GetPosition(UIHelper.Host);
                 instance.LastElement = mouseEventArgs.OriginalSource as UIElement;
             }
         }

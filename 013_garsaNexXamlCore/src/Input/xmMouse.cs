@@ -51,7 +51,7 @@ namespace garsaNex.XamlCore.Input
         {
             get
             {
-                return VisualTreeHelper.FindElementsInHostCoordinates(HostPoint, MouseServiceImpl.LastElement).LastOrDefault();
+                return UIHelper.FindElementsInHostCoordinates(HostPoint, MouseServiceImpl.LastElement).LastOrDefault();
             }
         }
 
@@ -61,7 +61,7 @@ namespace garsaNex.XamlCore.Input
         /// </summary>
         public static Point GetPosition(UIElement relativeTo = null)
         {
-            return UIHelper.TransformToHost(relativeTo).Transform(HostPoint);
+            return UIHelper.TransformToHost(relativeTo).Inverse.Transform(HostPoint);
         }
 
         public static Point HostPoint { get { return MouseServiceImpl.HostPoint; } }

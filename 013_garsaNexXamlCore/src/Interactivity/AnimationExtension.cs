@@ -34,7 +34,7 @@ namespace garsaNex.XamlCore.Interactivity
 
 		private static DependencyProperty CreateDependencyProperty(DependencyProperty property)
 		{
-			var name = property.GetName();
+			var name = property.Name;
 
 			return DependencyPropertyManager.RegisterAttached(
 					"__generated_ActiveSetterValue_" + name,

@@ -19,5 +19,34 @@ namespace garsaNex.XamlCore.Interactivity
                    .Do(b => BindingOperations.SetBinding(target, property, b))
                    .Return(b => b != null, false);
     }
+
+    /// <summary>
+    /// A new binding with the source's settings: what Silverlight's Binding(Binding) copy constructor
+    /// copies, which WPF lacks. Only the one source setting in use is copied, as WPF allows no other.
+    /// </summary>
+    public static Binding CloneBinding(this Binding source)
+    {
+      var copy = new Binding
+                   {
+                     Path = source.Path,
+                     Mode = source.Mode,
+                     UpdateSourceTrigger = source.UpdateSourceTrigger,
+                     Converter = source.Converter,
+                     ConverterParameter = source.ConverterParameter,
+                     ConverterCulture = source.ConverterCulture,
+                     BindsDirectlyToSource = source.BindsDirectlyToSource,
+                     FallbackValue = source.FallbackValue,
+                     TargetNullValue = source.TargetNullValue,
+                     StringFormat = source.StringFormat,
+                     NotifyOnValidationError = source.NotifyOnValidationError,
+                     ValidatesOnDataErrors = source.ValidatesOnDataErrors,
+                     ValidatesOnExceptions = source.ValidatesOnExceptions,
+                     ValidatesOnNotifyDataErrors = source.ValidatesOnNotifyDataErrors,
+                   };
+      if (source.ElementName != null) copy.ElementName = source.ElementName;
+      else if (source.RelativeSource != null) copy.RelativeSource = source.RelativeSource;
+      else if (source.Source != null) copy.Source = source.Source;
+      return copy;
+    }
   }
 }

@@ -96,7 +96,7 @@ namespace garsaNex.XamlCore.Interactivity
 
     private static System.Windows.DataTemplate GetDataTemplateWrapper(string propertyName)
     {
-      return templateWrappers.GetValueOrCreate(propertyName, () => (System.Windows.DataTemplate) XamlReader.Load(string.Format(templateWrapper, propertyName)));
+      return templateWrappers.GetValueOrCreate(propertyName, () => (System.Windows.DataTemplate) XamlReader.Parse(string.Format(templateWrapper, propertyName)));
     }
     private static void OnTemplatePropertyChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
     {

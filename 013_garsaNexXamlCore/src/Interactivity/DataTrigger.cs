@@ -65,7 +65,7 @@ namespace garsaNex.XamlCore.Interactivity
       base.Seal();
       if (Binding == null) return;
       // A copy is bound so the declared Binding stays reusable for other clones.
-      var bindingCopy = new Binding(Binding);
+      var bindingCopy = Binding.CloneBinding();
       if (ProxifyBindings)
       {
         // A binding with no source of its own is pointed at the templated parent, so a bare Path

@@ -198,10 +198,10 @@ namespace garsaNex.XamlCore.Interactivity {
         }
 
         private void UpdateTriggerState() {
-            // Activated only while the watched value equals the converted Value; a null source
+            // Opened only while the watched value equals the converted Value; a null source
             // value equals a null Value.
             State = XamlValueComparer.IsEqual(SourceValue, ActualValue) ? 
-                TriggerState.Activated : TriggerState.Deactivated;
+                TriggerState.Opened : TriggerState.Closed;
         }
 
         private void UpdateValueBinding() {

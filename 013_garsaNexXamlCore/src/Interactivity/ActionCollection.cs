@@ -1,0 +1,6 @@
+namespace garsaNex.XamlCore.Interactivity
+{
+    public class ActionCollection : InteractivityCollection<TriggerActionBase>
+    {
+    }
+}
