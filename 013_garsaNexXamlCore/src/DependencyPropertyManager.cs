@@ -74,6 +74,11 @@ namespace garsaNex.XamlCore
             return null;
         }
 
+        public static string GetName(this DependencyProperty dp)
+        {
+            return dp.Name;
+        }
+
         public static Type GetPropertyType(DependencyProperty dp)
         {
             return dp.PropertyType;

@@ -92,8 +92,8 @@ namespace garsaNex.XamlCore
             return EventHelper.FromEvent<FrameworkElement,
                 EventHandler<ValidationErrorEventArgs>>(
                 fre,
-                (u, h) => u.BindingValidationError += h,
-                (u, h) => u.BindingValidationError -= h,
+                (u, h) => Validation.AddErrorHandler(u, h),
+                (u, h) => Validation.RemoveErrorHandler(u, h),
                 (o, e) => onBindingValidationError(e.Action, e.Error));
         }
 

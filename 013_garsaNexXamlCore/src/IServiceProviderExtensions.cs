@@ -20,8 +20,9 @@ namespace garsaNex.XamlCore {
             // Throws NullReferenceException if the provider offers no IProvideValueTarget.
             var target = (IProvideValueTarget) serviceProvider.GetService(typeof(IProvideValueTarget));
 
-            // Null when the target is not a CLR property or has no matching dependency property.
-            return target.TargetProperty.As<System.Reflection.PropertyInfo>().Return<System.Reflection.PropertyInfo, DependencyProperty>(DependencyPropertyManager.GetDependencyProperty, null);
+            // WPF hands the dependency property itself; otherwise null when the target is not a CLR
+            // property or has no matching dependency property.
+            return target.TargetProperty as DependencyProperty ?? target.TargetProperty.As<System.Reflection.PropertyInfo>().Return<System.Reflection.PropertyInfo, DependencyProperty>(DependencyPropertyManager.GetDependencyProperty, null);
         }
 
         /// <summary>

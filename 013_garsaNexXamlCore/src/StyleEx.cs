@@ -40,19 +40,19 @@ namespace garsaNex.XamlCore {
 	    /// <summary>
 	    /// Reads the stored value only, with no creation and no base merge. It can return null.
 	    /// </summary>
-	    internal static TriggerCollection GetTriggersInt(Style style) {
+	    internal static TriggerCollection GetTriggersInt(this Style style) {
 	        return style.GetValue<StyleTriggerCollection>(TriggersProperty);
 	    }
 
-	    internal static SetterCollection GetSettersInt(Style style) {
+	    internal static SetterCollection GetSettersInt(this Style style) {
 	        return style.GetValue<StyleSetterCollection>(SettersProperty);
 	    }
 
-	    internal static void SetSetters(Style style, StyleSetterCollection setters) {
+	    internal static void SetSetters(this Style style, StyleSetterCollection setters) {
 			style.SetValue(SettersProperty, setters);
 		}
 
-		internal static void SetTriggers(Style style, StyleTriggerCollection value) {
+		internal static void SetTriggers(this Style style, StyleTriggerCollection value) {
 			style.SetValue(TriggersProperty, value);
 		}
 

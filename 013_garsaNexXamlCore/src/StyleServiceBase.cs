@@ -52,10 +52,13 @@ namespace garsaNex.XamlCore {
 		/// new values into services, and these are removed from or added to the style's container.
 		/// </summary>
 		protected static PropertyChangedCallback ServiceInstanceChanged(Func<T, IStyleService> factory) {
-			return DP.Callback<Style, T>((s, o, n) => ServiceInstanceChanged(s, o, n, factory));
+			return DP.Callback<DependencyObject, T>((s, o, n) => ServiceInstanceChanged(s, o, n, factory));
 		}
 
-		private static void ServiceInstanceChanged(Style style, T oldInstance, T newInstance, Func<T, IStyleService> factory) {
+		/// <summary>
+		/// The sender is the store of the style's attached values (WPF's Style is no DependencyObject).
+		/// </summary>
+		private static void ServiceInstanceChanged(DependencyObject style, T oldInstance, T newInstance, Func<T, IStyleService> factory) {
 			var serviceContainer = style.GetServiceOrCreate(() => new StyleServiceContainer());
 			if (oldInstance != null) {
 				// The container removes services by equality, so a fresh service for the old value

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using garsaNex.XamlCore.Extensions;
 
 namespace garsaNex.XamlCore {
 	/// <summary>
@@ -8,7 +9,7 @@ namespace garsaNex.XamlCore {
 	/// activator, so applying the style sets an attached property on the element, and that
 	/// property's change callback attaches the services.
 	/// </summary>
-	internal class StyleServiceContainer : ServiceBase<Style> {
+	internal class StyleServiceContainer : ServiceBase<DependencyObject> {
 		/// <summary>
 		/// Activator properties are shared by all styles and created on demand. Each style uses one
 		/// its own setters do not already use. With three properties in use by a style, a fourth is
@@ -21,6 +22,14 @@ namespace garsaNex.XamlCore {
 
 		public StyleServiceContainer() {
 			styleServiceActivator = new StyleServiceActivator();
+		}
+
+		/// <summary>
+		/// The service is attached to the store of the style's attached values (WPF's Style is no
+		/// DependencyObject); this is the style itself.
+		/// </summary>
+		private new Style Target {
+			get { return (Style)AttachedValueStore.GetOwner(base.Target); }
 		}
 
 		private static DependencyProperty CreateActivatorProperty() {

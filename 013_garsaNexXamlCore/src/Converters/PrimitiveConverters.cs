@@ -32,5 +32,10 @@ namespace garsaNex.XamlCore.Converters
 		public SolidColorBrushStringConverter() : base(brush => brush.Color.ToString())
 		{
 		}
+
+		public static string ConvertBrush(SolidColorBrush brush)
+		{
+			return new SolidColorBrushStringConverter().Convert<string>(brush);
+		}
 	}
 }

@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Controls;
 
 namespace garsaNex.XamlCore.Extensions
 {
@@ -18,6 +19,14 @@ namespace garsaNex.XamlCore.Extensions
         public static CornerRadius GetCornerRadius(UIElement element)
         {
             return (CornerRadius)element.GetValue(CornerRadiusProperty);
+        }
+
+        /// <summary>
+        /// Moves the control to the visual state of its template, with transitions.
+        /// </summary>
+        public static void SetVisualState(this Control control, string stateName)
+        {
+            VisualStateManager.GoToState(control, stateName, true);
         }
     }
 }

@@ -20,6 +20,10 @@ namespace garsaNex.XamlCore.Extensions
         /// <summary>
         /// VisualBrush gets every frame updated.
         /// </summary>
-        RefreshOnRender = 2
+        RefreshOnRender = 2,
+        /// <summary>
+        /// VisualBrush initializes once, after the next layout pass.
+        /// </summary>
+        OnLayoutUpdate = 3
     }
 }

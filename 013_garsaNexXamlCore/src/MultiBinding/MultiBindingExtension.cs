@@ -17,25 +17,27 @@ namespace garsaNex.XamlCore.MultiBinding
 
     /// <summary>
     /// Only one of MultiBindingSource or MultiBindingSourceName may be given; the target must be a
-    /// DependencyObject with a CLR property, and a converter is required.
+    /// DependencyObject with a dependency or CLR property, and a converter is required.
     /// </summary>
     public override object ProvideValue(IServiceProvider serviceProvider)
     {
       if (MultiBindingSource != null && MultiBindingSourceName != null) throw new InvalidOperationException("MultiBindingSource and MultiBindingSourceName can not be specified simultaneously.");
       var provideTargetProperty = (IProvideValueTarget)serviceProvider.GetService(typeof(IProvideValueTarget));
       var dependencyObject = provideTargetProperty.TargetObject as DependencyObject;
+      // WPF hands a dependency property target as the DependencyProperty, not as its CLR wrapper.
+      var targetProperty = provideTargetProperty.TargetProperty as DependencyProperty;
       var targetPropertyInfo = provideTargetProperty.TargetProperty as PropertyInfo;
 
       if (dependencyObject == null) throw new InvalidOperationException("MultiBinding could be set on DependencyObject only");
-      if (targetPropertyInfo == null) throw new InvalidOperationException("MultiBinding: invalid target property");
+      if (targetPropertyInfo == null && targetProperty == null) throw new InvalidOperationException("MultiBinding: invalid target property");
 
       if (Converter == null) throw new InvalidOperationException("MultiBinding: converter can not be null");
       // Names are split on commas with empty entries dropped, so "a,,b" gives ["a","b"]; spaces
       // are kept, and a null BindingNames throws here.
       return new MultiBindingExpression(
-        dependencyObject, BindingNames.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList(), Converter, targetPropertyInfo.PropertyType,
+        dependencyObject, BindingNames.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList(), Converter, targetProperty != null ? targetProperty.PropertyType : targetPropertyInfo.PropertyType,
         MultiBindingSource, MultiBindingSourceName, ConverterParameter)
-        .Binding;
+        .Binding.ProvideValue(serviceProvider);
     }
   }
 }

@@ -3,16 +3,18 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using garsaNex.Core.Extensions;
+using garsaNex.XamlCore.Extensions;
 
 namespace garsaNex.XamlCore.Theming
 {
     public class SkinnedResourceDictionary : ResourceDictionary
     {
-        public static readonly DependencyProperty SkinProperty = DependencyPropertyManager.Register(
+        // Attached: WPF's ResourceDictionary is no DependencyObject, so the values live in its store.
+        public static readonly DependencyProperty SkinProperty = DependencyPropertyManager.RegisterAttached(
             "Skin", typeof(Skin), typeof(SkinnedResourceDictionary),
             new PropertyMetadata(null, OnSkinPropertyChanged));
 
-        public static readonly DependencyProperty SkinNameProperty = DependencyPropertyManager.Register(
+        public static readonly DependencyProperty SkinNameProperty = DependencyPropertyManager.RegisterAttached(
             "SkinName", typeof(string), typeof(SkinnedResourceDictionary),
             new PropertyMetadata(null, OnSkinNamePropertyChanged));
 
@@ -35,14 +37,14 @@ namespace garsaNex.XamlCore.Theming
 
         public string SkinName
         {
-            get { return (string)GetValue(SkinNameProperty); }
-            set { SetValue(SkinNameProperty, value); }
+            get { return (string)this.GetValue(SkinNameProperty); }
+            set { this.SetValue(SkinNameProperty, value); }
         }
 
         public Skin Skin
         {
-            get { return (Skin)GetValue(SkinProperty); }
-            set { SetValue(SkinProperty, value); }
+            get { return (Skin)this.GetValue(SkinProperty); }
+            set { this.SetValue(SkinProperty, value); }
         }
 
         /// <summary>
@@ -52,7 +54,7 @@ namespace garsaNex.XamlCore.Theming
 
         static void OnSkinPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var src = (SkinnedResourceDictionary)d;
+            var src = (SkinnedResourceDictionary)AttachedValueStore.GetOwner(d);
             var oldSkin = (Skin)e.OldValue;
             var newSkin = (Skin)e.NewValue;
             if (oldSkin != null)
