@@ -14,7 +14,8 @@ namespace garsaNex.XamlCore.Converters
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return value == null && targetType != null && targetType.IsValueType && Nullable.GetUnderlyingType(targetType) == null
+            // A Nullable<T> target gets null back from CreateInstance.
+            return value == null && targetType != null && targetType.IsValueType
                 ? Activator.CreateInstance(targetType)
                 : value;
         }
