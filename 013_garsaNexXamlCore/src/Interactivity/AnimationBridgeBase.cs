@@ -6,8 +6,8 @@ namespace garsaNex.XamlCore.Interactivity
 {
     /// <summary>
     /// Animates the output value toward each new input value with the timeline CreateTimeline makes,
-    /// given Duration and BeginTime here. A storyboard that has brought the output to the input is let
-    /// go, and the output keeps that value as its own.
+    /// given Duration and (when set) BeginTime here. A storyboard that has brought the output to the
+    /// input is let go, and the output keeps that value as its own.
     /// </summary>
     public abstract class AnimationBridgeBase : DependencyObject
     {
@@ -29,7 +29,9 @@ namespace garsaNex.XamlCore.Interactivity
         {
             var timeline = CreateTimeline();
             timeline.Duration = Duration;
-            timeline.BeginTime = BeginTime;
+            // A null BeginTime would keep the timeline from ever starting: unset, it starts at once.
+            if (BeginTime.HasValue)
+                timeline.BeginTime = BeginTime;
             Storyboard.SetTarget(timeline, this);
             Storyboard.SetTargetProperty(timeline, new PropertyPath(OutputValueDependencyProperty));
 

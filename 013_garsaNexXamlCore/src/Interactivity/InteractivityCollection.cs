@@ -15,6 +15,7 @@ namespace garsaNex.XamlCore.Interactivity
         private DependencyObject dataObject;
         private DependencyObject interactivityTarget;
         private bool proxifyBindings;
+        private bool isSealed;
 
         public DependencyObject DataObject
         {
@@ -49,11 +50,14 @@ namespace garsaNex.XamlCore.Interactivity
             }
         }
 
-        public bool IsSealed { get; private set; }
+        bool ISealable.IsSealed
+        {
+            get { return isSealed; }
+        }
 
         public void Seal()
         {
-            IsSealed = true;
+            isSealed = true;
             foreach (var item in this)
                 item.Seal();
         }
@@ -81,7 +85,7 @@ namespace garsaNex.XamlCore.Interactivity
             item.DataObject = dataObject;
             item.InteractivityTarget = interactivityTarget;
             item.ProxifyBindings = proxifyBindings;
-            if (IsSealed)
+            if (isSealed)
                 item.Seal();
         }
 
