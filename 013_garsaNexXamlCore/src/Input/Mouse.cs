@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using System.Windows;
 
 namespace garsaNex.XamlCore.Input
@@ -31,10 +32,12 @@ namespace garsaNex.XamlCore.Input
         }
 
         /// <summary>
-        /// Starts tracking the mouse over the whole host, once there is a host.
+        /// Starts the shared mouse service, which follows the mouse over every root, and the helper on
+        /// the host once there is one.
         /// </summary>
         public static void EnsureGlobalMouseInteractionEnabled()
         {
+            RuntimeHelpers.RunClassConstructor(typeof(xmMouse).TypeHandle);
             var host = UIHelper.Host;
             if (helper == null && host != null)
                 helper = new MouseHelper(host);

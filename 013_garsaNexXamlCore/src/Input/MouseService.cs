@@ -160,7 +160,7 @@ namespace garsaNex.XamlCore.Input
 
             /// <summary>
             /// Runs every frame so that popups opened later start reporting within one frame.
-            /// The roots are those of every window, popups' included; SkipNull drops roots that are not UIElements.
+            /// Every window's root, popups' included; SkipNull drops roots that are not UIElements.
             /// </summary>
             private static void CompositionTargetOnRendering(object sender, EventArgs eventArgs)
             {
