@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using garsaNex.XamlCore;
+using PropertyCore = garsaNex.XamlCore.PropertyCore;
 
 namespace garsaNex.Behaviors
 {

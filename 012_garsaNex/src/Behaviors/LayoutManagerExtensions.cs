@@ -20,7 +20,7 @@ namespace garsaNex.Behaviors
         public static void SetLayoutBox(this ILayoutManager manager, UIElement uie, Rect layoutBox)
         {
             manager.SetPosition(uie, layoutBox.GetTopLeft());
-            manager.SetSize(uie, layoutBox.Size());
+            manager.SetSize(uie, layoutBox.Size);
         }
     }
 }

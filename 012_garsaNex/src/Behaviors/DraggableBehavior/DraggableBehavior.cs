@@ -13,6 +13,9 @@ using RoutedEvent = garsaNex.XamlCore.EventCore.RoutedEvent;
 using RoutedEventArgs = garsaNex.XamlCore.EventCore.RoutedEventArgs;
 using RoutedEventHandler = garsaNex.XamlCore.EventCore.RoutedEventHandler;
 using Mouse = garsaNex.XamlCore.Input.Mouse;
+using EventManager = garsaNex.XamlCore.EventCore.EventManager;
+using RoutingStrategy = garsaNex.XamlCore.EventCore.RoutingStrategy;
+using FrameworkPropertyMetadata = garsaNex.XamlCore.PropertyCore.FrameworkPropertyMetadata;
 
 namespace garsaNex.Behaviors.DraggableBehavior {
   public static class DraggableBehavior {

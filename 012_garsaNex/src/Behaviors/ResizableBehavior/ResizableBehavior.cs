@@ -4,6 +4,7 @@ using System.Windows.Input;
 using garsaNex.XamlCore;
 using garsaNex.XamlCore.Input;
 using garsaNex.XamlCore.Primitives;
+using Mouse = garsaNex.XamlCore.Input.Mouse;
 
 namespace garsaNex.Behaviors.ResizableBehavior
 {

@@ -245,12 +245,14 @@ namespace garsaNex.UI.TableGrid
         public void SetColumnWidth(int column, float width)
         {
             _table.SetColumnWidth(column, width);
+            _isSizeDirty = true;
             UpdateSize();
         }
 
         public void SetRowHeight(int row, float height)
         {
             _table.SetRowHeight(row, height);
+            _isSizeDirty = true;
             UpdateSize();
         }
 
@@ -477,8 +479,8 @@ namespace garsaNex.UI.TableGrid
                 return;
             }
 
-            // Table size, cells and lines are recomputed only when a change was recorded while
-            // updates were suspended. The two size notifications are raised on every call.
+            // Table size, cells and lines are recomputed only when a width or height changed since
+            // the last update. The two size notifications are raised on every call.
             if (_isSizeDirty)
             {
                 _table.UpdateSize();
