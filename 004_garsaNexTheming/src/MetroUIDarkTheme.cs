@@ -1,6 +1,6 @@
 using System;
-using garsaNex.PresentationCore;
-using garsaNex.PresentationCore.Theming;
+using garsaNex.XamlCore;
+using garsaNex.XamlCore.Theming;
 
 namespace garsaNex.Theming
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
-using garsaNex.PresentationCore;
-using garsaNex.PresentationCore.Theming;
+using garsaNex.XamlCore;
+using garsaNex.XamlCore.Theming;
 
 namespace garsaNex.Theming
 {

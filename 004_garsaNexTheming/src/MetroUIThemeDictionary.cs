@@ -1,4 +1,4 @@
-using garsaNex.PresentationCore.Theming;
+using garsaNex.XamlCore.Theming;
 
 namespace garsaNex.Theming
 {

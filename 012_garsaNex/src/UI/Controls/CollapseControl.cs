@@ -3,6 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using garsaNex.XamlCore;
 using garsaNex.XamlCore.PropertyCore;
+using FrameworkPropertyMetadata = garsaNex.XamlCore.PropertyCore.FrameworkPropertyMetadata;
+using FrameworkPropertyMetadataOptions = garsaNex.XamlCore.PropertyCore.FrameworkPropertyMetadataOptions;
 
 namespace garsaNex.UI.Controls
 {

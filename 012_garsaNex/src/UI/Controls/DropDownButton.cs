@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using garsaNex.UI.Controls.Primitives;using garsaNex.UI;using garsaNex.XamlCore;
+using garsaNex.UI.Controls.Primitives;using garsaNex.UI;using garsaNex.XamlCore;using PropertyCore = garsaNex.XamlCore.PropertyCore;
 
 namespace garsaNex.UI.Controls
 {

@@ -8,6 +8,7 @@ using garsaNex.Behaviors;
 using garsaNex.Core;
 using garsaNex.XamlCore;
 using garsaNex.XamlCore.CommandCore;
+using PropertyCore = garsaNex.XamlCore.PropertyCore;
 using System.Runtime.CompilerServices;
 using Size = System.Windows.Size;
 

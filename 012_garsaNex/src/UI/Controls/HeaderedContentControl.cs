@@ -1,5 +1,5 @@
 using System.Windows;
-using garsaNex.UI;using garsaNex.XamlCore;
+using garsaNex.UI;using garsaNex.XamlCore;using PropertyCore = garsaNex.XamlCore.PropertyCore;
 
 
 namespace garsaNex.UI.Controls
@@ -14,7 +14,7 @@ namespace garsaNex.UI.Controls
         /// The key stays internal so only this assembly can set HasHeader; outside code sees just
         /// the read-only property.
         /// </summary>
-        internal static readonly PropertyCore.DependencyPropertyKey HasHeaderPropertyKey = DependencyPropertyManager.RegisterReadOnly("HasHeader", typeof(bool), typeof(HeaderedContentControl), new PropertyCore.ReadOnlyPropertyMetadata(false));
+        internal static readonly DependencyPropertyKey HasHeaderPropertyKey = DependencyPropertyManager.RegisterReadOnly("HasHeader", typeof(bool), typeof(HeaderedContentControl), new PropertyCore.ReadOnlyPropertyMetadata(false));
         public static readonly DependencyProperty HasHeaderProperty = HasHeaderPropertyKey.DependencyProperty;
         public static readonly DependencyProperty HeaderProperty = DependencyPropertyManager.Register("Header", typeof(object), typeof(HeaderedContentControl), new PropertyMetadata(null));
         public static readonly DependencyProperty HeaderStringFormatProperty = DependencyPropertyManager.Register("HeaderStringFormat", typeof(string), typeof(HeaderedContentControl), new PropertyMetadata(null));

@@ -49,8 +49,8 @@ namespace garsaNex.UI.Controls
         {
             menuItem.UpdateRole();
 
-            menuItem.MenuItemParent = this;
-            menuItem.RootParent = this;
+            menuItem.MenuItemParent = null;
+            menuItem.RootParent = null;
 
             menuItems.Remove(menuItem);
 

@@ -12,7 +12,7 @@ internal class RootClickDetector : IDisposable
 
     public RootClickDetector(Action onRootClick, bool autoDispose)
     {
-        _rootVisual = Application.Current.RootVisual;
+        _rootVisual = Application.Current.MainWindow;
         _mouseGlobalHandler = (sender, args) =>
         {
             onRootClick();

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using garsaNex.XamlCore;
+using PropertyCore = garsaNex.XamlCore.PropertyCore;
 using System.Runtime.CompilerServices;
 
 namespace garsaNex.UI.Controls

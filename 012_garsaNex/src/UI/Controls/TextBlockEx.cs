@@ -4,6 +4,8 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using garsaNex.XamlCore;
 using garsaNex.XamlCore.PropertyCore;
+using FrameworkPropertyMetadata = garsaNex.XamlCore.PropertyCore.FrameworkPropertyMetadata;
+using FrameworkPropertyMetadataOptions = garsaNex.XamlCore.PropertyCore.FrameworkPropertyMetadataOptions;
 
 namespace garsaNex.UI.Controls
 {

@@ -373,6 +373,7 @@ namespace garsaNex.UI.Controls
            DependencyObject d,
            DependencyPropertyChangedEventArgs e)
         {
+            ((TileTransitionControl)d).OnPropertyChanged("IsInTransition");
         }
 
         private void OnTransitionCompleted()

@@ -77,8 +77,8 @@ namespace garsaNex.UI.Controls.Primitives
 		public static readonly DependencyProperty CommandProperty =
 			DependencyPropertyManager.Register("Command"
 				,	typeof(ICommand)
-				,	typeof(GlyphButton)
-				,	new PropertyMetadata(null, DP.Callback<GlyphButton>(g => g.OnCommandChanged()))
+				,	typeof(ButtonBase)
+				,	new PropertyMetadata(null, DP.Callback<ButtonBase>(g => g.OnCommandChanged()))
 				);
 
 		public ICommand Command
@@ -95,8 +95,8 @@ namespace garsaNex.UI.Controls.Primitives
 		public static readonly DependencyProperty CommandParameterProperty =
 			DependencyPropertyManager.Register("CommandParameter"
 				,	typeof(object)
-				,	typeof(GlyphButton)
-				,	new PropertyMetadata(null, DP.Callback<GlyphButton>(g => g.OnCommandParameterChanged()))
+				,	typeof(ButtonBase)
+				,	new PropertyMetadata(null, DP.Callback<ButtonBase>(g => g.OnCommandParameterChanged()))
 				);
 
 		public object CommandParameter

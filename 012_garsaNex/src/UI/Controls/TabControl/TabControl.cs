@@ -224,7 +224,7 @@ namespace garsaNex.UI.Controls.TabControl
 				case NotifyCollectionChangedAction.Reset:
 					var tabItems = _tabItems.ToList();
 					tabItems.ApplyForEach(t => RemoveTabItem(t, true)).ExecuteQuery();
-					Items.Select(GetTabItem).SkipNull().ApplyForEach(AddTabItem).ExecuteQuery();
+					Items.Cast<object>().Select(GetTabItem).SkipNull().ApplyForEach(AddTabItem).ExecuteQuery();
 					break;
 				default:
 					// Move and any other action are not handled and throw.
