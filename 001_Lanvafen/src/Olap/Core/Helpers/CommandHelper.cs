@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Lanvafen.Olap.Core.Common;
 using Lanvafen.Olap.Core.Data;
+using Lanvafen.Olap.Core.Metadata;
 using Lanvafen.Olap.Core.Types;
 
 namespace Lanvafen.Olap.Core.Helpers
@@ -17,6 +18,16 @@ namespace Lanvafen.Olap.Core.Helpers
                 Connection = connection,
                 Query = query,
                 Type = QueryTypes.Select
+            };
+        }
+
+        public static MetadataQuery CreateGetCubeMetadataArgs(string connection, string cubeName, MetadataQueryType queryType)
+        {
+            return new MetadataQuery
+            {
+                Connection = connection,
+                CubeName = cubeName,
+                QueryType = queryType
             };
         }
 

@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
+using Lanvafen.AgOlap.Service;
+using Lanvafen.Analytics.PivotGrid.Server.Services;
+using Lanvafen.Olap.Core.Helpers;
+using Lanvafen.Olap.Core.Interfaces;
+using Lanvafen.Olap.Core.Metadata;
+using Lanvafen.Olap.Core.Types;
+using Xunit;
+
+namespace Lanvafen.Client.Tests
+{
+    public class DataLoaderServiceClientTests
+    {
+        /// <summary>
+        /// The client's host, in a domain whose config file names the service's address.
+        /// </summary>
+        public class ClientHost : MarshalByRefObject
+        {
+            public string LoadSalesMetadata()
+            {
+                var args = CommandHelper.CreateGetCubeMetadataArgs("Data Source=localhost;Catalog=Sample", "Sales", MetadataQueryType.GetCubeMetadata);
+                return new OlapDataLoader().CreateLoadTask(args).Result;
+            }
+        }
+
+        [Fact]
+        public void OlapDataLoader_GetsTheSampleCubesMetadataFromTheSitesService()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var address = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/DataLoaderService.svc";
+            listener.Stop();
+            var config = Path.GetTempFileName();
+            File.WriteAllText(config, "<configuration><appSettings><add key='DataLoaderService.Address' value='" + address + "' /></appSettings></configuration>");
+            var domain = AppDomain.CreateDomain("client", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            // The site's service as its Web.config hosts it.
+            var host = new ServiceHost(typeof(DataLoaderService));
+            host.AddServiceEndpoint(typeof(IDataLoaderService), new BasicHttpBinding(), address);
+            host.Open();
+            try
+            {
+                var client = (ClientHost)domain.CreateInstanceAndUnwrap(typeof(ClientHost).Assembly.FullName, typeof(ClientHost).FullName);
+
+                var cube = CubeDefInfo.Deserialize(client.LoadSalesMetadata());
+
+                Assert.Equal("Sales", cube.Name);
+                Assert.Equal(new[] { "Date", "Geography", "Product" }, cube.Dimensions.Select(d => d.Name).Where(n => n != "Measures").OrderBy(n => n));
+                Assert.Equal(new[] { "Order Count", "Sales Amount" }, cube.Measures.Select(m => m.Name).OrderBy(n => n));
+            }
+            finally
+            {
+                host.Close();
+                AppDomain.Unload(domain);
+                File.Delete(config);
+            }
+        }
+    }
+}
