@@ -11,9 +11,9 @@ namespace Lanvafen.Analytics.PivotGrid.Server.Services
     /// </summary>
     public class DataLoaderService : OlapWebServiceBase, IDataLoaderService, IDownloadLinkBuilder
     {
-        private static readonly FileDownloadServiceStorage FileDownloadServiceStorage = new FileDownloadServiceStorage();
+        internal static readonly FileDownloadServiceStorage FileDownloadServiceStorage = new FileDownloadServiceStorage();
 
-        private static readonly OlapDataService OlapDataService = CreateOlapDataService();
+        internal static readonly OlapDataService OlapDataService = CreateOlapDataService();
 
         private static OlapDataService CreateOlapDataService()
         {

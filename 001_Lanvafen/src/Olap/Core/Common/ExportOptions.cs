@@ -39,5 +39,10 @@ namespace Lanvafen.Olap.Core.Common
         public List<ExportFilter> Filters { get; set; }
 
         public List<string> Options { get; set; }
+
+        /// <summary>
+        /// The look of the client's grid in its current theme (its PivotGridOptions as XML).
+        /// </summary>
+        public string PivotGridOptionsStr { get; set; }
     }
 }

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="Lanvafen.Analytics.PivotGrid.Server.Handlers.ExportXLSXHandler" %>
