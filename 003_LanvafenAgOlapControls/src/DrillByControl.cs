@@ -18,9 +18,9 @@ using Lanvafen.Olap.Core.Utils;
 using Lanvafen.Olap.Core.Wrappers;
 using Lanvafen.Olap.Mdx;
 using garsaNex.Core.Extensions;
-using garsaNex.PresentationCore;
-using garsaNex.PresentationCore.Extensions;
-using garsaNex.PresentationCore.Theming;
+using garsaNex.XamlCore;
+using garsaNex.XamlCore.Extensions;
+using garsaNex.XamlCore.Theming;
 using garsaNex.UI.Controls;
 using HierarchyInfo = Lanvafen.Olap.Core.Metadata.HierarchyInfo;
 using MemberInfo = Lanvafen.Olap.Core.Data.MemberInfo;
@@ -28,7 +28,7 @@ using MemberType=Lanvafen.Olap.Mdx.MemberType;
 using TreeView = System.Windows.Controls.TreeView;
 using TreeViewItem = System.Windows.Controls.TreeViewItem;
 using UserControl = System.Windows.Controls.UserControl;
-using UIHelper = garsaNex.PresentationCore.UIHelper;
+using UIHelper = garsaNex.XamlCore.UIHelper;
 using garsaNex.Core.Monads;
 
 namespace Lanvafen.AgOlap.Controls

@@ -13,7 +13,7 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using garsaNex.UI.Controls;
-using garsaNex.PresentationCore;
+using garsaNex.XamlCore;
 using System.Windows.Data;
 
 using MenuItem = garsaNex.UI.Controls.MenuItem;

@@ -8,10 +8,10 @@ using Lanvafen.AgOlap.Controls.General;
 using Lanvafen.Olap.Core.Metadata;
 using garsaNex.Core;
 using garsaNex.Core.Extensions;
-using garsaNex.PresentationCore;
-using garsaNex.PresentationCore.Extensions;
-using garsaNex.PresentationCore.Theming;
-using garsaNex.PresentationCore.XamlExtensions;
+using garsaNex.XamlCore;
+using garsaNex.XamlCore.Extensions;
+using garsaNex.XamlCore.Theming;
+using garsaNex.XamlCore.XamlExtensions;
 using garsaNex.UI.Controls;
 using garsaNex.Core.Monads;
 
@@ -41,7 +41,7 @@ namespace Lanvafen.AgOlap.Controls.Choices
 
         public static readonly DependencyProperty IsDropDownOpenProperty = DPM.Register<bool, HierarchyDropDownControl>("IsDropDownOpen");
 
-        private static readonly PropertyCore.DependencyPropertyKeyXm ActualIconPropertyKey =
+        private static readonly garsaNex.XamlCore.PropertyCore.DependencyPropertyKeyXm ActualIconPropertyKey =
             DPM.RegisterReadOnly<ImageSource, HierarchyDropDownControl>("ActualIcon");
 
         public static readonly DependencyProperty ActualIconProperty = ActualIconPropertyKey.DependencyProperty;

@@ -10,10 +10,10 @@ using Lanvafen.Olap.Core.Data;
 using Lanvafen.Olap.Core.Metadata;
 using garsaNex.Core.Extensions;
 using garsaNex.Core.Monads;
-using garsaNex.PresentationCore;
-using garsaNex.PresentationCore.Extensions;
-using garsaNex.PresentationCore.Theming;
-using garsaNex.PresentationCore.XamlExtensions;
+using garsaNex.XamlCore;
+using garsaNex.XamlCore.Extensions;
+using garsaNex.XamlCore.Theming;
+using garsaNex.XamlCore.XamlExtensions;
 using garsaNex.UI.Controls;
 
 namespace Lanvafen.AgOlap.Controls.Choices
@@ -32,7 +32,7 @@ namespace Lanvafen.AgOlap.Controls.Choices
         public static readonly DependencyProperty SelectedInfoProperty = DPM.Register<InfoBase, LevelDropDownControl>("SelectedInfo", h => h.OnSelectedInfoChanged);
         public static readonly DependencyProperty IsDropDownOpenProperty = DPM.Register<bool, LevelDropDownControl>("IsDropDownOpen");
 
-        private static readonly PropertyCore.DependencyPropertyKeyXm ActualIconPropertyKey = DPM.RegisterReadOnly<ImageSource, LevelDropDownControl>("ActualIcon");
+        private static readonly garsaNex.XamlCore.PropertyCore.DependencyPropertyKeyXm ActualIconPropertyKey = DPM.RegisterReadOnly<ImageSource, LevelDropDownControl>("ActualIcon");
 
         public static readonly DependencyProperty ActualIconProperty = ActualIconPropertyKey.DependencyProperty;
         public ImageSource ActualIcon

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Lanvafen.AgOlap.Controls.PivotGrid.Controls;
-using garsaNex.PresentationCore.CommandCore;
+using garsaNex.XamlCore.CommandCore;
 using garsaNex.UI;
 
 

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using garsaNex.Core.Extensions;
-using garsaNex.PresentationCore;
+using garsaNex.XamlCore;
 using garsaNex.UI.Controls;
 using garsaNex.Core;
 

@@ -6,9 +6,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using garsaNex.PresentationCore;
-using garsaNex.PresentationCore.PropertyCore;
-using garsaNex.PresentationCore.XamlExtensions;
+using garsaNex.XamlCore;
+using garsaNex.XamlCore.PropertyCore;
+using garsaNex.XamlCore.XamlExtensions;
 
 namespace Lanvafen.AgOlap.Controls.General
 {

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using garsaNex.PresentationCore;
+using garsaNex.XamlCore;
 using garsaNex.UI.Controls;
 
 namespace Lanvafen.AgOlap.Controls.General

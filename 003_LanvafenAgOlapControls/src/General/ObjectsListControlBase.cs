@@ -10,7 +10,7 @@ namespace Lanvafen.AgOlap.Controls.General
 	using Lanvafen.AgOlap.Controls.Choices;
 	using Lanvafen.AgOlap.Controls.General.Tree;
 	using Lanvafen.AgOlap.Controls.List;
-	using garsaNex.PresentationCore.Theming;
+	using garsaNex.XamlCore.Theming;
 	using garsaNex.UI;
 	using garsaNex.UI.Controls;
 	using garsaNex.UI.Controls.ToolBar;

@@ -3,8 +3,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using garsaNex.UI.Controls;
-using garsaNex.PresentationCore.Theming;
-using garsaNex.PresentationCore.Behaviors.OrderableBehavior;
+using garsaNex.XamlCore.Theming;
+using garsaNex.Behaviors.OrderableBehavior;
 
 namespace Lanvafen.AgOlap.Controls.Tab
 {

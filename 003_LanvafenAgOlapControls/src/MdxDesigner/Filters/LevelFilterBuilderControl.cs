@@ -6,9 +6,9 @@ using Lanvafen.AgOlap.Controls.General;
 using Lanvafen.Olap.Core.Metadata;
 using Lanvafen.Olap.Core.Types;
 using Lanvafen.Olap.Core.Wrappers;
-using garsaNex.PresentationCore;
-using garsaNex.PresentationCore.Theming;
-using garsaNex.PresentationCore.XamlExtensions;
+using garsaNex.XamlCore;
+using garsaNex.XamlCore.Theming;
+using garsaNex.XamlCore.XamlExtensions;
 using garsaNex.UI.Controls;
 using garsaNex.UI.Controls.ToolBar;
 

@@ -17,11 +17,11 @@ using Lanvafen.Olap.Core.PivotEditor;
 using Lanvafen.Olap.Mdx;
 using garsaNex.Core.Extensions;
 using garsaNex.Core.Monads;
-using garsaNex.PresentationCore;
-using garsaNex.PresentationCore.CommandCore;
-using garsaNex.PresentationCore.Interactivity;
-using garsaNex.PresentationCore.PropertyCore;
-using garsaNex.PresentationCore.Theming;
+using garsaNex.XamlCore;
+using garsaNex.XamlCore.CommandCore;
+using garsaNex.XamlCore.Interactivity;
+using garsaNex.XamlCore.PropertyCore;
+using garsaNex.XamlCore.Theming;
 using garsaNex.UI;
 using garsaNex.UI.Panels.TablePanel;
 using Lanvafen.AgOlap.Controls.PivotEditorForm.Contract;
@@ -153,9 +153,9 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
         protected readonly PivotEditorGridCellStyleProvider CellStyleProvider = new PivotEditorGridCellStyleProvider();
         private readonly PivotEditorOptions _pivotEditorOptions = new PivotEditorOptions();
         private readonly object _isEnabledLock = new object();
-        private readonly garsaNex.PresentationCore.CommandCore.RelayCommand _cancelCommand;
-        private readonly garsaNex.PresentationCore.CommandCore.RelayCommand _saveCommand;
-        private readonly garsaNex.PresentationCore.CommandCore.RelayCommand _recalculateCommand;
+        private readonly garsaNex.XamlCore.CommandCore.RelayCommand _cancelCommand;
+        private readonly garsaNex.XamlCore.CommandCore.RelayCommand _saveCommand;
+        private readonly garsaNex.XamlCore.CommandCore.RelayCommand _recalculateCommand;
         private ToggleButton _fixAreaButton;
         private List<HieararchyDefaultMember> _hierarchyDefaultMembers;
         private PivotEditorCntrl(PivotEditorFormGridController controller)
@@ -178,9 +178,9 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
             _pivotEditorFormGridController.Initialized += OnPivotControllerInitialized;
             CanEditComments = true;
             UseCellIsUpdateable = true;
-            _cancelCommand = new garsaNex.PresentationCore.CommandCore.RelayCommand(Cancel, CanExecuteCancel);
-            _saveCommand = new garsaNex.PresentationCore.CommandCore.RelayCommand(Save, CanExecuteSave);
-            _recalculateCommand = new garsaNex.PresentationCore.CommandCore.RelayCommand(Recalculate, CanExecuteRecalculate);
+            _cancelCommand = new garsaNex.XamlCore.CommandCore.RelayCommand(Cancel, CanExecuteCancel);
+            _saveCommand = new garsaNex.XamlCore.CommandCore.RelayCommand(Save, CanExecuteSave);
+            _recalculateCommand = new garsaNex.XamlCore.CommandCore.RelayCommand(Recalculate, CanExecuteRecalculate);
         }
 
         public PivotEditorCntrl(PivotEditorSettingsControl settings,
@@ -548,7 +548,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
         public bool CanEditComments { get; set; }
         public bool AllowHideRowsColumns { get; set; }
 
-        public garsaNex.PresentationCore.CommandCore.RelayCommand RecalculateCommand
+        public garsaNex.XamlCore.CommandCore.RelayCommand RecalculateCommand
         {
             get
             {
@@ -556,7 +556,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
             }
         }
 
-        public garsaNex.PresentationCore.CommandCore.RelayCommand CancelCommand
+        public garsaNex.XamlCore.CommandCore.RelayCommand CancelCommand
         {
             get
             {
@@ -586,7 +586,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
             return !UpdateSource.IsEmptyLocalUpdateSource;
         }
 
-        public garsaNex.PresentationCore.CommandCore.RelayCommand SaveCommand
+        public garsaNex.XamlCore.CommandCore.RelayCommand SaveCommand
         {
             get
             {
@@ -595,14 +595,14 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
         }
 
 
-        public garsaNex.PresentationCore.CommandCore.RelayCommand FindNextCommand
+        public garsaNex.XamlCore.CommandCore.RelayCommand FindNextCommand
         {
-            get { return new garsaNex.PresentationCore.CommandCore.RelayCommand(FindNext); }
+            get { return new garsaNex.XamlCore.CommandCore.RelayCommand(FindNext); }
         }
 
-        public garsaNex.PresentationCore.CommandCore.RelayCommand FindPrevCommand
+        public garsaNex.XamlCore.CommandCore.RelayCommand FindPrevCommand
         {
-            get { return new garsaNex.PresentationCore.CommandCore.RelayCommand(FindPrev); }
+            get { return new garsaNex.XamlCore.CommandCore.RelayCommand(FindPrev); }
         }
 
         public List<HieararchyDefaultMember> HierarchyDefaultMembers
@@ -1395,7 +1395,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
             }
 
             var pivotEditorGridCellControlThemeSkinnedStyle = ThemeManager.GetThemeSkinnedStyle<PivotEditorGridCellControl>();
-            var pivotEditorGridCellControStylel = new garsaNex.PresentationCore.Theming.Style()
+            var pivotEditorGridCellControStylel = new garsaNex.XamlCore.Theming.Style()
             {
                 BasedOn = pivotEditorGridCellControlThemeSkinnedStyle,
                 Setters =
@@ -1422,7 +1422,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
                 new System.Windows.Style()
                 {
                     TargetType = typeof(PivotEditorGridCellControl),
-                    BasedOn = garsaNex.PresentationCore.Theming.Style.GetNativeStyle(pivotEditorGridCellControStylel)
+                    BasedOn = garsaNex.XamlCore.Theming.Style.GetNativeStyle(pivotEditorGridCellControStylel)
                 });
 
             //MemberControl
@@ -1435,7 +1435,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
             }
 
             var pivotEditorGridMemberControlThemeSkinnedStyle = ThemeManager.GetThemeSkinnedStyle<PivotEditorGridMemberControl>();
-            var pivotEditorGridMemberControlStyle2 = new garsaNex.PresentationCore.Theming.Style()
+            var pivotEditorGridMemberControlStyle2 = new garsaNex.XamlCore.Theming.Style()
             {
                 BasedOn = pivotEditorGridMemberControlThemeSkinnedStyle,
                 Setters =
@@ -1452,7 +1452,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
                 new System.Windows.Style()
                 {
                     TargetType = typeof(PivotEditorGridMemberControl),
-                    BasedOn = garsaNex.PresentationCore.Theming.Style.GetNativeStyle(pivotEditorGridMemberControlStyle2)
+                    BasedOn = garsaNex.XamlCore.Theming.Style.GetNativeStyle(pivotEditorGridMemberControlStyle2)
                 });
         }
 

@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Windows.Media;
 using System.Xml.Serialization;
-using garsaNex.PresentationCore.Converters;
+using garsaNex.XamlCore.Converters;
 
 namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
 {

@@ -18,7 +18,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
     using Lanvafen.Olap.Core.Interfaces;
     using garsaNex.Core;
     using garsaNex.Core.Monads;
-    using garsaNex.PresentationCore;
+    using garsaNex.XamlCore;
     using garsaNex.UI;
     using garsaNex.UI.Panels;
     using garsaNex.UI.Panels.TablePanel;

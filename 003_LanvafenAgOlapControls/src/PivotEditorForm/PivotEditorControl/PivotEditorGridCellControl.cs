@@ -16,11 +16,11 @@ using Lanvafen.Olap.Core.Data;
 using Lanvafen.Olap.Core.Interfaces;
 
 using garsaNex.Core.Monads;
-using garsaNex.PresentationCore;
-using garsaNex.PresentationCore.Extensions;
-using garsaNex.PresentationCore.Input;
-using garsaNex.PresentationCore.PropertyCore;
-using garsaNex.PresentationCore.Services;
+using garsaNex.XamlCore;
+using garsaNex.XamlCore.Extensions;
+using garsaNex.XamlCore.Input;
+using garsaNex.XamlCore.PropertyCore;
+using garsaNex.XamlCore.Services;
 using garsaNex.UI;
 using garsaNex.UI.Panels.TablePanel;
 

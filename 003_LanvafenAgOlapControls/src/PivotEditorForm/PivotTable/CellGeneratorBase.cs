@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using garsaNex.PresentationCore;
-using garsaNex.PresentationCore.XamlExtensions;
+using garsaNex.XamlCore;
+using garsaNex.XamlCore.XamlExtensions;
 using garsaNex.UI;
 using garsaNex.UI.Panels.TablePanel;
 using garsaNex.Core;

@@ -6,7 +6,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable {
     using System.Windows.Input;
     using System.Windows.Media;
     using garsaNex.Core;
-    using garsaNex.PresentationCore;
+    using garsaNex.XamlCore;
     using garsaNex.UI.Panels;
     using garsaNex.UI.Panels.TablePanel;
 

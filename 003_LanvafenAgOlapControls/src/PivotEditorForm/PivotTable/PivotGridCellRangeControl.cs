@@ -1,8 +1,8 @@
 using System;
 using System.Windows;
 using garsaNex.Core;
-using garsaNex.PresentationCore;
-using garsaNex.PresentationCore.XamlExtensions;
+using garsaNex.XamlCore;
+using garsaNex.XamlCore.XamlExtensions;
 using garsaNex.UI.Panels;
 
 namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
@@ -47,7 +47,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
 
         public static readonly DependencyProperty IsFocusedProperty =
             DependencyProperty.Register("IsFocused", typeof(bool), typeof(PivotGridCellRangeControl), new PropertyMetadata(false,
-                PropertyCore.DP.Callback<PivotGridCellRangeControl>(c => c.OnIsFocusedChanged, false)));
+                garsaNex.XamlCore.PropertyCore.DP.Callback<PivotGridCellRangeControl>(c => c.OnIsFocusedChanged, false)));
 
         public bool IsFocused
         {

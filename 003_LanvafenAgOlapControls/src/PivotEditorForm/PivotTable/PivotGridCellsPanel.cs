@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using garsaNex.PresentationCore;
+using garsaNex.XamlCore;
 using garsaNex.UI.Panels.TablePanel;
 
 namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable

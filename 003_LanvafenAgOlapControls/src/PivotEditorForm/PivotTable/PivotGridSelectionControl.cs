@@ -1,5 +1,5 @@
 using System.Windows;
-using garsaNex.PresentationCore;
+using garsaNex.XamlCore;
 
 namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
 {

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using garsaNex.Core;
-using garsaNex.PresentationCore.Input;
+using garsaNex.XamlCore.Input;
 
 namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
 {

@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using garsaNex.PresentationCore.PropertyCore;
+using garsaNex.XamlCore.PropertyCore;
 using System.Collections.ObjectModel;
 using garsaNex.Core.Extensions;
 using garsaNex.UI.Config.Native;

@@ -10,7 +10,7 @@ using System.Windows.Controls;
 using System.Linq;
 using System.Collections.Generic;
 using Lanvafen.Olap.Common.Utilities.Serialization;
-using garsaNex.PresentationCore.Theming;
+using garsaNex.XamlCore.Theming;
 
 namespace Lanvafen.AgOlap.Export
 {

@@ -1,9 +1,9 @@
 using System.Windows.Controls;
 using Lanvafen.AgOlap.Interfaces;
 using System.Windows;
-using garsaNex.PresentationCore;
+using garsaNex.XamlCore;
 using System.Windows.Media;
-using garsaNex.PresentationCore.Extensions;
+using garsaNex.XamlCore.Extensions;
 
 namespace Lanvafen.AgOlap.Utils
 {

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using garsaNex.PresentationCore.PropertyCore;
+using garsaNex.XamlCore.PropertyCore;
 
 namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Controls
 {

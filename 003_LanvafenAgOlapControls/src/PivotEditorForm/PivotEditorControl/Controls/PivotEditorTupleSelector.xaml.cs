@@ -7,7 +7,7 @@ using Lanvafen.AgOlap.Controls.Choices;
 using Lanvafen.AgOlap.Controls.PivotEditorForm.Contract;
 using garsaNex.Core;
 using garsaNex.Core.Monads;
-using garsaNex.PresentationCore;
+using garsaNex.XamlCore;
 using garsaNex.UI.Services;
 using Lanvafen.Olap.Core.Data;
 using Lanvafen.Olap.Core.Interfaces;

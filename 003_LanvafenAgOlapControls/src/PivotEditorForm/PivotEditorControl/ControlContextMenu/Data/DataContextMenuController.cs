@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using garsaNex.PresentationCore.CommandCore;
+using garsaNex.XamlCore.CommandCore;
 using garsaNex.UI.Controls;
 
 namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.ControlContextMenu.Data

@@ -9,7 +9,7 @@ using Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Other;
 using Lanvafen.Olap.Mdx;
 using MenuItem = garsaNex.UI.Controls.MenuItem;
 using garsaNex.Core.Extensions;
-using garsaNex.PresentationCore.CommandCore;
+using garsaNex.XamlCore.CommandCore;
 using garsaNex.UI.Controls;
 
 namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.ControlContextMenu.Headers
