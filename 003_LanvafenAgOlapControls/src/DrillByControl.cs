@@ -22,6 +22,7 @@ using garsaNex.XamlCore;
 using garsaNex.XamlCore.Extensions;
 using garsaNex.XamlCore.Theming;
 using garsaNex.UI.Controls;
+using MenuItem = garsaNex.UI.Controls.MenuItem;
 using HierarchyInfo = Lanvafen.Olap.Core.Metadata.HierarchyInfo;
 using MemberInfo = Lanvafen.Olap.Core.Data.MemberInfo;
 using MemberType=Lanvafen.Olap.Mdx.MemberType;
@@ -33,6 +34,8 @@ using garsaNex.Core.Monads;
 
 namespace Lanvafen.AgOlap.Controls
 {
+    using ContextMenu = garsaNex.UI.Controls.ContextMenu;
+
     /// <summary>
     /// Drop-down panel hosted inside the "drill down by" item of the pivot grid's row and column
     /// context menus. One instance serves both menus, so it can only be shown in one of them at a

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Lanvafen.AgOlap.Controls.General;
 using Lanvafen.AgOlap.DataVirtualization;
+using Lanvafen.AgOlap.Service;
 using Lanvafen.Olap.Core.Data;
 using Lanvafen.Olap.Core.Helpers;
 using Lanvafen.Olap.Core.Providers;
@@ -23,6 +24,8 @@ using Lanvafen.Olap.Core.Error;
 
 namespace Lanvafen.AgOlap.Controls
 {
+	using ContextMenu = garsaNex.UI.Controls.ContextMenu;
+
 	public partial class MemberSliderControl : UserControl
 	{
 		/// <summary>

@@ -10,11 +10,13 @@ using Lanvafen.AgOlap.Controls.General.Tree;
 using Lanvafen.AgOlap.Utils;
 using garsaNex.UI;
 using garsaNex.UI.Controls;
+using MenuItem = garsaNex.UI.Controls.MenuItem;
 using System.Collections.Generic;
-using System.Json;
 
 namespace Lanvafen.AgOlap.Controls.Choices
 {
+    using ContextMenu = garsaNex.UI.Controls.ContextMenu;
+
     public class FolderChoiceCtrl : AgTreeControlBase, IChoiceControl
     {
         CustomTree FoldersTree;

@@ -1,5 +1,4 @@
 using System;
-using System.Json;
 using System.Windows.Controls;
 using Lanvafen.AgOlap.Controls.General;
 using Lanvafen.Olap.Core.Interfaces;

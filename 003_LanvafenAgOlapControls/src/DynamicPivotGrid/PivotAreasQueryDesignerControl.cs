@@ -7,6 +7,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using garsaNex.UI;
 using garsaNex.UI.Controls;
+using MenuItem = garsaNex.UI.Controls.MenuItem;
 using Lanvafen.AgOlap.Controls.Buttons;
 using Lanvafen.AgOlap.Controls.Choices;
 using Lanvafen.AgOlap.Controls.Filters;

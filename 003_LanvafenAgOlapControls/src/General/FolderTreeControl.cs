@@ -7,6 +7,7 @@ using System.Windows.Media;
 using garsaNex.Core.Extensions;
 using garsaNex.XamlCore;
 using garsaNex.UI.Controls;
+using MenuItem = garsaNex.UI.Controls.MenuItem;
 using garsaNex.Core;
 
 namespace Lanvafen.AgOlap.Controls.General

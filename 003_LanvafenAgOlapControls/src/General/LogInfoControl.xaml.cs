@@ -6,6 +6,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using garsaNex.XamlCore;
 using garsaNex.UI.Controls;
+using MenuItem = garsaNex.UI.Controls.MenuItem;
 
 namespace Lanvafen.AgOlap.Controls.General
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
+using System.Windows.Threading;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
@@ -19,7 +20,6 @@ using Lanvafen.AgOlap.Controls.Filters;
 using garsaNex.UI;
 using Lanvafen.AgOlap.Controls.General;
 
-using ContextMenu = garsaNex.UI.Controls.ContextMenu;
 using MenuItem = garsaNex.UI.Controls.MenuItem;
 using MenuItemSeparator = garsaNex.UI.Controls.MenuItemSeparator;
 using Orientation = System.Windows.Controls.Orientation;
@@ -36,6 +36,8 @@ using Lanvafen.Olap.Core.Providers;
 
 namespace Lanvafen.AgOlap.Controls.Slicer
 {
+    using ContextMenu = garsaNex.UI.Controls.ContextMenu;
+
     public partial class SlicerCtrl : UserControl, INotifyPropertyChanged
     {
         #region Constructors
@@ -483,7 +485,7 @@ namespace Lanvafen.AgOlap.Controls.Slicer
 
         protected virtual IDataLoader GetDataLoader()
         {
-            return new Lanvafen.AgOlap.Controls.General.OlapDataLoader();
+            return new Lanvafen.AgOlap.Service.OlapDataLoader();
         }
 
         private void Raise_ContextMenuCreated()

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using SaveFileDialog = Microsoft.Win32.SaveFileDialog;
 using System.Windows.Input;
 using Lanvafen.AgOlap.Controls.ToolBar;
 using Lanvafen.AgOlap.Utils;
@@ -12,6 +13,7 @@ using Lanvafen.Olap.Core.Managers;
 using Lanvafen.Olap.Core.Wrappers;
 using garsaNex.UI;
 using garsaNex.UI.Controls;
+using MenuItem = garsaNex.UI.Controls.MenuItem;
 using Lanvafen.AgOlap.Controls.General;
 using Lanvafen.AgOlap.Controls.General.Tree;
 using Lanvafen.AgOlap.Controls.Buttons;
@@ -23,6 +25,8 @@ using Lanvafen.Olap.Core.Types;
 
 namespace Lanvafen.AgOlap.Controls.Storage
 {
+    using ContextMenu = garsaNex.UI.Controls.ContextMenu;
+
     /// <summary>
     /// This lists stored file descriptions from a storage manager, either beside a folder tree or
     /// as a flat list. It also handles import, export and moving files between folders.
@@ -332,7 +336,7 @@ namespace Lanvafen.AgOlap.Controls.Storage
             // A selection without a name leaves the dialog's default file name unset.
             if (SelectedFileDescription != null && !string.IsNullOrEmpty(SelectedFileDescription.Description.Name))
             {
-                saveDialog.DefaultFileName = SelectedFileDescription.Description.Name;
+                saveDialog.FileName = SelectedFileDescription.Description.Name;
             }
 
             if (saveDialog.ShowDialog() == true)

@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 namespace Lanvafen.AgOlap.Controls.Tab
 {
     /// <summary>

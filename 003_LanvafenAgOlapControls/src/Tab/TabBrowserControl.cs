@@ -11,7 +11,7 @@ namespace Lanvafen.AgOlap.Controls.Tab
   /// <summary>
   /// Tab control with orderable <see cref="TabBrowserItem"/> items.
   /// </summary>
-  public class TabBrowserControl : garsaNex.UI.Controls.TabControl
+  public class TabBrowserControl : garsaNex.UI.Controls.TabControl.TabControl
   {
     /// <summary>
     /// TabBrowserItem items.

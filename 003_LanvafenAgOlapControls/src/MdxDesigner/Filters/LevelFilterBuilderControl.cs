@@ -10,6 +10,7 @@ using garsaNex.XamlCore;
 using garsaNex.XamlCore.Theming;
 using garsaNex.XamlCore.XamlExtensions;
 using garsaNex.UI.Controls;
+using MenuItem = garsaNex.UI.Controls.MenuItem;
 using garsaNex.UI.Controls.ToolBar;
 
 namespace Lanvafen.AgOlap.Controls.MdxDesigner.Filters

@@ -1388,7 +1388,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
             //CellControl
             //убирает, если стиль задан в ресурсах
             var pivotEditorGridCellControlKey = typeof(PivotEditorGridCellControl);
-            var pivotEditorGridCellControlStyle = (System.Windows.Style)Resources.GetValueOrDefault(pivotEditorGridCellControlKey, null);
+            var pivotEditorGridCellControlStyle = (System.Windows.Style)Resources[pivotEditorGridCellControlKey];
             if (pivotEditorGridCellControlStyle != null)
             {
                 Resources.Remove(pivotEditorGridCellControlKey);
@@ -1428,7 +1428,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
             //MemberControl
             //убирает, если стиль задан в ресурсах
             var pivotEditorGridMemberControlkey = typeof(PivotEditorGridMemberControl);
-            var pivotEditorGridMemberControlStyle = (System.Windows.Style)Resources.GetValueOrDefault(pivotEditorGridMemberControlkey, null);
+            var pivotEditorGridMemberControlStyle = (System.Windows.Style)Resources[pivotEditorGridMemberControlkey];
             if (pivotEditorGridMemberControlStyle != null)
             {
                 Resources.Remove(pivotEditorGridMemberControlkey);

@@ -483,9 +483,9 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
         /// text replaces the shown value, so typing "5" over 120 starts with "5". Backspace starts
         /// with empty text.
         /// </summary>
-        protected override void OnTextInputStart(TextCompositionEventArgs e)
+        protected override void OnPreviewTextInput(TextCompositionEventArgs e)
         {
-            base.OnTextInputStart(e);
+            base.OnPreviewTextInput(e);
 
             if (e.Text != null && e.Text.Length == 1)
             {

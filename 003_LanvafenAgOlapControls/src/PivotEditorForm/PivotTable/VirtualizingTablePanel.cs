@@ -771,7 +771,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
 					// Пересчет фиксированных строк
 					MeasureFixedRowsArea(new Size(availableSize.Width - fixedBounds.Width, availableSize.Height), new Point(fixedBounds.Width, 0.0));
 
-					offset = offset.Offset(fixedBounds.Width, fixedBounds.Height);
+					offset = garsaNex.XamlCore.Common.Offset(offset, new Point(fixedBounds.Width, fixedBounds.Height));
 					panelSize.Width += fixedBounds.Width;
 					panelSize.Height += fixedBounds.Height;
 					availableSize.Width -= fixedBounds.Width;
@@ -781,7 +781,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
 				{
 					// Пересчет фиксированных столбцов
 					Rect fixedBounds = MeasureFixedColumnsArea(availableSize, offset);
-					offset = offset.Offset(fixedBounds.Width, 0.0);
+					offset = garsaNex.XamlCore.Common.Offset(offset, new Point(fixedBounds.Width, 0.0));
 					panelSize.Width += fixedBounds.Width;
 					availableSize.Width -= fixedBounds.Width;
 				}
@@ -789,7 +789,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
 				{
 					// Пересчет фиксированных строк
 					Rect fixedBounds = MeasureFixedRowsArea(availableSize, offset);
-					offset = offset.Offset(0.0, fixedBounds.Height);
+					offset = garsaNex.XamlCore.Common.Offset(offset, new Point(0.0, fixedBounds.Height));
 					panelSize.Height += fixedBounds.Height;
 					availableSize.Height -= fixedBounds.Height;
 				}
@@ -876,7 +876,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
 			// У тела таблицы есть левый и верхний разделители, но до того, как завершается подсчёт размеров фиксированной области, тела таблицы ещё не существует.
 			// В силу того, что со стороны фиксированной области разделителей нет, у области отображения получается разный сдвиг по левому и верхнему краям.
 			// Чтобы верхний сдвиг соответствовал 1px, мы его задаём. У фиксированных же колонок сдвиг 0px, они утыкаются в фиксированную область.
-			offset = offset.Offset(0, HasFixedRows ? -1 : 0);
+			offset = garsaNex.XamlCore.Common.Offset(offset, new Point(0, HasFixedRows ? -1 : 0));
 
 			FixedColumnsRange = CreateCellRange(FixedColumnRange, GetVisibleRowRange(GetFirstVisibleRow(), availableSize));
 			FixedColumnsOffset = GetClientOffset(FixedColumnsRange);
@@ -895,7 +895,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
 		{
 			// Moves the fixed rows left by 1 when fixed columns exist, so their left border
 			// overlaps the fixed corner's right border line.
-			offset = offset.Offset(HasFixedColumns ? -1 : 0, 0);
+			offset = garsaNex.XamlCore.Common.Offset(offset, new Point(HasFixedColumns ? -1 : 0, 0));
 
 			FixedRowsRange = CreateCellRange(GetVisibleColumnRange(GetFirstVisibleColumn(), availableSize), FixedRowRange);
 			FixedRowsOffset = GetClientOffset(FixedRowsRange);
@@ -914,7 +914,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
 		{
 			// У тела таблицы есть левый и верхний разделители, но до того, как завершается подсчёт размеров фиксированной области, тела таблицы ещё не существует.
 			// В связи с этим, нужно сделать отступ, поэтому задаём смещение.
-			offset = offset.Offset(HasFixedColumns ? -1 : 0, HasFixedRows ? -1 : 0);
+			offset = garsaNex.XamlCore.Common.Offset(offset, new Point(HasFixedColumns ? -1 : 0, HasFixedRows ? -1 : 0));
 
 			VariableRange = CalculateVisibleRange(availableSize);
 			VariableOffset = GetClientOffset(VariableRange);

@@ -7,6 +7,7 @@ using Lanvafen.AgOlap.Managers;
 using Lanvafen.Olap.Core.Providers;
 using Lanvafen.Olap.Core.Common;
 using System.Windows.Controls;
+using SaveFileDialog = Microsoft.Win32.SaveFileDialog;
 using System.Linq;
 using System.Collections.Generic;
 using Lanvafen.Olap.Common.Utilities.Serialization;

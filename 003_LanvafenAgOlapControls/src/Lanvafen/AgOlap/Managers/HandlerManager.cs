@@ -3,7 +3,9 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Windows;
-using System.Windows.Browser;
+using System.Windows.Threading;
+using System.Diagnostics;
+using SaveFileDialog = Microsoft.Win32.SaveFileDialog;
 using System.Windows.Controls;
 using Lanvafen.AgOlap.Services;
 using Lanvafen.Olap.Core.Common;
@@ -86,7 +88,7 @@ namespace Lanvafen.AgOlap.Managers
         private void GetResponseCallbackAutoOpenFileHandler(IAsyncResult asynchronousResult)
         {
             // The finished event and browser navigation are marshalled to the UI thread.
-            Deployment.Current.Dispatcher.BeginInvoke(() =>
+            Application.Current.Dispatcher.BeginInvoke(() =>
             {
                 OnHandlerFinishedEvent();
 
@@ -94,7 +96,7 @@ namespace Lanvafen.AgOlap.Managers
 
 
                 // A new Guid makes each navigation URL distinct.
-                HtmlPage.Window.Navigate(new Uri(path + "?id=" + Guid.NewGuid()));
+                Process.Start(new Uri(path + "?id=" + Guid.NewGuid()).AbsoluteUri);
 
             });
         }
@@ -255,7 +257,7 @@ namespace Lanvafen.AgOlap.Managers
             }
             if (response != null)
             {
-                Deployment.Current.Dispatcher.BeginInvoke(() =>
+                Application.Current.Dispatcher.BeginInvoke(() =>
                 {
                     Stream stream = response.GetResponseStream();
                     byte[] binaryData = new byte[stream.Length];
@@ -285,7 +287,7 @@ namespace Lanvafen.AgOlap.Managers
             {
                 if (string.IsNullOrEmpty(ExportedFileName))
                     ExportedFileName = CommonPrefix + "PivotTableToExcel.xlsx";
-                Deployment.Current.Dispatcher.BeginInvoke(() =>
+                Application.Current.Dispatcher.BeginInvoke(() =>
                 {
                     OnHandlerFinishedEvent();
                     NavigateExportedFileUri();
@@ -312,7 +314,7 @@ namespace Lanvafen.AgOlap.Managers
                 if (response.GetResponseStream().Length == 0)
                     return;
 
-                Deployment.Current.Dispatcher.BeginInvoke(() =>
+                Application.Current.Dispatcher.BeginInvoke(() =>
                 {
                     Stream stream = response.GetResponseStream();
                     byte[] binaryData = new byte[stream.Length];
@@ -367,7 +369,7 @@ namespace Lanvafen.AgOlap.Managers
                     {
                         if (string.IsNullOrEmpty(ExportedFileName))
                             ExportedFileName = CommonPrefix + "PivotTableLayout.xlsx";
-                        Deployment.Current.Dispatcher.BeginInvoke(() =>
+                        Application.Current.Dispatcher.BeginInvoke(() =>
                         {
                             OnHandlerFinishedEvent();
                             NavigateExportedFileUri();
@@ -386,7 +388,7 @@ namespace Lanvafen.AgOlap.Managers
         {
             string path = ServiceManager.BaseAddress + _handlerName;
             Uri uri = new Uri(path + "?fileName=" + ExportedFileName + "&id=" + Guid.NewGuid());
-            HtmlPage.Window.Navigate(uri);
+            Process.Start(uri.AbsoluteUri);
         }
     }
 }

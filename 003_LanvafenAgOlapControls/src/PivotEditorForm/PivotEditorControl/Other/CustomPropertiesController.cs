@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using System.Windows.Threading;
 using Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Args;
 using Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Mdx;
 using Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable;
@@ -89,7 +90,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Other
         /// </summary>
         protected virtual void OnDisplayedCustomPropertiesUpdated(List<HierarchyCustomProperties> hierarchy)
         {
-            var checkedAccess = Deployment.Current.Dispatcher.CheckAccess();
+            var checkedAccess = Application.Current.Dispatcher.CheckAccess();
             if (checkedAccess)
             {
                 var handler = DisplayedCustomPropertiesUpdated;
@@ -101,7 +102,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Other
             }
             else
             {
-                Deployment.Current.Dispatcher.BeginInvoke(
+                Application.Current.Dispatcher.BeginInvoke(
                     () =>
                         {
                             // The handler is read again inside the lambda because subscribers may

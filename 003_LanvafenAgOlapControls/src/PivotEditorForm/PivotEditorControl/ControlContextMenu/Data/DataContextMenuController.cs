@@ -6,6 +6,8 @@ using garsaNex.UI.Controls;
 
 namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.ControlContextMenu.Data
 {
+    using ContextMenu = garsaNex.UI.Controls.ContextMenu;
+
     /// <summary>
     /// Opens the data context menu on a right click in the cells panel.
     /// </summary>

@@ -14,6 +14,8 @@ using garsaNex.UI.Controls;
 
 namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.ControlContextMenu.Headers
 {
+    using ContextMenu = garsaNex.UI.Controls.ContextMenu;
+
     /// <summary>
     /// Вспомогательный класс, предназначенный для обработки вызова контекстного меню для тегов измерений, в том числе, для ячеек "свойств"
     /// </summary>

@@ -8,6 +8,8 @@ using garsaNex.UI.Controls;
 
 namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.ControlContextMenu.Headers
 {
+    using ContextMenu = garsaNex.UI.Controls.ContextMenu;
+
     /// <summary>
     /// Вспомогательный класс, предназначенный для обработки вызова контекстного меню для области панели тегов строк (срез не отображается)
     /// </summary>
