@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using garsaNex.XamlCore;
+using garsaNex.XamlCore.CommandCore;
 using garsaNex.UI.Controls;
 using MenuItem = garsaNex.UI.Controls.MenuItem;
 
@@ -94,7 +95,7 @@ namespace Lanvafen.AgOlap.Controls.General
 
         void btnClearLog_Click(object sender, RoutedEventArgs e)
         {
-            rtbInfo.Blocks.Clear();
+            rtbInfo.Document.Blocks.Clear();
         }
         private void OnBtnLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
@@ -142,13 +143,13 @@ namespace Lanvafen.AgOlap.Controls.General
                 }
                 imax++; 
             }
-            rtbInfo.Blocks.Clear();
+            rtbInfo.Document.Blocks.Clear();
             foreach (var s in log)
             {
                 var run = new Run { Text = s };
                 var para = new Paragraph();
                 para.Inlines.Add(run);
-                rtbInfo.Blocks.Add(para);
+                rtbInfo.Document.Blocks.Add(para);
             }
             // Hides the busy overlay, so callers can set IsBusy before requesting the log and rely
             // on this to clear it.
