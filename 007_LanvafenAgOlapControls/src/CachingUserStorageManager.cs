@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Lanvafen.Olap.Core.Common;
 using Lanvafen.Olap.Core.Interfaces;
 using garsaNex.Core.Monads;
+using garsaNex.Core.Extensions;
 
 namespace Lanvafen.AgOlap.Controls
 {

@@ -5,6 +5,7 @@ using Lanvafen.Olap.Core.Interfaces;
 using System.Xml.Serialization;
 using Lanvafen.Olap.Core.Wrappers;
 using garsaNex.Core.Monads;
+using garsaNex.Core.Extensions;
 using System.Linq;
 
 namespace Lanvafen.AgOlap.Controls
