@@ -5,8 +5,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using garsaNex.Core.Extensions;
-using garsaNex.PresentationCore;
+using garsaNex.XamlCore;
 using garsaNex.UI.Controls;
+using MenuItem = garsaNex.UI.Controls.MenuItem;
 using garsaNex.Core;
 
 namespace Lanvafen.AgOlap.Controls.General

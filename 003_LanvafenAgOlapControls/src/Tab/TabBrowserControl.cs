@@ -3,15 +3,15 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using garsaNex.UI.Controls;
-using garsaNex.PresentationCore.Theming;
-using garsaNex.PresentationCore.Behaviors.OrderableBehavior;
+using garsaNex.XamlCore.Theming;
+using garsaNex.Behaviors.OrderableBehavior;
 
 namespace Lanvafen.AgOlap.Controls.Tab
 {
   /// <summary>
   /// Tab control with orderable <see cref="TabBrowserItem"/> items.
   /// </summary>
-  public class TabBrowserControl : garsaNex.UI.Controls.TabControl
+  public class TabBrowserControl : garsaNex.UI.Controls.TabControl.TabControl
   {
     /// <summary>
     /// TabBrowserItem items.

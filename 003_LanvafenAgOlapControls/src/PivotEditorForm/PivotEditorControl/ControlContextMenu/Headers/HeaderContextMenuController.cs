@@ -9,11 +9,13 @@ using Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Other;
 using Lanvafen.Olap.Mdx;
 using MenuItem = garsaNex.UI.Controls.MenuItem;
 using garsaNex.Core.Extensions;
-using garsaNex.PresentationCore.CommandCore;
+using garsaNex.XamlCore.CommandCore;
 using garsaNex.UI.Controls;
 
 namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.ControlContextMenu.Headers
 {
+    using ContextMenu = garsaNex.UI.Controls.ContextMenu;
+
     /// <summary>
     /// Вспомогательный класс, предназначенный для обработки вызова контекстного меню для тегов измерений, в том числе, для ячеек "свойств"
     /// </summary>
