@@ -358,6 +358,21 @@ namespace Lanvafen.AgOlap
             get { return ResourceManager.GetString("SettingControl_Writeback", resourceCulture); }
         }
 
+        public static string SettingControl_Writeback_CalculateMode_MethodAllocation
+        {
+            get { return ResourceManager.GetString("SettingControl_Writeback_CalculateMode_MethodAllocation", resourceCulture); }
+        }
+
+        public static string SettingControl_Writeback_CalculateMode_ValueAllocate
+        {
+            get { return ResourceManager.GetString("SettingControl_Writeback_CalculateMode_ValueAllocate", resourceCulture); }
+        }
+
+        public static string SettingControl_Writeback_CalculateMode_WeighExpression
+        {
+            get { return ResourceManager.GetString("SettingControl_Writeback_CalculateMode_WeighExpression", resourceCulture); }
+        }
+
         public static string Slicer_Setting
         {
             get { return ResourceManager.GetString("Slicer_Setting", resourceCulture); }

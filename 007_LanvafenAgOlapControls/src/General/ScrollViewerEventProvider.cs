@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Lanvafen.AgOlap.Extensions;
+using Lanvafen.AgOlap.Extensions.UIExtensions;
 
 namespace Lanvafen.AgOlap.Controls.General
 {
@@ -75,8 +76,8 @@ namespace Lanvafen.AgOlap.Controls.General
             // lookup retries on layout updates until it succeeds.
             scrollViewer.InvokeOnLayoutUpdatedUntil(() =>
             {
-                VerticalScrollBar = scrollViewer.GetVisualDescendant<ScrollBar>("VerticalScrollBar") as ScrollBar;
-                HorizontalScrollBar = scrollViewer.GetVisualDescendant<ScrollBar>("HorizontalScrollBar") as ScrollBar;
+                VerticalScrollBar = scrollViewer.GetVisualDescendant<ScrollBar>("PART_VerticalScrollBar") as ScrollBar;
+                HorizontalScrollBar = scrollViewer.GetVisualDescendant<ScrollBar>("PART_HorizontalScrollBar") as ScrollBar;
 
                 // Both bars are required: if either is still missing, false is returned and the
                 // search repeats on the next layout pass. So a template that never creates one of

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Lanvafen.AgOlap.Interfaces;
 using System.Windows;
 using garsaNex.XamlCore;
 using System.Windows.Media;

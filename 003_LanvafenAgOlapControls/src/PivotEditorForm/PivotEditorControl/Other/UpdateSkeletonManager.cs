@@ -5,7 +5,6 @@ using Lanvafen.Olap.Core.Data;
 using Lanvafen.Olap.Core.Utils;
 using Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Update;
 using Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Ext;
-using Lanvafen.AgOlap.IUFacade;
 using Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.BLL;
 using Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Mdx;
 using Lanvafen.Olap.Core.Helpers;

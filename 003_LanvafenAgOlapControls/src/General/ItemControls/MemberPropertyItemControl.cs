@@ -1,0 +1,16 @@
+using System.Windows.Controls;
+using Lanvafen.Olap.Core.Metadata;
+
+namespace Lanvafen.AgOlap.Controls.General.ItemControls
+{
+    /// <summary>
+    /// A combo box entry for a member property, shown by its caption.
+    /// </summary>
+    public class MemberPropertyItemControl : ComboBoxItem
+    {
+        public MemberPropertyItemControl(MemberPropertyInfo info)
+        {
+            Content = info.Caption;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lanvafen.AgOlap.Controls.ImageChoice
+{
+    /// <summary>
+    /// One image of an image store.
+    /// </summary>
+    public class ImageDescriptor
+    {
+    }
+}
