@@ -16,6 +16,11 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.BLL
         /// <summary>
         /// Генерация новых блоков в зависимости от вложений элементов (все осью).
         /// </summary>
-        GenerateStructure
+        GenerateStructure,
+        /// <summary>
+        /// New rows for the chosen members, limited to those that have rows for the subcube set of
+        /// the next hierarchy of the position.
+        /// </summary>
+        NewRows
     }
 }
