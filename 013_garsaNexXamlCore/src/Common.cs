@@ -4,7 +4,7 @@ using System.Windows.Controls;
 namespace garsaNex.XamlCore
 {
     /// <summary>
-    /// Geometry helpers for boxes and points.
+    /// Geometry helpers for boxes and points, and the visibility that stands for a flag.
     /// </summary>
     public static class Common
     {
@@ -42,6 +42,14 @@ namespace garsaNex.XamlCore
                     break;
             }
             return new Rect(x, y, width, height);
+        }
+
+        /// <summary>
+        /// Visible for true, Collapsed for false.
+        /// </summary>
+        public static Visibility ToVisibility(this bool value)
+        {
+            return value ? Visibility.Visible : Visibility.Collapsed;
         }
 
         public static Point GetTopLeft(this Rect rect)

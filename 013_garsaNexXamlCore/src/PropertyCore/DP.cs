@@ -28,6 +28,18 @@ namespace garsaNex.XamlCore.PropertyCore
 		{
 			return (o, args) => handlerFactory((TTarget)o)();
 		}
+		/// <summary>
+		/// A deferred handler runs after the change, through the instance's dispatcher, once the code that
+		/// set the value has finished; otherwise it runs at once, as above.
+		/// </summary>
+		public static PropertyChangedCallback Callback<TTarget>(Func<TTarget, Action> handlerFactory, bool deferred) where TTarget : DependencyObject
+		{
+			if (!deferred)
+			{
+				return Callback(handlerFactory);
+			}
+			return (o, args) => o.Dispatcher.BeginInvoke(handlerFactory((TTarget)o));
+		}
 		public static PropertyChangedCallback Callback<TTarget>(Action<TTarget> handler) where TTarget : DependencyObject
 		{
 			return (o, args) => handler((TTarget)o);

@@ -18,16 +18,16 @@ public class CheckBoxMenuItem : MenuItem
         IsSubmenuEnabled = false;
     }
 
-    public bool IsChecked
+    public bool? IsChecked
     {
-        get { return (bool)GetValue(IsCheckedProperty); }
+        get { return (bool?)GetValue(IsCheckedProperty); }
         set { SetValue(IsCheckedProperty, value); }
     }
     
     private void OnIsCheckedChanged()
     {
         // The submenu is usable only while the item is checked.
-        IsSubmenuEnabled = IsChecked;
+        IsSubmenuEnabled = IsChecked == true;
     }
 
     private static void OnIsCheckedPropertyChanged (DependencyObject d,
@@ -40,7 +40,7 @@ public class CheckBoxMenuItem : MenuItem
     public static readonly DependencyProperty IsCheckedProperty =
         DependencyPropertyManager.Register(
             "IsChecked",
-            typeof(bool),
+            typeof(bool?),
             typeof(CheckBoxMenuItem),
             new PropertyMetadata(false, OnIsCheckedPropertyChanged));
 }

@@ -26,6 +26,11 @@ namespace garsaNex.UI.Controls
         public event EventHandler Opened;
         public PlacementMode Placement { get { return (PlacementMode)GetValue(PlacementProperty); } set { SetValue(PlacementProperty, value); } }
         /// <summary>
+        /// The later names of DropDownContent and IsOpen.
+        /// </summary>
+        public object DropDownControl { get { return DropDownContent; } set { DropDownContent = value; } }
+        public bool IsDropDownOpen { get { return IsOpen; } set { IsOpen = value; } }
+        /// <summary>
         /// Base click handling runs first, then the toggle, so every click flips the drop-down
         /// state once.
         /// </summary>
@@ -38,7 +43,10 @@ namespace garsaNex.UI.Controls
         protected virtual void OnOpened() { var h = Opened; if (h != null) h(this, EventArgs.Empty); }
         void OnIsOpenChanged() { if (IsOpen) OnOpened(); else OnClosed(); }
     }
+}
 
+namespace garsaNex.UI
+{
     public class WindowButtonDescription
     {
         public System.Windows.Input.ICommand Command { get; set; }

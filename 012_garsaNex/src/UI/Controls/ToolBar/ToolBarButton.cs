@@ -1,9 +1,9 @@
 namespace garsaNex.UI.Controls.ToolBar
 {
     /// <summary>
-    /// Empty placeholder type with no members; the tray hosts ToolBar instances, not this class.
+    /// A toolbar button that raises Click and runs its Command.
     /// </summary>
-    public class ToolBarButton
+    public class ToolBarButton : ToolBarButtonBase
     {
     }
 }

@@ -6,19 +6,20 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using garsaNex.Behaviors;
 using garsaNex.Core;
+using garsaNex.UI.Controls;
 using garsaNex.XamlCore;
 using garsaNex.XamlCore.CommandCore;
 using PropertyCore = garsaNex.XamlCore.PropertyCore;
 using System.Runtime.CompilerServices;
 using Size = System.Windows.Size;
 
-namespace garsaNex.UI.Controls
+namespace garsaNex.UI
 {
     /// <summary>
     /// In-page window hosted on its own Canvas together with a modal backdrop, opened through a
     /// popup. Status moves Hidden → Floating or Modal on show, and back to Hidden on Close.
     /// </summary>
-    public class FloatingWindow : HeaderedContentControl, INotifyPropertyChanged
+    public class FloatingWindow : WindowBaseXm, INotifyPropertyChanged
     {
         public static readonly DependencyProperty ShowHeaderProperty = DependencyPropertyManager.Register("ShowHeader", typeof(bool), typeof(FloatingWindow), new PropertyMetadata(true));
 
@@ -54,6 +55,7 @@ namespace garsaNex.UI.Controls
         readonly Behaviors.LayoutManagerBindingProxy _layoutBindingProxy;
         readonly Border _modalBorder;
         bool _isHeaderActive;
+        Nullable<Boolean> _dialogResult;
         IDisposable _modalDisposer;
         Rect _normalLayoutBox;
         Popup _popup;
@@ -113,10 +115,20 @@ namespace garsaNex.UI.Controls
         }
 
         /// <summary>
-        /// Null until CloseWithDialogResultCommand sets it. ShowDialog resets it to null on every
-        /// show.
+        /// Null until it is set, e.g. by CloseWithDialogResultCommand. ShowDialog resets it to null on
+        /// every show. Setting another value while the window is shown closes it.
         /// </summary>
-        public Nullable<Boolean> DialogResult { get; set; }
+        public override Nullable<Boolean> DialogResult
+        {
+            get { return _dialogResult; }
+            set
+            {
+                if(_dialogResult == value) return;
+                _dialogResult = value;
+                if(_status != WindowStatus.Hidden)
+                    Close();
+            }
+        }
 
         public WindowFrameKind FrameKind
         {
@@ -196,15 +208,18 @@ namespace garsaNex.UI.Controls
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// Runs only for CenterScreen while no manual position has been set. It needs a measured
-        /// client box, which is why it waits for layout or a host resize.
+        /// Runs only for CenterScreen, or CenterOwner over a shown owner element, while no manual
+        /// position has been set. It needs a measured client box, which is why it waits for layout or
+        /// a host resize.
         /// </summary>
         void MoveWindowToCenter()
         {
-            if(_isManualLocation || WindowStartupLocation != WindowStartupLocation.CenterScreen)
+            var owner = Owner as UIElement;
+            bool overOwner = WindowStartupLocation == WindowStartupLocation.CenterOwner && owner != null && owner.IsVisible;
+            if(_isManualLocation || (WindowStartupLocation != WindowStartupLocation.CenterScreen && !overOwner))
                 return;
 
-            Rect hostBox = UIHelper.GetHostBox();
+            Rect hostBox = overOwner ? UIHelper.GetHostRelativeBox(owner) : UIHelper.GetHostBox();
 
             Rect clientBox = UIHelper.GetClientBox(this);
 
@@ -223,8 +238,8 @@ namespace garsaNex.UI.Controls
 
         public void Close()
         {
-            // Closing an already closed window does nothing.
-            if(_popup == null) return;
+            // Closing an already closed window does nothing; a Closing handler can keep it open.
+            if(_popup == null || !OnClosing()) return;
 
             if(_status == WindowStatus.Modal)
             {
@@ -238,6 +253,7 @@ namespace garsaNex.UI.Controls
             CloseImpl();
 
             Status = WindowStatus.Hidden;
+            OnClosed();
         }
 
         void CloseImpl()
@@ -276,6 +292,14 @@ namespace garsaNex.UI.Controls
             Status = WindowStatus.Floating;
         }
 
+        /// <summary>
+        /// Shows the window modally; its Closed event tells when it is closed.
+        /// </summary>
+        public override void ShowDialog()
+        {
+            ShowDialog(result => { });
+        }
+
         public void ShowDialog(Action<Boolean?> onResult)
         {
             if(Status != WindowStatus.Hidden)
@@ -305,9 +329,13 @@ namespace garsaNex.UI.Controls
 
         void ExecutedCloseWithDialogResultCommand(Object sender, ExecutedRoutedEventArgs e)
         {
-            // The parameter must be a bool or null; any other type throws InvalidCastException.
-            DialogResult = (Boolean?) e.Parameter;
-            Close();
+            // The parameter must be a bool or null; any other type throws InvalidCastException. A new
+            // result closes the window itself; the same one again closes it here.
+            var result = (Boolean?) e.Parameter;
+            if(DialogResult != result)
+                DialogResult = result;
+            else
+                Close();
         }
 
         void ExecutedSetWindowStateCommand(Object sender, ExecutedRoutedEventArgs e)
