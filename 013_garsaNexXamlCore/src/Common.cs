@@ -70,6 +70,19 @@ namespace garsaNex.XamlCore
             return new Point(point.X + offset.X, point.Y + offset.Y);
         }
 
+        public static Rect Offset(this Rect rect, Point offset)
+        {
+            return new Rect(rect.TopLeft.Offset(offset), rect.Size);
+        }
+
+        /// <summary>
+        /// The box grown by dx on the left and right and by dy on the top and bottom, as Inflate.
+        /// </summary>
+        public static Rect GetInflated(this Rect rect, double dx, double dy)
+        {
+            return Inflate(rect, dx, dy);
+        }
+
         /// <summary>
         /// The coordinate along the orientation: X for Horizontal, Y for Vertical.
         /// </summary>

@@ -74,6 +74,14 @@ namespace garsaNex.XamlCore
             return TransformToHost(element).TransformBounds(new Rect(element.RenderSize));
         }
 
+        /// <summary>
+        /// The element's top-left corner in host coordinates.
+        /// </summary>
+        public static Point GetHostRelativeLocation(this UIElement element)
+        {
+            return GetHostRelativeBox(element).TopLeft;
+        }
+
         public static Rect GetClientBox(this FrameworkElement element)
         {
             return new Rect(0, 0, element.ActualWidth, element.ActualHeight);

@@ -32,6 +32,12 @@ namespace garsaNex.UI.Controls
                                                new FrameworkPropertyMetadata(TextWrapping.NoWrap,
                                                                              FrameworkPropertyMetadataOptions.AffectsMeasure));
 
+        public static readonly DependencyProperty TextAlignmentProperty =
+            DependencyPropertyManager.Register("TextAlignment",
+                                               typeof(TextAlignment), typeof(TextBlockEx),
+                                               new FrameworkPropertyMetadata(TextAlignment.Left,
+                                                                             FrameworkPropertyMetadataOptions.AffectsMeasure));
+
         public static readonly DependencyProperty LineHeightProperty =
             DependencyPropertyManager.Register("LineHeight",
                                                typeof(double), typeof(TextBlockEx),
@@ -45,7 +51,7 @@ namespace garsaNex.UI.Controls
                                                                              FrameworkPropertyMetadataOptions.AffectsMeasure));
 
         /// <summary>
-        /// The only content; wrapping, trimming, line height and stacking are forwarded to it by
+        /// The only content; wrapping, trimming, alignment, line height and stacking are forwarded to it by
         /// bindings, while Text is copied in MeasureOverride.
         /// </summary>
         private readonly TextBlock textBlock = new TextBlock();
@@ -67,6 +73,12 @@ namespace garsaNex.UI.Controls
                                                                           Converter = TextTrimmingConverter.Instance
                                                                       });
             
+
+            this.textBlock.SetBinding(TextBlock.TextAlignmentProperty, new Binding
+                                                                      {
+                                                                          Source = this,
+                                                                          Path = new PropertyPath(TextAlignmentProperty)
+                                                                      });
 
             this.textBlock.SetBinding(TextBlock.LineHeightProperty, new Binding
                                                                       {
@@ -103,6 +115,12 @@ namespace garsaNex.UI.Controls
         {
             get { return (TextTrimmingEx)this.GetValue(TextTrimmingProperty); }
             set { this.SetValue(TextTrimmingProperty, value); }
+        }
+
+        public TextAlignment TextAlignment
+        {
+            get { return (TextAlignment)this.GetValue(TextAlignmentProperty); }
+            set { this.SetValue(TextAlignmentProperty, value); }
         }
 
         public TextWrapping TextWrapping
