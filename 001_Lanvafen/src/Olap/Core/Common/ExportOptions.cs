@@ -39,5 +39,11 @@ namespace Lanvafen.Olap.Core.Common
         public List<ExportFilter> Filters { get; set; }
 
         public List<string> Options { get; set; }
+
+        /// <summary>
+        /// The grid's display options (of the client's theme) as XML, for the exported file to look
+        /// like the grid.
+        /// </summary>
+        public string PivotGridOptionsStr { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 using System.Xml.Serialization;
+using Lanvafen.Olap.Core.Interfaces;
 
 namespace Lanvafen.Olap.Core.Data
 {
@@ -8,10 +9,15 @@ namespace Lanvafen.Olap.Core.Data
     /// </summary>
     [XmlInclude(typeof(CalcMemberInfo))]
     [XmlInclude(typeof(CalculatedNamedSetInfo))]
-    public abstract class CalculationInfoBase
+    public abstract class CalculationInfoBase : IMdxSupport
     {
         public string Name { get; set; }
 
         public string Expression { get; set; }
+
+        public string ToMdxString()
+        {
+            return Name;
+        }
     }
 }

@@ -1115,6 +1115,16 @@ namespace Lanvafen.Olap.Core.Data
         }
 
         /// <summary>
+        /// The position on each axis of the cell with the ordinal, in a new list.
+        /// </summary>
+        internal List<int> GetCoordinates(long ordinal)
+        {
+            EnsureOrdinalHelper();
+            List<int> indices = null;
+            return _ordinalHelper.FillIndices(ordinal, ref indices);
+        }
+
+        /// <summary>
         /// Время последнего изменения данных кубическом соединении с источником
         /// </summary>
         public DateTime LastDataUpdate { get; private set; }

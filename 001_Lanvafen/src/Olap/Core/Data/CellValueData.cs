@@ -33,12 +33,19 @@ namespace Lanvafen.Olap.Core.Data
         }
 
         /// <summary>
-        /// True when the cell's UPDATEABLE property allows writing to it.
+        /// When set, whether the cell may be written to, in place of its UPDATEABLE property.
+        /// </summary>
+        public bool? CanUpdateOverride { get; set; }
+
+        /// <summary>
+        /// True when CanUpdateOverride, or else the cell's UPDATEABLE property, allows writing to it.
         /// </summary>
         public bool CanUpdate
         {
             get
             {
+                if (CanUpdateOverride.HasValue)
+                    return CanUpdateOverride.Value;
                 var updateable = GetPropertyValue("UPDATEABLE");
                 return updateable != null && (Convert.ToInt64(updateable) & 1) == 1;
             }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Lanvafen.Olap.Core.Interfaces;
 
 namespace Lanvafen.Olap.Core.Data
 {
@@ -8,7 +9,7 @@ namespace Lanvafen.Olap.Core.Data
     /// A member of a cell set's axis. Properties hold the member's intrinsic properties,
     /// MemberProperties those asked for by DIMENSION PROPERTIES.
     /// </summary>
-    public class MemberData
+    public class MemberData : IMdxSupport
     {
         public MemberData()
         {
@@ -39,6 +40,42 @@ namespace Lanvafen.Olap.Core.Data
         public Dictionary<string, PropertyData> Properties { get; set; }
 
         public Dictionary<string, PropertyData> MemberProperties { get; set; }
+
+        /// <summary>
+        /// The member's CUSTOM_ROLLUP property (its own rollup formula); null when it has none.
+        /// </summary>
+        public string Custom_Rollup
+        {
+            get { return GetMemberPropertyText("CUSTOM_ROLLUP"); }
+        }
+
+        /// <summary>
+        /// The member's UNARY_OPERATOR property (how it adds to its parent); null when it has none.
+        /// </summary>
+        public string Unary_Operator
+        {
+            get { return GetMemberPropertyText("UNARY_OPERATOR"); }
+        }
+
+        /// <summary>
+        /// The DIMENSION PROPERTIES value with the name; null when the query did not ask for it.
+        /// </summary>
+        public PropertyData GetMemberProperty(string name)
+        {
+            PropertyData property;
+            return name != null && MemberProperties.TryGetValue(name, out property) ? property : null;
+        }
+
+        public string ToMdxString()
+        {
+            return UniqueName;
+        }
+
+        private string GetMemberPropertyText(string name)
+        {
+            var property = GetMemberProperty(name);
+            return property != null && property.Value != null ? property.Value.ToString() : null;
+        }
 
         /// <summary>
         /// The DIMENSION PROPERTIES that are the level's own properties, not those every member has.

@@ -41,6 +41,10 @@ namespace Lanvafen.Olap.Core.Data
 
         public bool IsCalculated { get; set; }
 
+        public string Custom_Rollup { get; set; }
+
+        public string Unary_Operator { get; set; }
+
         /// <summary>
         /// True for a member that repeats the one before it in the axis.
         /// </summary>

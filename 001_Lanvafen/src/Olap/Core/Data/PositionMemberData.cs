@@ -5,12 +5,16 @@ namespace Lanvafen.Olap.Core.Data
     /// </summary>
     public class PositionMemberData
     {
+        public PositionMemberData()
+        {
+        }
+
         public PositionMemberData(int id)
         {
             Id = id;
         }
 
-        public int Id { get; private set; }
+        public int Id { get; set; }
 
         public bool DrilledDown { get; set; }
     }

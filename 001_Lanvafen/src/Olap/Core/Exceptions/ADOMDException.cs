@@ -1,3 +1,4 @@
+using System.Globalization;
 using Lanvafen.Olap.Common.Utilities.Serialization;
 using Microsoft.AnalysisServices.AdomdClient;
 
@@ -8,15 +9,20 @@ namespace Lanvafen.Olap.Core.Exceptions
     /// </summary>
     public class ADOMDException
     {
+        /// <summary>
+        /// The server's error number for an error response, else the kind of the error (the
+        /// exception's type name, or an ADOMDCustomErrorCode).
+        /// </summary>
         public string ErrorCode { get; set; }
 
         public string LocalizedErrorMessage { get; set; }
 
         public static ADOMDException Create(AdomdException exception)
         {
+            var response = exception as AdomdErrorResponseException;
             return new ADOMDException
             {
-                ErrorCode = exception.GetType().Name,
+                ErrorCode = response != null ? response.ErrorCode.ToString(CultureInfo.InvariantCulture) : exception.GetType().Name,
                 LocalizedErrorMessage = exception.Message
             };
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Lanvafen.Olap.Core.Exceptions
 {
@@ -14,5 +15,17 @@ namespace Lanvafen.Olap.Core.Exceptions
         }
 
         public ADOMDException Error { get; private set; }
+
+        /// <summary>
+        /// The server's error number; 0 when the server gave a kind of error instead of a number.
+        /// </summary>
+        public int ErrorCode
+        {
+            get
+            {
+                int code;
+                return int.TryParse(Error.ErrorCode, NumberStyles.Integer, CultureInfo.InvariantCulture, out code) ? code : 0;
+            }
+        }
     }
 }

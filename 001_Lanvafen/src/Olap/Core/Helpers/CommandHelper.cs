@@ -31,6 +31,24 @@ namespace Lanvafen.Olap.Core.Helpers
             };
         }
 
+        /// <summary>
+        /// Asks for the member properties of a level, or of all the levels of the hierarchy when
+        /// levelUniqueName is empty; an empty name leaves that part open (it is sent as none).
+        /// </summary>
+        public static MetadataQuery CreateLoadLevelPropertiesArgs(string connection, string cubeName,
+            string dimensionUniqueName, string hierarchyUniqueName, string levelUniqueName)
+        {
+            return new MetadataQuery
+            {
+                Connection = connection,
+                CubeName = cubeName,
+                DimensionUniqueName = NullIfEmpty(dimensionUniqueName),
+                HierarchyUniqueName = NullIfEmpty(hierarchyUniqueName),
+                LevelUniqueName = NullIfEmpty(levelUniqueName),
+                QueryType = MetadataQueryType.GetLevelProperties
+            };
+        }
+
         public static PerformMemberActionArgs CreatePerformMemberActionArgs(MemberInfo member, int axis,
             MemberActionType action, List<MemberInfo> ancestors)
         {
@@ -41,6 +59,11 @@ namespace Lanvafen.Olap.Core.Helpers
                 Action = action,
                 Ancestors = ancestors
             };
+        }
+
+        private static string NullIfEmpty(string name)
+        {
+            return string.IsNullOrEmpty(name) ? null : name;
         }
     }
 }

@@ -350,7 +350,8 @@ namespace Lanvafen.Olap.Core.Managers
             All = 0,
             Constant = 1,
             New = 2,
-            Lost = 3
+            Lost = 3,
+            Const = Constant
         }
 
         /// <summary>

@@ -44,6 +44,30 @@ namespace Lanvafen.Olap.Core.Metadata
             return NamedSets.FirstOrDefault(n => n.Name == name);
         }
 
+        /// <summary>
+        /// The dimension with the unique name; null when the cube has none.
+        /// </summary>
+        public DimensionInfo GetDimension(string uniqueName)
+        {
+            return Dimensions.FirstOrDefault(d => d.UniqueName == uniqueName);
+        }
+
+        /// <summary>
+        /// The hierarchy with the unique name, of whichever dimension; null when the cube has none.
+        /// </summary>
+        public HierarchyInfo GetHierarchy(string uniqueName)
+        {
+            return Dimensions.SelectMany(d => d.Hierarchies).FirstOrDefault(h => h.UniqueName == uniqueName);
+        }
+
+        /// <summary>
+        /// The measure with the unique name; null when the cube has none.
+        /// </summary>
+        public MeasureInfo GetMeasure(string uniqueName)
+        {
+            return Measures.FirstOrDefault(m => m.UniqueName == uniqueName);
+        }
+
         public string Serialize()
         {
             return XmlSerializationUtility.Obj2XmlStr(this, XmlNamespace);

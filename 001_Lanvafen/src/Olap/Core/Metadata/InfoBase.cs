@@ -1,9 +1,11 @@
+using Lanvafen.Olap.Core.Interfaces;
+
 namespace Lanvafen.Olap.Core.Metadata
 {
     /// <summary>
     /// Common base of the metadata objects of a cube.
     /// </summary>
-    public abstract class InfoBase
+    public abstract class InfoBase : IMdxSupport
     {
         public string Name { get; set; }
 

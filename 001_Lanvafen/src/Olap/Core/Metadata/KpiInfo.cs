@@ -1,3 +1,5 @@
+using Lanvafen.Olap.Core.Interfaces;
+
 namespace Lanvafen.Olap.Core.Metadata
 {
     /// <summary>
@@ -18,5 +20,30 @@ namespace Lanvafen.Olap.Core.Metadata
         public string StatusGraphic { get; set; }
 
         public string TrendGraphic { get; set; }
+
+        /// <summary>
+        /// How a part of the KPI is named in MDX: the name that the server gives the part, else the
+        /// part's KPI function (KPIGoal("Name") for one).
+        /// </summary>
+        public string ToMdxString(KpiType type)
+        {
+            string part;
+            switch (type)
+            {
+                case KpiType.Goal:
+                    part = Custom_KpiGoal;
+                    break;
+                case KpiType.Status:
+                    part = Custom_KpiStatus;
+                    break;
+                case KpiType.Trend:
+                    part = Custom_KpiTrend;
+                    break;
+                default:
+                    part = Custom_KpiValue;
+                    break;
+            }
+            return string.IsNullOrEmpty(part) ? string.Format("KPI{0}(\"{1}\")", type, Name) : part;
+        }
     }
 }

@@ -5,6 +5,16 @@ namespace Lanvafen.Olap.Core.Metadata
     /// </summary>
     public class LevelPropertyInfo : InfoBase
     {
+        public LevelPropertyInfo()
+        {
+        }
+
+        public LevelPropertyInfo(string caption, string name)
+        {
+            Caption = caption;
+            Name = name;
+        }
+
         /// <summary>
         /// The unique name of the level that has the property.
         /// </summary>

@@ -13,7 +13,13 @@ namespace Lanvafen.Olap.Core.Metadata
             Dimensions = new List<string>();
             Measures = new List<string>();
             Kpis = new List<string>();
+            IsVisible = true;
         }
+
+        /// <summary>
+        /// False for a group that the cube hides from its users.
+        /// </summary>
+        public bool IsVisible { get; set; }
 
         public List<string> Dimensions { get; set; }
 

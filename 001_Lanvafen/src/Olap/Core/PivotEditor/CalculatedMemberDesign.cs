@@ -10,5 +10,11 @@ namespace Lanvafen.Olap.Core.PivotEditor
 
         [DataMember]
         public string Expression { get; set; }
+
+        /// <summary>
+        /// The hierarchy that the calculated member belongs to.
+        /// </summary>
+        [DataMember]
+        public string HierarchyUniqueName { get; set; }
     }
 }

@@ -9,6 +9,13 @@ namespace Lanvafen.Olap.Core.PivotEditor
     /// </summary>
     public class CustomPropertiesHierarchy
     {
+        public CustomPropertiesHierarchy(List<LevelPropertyInfo> properties, string hierarchy, List<MemberData> members)
+        {
+            Properties = properties;
+            Hierarchy = hierarchy;
+            Members = members;
+        }
+
         public string Hierarchy { get; set; }
 
         public List<MemberData> Members { get; set; }

@@ -7,5 +7,14 @@ namespace Lanvafen.Olap.Core.PivotEditor
     {
         [DataMember]
         public string MemberUniqueName { get; set; }
+
+        [DataMember]
+        public string MemberCaption { get; set; }
+
+        /// <summary>
+        /// The hierarchy of the member.
+        /// </summary>
+        [DataMember]
+        public string HierarchyUniqueName { get; set; }
     }
 }

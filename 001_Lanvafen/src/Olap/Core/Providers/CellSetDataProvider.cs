@@ -90,10 +90,12 @@ namespace Lanvafen.Olap.Core.Providers
         /// <summary>
         /// Orders the members of the hierarchy under each node (and at the top) by the property
         /// (a member property, or the caption when the member has no such property): numbers as
-        /// numbers, other values as text.
+        /// numbers, other values as text. A descriptor of type None leaves the order as it is.
         /// </summary>
         public void Sort(string hierarchyUniqueName, SortByPropertyDescriptor descriptor)
         {
+            if (descriptor.Type == SortTypes.None)
+                return;
             Func<MemberInfo, object> key = m =>
             {
                 object value;

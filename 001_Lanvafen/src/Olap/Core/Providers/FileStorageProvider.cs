@@ -51,7 +51,7 @@ namespace Lanvafen.Olap.Core.Providers
 
         /// <summary>
         /// The descriptions (files that fit the mask) of the user's objects and of the shared ones,
-        /// but those that the user has hidden.
+        /// but those that the user has hidden; CurrentUser is the user.
         /// </summary>
         public List<StorageFileDescription> GetList(string userName, string mask)
         {
@@ -61,6 +61,11 @@ namespace Lanvafen.Olap.Core.Providers
                 .Where(path => !hidden.Contains(Path.GetFileName(path)))
                 .Select(path => XmlSerializationUtility.XmlStr2Obj<StorageFileDescription>(File.ReadAllText(path, Encoding.UTF8)))
                 .Where(description => description != null)
+                .Select(description =>
+                {
+                    description.CurrentUser = userName;
+                    return description;
+                })
                 .ToList();
         }
 

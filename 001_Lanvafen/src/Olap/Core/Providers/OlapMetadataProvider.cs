@@ -45,7 +45,8 @@ namespace Lanvafen.Olap.Core.Providers
 
         /// <summary>
         /// The cube with its dimensions (each with its hierarchies and their levels), measures,
-        /// measure groups, KPIs and, but for AllWithoutNamedSets, named sets.
+        /// measure groups, KPIs and, but for AllWithoutNamedSets, named sets; for
+        /// GetCubeMetadata_AllMembers the levels hold their member properties too.
         /// </summary>
         public CubeDefInfo GetCubeMetadata(string cubeName, MetadataQueryType queryType)
         {
@@ -58,6 +59,12 @@ namespace Lanvafen.Olap.Core.Providers
             cube.Kpis = GetKPIs(cubeName).Values.ToList();
             if (queryType != MetadataQueryType.AllWithoutNamedSets)
                 cube.NamedSets = GetNamedSets(cubeName);
+            if (queryType == MetadataQueryType.GetCubeMetadata_AllMembers)
+            {
+                var properties = ReadLevelProperties(cubeName, null, null, null).ToList();
+                foreach (var level in cube.Dimensions.SelectMany(d => d.Hierarchies).SelectMany(h => h.Levels))
+                    level.LevelProperties = properties.Where(p => p.ParentLevelId == level.UniqueName).ToList();
+            }
             cube.IsLoaded = true;
             return cube;
         }
@@ -143,7 +150,8 @@ namespace Lanvafen.Olap.Core.Providers
                 Caption = Text(r, "MEASURE_CAPTION"),
                 MeasureGroup = Text(r, "MEASUREGROUP_NAME"),
                 DisplayFolder = Text(r, "MEASURE_DISPLAY_FOLDER"),
-                Expression = Text(r, "EXPRESSION")
+                Expression = Text(r, "EXPRESSION"),
+                Description = r.Table.Columns.Contains("DESCRIPTION") ? Text(r, "DESCRIPTION") : null
             });
         }
 

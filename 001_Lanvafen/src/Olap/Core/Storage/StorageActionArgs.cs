@@ -13,5 +13,10 @@ namespace Lanvafen.Olap.Core.Storage
         public string Content { get; set; }
 
         public StorageFileDescription FileDescription { get; set; }
+
+        /// <summary>
+        /// The client project that the request comes from.
+        /// </summary>
+        public string ProjectName { get; set; }
     }
 }

@@ -14,6 +14,8 @@ namespace Lanvafen.Olap.Core.Storage
         DeleteFolder,
         SaveFolderStructure,
         LoadFolderStructure,
-        MoveFileToFolder
+        MoveFileToFolder,
+        GetFolders = LoadFolderStructure,
+        SaveFolder = SaveFolderStructure
     }
 }

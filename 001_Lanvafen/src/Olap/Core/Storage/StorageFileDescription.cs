@@ -1,3 +1,5 @@
+using System;
+
 namespace Lanvafen.Olap.Core.Storage
 {
     /// <summary>
@@ -20,5 +22,12 @@ namespace Lanvafen.Olap.Core.Storage
         /// The id of the user's folder that the object lies in.
         /// </summary>
         public string FolderId { get; set; }
+
+        public DateTime CreationDate { get; set; }
+
+        /// <summary>
+        /// The user that the list holding this description was read for.
+        /// </summary>
+        public string CurrentUser { get; set; }
     }
 }

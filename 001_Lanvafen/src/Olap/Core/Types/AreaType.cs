@@ -4,6 +4,11 @@ namespace Lanvafen.Olap.Core.Types
     {
         ColumnsArea,
         RowsArea,
-        CellsArea
+        CellsArea,
+        Column = ColumnsArea,
+        Columns = ColumnsArea,
+        Row = RowsArea,
+        Rows = RowsArea,
+        Cell = CellsArea
     }
 }

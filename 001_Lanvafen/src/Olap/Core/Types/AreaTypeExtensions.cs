@@ -20,5 +20,22 @@ namespace Lanvafen.Olap.Core.Types
                     throw new ArgumentOutOfRangeException("areaType");
             }
         }
+
+        /// <summary>
+        /// The other axis's area: what an area becomes when the query's axes are rotated. The cells
+        /// area has none.
+        /// </summary>
+        public static AreaType Flip(this AreaType areaType)
+        {
+            switch (areaType)
+            {
+                case AreaType.ColumnsArea:
+                    return AreaType.RowsArea;
+                case AreaType.RowsArea:
+                    return AreaType.ColumnsArea;
+                default:
+                    throw new ArgumentOutOfRangeException("areaType");
+            }
+        }
     }
 }

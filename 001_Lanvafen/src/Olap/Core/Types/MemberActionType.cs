@@ -4,6 +4,7 @@ namespace Lanvafen.Olap.Core.Types
     {
         Expand,
         Collapse,
-        DrillDown
+        DrillDown,
+        AddWithDetails
     }
 }

@@ -15,6 +15,7 @@ namespace Lanvafen.Olap.Core.Types
         GetMeasureGroups,
         GetKPIs,
         Full,
-        AllWithoutNamedSets
+        AllWithoutNamedSets,
+        LevelPropeties = GetCubeMetadata_AllMembers
     }
 }

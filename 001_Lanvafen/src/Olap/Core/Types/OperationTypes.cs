@@ -5,6 +5,8 @@ namespace Lanvafen.Olap.Core.Types
         And,
         Or,
         Except,
-        Intercect
+        Intercect,
+        AND = And,
+        OR = Or
     }
 }

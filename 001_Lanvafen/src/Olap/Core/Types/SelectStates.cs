@@ -3,6 +3,7 @@ namespace Lanvafen.Olap.Core.Types
     public enum SelectStates
     {
         Selected_Self,
-        Include
+        Include,
+        Selected = Selected_Self
     }
 }

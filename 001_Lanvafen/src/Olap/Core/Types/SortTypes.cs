@@ -4,6 +4,7 @@ namespace Lanvafen.Olap.Core.Types
     {
         Asc,
         Desc,
-        Descending = Desc
+        Descending = Desc,
+        None
     }
 }

@@ -1,4 +1,5 @@
 using System.Xml.Serialization;
+using Lanvafen.Olap.Core.Metadata;
 using Lanvafen.Olap.Core.Types;
 
 namespace Lanvafen.Olap.Core.Wrappers
@@ -20,5 +21,23 @@ namespace Lanvafen.Olap.Core.Wrappers
         public string Caption { get; set; }
 
         public AreaItemWrapperType AreaItemType { get; set; }
+
+        /// <summary>
+        /// Takes the caption of the cube's object that the item stands for, when the cube has it.
+        /// </summary>
+        public void SyncCaption(CubeDefInfo cube)
+        {
+            var info = cube != null ? FindInfo(cube) : null;
+            if (info != null)
+                Caption = info.Caption;
+        }
+
+        /// <summary>
+        /// The cube's object that the item stands for; null for an item that stands for none.
+        /// </summary>
+        protected virtual InfoBase FindInfo(CubeDefInfo cube)
+        {
+            return null;
+        }
     }
 }

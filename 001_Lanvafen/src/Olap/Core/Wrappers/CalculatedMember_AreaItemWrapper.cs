@@ -5,7 +5,7 @@ namespace Lanvafen.Olap.Core.Wrappers
     /// <summary>
     /// A calculated member of the layout, found by Name in the layout's calculated member list.
     /// </summary>
-    public class CalculatedMember_AreaItemWrapper : AreaItemWrapper
+    public class CalculatedMember_AreaItemWrapper : Calculated_AreaItemWrapper
     {
         public CalculatedMember_AreaItemWrapper()
         {
@@ -16,7 +16,5 @@ namespace Lanvafen.Olap.Core.Wrappers
             Name = memberInfo.Name;
             Caption = memberInfo.Name;
         }
-
-        public string Name { get; set; }
     }
 }

@@ -5,7 +5,7 @@ namespace Lanvafen.Olap.Core.Wrappers
     /// <summary>
     /// A calculated named set of the layout, found by Name in the layout's calculated set list.
     /// </summary>
-    public class CalculatedNamedSet_AreaItemWrapper : AreaItemWrapper
+    public class CalculatedNamedSet_AreaItemWrapper : Calculated_AreaItemWrapper
     {
         public CalculatedNamedSet_AreaItemWrapper()
         {
@@ -16,7 +16,5 @@ namespace Lanvafen.Olap.Core.Wrappers
             Name = setInfo.Name;
             Caption = setInfo.Name;
         }
-
-        public string Name { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using Lanvafen.Olap.Core.Metadata;
 using Lanvafen.Olap.Core.Types;
 
 namespace Lanvafen.Olap.Core.Wrappers
@@ -8,6 +9,20 @@ namespace Lanvafen.Olap.Core.Wrappers
     /// </summary>
     public class Kpi_AreaItemWrapper : AreaItemWrapper
     {
+        public Kpi_AreaItemWrapper()
+        {
+        }
+
+        public Kpi_AreaItemWrapper(KpiInfo kpiInfo, KpiControlType type)
+        {
+            Type = type;
+            Caption = kpiInfo.Caption;
+            Custom_KpiValue = kpiInfo.Custom_KpiValue;
+            Custom_KpiGoal = kpiInfo.Custom_KpiGoal;
+            Custom_KpiStatus = kpiInfo.Custom_KpiStatus;
+            Custom_KpiTrend = kpiInfo.Custom_KpiTrend;
+        }
+
         public KpiControlType Type { get; set; }
 
         public string Custom_KpiValue { get; set; }

@@ -6,7 +6,7 @@ namespace Lanvafen.Olap.Core.Wrappers
     /// Compares a member's caption, or its property LevelPropertyName, with Text1 (and Text2 for the
     /// between kinds).
     /// </summary>
-    public class Label_FilterWrapper : FilterWrapperBase
+    public class Label_FilterWrapper : LogicalOperationItem
     {
         public LabelFilterTypes FilterType { get; set; }
 

@@ -6,7 +6,7 @@ namespace Lanvafen.Olap.Core.Wrappers
     /// <summary>
     /// Joins its filters with Operation.
     /// </summary>
-    public class LogicalOperation_FilterWrapper : FilterWrapperBase
+    public class LogicalOperation_FilterWrapper : LogicalOperationItem
     {
         public LogicalOperation_FilterWrapper()
         {

@@ -1,3 +1,5 @@
+using Lanvafen.Olap.Core.Types;
+
 namespace Lanvafen.Olap.Core.Wrappers
 {
     /// <summary>
@@ -27,5 +29,10 @@ namespace Lanvafen.Olap.Core.Wrappers
         public bool LoadQueryState { get; set; }
 
         public WriteBackSettingWrapper WriteBackSetting { get; set; }
+
+        /// <summary>
+        /// The query builder that turns the layout into MDX.
+        /// </summary>
+        public QueryBuilderKind QueryBuilderKind { get; set; }
     }
 }

@@ -15,5 +15,10 @@ namespace Lanvafen.Olap.Core.Wrappers
         }
 
         public string UniqueName { get; set; }
+
+        protected override InfoBase FindInfo(CubeDefInfo cube)
+        {
+            return cube.GetMeasure(UniqueName);
+        }
     }
 }

@@ -5,7 +5,7 @@ namespace Lanvafen.Olap.Core.Wrappers
     /// <summary>
     /// Compares the measure MeasureUniqueName with Num1 (and Num2 for the between kinds).
     /// </summary>
-    public class Value_FilterWrapper : FilterWrapperBase
+    public class Value_FilterWrapper : LogicalOperationItem
     {
         public ValueFilterTypes FilterType { get; set; }
 

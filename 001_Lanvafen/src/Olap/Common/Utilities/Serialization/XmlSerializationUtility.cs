@@ -47,7 +47,7 @@ namespace Lanvafen.Olap.Common.Utilities.Serialization
         /// The object that xml holds, whatever namespace it was written in; default when xml is empty
         /// or holds another type.
         /// </summary>
-        public static T XmlStr2Obj<T>(string xml)
+        public static T XmlStr2Obj<T>(this string xml)
         {
             if (string.IsNullOrEmpty(xml))
                 return default(T);
