@@ -28,22 +28,27 @@ namespace Lanvafen.Olap.Core.Metadata
         public string ToMdxString(KpiType type)
         {
             string part;
+            string function;
             switch (type)
             {
                 case KpiType.Goal:
                     part = Custom_KpiGoal;
+                    function = "KPIGoal";
                     break;
                 case KpiType.Status:
                     part = Custom_KpiStatus;
+                    function = "KPIStatus";
                     break;
                 case KpiType.Trend:
                     part = Custom_KpiTrend;
+                    function = "KPITrend";
                     break;
                 default:
                     part = Custom_KpiValue;
+                    function = "KPIValue";
                     break;
             }
-            return string.IsNullOrEmpty(part) ? string.Format("KPI{0}(\"{1}\")", type, Name) : part;
+            return string.IsNullOrEmpty(part) ? string.Format("{0}(\"{1}\")", function, Name) : part;
         }
     }
 }
