@@ -38,4 +38,20 @@ namespace garsaNex.XamlCore.Converters
 			return new SolidColorBrushStringConverter().Convert<string>(brush);
 		}
 	}
+
+	[FactoryConverter]
+	public class StringSolidColorBrushConverter : DelegatePrimitiveConverter<string, SolidColorBrush>
+	{
+		/// <summary>
+		/// Reads the forms ColorConverter takes, e.g. #FFFF0000 or a named colour.
+		/// </summary>
+		public StringSolidColorBrushConverter() : base(text => ((Color)ColorConverter.ConvertFromString(text)).ToSolidColorBrush())
+		{
+		}
+
+		public static SolidColorBrush ConvertString(string text)
+		{
+			return new StringSolidColorBrushConverter().Convert<SolidColorBrush>(text);
+		}
+	}
 }

@@ -5,6 +5,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.Contract.Args
     using System;
 
     using Lanvafen.Olap.Core.Data;
+    using CubeMetadata = Lanvafen.Olap.Core.Metadata.CubeDefInfo;
 
     #endregion
 
@@ -154,7 +155,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.Contract.Args
 
                 // The XML is parsed on first access and the result is cached, as in
                 // ExecuteQueryResultEventArgs.CellSet.
-                return m_Metadata ?? (m_Metadata = CubeMetadata.FromXml(m_SerializedData));
+                return m_Metadata ?? (m_Metadata = CubeMetadata.Deserialize(m_SerializedData));
             }
         }
     }
