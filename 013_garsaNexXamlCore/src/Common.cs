@@ -4,7 +4,7 @@ using System.Windows.Controls;
 namespace garsaNex.XamlCore
 {
     /// <summary>
-    /// Geometry helpers for boxes and points.
+    /// Geometry helpers for boxes and points, and the visibility that stands for a flag.
     /// </summary>
     public static class Common
     {
@@ -44,6 +44,14 @@ namespace garsaNex.XamlCore
             return new Rect(x, y, width, height);
         }
 
+        /// <summary>
+        /// Visible for true, Collapsed for false.
+        /// </summary>
+        public static Visibility ToVisibility(this bool value)
+        {
+            return value ? Visibility.Visible : Visibility.Collapsed;
+        }
+
         public static Point GetTopLeft(this Rect rect)
         {
             return rect.TopLeft;
@@ -60,6 +68,19 @@ namespace garsaNex.XamlCore
         public static Point Offset(this Point point, Point offset)
         {
             return new Point(point.X + offset.X, point.Y + offset.Y);
+        }
+
+        public static Rect Offset(this Rect rect, Point offset)
+        {
+            return new Rect(rect.TopLeft.Offset(offset), rect.Size);
+        }
+
+        /// <summary>
+        /// The box grown by dx on the left and right and by dy on the top and bottom, as Inflate.
+        /// </summary>
+        public static Rect GetInflated(this Rect rect, double dx, double dy)
+        {
+            return Inflate(rect, dx, dy);
         }
 
         /// <summary>

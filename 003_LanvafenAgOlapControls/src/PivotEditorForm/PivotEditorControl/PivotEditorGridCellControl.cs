@@ -16,11 +16,11 @@ using Lanvafen.Olap.Core.Data;
 using Lanvafen.Olap.Core.Interfaces;
 
 using garsaNex.Core.Monads;
-using garsaNex.PresentationCore;
-using garsaNex.PresentationCore.Extensions;
-using garsaNex.PresentationCore.Input;
-using garsaNex.PresentationCore.PropertyCore;
-using garsaNex.PresentationCore.Services;
+using garsaNex.XamlCore;
+using garsaNex.XamlCore.Extensions;
+using garsaNex.XamlCore.Input;
+using garsaNex.XamlCore.PropertyCore;
+using garsaNex.XamlCore.Services;
 using garsaNex.UI;
 using garsaNex.UI.Panels.TablePanel;
 
@@ -483,9 +483,9 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
         /// text replaces the shown value, so typing "5" over 120 starts with "5". Backspace starts
         /// with empty text.
         /// </summary>
-        protected override void OnTextInputStart(TextCompositionEventArgs e)
+        protected override void OnPreviewTextInput(TextCompositionEventArgs e)
         {
-            base.OnTextInputStart(e);
+            base.OnPreviewTextInput(e);
 
             if (e.Text != null && e.Text.Length == 1)
             {
