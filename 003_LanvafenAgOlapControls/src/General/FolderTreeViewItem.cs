@@ -3,12 +3,13 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
+using System.Windows.Threading;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using garsaNex.PresentationCore;
-using garsaNex.PresentationCore.PropertyCore;
-using garsaNex.PresentationCore.XamlExtensions;
+using garsaNex.XamlCore;
+using garsaNex.XamlCore.PropertyCore;
+using garsaNex.XamlCore.XamlExtensions;
 
 namespace Lanvafen.AgOlap.Controls.General
 {

@@ -4,8 +4,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using garsaNex.PresentationCore;
+using garsaNex.XamlCore;
 using garsaNex.UI.Controls;
+using MenuItem = garsaNex.UI.Controls.MenuItem;
 
 namespace Lanvafen.AgOlap.Controls.General
 {

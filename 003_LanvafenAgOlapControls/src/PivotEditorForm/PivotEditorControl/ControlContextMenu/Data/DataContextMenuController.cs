@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using garsaNex.PresentationCore.CommandCore;
+using garsaNex.XamlCore.CommandCore;
 using garsaNex.UI.Controls;
 
 namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.ControlContextMenu.Data
 {
+    using ContextMenu = garsaNex.UI.Controls.ContextMenu;
+
     /// <summary>
     /// Opens the data context menu on a right click in the cells panel.
     /// </summary>
