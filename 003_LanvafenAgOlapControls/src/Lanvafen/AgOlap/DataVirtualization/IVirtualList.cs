@@ -15,5 +15,13 @@ namespace Lanvafen.AgOlap.DataVirtualization
         /// Raised separately because the total count can change.
         /// </summary>
         event EventHandler CountChanged;
+
+        // Declared again so that calls through this interface are not ambiguous between its two
+        // list interfaces.
+        new int Count { get; }
+        new bool IsReadOnly { get; }
+        new VirtualItem<T> this[int index] { get; set; }
+        new void Clear();
+        new void RemoveAt(int index);
     }
 }
