@@ -41,7 +41,8 @@ namespace Lanvafen.Olap.Core.Common
         public List<string> Options { get; set; }
 
         /// <summary>
-        /// The look of the client's grid in its current theme (its PivotGridOptions as XML).
+        /// The grid's display options (of the client's theme) as XML, for the exported file to look
+        /// like the grid.
         /// </summary>
         public string PivotGridOptionsStr { get; set; }
     }
