@@ -24,8 +24,6 @@ using Lanvafen.Olap.Core.Error;
 
 namespace Lanvafen.AgOlap.Controls
 {
-	using ContextMenu = garsaNex.UI.Controls.ContextMenu;
-
 	public partial class MemberSliderControl : UserControl
 	{
 		/// <summary>
@@ -83,7 +81,7 @@ namespace Lanvafen.AgOlap.Controls
 			rangeSlider.DragStarted += RangeSliderOnDragStarted;
 			rangeSlider.DragCompleted += RangeSliderOnDragCompleted;
 
-			var cm = new ContextMenu();
+			var cm = new garsaNex.UI.Controls.ContextMenu();
 
 			_zoomIn = new MenuItem { Header = Localization.ContextMenuItem_ZoomIn };
 			_zoomIn.Click += OnZoomInClick;
