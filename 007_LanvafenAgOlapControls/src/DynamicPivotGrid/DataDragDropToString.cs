@@ -1,7 +1,5 @@
 using System;
-using Lanvafen.AgOlap.Controls.General.Metadata;
 using Lanvafen.AgOlap.Controls.General.Tree;
-using Lanvafen.AgOlap.Controls.General.Tree.OlapStructureBrowser;
 using Lanvafen.Olap.Core.Data;
 using Lanvafen.Olap.Core.Interfaces;
 using Lanvafen.Olap.Core.Types;
@@ -34,11 +32,11 @@ namespace Lanvafen.AgOlap.Controls.DynamicPivotGrid
                 if (treeViewItem is KpiStatusTreeNode)
                     return DropKpiDetails(info as KpiInfo, KpiType.KPIStatus);
                 if (treeViewItem is KpiTrendTreeNode)
-                    return DropKpiDetails(info as KpiInfo, KpiType.KPIStatus);
+                    return DropKpiDetails(info as KpiInfo, KpiType.Trend);
                 if (treeViewItem is KpiGoalTreeNode)
-                    return DropKpiDetails(info as KpiInfo, KpiType.KPIStatus);
+                    return DropKpiDetails(info as KpiInfo, KpiType.Goal);
                 if (treeViewItem is KpiValueTreeNode)
-                    return DropKpiDetails(info as KpiInfo, KpiType.KPIStatus);
+                    return DropKpiDetails(info as KpiInfo, KpiType.Value);
 
                 // A dimension is dropped as its first direct hierarchy child. If there is none, a
                 // depth-first search below it is tried, and finding no hierarchy at all gives an

@@ -1,0 +1,16 @@
+using Lanvafen.Olap.Core.Metadata;
+using Lanvafen.Olap.Core.Types;
+
+namespace Lanvafen.AgOlap.Controls.General.Tree
+{
+    /// <summary>
+    /// Node of a KPI's trend.
+    /// </summary>
+    public class KpiTrendTreeNode : KpiTreeNode
+    {
+        public KpiTrendTreeNode(KpiInfo info)
+            : base(info, KpiType.Trend, UriResources.Images.KpiTrend16)
+        {
+        }
+    }
+}
