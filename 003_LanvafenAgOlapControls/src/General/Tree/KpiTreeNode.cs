@@ -11,7 +11,7 @@ namespace Lanvafen.AgOlap.Controls.General.Tree
     public class KpiTreeNode : InfoBaseTreeNode
     {
         public KpiTreeNode(KpiInfo info)
-            : base(info)
+            : base(info, info.Caption, UriResources.Images.Kpi16)
         {
         }
 

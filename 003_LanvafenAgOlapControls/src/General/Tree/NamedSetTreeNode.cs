@@ -8,7 +8,7 @@ namespace Lanvafen.AgOlap.Controls.General.Tree
     public class NamedSetTreeNode : InfoBaseTreeNode
     {
         public NamedSetTreeNode(NamedSetInfo info)
-            : base(info)
+            : base(info, info.Caption, UriResources.Images.NamedSet16)
         {
         }
     }
