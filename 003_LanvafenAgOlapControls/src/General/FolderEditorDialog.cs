@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Lanvafen.AgOlap.Controls.Buttons;
-using Lanvafen.Olap.Core.Types;
+using Lanvafen.AgOlap.Controls.General.Tree;
 using garsaNex.UI;
 
 namespace Lanvafen.AgOlap.Controls.General

@@ -1,5 +1,5 @@
 using Lanvafen.Olap.Core.Metadata;
-using Lanvafen.Olap.Core.Types;
+using Lanvafen.Olap.Core.Interfaces;
 
 namespace Lanvafen.AgOlap.Controls.General.Tree
 {

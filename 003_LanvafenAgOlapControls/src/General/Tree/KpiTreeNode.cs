@@ -1,6 +1,6 @@
 using System.Windows.Media;
 using Lanvafen.Olap.Core.Metadata;
-using Lanvafen.Olap.Core.Types;
+using Lanvafen.Olap.Core.Interfaces;
 
 namespace Lanvafen.AgOlap.Controls.General.Tree
 {
