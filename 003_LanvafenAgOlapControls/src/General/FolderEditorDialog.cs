@@ -35,6 +35,7 @@ namespace Lanvafen.AgOlap.Controls.General
         {
             var nameBox = new TextBox { Text = folderName ?? string.Empty, Margin = new Thickness(5) };
             nameBox.SelectAll();
+            nameBox.Loaded += (sender, e) => nameBox.Focus();
 
             var dlg = LanvafenWindowUtils.InitWindow(new FloatingWindow
             {
