@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Xml.Serialization;
 using Lanvafen.Olap.Core.Types;
+using Newtonsoft.Json;
 
 namespace Lanvafen.Olap.Core.Data
 {
@@ -31,6 +33,13 @@ namespace Lanvafen.Olap.Core.Data
         public SelectStates SelectState { get; set; }
 
         public List<MemberChoiceSettings> Children { get; set; }
+
+        /// <summary>
+        /// The member as the member choice loaded it; not stored with the choice.
+        /// </summary>
+        [XmlIgnore]
+        [JsonIgnore]
+        public MemberData Info { get; set; }
 
         /// <summary>
         /// True when the choice is one member: one node, with nothing chosen below it.

@@ -7,5 +7,7 @@ namespace Lanvafen.Olap.Core.Metadata
         public string DisplayFolder { get; set; }
 
         public string Expression { get; set; }
+
+        public string Description { get; set; }
     }
 }
