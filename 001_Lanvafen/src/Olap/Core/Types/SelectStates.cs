@@ -4,6 +4,7 @@ namespace Lanvafen.Olap.Core.Types
     {
         Selected_Self,
         Include,
+        Selected = Selected_Self,
 
         /// <summary>
         /// The node stands for a level: all its members are chosen, except those below the node
