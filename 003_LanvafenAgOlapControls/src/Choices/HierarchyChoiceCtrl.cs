@@ -63,7 +63,7 @@ namespace Lanvafen.AgOlap.Controls.Choices
                     return;
                 }
                 var cube = CubeDefInfo.Deserialize(t.Result);
-                var dimension = cube == null ? null : cube.Dimensions.FirstOrDefault(d => d.UniqueName == DimensionUniqueName);
+                var dimension = cube == null ? null : cube.GetDimension(DimensionUniqueName);
                 if (dimension == null)
                 {
                     return;

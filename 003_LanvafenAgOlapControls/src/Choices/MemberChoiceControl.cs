@@ -249,7 +249,7 @@ namespace Lanvafen.AgOlap.Controls.Choices
         private void LoadMembers(ItemCollection items, string set, int start)
         {
             int pageSize = Options != null ? Options.PageSize : 0;
-            var wait = CreateSpecialItem(SpecialNodes.Wait, Localization.Loading);
+            var wait = CreateSpecialItem(SpecialNodes.Wait, new WaitTreeControl { Text = Localization.Loading });
             items.Add(wait);
             string members = pageSize > 0 ? string.Format("SUBSET({{{0}}}, {1}, {2})", set, start, pageSize) : "{" + set + "}";
             Load(QueryMembers(string.Format("SELECT {0} ON 0 FROM {1}", members, From)), loaded =>
@@ -276,7 +276,7 @@ namespace Lanvafen.AgOlap.Controls.Choices
             });
         }
 
-        private static TreeViewItem CreateSpecialItem(SpecialNodes kind, string header)
+        private static TreeViewItem CreateSpecialItem(SpecialNodes kind, object header)
         {
             return new TreeViewItem { Header = header, Tag = kind };
         }
@@ -300,7 +300,7 @@ namespace Lanvafen.AgOlap.Controls.Choices
             }
             if (member.ChildCount > 0)
             {
-                var wait = CreateSpecialItem(SpecialNodes.Wait, Localization.Loading);
+                var wait = CreateSpecialItem(SpecialNodes.Wait, new WaitTreeControl { Text = Localization.Loading });
                 item.Items.Add(wait);
                 RoutedEventHandler expanded = null;
                 expanded = (sender, args) =>
@@ -329,7 +329,7 @@ namespace Lanvafen.AgOlap.Controls.Choices
             Load(OlapDataLoader.CreateLoadTask(args), content =>
             {
                 var cube = CubeDefInfo.Deserialize(content);
-                var hierarchy = cube == null ? null : cube.Dimensions.SelectMany(d => d.Hierarchies).FirstOrDefault(h => h.UniqueName == HierarchyUniqueName);
+                var hierarchy = cube == null ? null : cube.GetHierarchy(HierarchyUniqueName);
                 if (hierarchy == null)
                 {
                     return;

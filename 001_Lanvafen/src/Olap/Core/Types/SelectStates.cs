@@ -4,7 +4,6 @@ namespace Lanvafen.Olap.Core.Types
     {
         Selected_Self,
         Include,
-        Selected = Selected_Self,
 
         /// <summary>
         /// The node stands for a level: all its members are chosen, except those below the node
@@ -15,6 +14,8 @@ namespace Lanvafen.Olap.Core.Types
         /// <summary>
         /// The member is taken out of what the node above it chooses.
         /// </summary>
-        Excluded
+        Excluded,
+
+        Selected = Selected_Self
     }
 }
