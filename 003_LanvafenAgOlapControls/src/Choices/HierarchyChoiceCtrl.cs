@@ -18,6 +18,10 @@ namespace Lanvafen.AgOlap.Controls.Choices
     public class HierarchyChoiceCtrl : AgControlBase, IChoiceControl
     {
         private readonly ListBox _list = new ListBox();
+        /// <summary>
+        /// Raised by each Initialize, so that answers to an earlier one are dropped.
+        /// </summary>
+        private int _generation;
 
         public HierarchyChoiceCtrl()
         {
@@ -53,10 +57,15 @@ namespace Lanvafen.AgOlap.Controls.Choices
         /// </summary>
         public void Initialize()
         {
+            int generation = ++_generation;
             _list.Items.Clear();
             var args = CommandHelper.CreateGetCubeMetadataArgs(Connection, CubeName, MetadataQueryType.GetCubeMetadata);
             OlapDataLoader.CreateLoadTask(args).ContinueWith(t =>
             {
+                if (generation != _generation)
+                {
+                    return;
+                }
                 if (t.IsFaulted)
                 {
                     LogManager.LogError(this, t.Exception.GetBaseException());

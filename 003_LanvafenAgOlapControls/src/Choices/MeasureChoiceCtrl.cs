@@ -21,6 +21,10 @@ namespace Lanvafen.AgOlap.Controls.Choices
     {
         private readonly TreeView _tree = new TreeView();
         private readonly List<MeasureInfo> _checked = new List<MeasureInfo>();
+        /// <summary>
+        /// Raised by each Initialize, so that answers to an earlier one are dropped.
+        /// </summary>
+        private int _generation;
 
         public MeasureChoiceCtrl()
         {
@@ -90,6 +94,7 @@ namespace Lanvafen.AgOlap.Controls.Choices
                 throw new ArgumentException(error);
             }
 
+            int generation = ++_generation;
             _tree.Items.Clear();
             _checked.Clear();
             SelectedInfo = null;
@@ -101,6 +106,10 @@ namespace Lanvafen.AgOlap.Controls.Choices
                     "SELECT [Measures].Members ON 0 FROM " + OlapHelper.ConvertSubCubeToQueryStyle(SubCube)), ReadUniqueNames);
             Task.WhenAll(metadata, subCubeMeasures).ContinueWith(t =>
             {
+                if (generation != _generation)
+                {
+                    return;
+                }
                 if (t.IsFaulted)
                 {
                     LogManager.LogError(this, t.Exception.GetBaseException());
