@@ -76,7 +76,7 @@ namespace Lanvafen.AgOlap.Controls.Choices
             ClearNodes();
             if (_cubeInfo != null)
             {
-                foreach (var group in _cubeInfo.MeasureGroups.Where(g => g.Measures.Any()).OrderBy(g => g.Caption))
+                foreach (var group in _cubeInfo.MeasureGroups.Where(g => g.IsVisible && g.Measures.Any()).OrderBy(g => g.Caption))
                 {
                     var groupNode = new CustomTreeNode(group.Caption, UriResources.Images.MeasuresFolder16);
                     AddChildNode(groupNode);
