@@ -9,7 +9,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
 using Lanvafen.AgOlap.Controls.List;
-using Lanvafen.AgOlap.Controls.Controls;
 using Lanvafen.AgOlap.Controls.MdxDesigner;
 
 namespace Lanvafen.AgOlap.Controls.Filters

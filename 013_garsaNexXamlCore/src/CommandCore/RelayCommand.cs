@@ -48,5 +48,13 @@ namespace garsaNex.XamlCore.CommandCore
             if (handler != null)
                 handler(this, EventArgs.Empty);
         }
+
+        /// <summary>
+        /// The same as OnCanExecuteChanged.
+        /// </summary>
+        public void UpdateCanExecuteState()
+        {
+            OnCanExecuteChanged();
+        }
     }
 }

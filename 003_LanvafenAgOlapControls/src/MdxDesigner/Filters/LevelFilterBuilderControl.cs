@@ -7,6 +7,7 @@ using Lanvafen.Olap.Core.Metadata;
 using Lanvafen.Olap.Core.Types;
 using Lanvafen.Olap.Core.Wrappers;
 using garsaNex.XamlCore;
+using garsaNex.XamlCore.CommandCore;
 using garsaNex.XamlCore.Theming;
 using garsaNex.XamlCore.XamlExtensions;
 using garsaNex.UI.Controls;
