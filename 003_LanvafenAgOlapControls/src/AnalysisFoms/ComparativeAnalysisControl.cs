@@ -10,6 +10,7 @@ namespace Lanvafen.AgOlap.Controls.AnalysisFoms
     using Lanvafen.Olap.Core.Managers;
     using Lanvafen.Olap.Core.Metadata;
     using garsaNex.UI;
+    using Localization = Lanvafen.AgOlap.Localization;
 
     public partial class ComparativeAnalysisControl : UserControl
     {

@@ -14,6 +14,7 @@ namespace Lanvafen.AgOlap.Controls.AnalysisFoms
     using Lanvafen.Olap.Core.Wrappers;
     using garsaNex.Core.Extensions;
     using garsaNex.UI;
+    using Localization = Lanvafen.AgOlap.Localization;
 
     /// <summary>
     /// Each ItemControl sits in its own ListBoxItem, and the item's Tag points back to that
@@ -203,6 +204,7 @@ namespace Lanvafen.AgOlap.Controls.AnalysisFoms
 
             var newPopup = new FloatingWindow()
             {
+                Tag = item,
                 Title = Localization.FilterBuilder_Caption + "...",
                 Buttons = CommonWindowButtons.OkCancelButtons,
                 WindowStartupLocation = WindowStartupLocation.CenterOwner,
@@ -220,6 +222,10 @@ namespace Lanvafen.AgOlap.Controls.AnalysisFoms
             var wnd = (FloatingWindow)sender;
             // Handler removed so the closed window no longer references this list.
             wnd.Closed -= this.OnFilterWindowClosed;
+            var fc = (FilterBuilderControl)wnd.Content;
+            // Detached on OK and on cancel, so the cached builder can be hosted by the next filter
+            // window, since an element can have only one parent.
+            wnd.Content = null;
             if (wnd.DialogResult.GetValueOrDefault() != true)
             {
                 return;
@@ -239,10 +245,6 @@ namespace Lanvafen.AgOlap.Controls.AnalysisFoms
 
             if (ic.FilteredWrapper != null)
             {
-                var fc = (FilterBuilderControl)wnd.Content;
-                // Detached so the cached builder can be hosted by the next filter window, since an
-                // element can have only one parent.
-                wnd.Content = null;
                 ic.FilteredWrapper.CompositeFilter = fc.CompositeFilter;
             }
 

@@ -1321,21 +1321,21 @@ namespace Lanvafen.Olap.Core.Managers
 						// Num1 is the lower bound and Num2 the upper one. Between 10 and 20 gives
 						// " (m >= 10 AND m <= 20)". The plain NotBetween form keeps the bounds
 						// themselves, while NotBetweenNotIncluding drops them.
-						string condFormat = " ({1} >= {2} AND {1} <= {3})";
+						string condFormat = " ({0} >= {1} AND {0} <= {2})";
 
 						if (valueFilter.FilterType == ValueFilterTypes.BetweenNotIncluding)
 						{
-							condFormat = " ({1} > {2} AND {1} < {3})";
+							condFormat = " ({0} > {1} AND {0} < {2})";
 						}
 
 						if (valueFilter.FilterType == ValueFilterTypes.NotBetween)
 						{
-							condFormat = " ({1} <= {2} OR {1} >= {3})";
+							condFormat = " ({0} <= {1} OR {0} >= {2})";
 						}
 
 						if (valueFilter.FilterType == ValueFilterTypes.NotBetweenNotIncluding)
 						{
-							condFormat = " ({1} < {2} OR {1} > {3})";
+							condFormat = " ({0} < {1} OR {0} > {2})";
 						}
 
 						result = String.Format(condFormat, valueFilter.MeasureUniqueName, valueFilter.Num1.ToString(CultureInfo.InvariantCulture), valueFilter.Num2.ToString(CultureInfo.InvariantCulture));
@@ -1404,6 +1404,10 @@ namespace Lanvafen.Olap.Core.Managers
 				{
 					// начинается
 					condMulti = "(Left({0}.CurrentMember.Properties(\"{1}\"), {2}) = \"{3}\")";
+				}
+				else if (labelFilter.FilterType == LabelFilterTypes.NotBeginWith)
+				{
+					condMulti = "(Left({0}.CurrentMember.Properties(\"{1}\"), {2}) <> \"{3}\")";
 				}
 				else if (labelFilter.FilterType == LabelFilterTypes.EndWith)
 				{
