@@ -120,11 +120,13 @@ namespace Lanvafen.AgOlap.Controls
                     var measureItem = _controlBuilder.CreateItem();
                     _controlBuilder.InitializeItem(measureItem, measureInfo.Caption, OlapInfoIconHelper.GetIcon(measureInfo));
                     _controlBuilder.InitializeInfoBase(measureItem, measureInfo);
-                    // The measure item is passed as the folder parent. When the display folder is
-                    // empty, that item is returned and the measure is added to itself rather than
-                    // under the root.
-                    T folderItem = folderBuilder.GetFolder(_controlBuilder, measureInfo.DisplayFolder, measureItem);
-                    _controlBuilder.AddItem(folderItem, measureItem);
+                    // No folder parent stands for the root: with an empty display folder the
+                    // measure goes straight there.
+                    T folderItem = folderBuilder.GetFolder(_controlBuilder, measureInfo.DisplayFolder, null);
+                    if (folderItem == null)
+                        _controlBuilder.AddItem(measureItem);
+                    else
+                        _controlBuilder.AddItem(folderItem, measureItem);
                 }
             }
 
@@ -271,9 +273,7 @@ namespace Lanvafen.AgOlap.Controls
                     if (folder != null)
                         return _folders[displayPath];
 
-                    // Empty segments are dropped, so "A\\B" gives the parts "A" and "B". The
-                    // rebuilt key is then "A\B", which differs from the requested path, so the
-                    // final lookup by that path can fail to find it.
+                    // Empty segments are dropped, so "A\\B" gives the parts "A" and "B".
                     string[] splits = displayPath.Split(new[] { "\\" }, StringSplitOptions.RemoveEmptyEntries);
                     T parentItem = parent;
                     string parentPath = "";
@@ -288,13 +288,16 @@ namespace Lanvafen.AgOlap.Controls
                         {
                             folder = builder.CreateItem();
                             builder.InitializeItem(folder, s, UriResources.Images.Folder16);
-                            builder.AddItem(parentItem, folder);
+                            if (parentItem == null)
+                                builder.AddItem(folder);
+                            else
+                                builder.AddItem(parentItem, folder);
                             _folders[parentPath] = folder;
                         }
                         parentItem = folder;
                     }
 
-                    return _folders[displayPath];
+                    return parentItem;
                 }
 
             }

@@ -33,6 +33,11 @@ namespace Lanvafen.AgOlap
             set { resourceCulture = value; }
         }
 
+        public static string ActiveFiltersPanel_exclude
+        {
+            get { return ResourceManager.GetString("ActiveFiltersPanel_exclude", resourceCulture); }
+        }
+
         public static string All
         {
             get { return ResourceManager.GetString("All", resourceCulture); }
@@ -163,6 +168,11 @@ namespace Lanvafen.AgOlap
             get { return ResourceManager.GetString("Error", resourceCulture); }
         }
 
+        public static string Filter_Label_HierarchyHasFilter
+        {
+            get { return ResourceManager.GetString("Filter_Label_HierarchyHasFilter", resourceCulture); }
+        }
+
         public static string FilterBuilder_Caption
         {
             get { return ResourceManager.GetString("FilterBuilder_Caption", resourceCulture); }
@@ -223,6 +233,21 @@ namespace Lanvafen.AgOlap
             get { return ResourceManager.GetString("MdxDesigner_ColumnsArea_Caption", resourceCulture); }
         }
 
+        public static string MdxDesigner_ContextMenu_CancelFilter
+        {
+            get { return ResourceManager.GetString("MdxDesigner_ContextMenu_CancelFilter", resourceCulture); }
+        }
+
+        public static string MdxDesigner_ContextMenu_ChangeFilter
+        {
+            get { return ResourceManager.GetString("MdxDesigner_ContextMenu_ChangeFilter", resourceCulture); }
+        }
+
+        public static string MdxDesigner_ContextMenu_MoveDown
+        {
+            get { return ResourceManager.GetString("MdxDesigner_ContextMenu_MoveDown", resourceCulture); }
+        }
+
         public static string MdxDesigner_ContextMenu_MoveToColumnsArea
         {
             get { return ResourceManager.GetString("MdxDesigner_ContextMenu_MoveToColumnsArea", resourceCulture); }
@@ -238,6 +263,16 @@ namespace Lanvafen.AgOlap
             get { return ResourceManager.GetString("MdxDesigner_ContextMenu_MoveToRowsArea", resourceCulture); }
         }
 
+        public static string MdxDesigner_ContextMenu_MoveUp
+        {
+            get { return ResourceManager.GetString("MdxDesigner_ContextMenu_MoveUp", resourceCulture); }
+        }
+
+        public static string MdxDesigner_ContextMenu_RemoveField
+        {
+            get { return ResourceManager.GetString("MdxDesigner_ContextMenu_RemoveField", resourceCulture); }
+        }
+
         public static string MdxDesigner_DataArea_Caption
         {
             get { return ResourceManager.GetString("MdxDesigner_DataArea_Caption", resourceCulture); }
@@ -251,6 +286,11 @@ namespace Lanvafen.AgOlap
         public static string MdxDesigner_RowsArea_Caption
         {
             get { return ResourceManager.GetString("MdxDesigner_RowsArea_Caption", resourceCulture); }
+        }
+
+        public static string MdxDesigner_ValuesNode_Caption
+        {
+            get { return ResourceManager.GetString("MdxDesigner_ValuesNode_Caption", resourceCulture); }
         }
 
         public static string Message_NoSelectedItems

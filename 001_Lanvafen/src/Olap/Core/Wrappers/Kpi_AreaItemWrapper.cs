@@ -1,3 +1,4 @@
+using Lanvafen.Olap.Core.Interfaces;
 using Lanvafen.Olap.Core.Metadata;
 using Lanvafen.Olap.Core.Types;
 
@@ -16,12 +17,15 @@ namespace Lanvafen.Olap.Core.Wrappers
         public Kpi_AreaItemWrapper(KpiInfo kpiInfo, KpiControlType type)
         {
             Type = type;
+            Name = kpiInfo.Name;
             Caption = kpiInfo.Caption;
             Custom_KpiValue = kpiInfo.Custom_KpiValue;
             Custom_KpiGoal = kpiInfo.Custom_KpiGoal;
             Custom_KpiStatus = kpiInfo.Custom_KpiStatus;
             Custom_KpiTrend = kpiInfo.Custom_KpiTrend;
         }
+
+        public string Name { get; set; }
 
         public KpiControlType Type { get; set; }
 
@@ -32,5 +36,23 @@ namespace Lanvafen.Olap.Core.Wrappers
         public string Custom_KpiStatus { get; set; }
 
         public string Custom_KpiTrend { get; set; }
+
+        /// <summary>
+        /// The KPI part (KpiType) that a control type stands for.
+        /// </summary>
+        public KpiType GetKpiControlType(KpiControlType type)
+        {
+            switch (type)
+            {
+                case KpiControlType.Goal:
+                    return KpiType.Goal;
+                case KpiControlType.Status:
+                    return KpiType.Status;
+                case KpiControlType.Trend:
+                    return KpiType.Trend;
+                default:
+                    return KpiType.Value;
+            }
+        }
     }
 }
