@@ -14,6 +14,6 @@ namespace Lanvafen.AgOlap.Controls.MdxDesigner
             Measure = wrapper;
         }
 
-        public Measure_AreaItemWrapper Measure { get; private set; }
+        public new Measure_AreaItemWrapper Measure { get; private set; }
     }
 }
