@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using garsaNex.Core.Extensions;
 using garsaNex.XamlCore;
+using garsaNex.XamlCore.CommandCore;
 using garsaNex.UI.Controls;
 using MenuItem = garsaNex.UI.Controls.MenuItem;
 using garsaNex.Core;
@@ -463,7 +464,7 @@ namespace Lanvafen.AgOlap.Controls.General
 
             // With ShowRoot the root is the single top-level node; otherwise its children become
             // the top level.
-            CreateFolderItems(_treeView.Items, ShowRoot ? new FolderItem[] {RootFolder} : RootFolder.ChildFolders);
+            CreateFolderItems(_treeView.Items, ShowRoot ? (IEnumerable<FolderItem>)new FolderItem[] {RootFolder} : RootFolder.ChildFolders);
         }
 
         private FolderTreeViewItem CreateFolderItem()

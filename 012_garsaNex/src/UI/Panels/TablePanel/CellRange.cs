@@ -12,6 +12,14 @@ namespace garsaNex.UI.Panels.TablePanel
         {
         }
 
+        /// <summary>
+        /// The single cell at column and row.
+        /// </summary>
+        public CellRange(int column, int row)
+            : this(column, row, 1, 1)
+        {
+        }
+
         public CellRange(int column, int row, int columnSpan, int rowSpan)
         {
             Column = column;

@@ -5,12 +5,12 @@ namespace garsaNex.UI.Panels.TablePanel
     /// </summary>
     public interface ICellRange
     {
-        int Column { get; }
+        int Column { get; set; }
 
-        int Row { get; }
+        int Row { get; set; }
 
-        int ColumnSpan { get; }
+        int ColumnSpan { get; set; }
 
-        int RowSpan { get; }
+        int RowSpan { get; set; }
     }
 }

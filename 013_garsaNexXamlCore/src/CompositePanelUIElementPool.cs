@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace garsaNex.Core
+namespace garsaNex.XamlCore
 {
     /// <summary>
     /// Reuses the children of a panel, kept apart by kind: an element is asked for by the id of its

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace garsaNex.Core
+namespace garsaNex.XamlCore
 {
     /// <summary>
     /// Keeps released objects for reuse: GetObject hands out a released one before it makes a new one.
