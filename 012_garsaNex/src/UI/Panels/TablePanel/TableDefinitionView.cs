@@ -76,7 +76,7 @@ namespace garsaNex.UI.Panels.TablePanel
         public void SetColumnWidth(int column, float width)
         {
             _columnWidths[column] = width;
-            OnChanged();
+            Invalidate();
         }
 
         /// <summary>
@@ -85,13 +85,13 @@ namespace garsaNex.UI.Panels.TablePanel
         public void SetColumnWidth(float width)
         {
             Fill(_columnWidths, width);
-            OnChanged();
+            Invalidate();
         }
 
         public void SetRowHeight(int row, float height)
         {
             _rowHeights[row] = height;
-            OnChanged();
+            Invalidate();
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace garsaNex.UI.Panels.TablePanel
         public void SetRowHeight(float height)
         {
             Fill(_rowHeights, height);
-            OnChanged();
+            Invalidate();
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace garsaNex.UI.Panels.TablePanel
         public void Resize(int columnsCount, int rowsCount, float columnWidth, float rowHeight)
         {
             SetSize(columnsCount, rowsCount, columnWidth, rowHeight);
-            OnChanged();
+            Invalidate();
         }
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace garsaNex.UI.Panels.TablePanel
             EnsureOffsets();
             int column = GetIndex(_verticalLineOffsets, (float)point.X, Width);
             int row = GetIndex(_horizontalLineOffsets, (float)point.Y, Height);
-            return column < 0 || row < 0 ? null : new CellRange(column, row, 1, 1);
+            return column < 0 || row < 0 ? null : new CellRange(column, row);
         }
 
         protected virtual void OnChanged()
@@ -207,6 +207,12 @@ namespace garsaNex.UI.Panels.TablePanel
             var handler = Changed;
             if (handler != null)
                 handler(this, EventArgs.Empty);
+        }
+
+        private void Invalidate()
+        {
+            _offsetsDirty = true;
+            OnChanged();
         }
 
         private void SetSize(int columnsCount, int rowsCount, float columnWidth, float rowHeight)
@@ -224,11 +230,10 @@ namespace garsaNex.UI.Panels.TablePanel
                 UpdateSize();
         }
 
-        private void Fill(float[] lengths, float length)
+        private static void Fill(float[] lengths, float length)
         {
             for (int i = 0; i < lengths.Length; i++)
                 lengths[i] = length;
-            _offsetsDirty = true;
         }
 
         private float GetVerticalLineThickness(int line)
@@ -259,8 +264,8 @@ namespace garsaNex.UI.Panels.TablePanel
         }
 
         /// <summary>
-        /// Line i (a column or a row with its leading line) spans offsets[i] to offsets[i + 1];
-        /// it shows when that span overlaps offset to offset + length.
+        /// Column or row i, with its leading line, spans offsets[i] to offsets[i + 1]; it shows
+        /// when that span overlaps offset to offset + length.
         /// </summary>
         private static Range<int> GetRange(float[] offsets, float offset, float length)
         {
@@ -271,7 +276,7 @@ namespace garsaNex.UI.Panels.TablePanel
         }
 
         /// <summary>
-        /// The index of the line whose span holds value, the last one reaching to end; -1 outside.
+        /// The column or row whose span holds value, the last one reaching to end; -1 outside.
         /// </summary>
         private static int GetIndex(float[] offsets, float value, float end)
         {
