@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -81,6 +82,17 @@ namespace garsaNex.XamlCore
         public static Rect GetInflated(this Rect rect, double dx, double dy)
         {
             return Inflate(rect, dx, dy);
+        }
+
+        /// <summary>
+        /// The smallest box that holds all the boxes; Rect.Empty for none.
+        /// </summary>
+        public static Rect CalcBounds(this IEnumerable<Rect> rects)
+        {
+            var bounds = Rect.Empty;
+            foreach (var rect in rects)
+                bounds.Union(rect);
+            return bounds;
         }
 
         /// <summary>

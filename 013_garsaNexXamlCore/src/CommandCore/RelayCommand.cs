@@ -17,6 +17,11 @@ namespace garsaNex.XamlCore.CommandCore
             this.canExecute = canExecute;
         }
 
+        public RelayCommand(Action<object> execute)
+            : this(execute, null)
+        {
+        }
+
         public RelayCommand(Action execute, Func<bool> canExecute)
             : this(p => execute(), canExecute == null ? (Func<object, bool>)null : p => canExecute())
         {

@@ -1516,7 +1516,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
         /// <summary>
         /// Each keystroke restarts a 100 ms timer, so the search runs once the typing pauses.
         /// </summary>
-        private void OnSearchBoxTextChanged(object sender, TextChangedEventArgs textChangedEventArgs)
+        private void OnSearchBoxTextChanged(object sender, System.Windows.Controls.TextChangedEventArgs textChangedEventArgs)
         {
             _updateSearchResultTimer.Stop();
             _updateSearchResultTimer.Start();

@@ -8,8 +8,6 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
     using System.Windows.Controls;
     using System.Windows.Input;
     using Lanvafen.AgOlap.Controls.General;
-    using Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorForm.Args;
-    using Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorForm.SpecialControls;
     using Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Args;
     using Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable;
     using Lanvafen.Olap.Mdx;
@@ -24,6 +22,8 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
     using garsaNex.UI.Panels.TablePanel;
     using garsaNex.UI.Panels.TablePanel.Structures;
     using garsaNex.Core.Extensions;
+    using Localization = Lanvafen.AgOlap.Localization;
+    using TextChangedEventArgs = Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Update.TextChangedEventArgs;
 
     /// <summary>
     ///     Grid for PivotEditorControl.
@@ -482,7 +482,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
                         definitionHeaders.RowAreaDefinition = definitions;
                     }
                     Controller.InitDefinitions(false, null);
-                    BuildPivotGrid(axisType == AxisType.Columns ? PivotGrid.BuildArea.Columns : PivotGrid.BuildArea.Rows);
+                    BuildPivotGrid(axisType == AxisType.Columns ? PivotGrid.BuildArea.ColumnsHeader : PivotGrid.BuildArea.RowsHeader);
                 }
             });
         }

@@ -8,10 +8,7 @@ using System.Windows.Threading;
 
 using Lanvafen.AgOlap.Controls.Behaviors;
 using Lanvafen.AgOlap.Controls.General;
-using Lanvafen.AgOlap.Controls.General.Controls;
 using Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable;
-using Lanvafen.AgOlap.Controls.UI;
-using Lanvafen.AgOlap.Controls.UI.Tooltips;
 using Lanvafen.Olap.Core.Data;
 using Lanvafen.Olap.Core.Interfaces;
 
@@ -228,7 +225,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
         {
             if (IsFocused)
             {
-                FrameworkElement focus = FocusManager.GetFocusedElement() as FrameworkElement;
+                FrameworkElement focus = Keyboard.FocusedElement as FrameworkElement;
 
                 if (focus != null &&
                     !UIHelper.IsVisualDescendantOf(focus, this) &&

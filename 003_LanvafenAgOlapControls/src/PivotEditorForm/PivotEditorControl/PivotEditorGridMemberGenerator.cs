@@ -1,5 +1,4 @@
 using System;
-using Lanvafen.AgOlap.Controls.PivotEditorControl;
 using Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable;
 using Lanvafen.Olap.Mdx;
 using garsaNex.UI.Panels.TablePanel;

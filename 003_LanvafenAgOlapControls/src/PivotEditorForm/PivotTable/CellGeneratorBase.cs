@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using garsaNex.XamlCore;
+using garsaNex.XamlCore.Extensions;
 using garsaNex.XamlCore.XamlExtensions;
 using garsaNex.UI;
 using garsaNex.UI.Panels.TablePanel;

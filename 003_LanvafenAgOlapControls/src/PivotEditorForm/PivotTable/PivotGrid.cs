@@ -302,7 +302,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable {
                 // width 60 gives a delta of -56. The drag has no upper limit.
                 resizeDelta = -(height - 4f);
                 Point topLeft =
-                    _columnsPanel.TransformToVisual(_columnsPanel.VisualParent<Panel>()).Transform(new Point(0, 0));
+                    _columnsPanel.TransformToVisual(_columnsPanel.FindVisualParent<Panel>()).Transform(new Point(0, 0));
                 // Row resize: clipped to the columns panel's variable area, moved into the parent
                 // panel's coordinates.
                 _splitter.Clip = new RectangleGeometry {Rect = _columnsPanel.VariableAreaBounds.Offset(topLeft)};

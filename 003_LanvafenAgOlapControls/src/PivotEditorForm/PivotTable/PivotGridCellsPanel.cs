@@ -61,7 +61,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
                     return;
 
                 _isSelectionControlVisible = value;
-                _selectionControl.Visibility = Common.ToVisibility(_isSelectionControlVisible);
+                _selectionControl.Visibility = garsaNex.XamlCore.Common.ToVisibility(_isSelectionControlVisible);
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Lanvafen.AgOlap.Controls.PivotEditorControl;
 using Lanvafen.Olap.Core.Common;
 using Lanvafen.Olap.Core.Data;
 using Lanvafen.Olap.Mdx;
@@ -160,16 +159,16 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
                 }
             }
 
-            // Rows lay positions out across columns and definitions down rows. Columns do the
-            // reverse.
+            // Columns lay positions out across columns and definitions down rows, as the data cells
+            // lie below them. Rows do the reverse.
             var visibleDefinitionsCount = _visibleDefinitions.Count(i => i);
             switch (_axisType)
             {
-                case AxisType.Columns:
+                case AxisType.Rows:
                     ColumnCount = visibleDefinitionsCount;
                     RowCount = axisData.Positions.Count;
                     break;
-                case AxisType.Rows:
+                case AxisType.Columns:
                     ColumnCount = axisData.Positions.Count;
                     RowCount = visibleDefinitionsCount;
                     break;
@@ -290,10 +289,10 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
 
             switch (_axisType)
             {
-                case AxisType.Columns:
+                case AxisType.Rows:
                     _memberCellRanges[_visibleDefinitionMap[memberDataIndex], positionDataIndex] = cellRange;
                     break;
-                case AxisType.Rows:
+                case AxisType.Columns:
                     _memberCellRanges[positionDataIndex, _visibleDefinitionMap[memberDataIndex]] = cellRange;
                     break;
             }
@@ -301,9 +300,9 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
 
         private void IncrementCellRangeSpan(CellRange cellRange)
         {
-            // On the row axis positions run along columns, so a merge widens the range; on the
-            // column axis it lengthens it.
-            if (_axisType == AxisType.Rows)
+            // On the column axis positions run along columns, so a merge widens the range; on the
+            // row axis it lengthens it.
+            if (_axisType == AxisType.Columns)
                 cellRange.ColumnSpan += 1;
             else
                 cellRange.RowSpan += 1;
@@ -315,10 +314,10 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
         private T InitCellRange<T>(T cellRange, int positionDataIndex, int memberDataIndex) where T : CellRange
         {
             bool isRow = _axisType == AxisType.Rows;
-            cellRange.Column = !isRow 
+            cellRange.Column = isRow 
                 ? _visibleDefinitionMap[memberDataIndex] 
                 : positionDataIndex;
-            cellRange.Row = !isRow
+            cellRange.Row = isRow
                 ? positionDataIndex 
                 : _visibleDefinitionMap[memberDataIndex];
             cellRange.RowSpan = 1;
@@ -330,10 +329,10 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
         {
             switch (axisType)
             {
-                case AxisType.Rows:
+                case AxisType.Columns:
                     _tableMap.SetColumnID(definitionIndex, Id);
                     break;
-                case AxisType.Columns:
+                case AxisType.Rows:
                     _tableMap.SetRowID(definitionIndex, Id);
                     break;
             }

@@ -1,7 +1,7 @@
 using System.ComponentModel;
+using System.Windows;
 using System.Windows.Controls;
 
-using Lanvafen.AgOlap.Controls.General.Controls;
 using Lanvafen.Olap.Core.Data;
 using Lanvafen.Olap.Mdx;
 

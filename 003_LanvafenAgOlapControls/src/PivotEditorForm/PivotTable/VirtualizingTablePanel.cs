@@ -8,7 +8,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Lanvafen.AgOlap.Controls.Events;
 using garsaNex.Core;
 using garsaNex.Core.Extensions;
 using garsaNex.Core.Monads;
@@ -550,7 +549,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
 			gridLinePath.Data = CreateGeometry(BuildGridLines(columnRange, rowRange, offset, panelBounds));
 
 			// Measure path
-			gridLinePath.Measure(panelBounds.Size());
+			gridLinePath.Measure(panelBounds.Size);
 			SetCellBounds(gridLinePath, panelBounds);
 		}
 
@@ -812,7 +811,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
 				var controlBounds = boundsAccumulator.GetBounds();
 				SetCellBounds(cellRangeControl, controlBounds);
 
-				cellRangeControl.Measure(controlBounds.Size());
+				cellRangeControl.Measure(controlBounds.Size);
 			}
 
 			_fullMeasure = false;
@@ -966,7 +965,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
 				OnCellControlGenerated(cell, cellRange, actualCellRange);
 				OnMeasureCell(cell, cellRange, actualCellRange);
 
-				cell.Measure(actualBounds.Size());
+				cell.Measure(actualBounds.Size);
 				SetCellBounds(cell, actualBounds);
 
 				// Remove returns false if element is not a child
@@ -1084,7 +1083,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
 					// give a 4px grab area.
 					Rect rightBounds = (new Rect(cellBounds.Right, cellBounds.Top, 0, cellBounds.Height)).GetInflated(2, 0);
 					rightSplitter.Orientation = Orientation.Horizontal;
-					rightSplitter.Measure(rightBounds.Size());
+					rightSplitter.Measure(rightBounds.Size);
 					SetCellBounds(rightSplitter, rightBounds);
 				}
 				if ((CellSplitters & CellBounds.Left) != 0)
@@ -1098,7 +1097,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
 					leftSplitter.Cursor = Cursors.SizeWE;
 					Rect leftBounds = (new Rect(cellBounds.Left, cellBounds.Top, 0, cellBounds.Height)).GetInflated(2, 0);
 					leftSplitter.Orientation = Orientation.Horizontal;
-					leftSplitter.Measure(leftBounds.Size());
+					leftSplitter.Measure(leftBounds.Size);
 					SetCellBounds(leftSplitter, leftBounds);
 				}
 				if ((CellSplitters & CellBounds.Bottom) != 0)
@@ -1110,7 +1109,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
 					bottomSplitter.Cursor = Cursors.SizeNS;
 					Rect bottomBounds = (new Rect(cellBounds.Left, cellBounds.Bottom, cellBounds.Width, 0)).GetInflated(0, 2);
 					bottomSplitter.Orientation = Orientation.Vertical;
-					bottomSplitter.Measure(bottomBounds.Size());
+					bottomSplitter.Measure(bottomBounds.Size);
 					SetCellBounds(bottomSplitter, bottomBounds);
 				}
 				if ((CellSplitters & CellBounds.Top) != 0)
@@ -1123,7 +1122,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable
 					topSplitter.Cursor = Cursors.SizeNS;
 					Rect topBounds = (new Rect(cellBounds.Left, cellBounds.Top, cellBounds.Width, 0)).GetInflated(0, 2);
 					topSplitter.Orientation = Orientation.Vertical;
-					topSplitter.Measure(topBounds.Size());
+					topSplitter.Measure(topBounds.Size);
 					SetCellBounds(topSplitter, topBounds);
 				}
 			}
