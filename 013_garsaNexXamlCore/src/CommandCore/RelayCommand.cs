@@ -17,6 +17,11 @@ namespace garsaNex.XamlCore.CommandCore
             this.canExecute = canExecute;
         }
 
+        public RelayCommand(Action<object> execute)
+            : this(execute, null)
+        {
+        }
+
         public RelayCommand(Action execute, Func<bool> canExecute)
             : this(p => execute(), canExecute == null ? (Func<object, bool>)null : p => canExecute())
         {
@@ -47,6 +52,14 @@ namespace garsaNex.XamlCore.CommandCore
             var handler = CanExecuteChanged;
             if (handler != null)
                 handler(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The same as OnCanExecuteChanged.
+        /// </summary>
+        public void UpdateCanExecuteState()
+        {
+            OnCanExecuteChanged();
         }
     }
 }
