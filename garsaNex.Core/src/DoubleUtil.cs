@@ -30,6 +30,14 @@ namespace garsaNex.Core
         }
 
         /// <summary>
+        /// True when the two values differ by less than one unit of the given decimal digit.
+        /// </summary>
+        public static bool IsCloseTo(this double value, double other, int digits)
+        {
+            return Math.Abs(value - other) < Math.Pow(10, -digits);
+        }
+
+        /// <summary>
         /// value clamped to [min, max]; min wins when max is below it.
         /// </summary>
         public static double MinMaxConstraint(this double value, double min, double max)

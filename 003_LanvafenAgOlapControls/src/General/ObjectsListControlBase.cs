@@ -17,6 +17,7 @@ namespace Lanvafen.AgOlap.Controls.General
 	using Lanvafen.AgOlap.Utils;
 	using Lanvafen.Olap.Core.Storage;
 	using Lanvafen.Olap.Core.Types;
+	using Localization = Lanvafen.AgOlap.Localization;
 
 	/// <summary>
 	/// Base for a storage browser: a folder tree on the left, a sorted file list on the right, a

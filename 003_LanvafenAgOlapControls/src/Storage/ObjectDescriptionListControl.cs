@@ -17,7 +17,6 @@ using MenuItem = garsaNex.UI.Controls.MenuItem;
 using Lanvafen.AgOlap.Controls.General;
 using Lanvafen.AgOlap.Controls.General.Tree;
 using Lanvafen.AgOlap.Controls.Buttons;
-using Lanvafen.AgOlap.Controls.KPI;
 using Lanvafen.Olap.Common.Utilities.Serialization;
 using Lanvafen.Olap.Core.Common;
 using Lanvafen.Olap.Core.Storage;
@@ -144,7 +143,7 @@ namespace Lanvafen.AgOlap.Controls.Storage
                 Grid.SetColumn(FileList, 0);
                 Grid.SetColumnSpan(FileList, 2);
                 ContextMenuService.SetContextMenu(FileList, null);
-                CreateFileListFromFolder(null);
+                CreateFileListFromFolder(null, null);
             }
             else
             {
