@@ -34,7 +34,7 @@ using garsaNex.Core.Monads;
 
 namespace Lanvafen.AgOlap.Controls
 {
-    using ContextMenu = garsaNex.UI.Controls.ContextMenu;
+    using UIContextMenu = garsaNex.UI.Controls.ContextMenu;
 
     /// <summary>
     /// Drop-down panel hosted inside the "drill down by" item of the pivot grid's row and column
@@ -152,7 +152,7 @@ namespace Lanvafen.AgOlap.Controls
                 // Puts the drill-by item right after the item tagged AddWithDetails so the two
                 // related actions stay together. If no such item exists, the new item is appended
                 // at the end.
-                Action<ContextMenu, BarMenuItem> replace =
+                Action<UIContextMenu, BarMenuItem> replace =
                     (menu, item) =>
                         {
                             for (int i = 0; i < menu.Items.Count; i++)
@@ -185,7 +185,7 @@ namespace Lanvafen.AgOlap.Controls
         private void OnContextMenuOpening(object sender, CancelEventArgs cancelEventArgs)
         {
             UpdateMenuItemVisibility();
-            UpdateMenuItemIsEnabled((ContextMenu)sender);
+            UpdateMenuItemIsEnabled((UIContextMenu)sender);
         }
         #endregion
         #region Instance Properties
@@ -226,7 +226,7 @@ namespace Lanvafen.AgOlap.Controls
             _columnsDrillByMenuItem.Visibility = visibility;
         }
 
-        private void UpdateMenuItemIsEnabled(ContextMenu menu)
+        private void UpdateMenuItemIsEnabled(UIContextMenu menu)
         {
             // The menu's Tag has to be the MemberControl that was right-clicked; the cast throws
             // otherwise.
@@ -501,7 +501,7 @@ namespace Lanvafen.AgOlap.Controls
 
         private void OnDrillDownByExecuted(object sender, EventArgs eventArgs)
         {
-            ContextMenu menu = (ContextMenu) Tag;
+            UIContextMenu menu = (UIContextMenu) Tag;
             MemberControl memberControl = (MemberControl) menu.Tag;
             AreaType areaType = memberControl is RowMemberControl ? AreaType.Row : AreaType.Column;
             // These values are read before the menu closes, because closing can run Reset, which
@@ -737,7 +737,7 @@ namespace Lanvafen.AgOlap.Controls
             DimensionInfo dimensionInfo = CubeDefInfo.Dimensions.Single(d => d.Hierarchies.Contains(hierarchyInfo));
 
             // Only visible items are touched, so a hidden hierarchy is never selected.
-            IEnumerable<OlapTreeViewItem> visibleItems = EnumerateItems().Where(t => t.IsVisible());
+            IEnumerable<OlapTreeViewItem> visibleItems = EnumerateItems().Where(t => t.Visibility == Visibility.Visible);
             foreach (OlapTreeViewItem item in visibleItems)
             {
                 if (ReferenceEquals(item.Info, dimensionInfo))

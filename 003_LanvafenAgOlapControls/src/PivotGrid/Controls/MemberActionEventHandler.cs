@@ -1,3 +1,5 @@
+using MemberActionEventArgs = Lanvafen.Olap.Core.Helpers.PerformMemberActionArgs;
+
 namespace Lanvafen.AgOlap.Controls.PivotGrid.Controls
 {
     /// <summary>
