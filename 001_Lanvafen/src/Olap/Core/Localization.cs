@@ -37,6 +37,21 @@ namespace Lanvafen.Olap.Core
             get { return ResourceManager.GetString("ExcelExportError", resourceCulture); }
         }
 
+        public static string LanvafenDesktopService_ExcelExport
+        {
+            get { return ResourceManager.GetString("LanvafenDesktopService_ExcelExport", resourceCulture); }
+        }
+
+        public static string LanvafenDesktopService_ExcelLayoutNotCreated
+        {
+            get { return ResourceManager.GetString("LanvafenDesktopService_ExcelLayoutNotCreated", resourceCulture); }
+        }
+
+        public static string LanvafenDesktopService_NotRunning
+        {
+            get { return ResourceManager.GetString("LanvafenDesktopService_NotRunning", resourceCulture); }
+        }
+
         public static string MdxDesigner_ActiveFilters
         {
             get { return ResourceManager.GetString("MdxDesigner_ActiveFilters", resourceCulture); }

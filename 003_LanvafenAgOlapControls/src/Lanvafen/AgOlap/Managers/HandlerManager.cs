@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Mime;
 using System.Text;
 using System.Windows;
 using System.Windows.Threading;
@@ -46,6 +47,12 @@ namespace Lanvafen.AgOlap.Managers
         private bool? SaveClicked;
         private String ExportedFileName;
 
+        /// <summary>
+        /// The cookies of this manager's requests: a handler keeps its file by a cookie that its
+        /// POST sets, and the follow-up GET that opens the file sends it back.
+        /// </summary>
+        private readonly CookieContainer _cookies = new CookieContainer();
+
         public event EventHandler HandlerFinishedEvent;
 
         protected virtual void OnHandlerFinishedEvent()
@@ -66,6 +73,7 @@ namespace Lanvafen.AgOlap.Managers
             string strUrl = ServiceManager.BaseAddress + "AutoOpenFileHandler.ashx";
 
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(strUrl + "?fileName=" +ExportedFileName));
+            request.CookieContainer = _cookies;
 
             request.ContentType = "application/x-www-form-urlencoded";
             request.Method = "POST";
@@ -79,15 +87,16 @@ namespace Lanvafen.AgOlap.Managers
                     postStream.Write(info, 0, info.Length);
 
                 postStream.Close();
-                // No state is passed, because the callback only raises the event and navigates the
-                // browser.
-                webrequest.BeginGetResponse(new AsyncCallback(GetResponseCallbackAutoOpenFileHandler), null);
+                // The callback only closes the answer (its cookie is kept), raises the event and
+                // opens the file.
+                webrequest.BeginGetResponse(new AsyncCallback(GetResponseCallbackAutoOpenFileHandler), webrequest);
             }, request);
         }
 
         private void GetResponseCallbackAutoOpenFileHandler(IAsyncResult asynchronousResult)
         {
-            // The finished event and browser navigation are marshalled to the UI thread.
+            ((HttpWebRequest)asynchronousResult.AsyncState).EndGetResponse(asynchronousResult).Close();
+            // The finished event and the file's opening are marshalled to the UI thread.
             Application.Current.Dispatcher.BeginInvoke(() =>
             {
                 OnHandlerFinishedEvent();
@@ -96,7 +105,7 @@ namespace Lanvafen.AgOlap.Managers
 
 
                 // A new Guid makes each navigation URL distinct.
-                Process.Start(new Uri(path + "?id=" + Guid.NewGuid()).AbsoluteUri);
+                OpenFile(new Uri(path + "?id=" + Guid.NewGuid()));
 
             });
         }
@@ -130,6 +139,7 @@ namespace Lanvafen.AgOlap.Managers
             string strUrl = ServiceManager.BaseAddress + _handlerName;
 
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(strUrl + "?fileName=" + ExportedFileName));
+            request.CookieContainer = _cookies;
 
             string strExportOptions = XmlSerializationUtility.Obj2XmlStr(exportOptions);
             // The true flag only affects GetPreamble; GetBytes adds no byte order mark, so the
@@ -181,6 +191,7 @@ namespace Lanvafen.AgOlap.Managers
             string strUrl = ServiceManager.BaseAddress + _handlerName;
 
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(strUrl + "?fileName=" + ExportedFileName));
+            request.CookieContainer = _cookies;
 
             string strQuery = XmlSerializationUtility.Obj2XmlStr(drillThroughWrapper);
 
@@ -220,6 +231,7 @@ namespace Lanvafen.AgOlap.Managers
             string strUrl = ServiceManager.BaseAddress + _handlerName;
 
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(strUrl + "?fileName=" + ExportedFileName));
+            request.CookieContainer = _cookies;
 
             string strQuery = XmlSerializationUtility.Obj2XmlStr(dataTableWrapper);
 
@@ -259,7 +271,7 @@ namespace Lanvafen.AgOlap.Managers
             {
                 Application.Current.Dispatcher.BeginInvoke(() =>
                 {
-                    Stream stream = response.GetResponseStream();
+                    Stream stream = ReadBody(response);
                     byte[] binaryData = new byte[stream.Length];
                     int bytesLength = (int)stream.Length;
                     stream.Read(binaryData, 0, bytesLength);
@@ -281,8 +293,8 @@ namespace Lanvafen.AgOlap.Managers
                 });
             }
 
-            // Auto-open raises the finished event and navigates the browser to the handler with
-            // the file name.
+            // Auto-open raises the finished event and opens the handler's file, asked for with the
+            // file name.
             if (IsAutoOpenExportedExcelFile)
             {
                 if (string.IsNullOrEmpty(ExportedFileName))
@@ -311,12 +323,13 @@ namespace Lanvafen.AgOlap.Managers
             {
                 // An empty body returns before dispatching, so no message or finished event
                 // follows.
-                if (response.GetResponseStream().Length == 0)
+                Stream body = ReadBody(response);
+                if (body.Length == 0)
                     return;
 
                 Application.Current.Dispatcher.BeginInvoke(() =>
                 {
-                    Stream stream = response.GetResponseStream();
+                    Stream stream = body;
                     byte[] binaryData = new byte[stream.Length];
                     int bytesLength = (int)stream.Length;
                     stream.Read(binaryData, 0, bytesLength);
@@ -388,7 +401,43 @@ namespace Lanvafen.AgOlap.Managers
         {
             string path = ServiceManager.BaseAddress + _handlerName;
             Uri uri = new Uri(path + "?fileName=" + ExportedFileName + "&id=" + Guid.NewGuid());
-            Process.Start(uri.AbsoluteUri);
+            OpenFile(uri);
+        }
+
+        /// <summary>
+        /// The answer's body in memory. Silverlight buffered it, so the callbacks read its Length,
+        /// which the network stream of .NET does not support.
+        /// </summary>
+        private static Stream ReadBody(WebResponse response)
+        {
+            var body = new MemoryStream();
+            using (Stream stream = response.GetResponseStream())
+            {
+                stream.CopyTo(body);
+            }
+            body.Position = 0;
+            return body;
+        }
+
+        /// <summary>
+        /// Gets the handler's file again with the cookie that its POST set (a browser, which the
+        /// Silverlight page navigated, does not have it here), saves it under the answer's
+        /// attachment name in a new folder of the temporary folder and opens it with its program.
+        /// </summary>
+        private void OpenFile(Uri uri)
+        {
+            var request = (HttpWebRequest)WebRequest.Create(uri);
+            request.CookieContainer = _cookies;
+            using (WebResponse response = request.GetResponse())
+            {
+                string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+                string path = Path.Combine(folder, new ContentDisposition(response.Headers["Content-Disposition"]).FileName);
+                using (Stream file = File.Create(path))
+                {
+                    response.GetResponseStream().CopyTo(file);
+                }
+                Process.Start(path);
+            }
         }
     }
 }
