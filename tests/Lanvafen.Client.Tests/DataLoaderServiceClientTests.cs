@@ -14,6 +14,8 @@ using Xunit;
 
 namespace Lanvafen.Client.Tests
 {
+    // Not beside VirtualListTests: under Mono the WCF host here holds the thread pool that the virtual list's answers need.
+    [Collection("Thread pool")]
     public class DataLoaderServiceClientTests
     {
         /// <summary>

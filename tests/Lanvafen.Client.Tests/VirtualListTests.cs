@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Lanvafen.Client.Tests
 {
+    [Collection("Thread pool")]
     public class VirtualListTests
     {
         /// <summary>
@@ -55,7 +56,7 @@ namespace Lanvafen.Client.Tests
                 Action action;
                 while (!done())
                 {
-                    Assert.True(posted.TryTake(out action, 5000), "nothing arrived");
+                    Assert.True(posted.TryTake(out action, 30000), "nothing arrived");
                     action();
                 }
             }
