@@ -3,7 +3,7 @@ namespace Lanvafen.AgOlap
     /// <summary>
     /// The strings of the controls and of the filter descriptions, from the resource
     /// Localization.resx beside this class (the filter descriptions read theirs through
-    /// ResourceManager). A key that the resource does not hold reads as null.
+    /// ResourceManager).
     /// </summary>
     public class Localization
     {

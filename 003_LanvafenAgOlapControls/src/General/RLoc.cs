@@ -5,7 +5,7 @@ namespace Lanvafen.AgOlap.Controls.General
 {
     /// <summary>
     /// XAML markup extension for a localized string: <c>{RLoc Key}</c> gives the string of that key in
-    /// Localization's resources, in Localization.Culture; a key the resources do not hold gives null.
+    /// Localization's resources, in Localization.Culture.
     /// </summary>
     [MarkupExtensionReturnType(typeof(string))]
     public class RLoc : MarkupExtension

@@ -1,8 +1,7 @@
 namespace Lanvafen.Olap.Core
 {
     /// <summary>
-    /// The strings of the OLAP core, from the resource Localization.resx beside this class. A key
-    /// that the resource does not hold reads as null.
+    /// The strings of the OLAP core, from the resource Localization.resx beside this class.
     /// </summary>
     public class Localization
     {
