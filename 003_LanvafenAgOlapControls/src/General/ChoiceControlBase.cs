@@ -113,7 +113,7 @@ namespace Lanvafen.AgOlap.Controls.General
             get
             {
                 // This is false when there is no window or no result yet. The Closed handler nulls
-                // the window field, so it also reads false after closing.
+                // the window field after PopupClosed, so it reads false after that.
                 if (_floatingWindow != null && _floatingWindow.DialogResult != null)
                 {
                     return _floatingWindow.DialogResult.Value;
@@ -243,10 +243,10 @@ namespace Lanvafen.AgOlap.Controls.General
             IsPopupOpen = false;
             _closeHandler = false;
 
-            // After this, CloseWithResult does nothing and DialogResult reads false until the next
-            // ShowDialog.
-            _floatingWindow = null;
+            // PopupClosed still reads the window's DialogResult. After it, CloseWithResult does nothing
+            // and DialogResult reads false until the next ShowDialog.
             OnPopupClosed();
+            _floatingWindow = null;
         }
 
         /// <summary>

@@ -37,7 +37,9 @@ namespace Lanvafen.Olap.Core.Providers
 
         public void Save(string userName, string fileName, string content, bool isSystem)
         {
-            File.WriteAllText(GetFilePath(userName, fileName, isSystem), content, Encoding.UTF8);
+            // A save without content (a description re-sent to put it in a folder) keeps the stored one.
+            if (!string.IsNullOrEmpty(content))
+                File.WriteAllText(GetFilePath(userName, fileName, isSystem), content, Encoding.UTF8);
         }
 
         /// <summary>
@@ -138,16 +140,19 @@ namespace Lanvafen.Olap.Core.Providers
 
         public string LoadFolderStructure(string userName, StorageContentTypes contentType)
         {
-            return Load(userName, GetFolderStructureFileName(contentType), false);
+            return Load(userName, GetFolderStructureFileName(contentType), false) ?? XmlSerializationUtility.Obj2XmlStr(new StorageFolderDescription());
         }
 
         /// <summary>
-        /// Deletes the user's objects of that kind that lie in the folder with the id folderId.
+        /// Deletes the user's objects of that kind that lie in the folder (a StorageFolderDescription
+        /// as XML).
         /// </summary>
-        public void DeleteFolder(string userName, string folderId, StorageContentTypes contentType)
+        public void DeleteFolder(string userName, string folder, StorageContentTypes contentType)
         {
+            var folderId = XmlSerializationUtility.XmlStr2Obj<StorageFolderDescription>(folder).Id;
             var mask = "*." + GetFilteExtension(contentType);
-            foreach (var path in Directory.GetFiles(GetFolder(userName, false), mask))
+            // The mask takes the content files too, and one may be deleted before the loop reaches it.
+            foreach (var path in Directory.GetFiles(GetFolder(userName, false), mask).Where(File.Exists))
             {
                 var description = XmlSerializationUtility.XmlStr2Obj<StorageFileDescription>(File.ReadAllText(path, Encoding.UTF8));
                 if (description != null && description.FolderId == folderId)
