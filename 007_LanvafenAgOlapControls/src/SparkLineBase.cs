@@ -293,6 +293,7 @@ namespace Lanvafen.AgOlap.Controls
 
         public SparkLineBase()
 		{
+			this.DefaultStyleKey = typeof(SparkLineBase);
 			this.endMarkersPath = new Path
 			{
 				Stretch = Stretch.None

@@ -286,6 +286,9 @@ namespace Lanvafen.AgOlap.Controls.Choices
             _dropDownBar.MinHeight = 100;
 
             DropDownControl = _dropDownBar;
+            // The bar opens and closes with the button, under it.
+            _dropDownBar.PlacementTarget = this;
+            _dropDownBar.SetBinding(DropDownBar.IsOpenProperty, new System.Windows.Data.Binding("IsOpen") { Source = this, Mode = System.Windows.Data.BindingMode.TwoWay });
 
             // Не позволяем закрывать окно PopupBar при обработке
             _measureChoice.AddHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(MeasureChoiceOnMouseLeftButtonDown), true);

@@ -37,7 +37,7 @@ namespace Lanvafen.AgOlap.Controls.General
         {
             _folderTreeControl = folderTreeControl;
 
-            DefaultStyleKey = typeof(FolderTreeControl);
+            DefaultStyleKey = typeof(FolderTreeViewItem);
 
             UpdateIcon();
             UpdateHeader();

@@ -246,9 +246,7 @@ namespace Lanvafen.AgOlap.Controls.MdxDesigner.Filters
                 stackPanel.Children.Add(_infoBaseCombo);
                 stackPanel.Children.Add(new ToolBarDropDownButton
                     {
-                        ImageSource =
-                            new System.Windows.Media.Imaging.BitmapImage(
-                            new System.Uri("/lanvafen.olap;component/controls/images/fcaddhot.png", System.UriKind.Relative)),
+                        ImageSource = UriResources.GetImage("/lanvafen.olap;component/controls/images/fcaddhot.png"),
                         Padding = new Thickness(0),
                         BorderThickness = new Thickness(0),
                         DropDownControl = new DropDownMenu
@@ -271,10 +269,7 @@ namespace Lanvafen.AgOlap.Controls.MdxDesigner.Filters
                 stackPanel.Children.Add(
                     new ToolBarButton
                         {
-                            ImageSource =
-                                new System.Windows.Media.Imaging.BitmapImage(new System.Uri(
-                                                                                  "/lanvafen.olap;component/controls/images/fcremovehot.png",
-                                                                                  System.UriKind.Relative)),
+                            ImageSource = UriResources.GetImage("/lanvafen.olap;component/controls/images/fcremovehot.png"),
                             Command = _removeItemCommand
                         });
 
@@ -497,7 +492,7 @@ namespace Lanvafen.AgOlap.Controls.MdxDesigner.Filters
                                 _topFilterControl,
                                 new ToolBarButton
                                     {
-                                        ImageSource = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("/lanvafen.olap;component/controls/images/fcremovehot.png", System.UriKind.Relative)),
+                                        ImageSource = UriResources.GetImage("/lanvafen.olap;component/controls/images/fcremovehot.png"),
                                         Command = new RelayCommand(() => removeFilterAction(this)),
                                     }
                             }
@@ -557,7 +552,7 @@ namespace Lanvafen.AgOlap.Controls.MdxDesigner.Filters
                                 _logicalGroupComboBox,
                                 new ToolBarDropDownButton
                                     {
-                                        ImageSource = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("/lanvafen.olap;component/controls/images/fcaddhot.png", System.UriKind.Relative)),
+                                        ImageSource = UriResources.GetImage("/lanvafen.olap;component/controls/images/fcaddhot.png"),
                                         Padding = new Thickness(0),
                                         BorderThickness = new Thickness(0),
                                         DropDownControl = new DropDownMenu
@@ -584,7 +579,7 @@ namespace Lanvafen.AgOlap.Controls.MdxDesigner.Filters
                                     },
                                 new ToolBarButton
                                     {
-                                        ImageSource = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("/lanvafen.olap;component/controls/images/fcremovehot.png", System.UriKind.Relative)),
+                                        ImageSource = UriResources.GetImage("/lanvafen.olap;component/controls/images/fcremovehot.png"),
                                         Command = new RelayCommand(() => removeFilterAction(this))
                                     }
                             }
@@ -692,7 +687,7 @@ namespace Lanvafen.AgOlap.Controls.MdxDesigner.Filters
                                 _labelFilterControl,
                                 new ToolBarButton
                                     {
-                                        ImageSource = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("/lanvafen.olap;component/controls/images/fcremovehot.png", System.UriKind.Relative)),
+                                        ImageSource = UriResources.GetImage("/lanvafen.olap;component/controls/images/fcremovehot.png"),
                                         Command = new RelayCommand(() => removeFilterAction(this)),
                                     }
                             }
@@ -730,7 +725,7 @@ namespace Lanvafen.AgOlap.Controls.MdxDesigner.Filters
                                 _valueFilterControl,
                                 new ToolBarButton
                                     {
-                                        ImageSource = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("/lanvafen.olap;component/controls/images/fcremovehot.png", System.UriKind.Relative)),
+                                        ImageSource = UriResources.GetImage("/lanvafen.olap;component/controls/images/fcremovehot.png"),
                                         Command = new RelayCommand(() => removeFilterAction(this)),
                                     }
                             }

@@ -17,6 +17,11 @@ namespace Lanvafen.AgOlap.Controls.PivotGrid.Controls
 
         #endregion
 
+        public ProgressBarEx()
+        {
+            DefaultStyleKey = typeof(ProgressBarEx);
+        }
+
         #region methods...
 
         /// <summary>
