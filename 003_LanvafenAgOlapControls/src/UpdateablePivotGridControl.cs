@@ -32,8 +32,9 @@ namespace Lanvafen.AgOlap.Controls
 
         /// <summary>
         /// Puts the member's children in its place on the axis the grid shows it on (the member
-        /// stands under its ancestors' tuple), keeps the transform before in the history, and
-        /// shows the query with the new transform once it is loaded.
+        /// stands under its ancestors' tuple) and shows the query with the new transform once it
+        /// is loaded; only then the transform before goes into the history and the new one becomes
+        /// the mentor's, so a drill whose query fails leaves both as they were.
         /// </summary>
         public void ExecuteDrillDown(MemberInfo member, AxisType axis)
         {
@@ -43,8 +44,6 @@ namespace Lanvafen.AgOlap.Controls
             transform.AddAction(new MemberActionDrillDown(
                 new ActionMemberInfo(axis, member.UniqueName, member.HierarchyUniqueName, member.LevelName, member.LevelDepth, ancestors),
                 DrillDownMode.Full));
-            Mentor.HistoryManager.AddHistoryItem(Mentor.QueryTransform);
-            Mentor.QueryTransform = transform;
 
             string mdx = new DefaultQueryTransformEvaluator(QueryBuilderKind.Default).ApplyTransform(Query, transform, GetHierarchiesInfo());
             OlapDataLoader.CreateLoadCellSetTask(CommandHelper.CreateMdxQueryArgs(Connection, mdx)).ContinueWith(t =>
@@ -54,6 +53,8 @@ namespace Lanvafen.AgOlap.Controls
                     LogManager.LogError(this, t.Exception.GetBaseException());
                     return;
                 }
+                Mentor.HistoryManager.AddHistoryItem(Mentor.QueryTransform);
+                Mentor.QueryTransform = transform;
                 AxisIsRotated = transform.RotateAxes;
                 CellSetData = t.Result;
             }, TaskScheduler.FromCurrentSynchronizationContext());

@@ -110,6 +110,26 @@ namespace Lanvafen.Tests
         }
 
         [Fact]
+        public void PropertySortOfTheSortDialogOrdersTheMembersByThePropertyUnderTheirParents()
+        {
+            const string query = "SELECT {[Measures].[Sales Amount]} ON 0, [Product].[Products].Members ON 1 FROM [Sales]";
+            var transform = new QueryTransform();
+            transform.ImportSortDetails(new PivotGridSortDetails
+            {
+                Rows_SortByProperty = new Dictionary<string, SortByPropertyDescriptor>
+                {
+                    { Products, new SortByPropertyDescriptor { Property = "ListPrice", Type = SortTypes.Desc } }
+                }
+            });
+
+            var mdx = new DefaultQueryTransformEvaluator(QueryBuilderKind.Default).ApplyTransform(query, transform);
+
+            Assert.Contains("Order([Product].[Products].Members, [Product].[Products].CurrentMember.Properties(\"ListPrice\", TYPED), DESC) ON 1", mdx);
+            Assert.Equal(new[] { "All Products", "Bikes", "Road Bike", "Mountain Bike", "Accessories", "Helmet", "Bottle", "Clothing", "Jersey", "Gloves" },
+                Captions(Run(mdx), 1));
+        }
+
+        [Fact]
         public void RotationMovesTheAxesWithTheirActionsAndProperties()
         {
             const string query = "SELECT [Product].[Products].[Category].Members ON COLUMNS, {[Measures].[Sales Amount]} ON ROWS FROM [Sales]";

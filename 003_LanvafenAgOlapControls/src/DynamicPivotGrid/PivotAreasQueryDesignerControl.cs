@@ -1279,37 +1279,11 @@ namespace Lanvafen.AgOlap.Controls.DynamicPivotGrid
                 }
 
                 // Перетащили в область ожидаения
-                if (m_RowsAreaContainer.IsReadyToDrop ||
-                    m_ColumnsAreaContainer.IsReadyToDrop ||
-                    m_FilterAreaContainer.IsReadyToDrop ||
-                    m_DataAreaContainer.IsReadyToDrop)
-                {
-                    OnBeforeAreasQueryDesignerChange(new AreasQueryDesignerChangeEventArgs(AreasQueryDesignerChangeAction.AreaItem, null, null));
-
-                    // ItemRemoved is unsubscribed around this removal so that a move between areas
-                    // does not count as a delete. AreaContainer_ItemRemoved would dispose the
-                    // item's cached filter builder and, for a Values item, empty the data area.
-                    container.ItemRemoved -= AreaContainer_ItemRemoved;
-                    container.RemoveItem(e.Item, false);
-                    container.ItemRemoved += AreaContainer_ItemRemoved;
-
-                    // area_DragDelta never flags the source area ready, so the item always lands
-                    // in a different area. If the pointer is inside the root but over no accepting
-                    // area, nothing changes.
-                    if (m_RowsAreaContainer.IsReadyToDrop)
-                        m_RowsAreaContainer.AddItem(e.Item, false);
-
-                    if (m_ColumnsAreaContainer.IsReadyToDrop)
-                        m_ColumnsAreaContainer.AddItem(e.Item, false);
-
-                    if (m_FilterAreaContainer.IsReadyToDrop)
-                        m_FilterAreaContainer.AddItem(e.Item, false);
-
-                    if (m_DataAreaContainer.IsReadyToDrop)
-                        m_DataAreaContainer.AddItem(e.Item, false);
-
-                    OnAfterAreasQueryDesignerChange(new AreasQueryDesignerChangeEventArgs(AreasQueryDesignerChangeAction.AreaItem, null, null));
-                }
+                // area_DragDelta never flags the source area ready, so the item always lands in a
+                // different area. If the pointer is inside the root but over no accepting area,
+                // nothing changes.
+                if (GetDropContainer() != null)
+                    MoveItem(container, e.Item, GetDropContainer());
             }
             finally
             {
@@ -1319,6 +1293,28 @@ namespace Lanvafen.AgOlap.Controls.DynamicPivotGrid
                 m_FilterAreaContainer.IsReadyToDrop = false;
                 m_DataAreaContainer.IsReadyToDrop = false;
             }
+        }
+
+        /// <summary>
+        /// Moves an item to another area between the Before and After change events, for a drag
+        /// between areas and for the item's "Move to" menu entries; an item that the target area
+        /// does not take stays where it is.
+        /// </summary>
+        void MoveItem(PivotAreaContainer container, AreaItemControl item, PivotAreaContainer target)
+        {
+            if (!CanDragToArea(target, item))
+                return;
+            OnBeforeAreasQueryDesignerChange(new AreasQueryDesignerChangeEventArgs(AreasQueryDesignerChangeAction.AreaItem, null, null));
+
+            // ItemRemoved is unsubscribed around this removal so that a move between areas does
+            // not count as a delete. AreaContainer_ItemRemoved would dispose the item's cached
+            // filter builder and, for a Values item, empty the data area.
+            container.ItemRemoved -= AreaContainer_ItemRemoved;
+            container.RemoveItem(item, false);
+            container.ItemRemoved += AreaContainer_ItemRemoved;
+            target.AddItem(item, false);
+
+            OnAfterAreasQueryDesignerChange(new AreasQueryDesignerChangeEventArgs(AreasQueryDesignerChangeAction.AreaItem, null, null));
         }
 
         /// <summary>
@@ -1670,7 +1666,7 @@ namespace Lanvafen.AgOlap.Controls.DynamicPivotGrid
             set { _queryTransform = value; }
         }
 
-        void GenerateMdxEventQueryChanged()
+        internal void GenerateMdxEventQueryChanged()
         {
             Query = GenerateMdxQuery();
             Raise_QueryChanged();
@@ -1748,6 +1744,7 @@ namespace Lanvafen.AgOlap.Controls.DynamicPivotGrid
                         control.ContextMenu.Items.Add(menuMoveToFilters);
                         menuMoveToFilters.Tag = control;
                         menuMoveToFilters.Visibility = Visibility.Collapsed;
+                        menuMoveToFilters.Click += (s, args) => MoveItem(control.Area, control, m_FilterAreaContainer);
                         m_MoveToFilters_MenuItems[control] = menuMoveToFilters;
                     }
 
@@ -1760,6 +1757,7 @@ namespace Lanvafen.AgOlap.Controls.DynamicPivotGrid
                     control.ContextMenu.Items.Add(menuMoveToRows);
                     menuMoveToRows.Tag = control;
                     menuMoveToRows.Visibility = Visibility.Collapsed;
+                    menuMoveToRows.Click += (s, args) => MoveItem(control.Area, control, m_RowsAreaContainer);
                     m_MoveToRows_MenuItems[control] = menuMoveToRows;
 
                     // Добавляем пункт контекстного меню в столбцы
@@ -1771,6 +1769,7 @@ namespace Lanvafen.AgOlap.Controls.DynamicPivotGrid
                     control.ContextMenu.Items.Add(menuMoveToColumns);
                     menuMoveToColumns.Tag = control;
                     menuMoveToColumns.Visibility = Visibility.Collapsed;
+                    menuMoveToColumns.Click += (s, args) => MoveItem(control.Area, control, m_ColumnsAreaContainer);
                     m_MoveToColumns_MenuItems[control] = menuMoveToColumns;
                 }
             }

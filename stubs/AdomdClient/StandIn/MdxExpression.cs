@@ -2,8 +2,8 @@
 // a name (a unique name, or a hierarchy's with .Levels(n), with .Members, .AllMembers, .Children or .CurrentMember after
 // it or not); a {…} set of the items; the cross join of the items, which (…) tuples, CrossJoin(…) and * give; a call of
 // a set function (Hierarchize, DrillDownMember, Descendants, Order, Extract, Generate, Ascendants,
-// StripCalculatedMembers, Iif), of COUNT or of an operator (- + between sets; + - * / and comparisons between values) on
-// the items; or a number.
+// StripCalculatedMembers, Iif), of COUNT, of PROPERTIES (an Order key) or of an operator (- + between sets; + - * / and
+// comparisons between values) on the items; or a number.
 using System.Collections.Generic;
 
 namespace Microsoft.AnalysisServices.AdomdClient

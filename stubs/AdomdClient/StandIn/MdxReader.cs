@@ -7,10 +7,11 @@
 //   BEGIN|COMMIT|ROLLBACK TRAN[SACTION]
 // A set is a unique name (a hierarchy's may go on with .Levels(n)), with .Members, .AllMembers, .Children or
 // .CurrentMember after it or not, {set, …}, (set, …), CrossJoin(set, …), set * set, set - set, set + set, or a call of
-// Hierarchize, DrillDownMember, Descendants, Order, Extract, Generate, Ascendants, StripCalculatedMembers or
-// Iif(condition, set, set). A value (of a calculated member) is a number, a member or tuple, Count(set) or set.Count,
-// or values joined by + - * /; a condition is two values compared by = <> < > <= >=. Any other function, and any other
-// statement, is answered with an AdomdErrorResponseException naming it.
+// Hierarchize, DrillDownMember, Descendants, Order (whose key may be hierarchy.CurrentMember.Properties("name"[,
+// TYPED])), Extract, Generate, Ascendants, StripCalculatedMembers or Iif(condition, set, set). A value (of a calculated
+// member) is a number, a member or tuple, Count(set) or set.Count, or values joined by + - * /; a condition is two values
+// compared by = <> < > <= >=. Any other function, and any other statement, is answered with an
+// AdomdErrorResponseException naming it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -364,7 +365,7 @@ namespace Microsoft.AnalysisServices.AdomdClient
         /// <summary>
         /// A name's parts after the first are [names] or &amp;[keys]; a plain word after a dot is a function, of which
         /// only Levels(n) and Members, AllMembers, Children and CurrentMember (at the end) are taken; .Count after it makes
-        /// the name a call of COUNT.
+        /// the name a call of COUNT, .Properties("name"[, TYPED]) after .CurrentMember a call of PROPERTIES (an Order key).
         /// </summary>
         private MdxExpression ReadName()
         {
@@ -397,6 +398,16 @@ namespace Microsoft.AnalysisServices.AdomdClient
                 }
             }
             var name = new MdxExpression(parts, function) { LevelNumber = levelNumber };
+            if (function == "CURRENTMEMBER" && IsSymbol(".") && string.Equals(_tokens[_next + 1].Text, "PROPERTIES", StringComparison.OrdinalIgnoreCase)
+                && _tokens[_next + 2].Text == "(" && _tokens[_next + 3].Kind == MdxToken.String)
+            {
+                var property = new MdxExpression(new List<string> { _tokens[_next + 3].Text }, null);
+                _next += 4;
+                if (Skip(","))
+                    Expect("TYPED");
+                Expect(")");
+                return new MdxExpression("PROPERTIES", new List<MdxExpression> { name, property });
+            }
             if (IsSymbol(".") && IsCount(_next + 1))
             {
                 _next += 2;

@@ -7,7 +7,9 @@
 //     unless a child already follows it; with RECURSIVE the children are drilled the same way.
 //   Descendants(member, , SELF|AFTER|SELF_AND_AFTER): the member, or the members below it, or both.
 //   Order(set, member or tuple [, ASC|DESC|BASC|BDESC]): by the value of the tuple with the set's; BASC and BDESC sort
-//     the tuples alone, ASC and DESC keep each member under its parent and order the siblings.
+//     the tuples alone, ASC and DESC keep each member under its parent and order the siblings. Or by
+//     hierarchy.CurrentMember.Properties("name"[, TYPED]): the property of the tuple's member of the hierarchy (Caption
+//     or one of its level's), numbers as numbers, others as text, none first.
 //   Extract(set, hierarchy, …): the tuples of the set's members on those hierarchies, in their order, without repeats.
 //   Generate(set1, set2): set2 evaluated with each tuple of set1 as the current members, the results joined without
 //     repeats.
@@ -17,6 +19,7 @@
 //   set1 - set2: the tuples of set1 that are not in set2, without repeats; set1 + set2: those of both, without repeats.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace Microsoft.AnalysisServices.AdomdClient
@@ -165,20 +168,46 @@ namespace Microsoft.AnalysisServices.AdomdClient
                 .Where(m => t[0].Contains(m) && (m == t[0] ? flag != "AFTER" : flag != "SELF"))));
         }
 
+        /// <summary>Values of one kind by their order, numbers before text; none first.</summary>
+        private static int Compare(IComparable left, IComparable right)
+        {
+            if (left == null || right == null)
+                return (left == null ? 0 : 1) - (right == null ? 0 : 1);
+            return left.GetType() == right.GetType() ? left.CompareTo(right) : left is double ? -1 : 1;
+        }
+
         private static MdxSet Order(SampleQuery query, MdxExpression call)
         {
             var set = query.Evaluate(Argument(call, 0));
-            var by = query.Evaluate(Argument(call, 1));
-            if (by.Tuples.Count != 1)
-                throw MdxReader.Error("The stand-in OLAP server orders by the value of one member or tuple.");
+            var key = Argument(call, 1);
             var flag = call.Items.Count > 2 && call.Items[2] != null ? call.Items[2].Keyword : "ASC";
             var direction = flag == "DESC" || flag == "BDESC" ? -1 : 1;
-            Func<IEnumerable<SampleMember>, double> valueOf = members =>
-                Convert.ToDouble(query.Value(query.Coordinate(members.Concat(by.Tuples[0]))) ?? 0.0);
+            Func<IEnumerable<SampleMember>, IComparable> valueOf;
+            if (key.Function == "PROPERTIES")
+            {
+                var property = key.Items[1].Parts[0];
+                valueOf = members =>
+                {
+                    var member = members.LastOrDefault(m => m.Hierarchy.UniqueName == key.Items[0].UniqueName);
+                    string value;
+                    if (member == null || !(string.Equals(property, "Caption", StringComparison.OrdinalIgnoreCase)
+                        ? (value = member.Caption) != null : member.Properties.TryGetValue(property, out value)))
+                        return null;
+                    double number;
+                    return double.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out number) ? (IComparable)number : value;
+                };
+            }
+            else
+            {
+                var by = query.Evaluate(key);
+                if (by.Tuples.Count != 1)
+                    throw MdxReader.Error("The stand-in OLAP server orders by the value of one member or tuple.");
+                valueOf = members => Convert.ToDouble(query.Value(query.Coordinate(members.Concat(by.Tuples[0]))) ?? 0.0);
+            }
 
             Comparison<SampleMember[]> compare;
             if (flag == "BASC" || flag == "BDESC")
-                compare = (left, right) => direction * valueOf(left).CompareTo(valueOf(right));
+                compare = (left, right) => direction * Compare(valueOf(left), valueOf(right));
             else
             {
                 // Hierarchy by hierarchy, the paths from the top down to the two members: at the first place they part,
@@ -194,8 +223,8 @@ namespace Microsoft.AnalysisServices.AdomdClient
                         {
                             if (leftPath[d] == rightPath[d])
                                 continue;
-                            var compared = direction * valueOf(left.Take(k).Concat(new[] { leftPath[d] }))
-                                .CompareTo(valueOf(right.Take(k).Concat(new[] { rightPath[d] })));
+                            var compared = direction * Compare(valueOf(left.Take(k).Concat(new[] { leftPath[d] })),
+                                valueOf(right.Take(k).Concat(new[] { rightPath[d] })));
                             return compared != 0 ? compared : HierarchyOrder(new[] { leftPath[d] }, new[] { rightPath[d] });
                         }
                         if (leftPath.Count != rightPath.Count)

@@ -18,7 +18,9 @@ namespace Lanvafen.Olap.Core.Common
     /// axis has other hierarchies;
     /// expand: DrillDownMember(set, Hierarchize({tuples}), h, RECURSIVE);
     /// collapse: {{set} - {tuples with m replaced by Descendants(m, , AFTER)}};
-    /// a sort by value: Order(set, (measure, tuple members), ASC|DESC), hierarchy kept;
+    /// a sort by value: Order(set, (measure, tuple members), ASC|DESC), hierarchy kept; a sort by
+    /// property (CellSetSortInfo, by hierarchy, of the same axis as the sort by value):
+    /// Order(set, h.CurrentMember.Properties("property", TYPED), ASC|DESC), hierarchy kept;
     /// hide empty: NON EMPTY (a flag left off takes nothing away); custom dimension properties: added
     /// to DIMENSION PROPERTIES; rotation: axes 0 and 1 change places.
     /// An action stands on the axis the grid shows its member on, so with RotateAxes it rewrites the
@@ -65,6 +67,12 @@ namespace Lanvafen.Olap.Core.Common
                     var sort = transformInfo.MeasuresSort as SortByValueDescriptor;
                     if (sort != null && sort.Measure != null)
                         axis.Expression = Order(provider, axis.Expression, sort);
+                    if (queryTransform.CellSetSortInfo != null)
+                        foreach (var property in (axisType == AxisType.Columns ? queryTransform.CellSetSortInfo.ColumnsSortInfo : queryTransform.CellSetSortInfo.RowsSortInfo)
+                            .Where(p => p.Value.Type != SortTypes.None))
+                            axis.Expression = Function("Order", axis.Expression,
+                                (MdxExpression)provider.ParseMdx(property.Key + ".CurrentMember.Properties(\"" + property.Value.Property + "\", TYPED)"),
+                                Reference(property.Value.Type == SortTypes.Desc ? "DESC" : "ASC"));
                     if (transformInfo.HideEmpty)
                         axis.NonEmpty = true;
                     if (transformInfo.CustomDimensionProperties != null)

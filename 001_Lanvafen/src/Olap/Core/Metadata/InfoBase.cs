@@ -1,11 +1,13 @@
+using System;
 using Lanvafen.Olap.Core.Interfaces;
 
 namespace Lanvafen.Olap.Core.Metadata
 {
     /// <summary>
-    /// Common base of the metadata objects of a cube.
+    /// Common base of the metadata objects of a cube. The objects order by caption, as the cube
+    /// tree shows them.
     /// </summary>
-    public abstract class InfoBase : IMdxSupport
+    public abstract class InfoBase : IMdxSupport, IComparable
     {
         public string Name { get; set; }
 
@@ -19,6 +21,11 @@ namespace Lanvafen.Olap.Core.Metadata
         public virtual string ToMdxString()
         {
             return UniqueName;
+        }
+
+        public int CompareTo(object obj)
+        {
+            return string.Compare(Caption, ((InfoBase)obj).Caption, StringComparison.CurrentCulture);
         }
     }
 }
