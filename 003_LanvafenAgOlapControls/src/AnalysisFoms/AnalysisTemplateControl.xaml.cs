@@ -18,13 +18,18 @@ namespace Lanvafen.AgOlap.Controls.AnalysisFoms
 		public static readonly DependencyProperty MemberCountProperty =
 			DependencyProperty.Register("MemberCount", typeof(double), typeof(AnalysisTemplateControl), new PropertyMetadata(0d));
 		public static readonly DependencyProperty SubsetTypeProperty =
-			DependencyProperty.Register("SubsetType", typeof(SubsetTypes), typeof(AnalysisTemplateControl), new PropertyMetadata(default(SubsetTypes)));
+			DependencyProperty.Register("SubsetType", typeof(SubsetTypes), typeof(AnalysisTemplateControl), new PropertyMetadata(SubsetTypes.Top));
 		public static readonly DependencyProperty SortTypeProperty =
 			DependencyProperty.Register("SortType", typeof(SortTypes), typeof(AnalysisTemplateControl), new PropertyMetadata(SortTypes.Descending));
 
 		public AnalysisTemplateControl()
 		{
 			InitializeComponent();
+			// The defaults above are the buttons that the XAML checks: First and Descending.
+			FirstElementsRadioButton.Checked += (s, e) => SubsetType = SubsetTypes.Top;
+			LastElementsRadioButton.Checked += (s, e) => SubsetType = SubsetTypes.Bottom;
+			SortAscendingRadioButton.Checked += (s, e) => SortType = SortTypes.Asc;
+			SortDescendingRadioButton.Checked += (s, e) => SortType = SortTypes.Descending;
 		}
 
 		public InfoBase MemberSet
@@ -72,6 +77,7 @@ namespace Lanvafen.AgOlap.Controls.AnalysisFoms
 		private void HierarchyChoiceOnSelectedDataChanged(object sender, EventArgs eventArgs)
 		{
 			InfoBase selected = HierarchyChoice.SelectedInfo;
+			MemberSet = selected;
 			HierarchyInfo hierarchy = selected as HierarchyInfo;
 			LevelInfo level = selected as LevelInfo;
 			if (level != null)
@@ -158,10 +164,10 @@ namespace Lanvafen.AgOlap.Controls.AnalysisFoms
 			// SortBy radio button, so only one applies.
 			if (parameterControl.IsEnabled)
 			{
-				// Only property entries added by InitParameters are LevelPropertyItemControl; the
-				// three default entries are MemberPropertyItemControl, so selecting one of those
-				// makes this cast throw.
-				return ((LevelPropertyItemControl)parameterControl.SelectedItem).Info;
+				// Property entries added by InitParameters are LevelPropertyItemControl; the three
+				// default entries are MemberPropertyItemControl.
+				var levelProperty = parameterControl.SelectedItem as LevelPropertyItemControl;
+				return levelProperty != null ? (object)levelProperty.Info : ((MemberPropertyItemControl)parameterControl.SelectedItem).Info;
 			}
 			if (SortByMeasureChoice.IsEnabled)
 			{

@@ -47,7 +47,7 @@ namespace Lanvafen.AgOlap.Controls.Choices
         public event EventHandler<HierarchyEventArgs> HierarchySelected;
         protected void OnHierarchySelected()
         {
-            HierarchySelected?.Invoke(this, new HierarchyEventArgs(){CubeName = CubeName, DimensionUniqueName = DimensionUniqueName, HierarchyInfo= m_ChoiceControl.SelectedInfo});
+            HierarchySelected?.Invoke(this, new HierarchyEventArgs(){CubeName = ACubeName, DimensionUniqueName = DimensionUniqueName, HierarchyInfo= m_ChoiceControl.SelectedInfo});
         }
 
         public bool NeedReload = true;
@@ -79,14 +79,14 @@ namespace Lanvafen.AgOlap.Controls.Choices
             if (NeedReload)
             {
                 m_ChoiceControl.Connection = Connection;
-                m_ChoiceControl.CubeName = CubeName;
+                m_ChoiceControl.CubeName = ACubeName;
                 m_ChoiceControl.DimensionUniqueName = DimensionUniqueName;
                 // Connection, cube and dimension must all be non-empty. The message lists each
                 // missing one on its own line.
-                if (string.IsNullOrEmpty(Connection) || string.IsNullOrEmpty(CubeName) || string.IsNullOrEmpty(DimensionUniqueName))
+                if (string.IsNullOrEmpty(Connection) || string.IsNullOrEmpty(ACubeName) || string.IsNullOrEmpty(DimensionUniqueName))
                 {
                     string connectionErr = String.IsNullOrEmpty(Connection) ? String.Format(Localization.ControlPropertyNotInitialized_Message, Localization.Connection_PropertyDesc): String.Empty;
-                    string cubeItemErr = String.IsNullOrEmpty(CubeName) ? String.Format(Localization.ControlPropertyNotInitialized_Message, Localization.CubeName_PropertyDesc) : String.Empty;
+                    string cubeItemErr = String.IsNullOrEmpty(ACubeName) ? String.Format(Localization.ControlPropertyNotInitialized_Message, Localization.CubeName_PropertyDesc) : String.Empty;
                     string dimensionItemErr = String.IsNullOrEmpty(DimensionUniqueName) ? String.Format(Localization.ControlPropertyNotInitialized_Message, Localization.DimensionUniqueName_PropertyDesc) : String.Empty;
 
                     string error = connectionErr + "\r\n" + cubeItemErr + "\r\n" + dimensionItemErr;

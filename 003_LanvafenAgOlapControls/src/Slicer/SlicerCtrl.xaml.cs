@@ -251,9 +251,10 @@ namespace Lanvafen.AgOlap.Controls.Slicer
             _slicerShowSelectedMode = false;
             _propertiesLoading = false;
             _levelProperties = null;
-            // Clearing the builder and the properties makes the next filter dialog and queries use
-            // the current hierarchy.
+            // Clearing the builder, its search set and the properties makes the next filter dialog
+            // and queries use the current hierarchy.
             _filterBuilder = null;
+            _filterSet = null;
             ItemsHost.ItemsSource = null;
             Clear();
             UpdateSlicer(true);
@@ -1216,10 +1217,12 @@ namespace Lanvafen.AgOlap.Controls.Slicer
         /// </summary>
         private void Clear()
         {
-            // Resets sort order and show-selected mode and empties the selection list.
+            // Resets sort order and show-selected mode, unticks the selected items and empties
+            // ResultSet.
             _slicerCurrentSortingType = SlicerActionType.SortingDefault;
             _slicerShowSelectedMode = false;
-            _selectedItems.Clear();
+            ClearSelectedItems();
+            ResultSet = string.Empty;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -10,7 +10,10 @@ namespace Lanvafen.AgOlap.Controls.General.ItemControls
     {
         public MemberPropertyItemControl(MemberPropertyInfo info)
         {
+            Info = info;
             Content = info.Caption;
         }
+
+        public MemberPropertyInfo Info { get; private set; }
     }
 }

@@ -54,8 +54,9 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
 			{
 				// если session-id выдан впервые - не будем восстанавливать сессию
 				bool oldSessionIdIsEmpty = string.IsNullOrEmpty(this.sessionId);
-				// An empty id from the server never overwrites the stored one.
-				if (!string.IsNullOrEmpty(e.SessionId))
+				// An empty id from the server never overwrites the stored one, nor any id the Failed
+				// marker, which RestoreSession reads.
+				if (!string.IsNullOrEmpty(e.SessionId) && this.sessionId != FailedSessionId)
 				{
 					this.sessionId = e.SessionId;
 				}
@@ -484,7 +485,17 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
 				               }
 			               });
 			// Отсылаем запрос
-			this.Invoke(new SessionCommand(externalTaskCompletionSource, query, QueryType.Select));
+			var command = new SessionCommand(externalTaskCompletionSource, query, QueryType.Select);
+			if (this.sessionId == FailedSessionId)
+			{
+				// As UpdateImpl does: the failed transaction is rolled back before the select goes out.
+				this.RestoreSession(command, false);
+				this.ProceedNextCommand();
+			}
+			else
+			{
+				this.Invoke(command);
+			}
 			return innerTaskCompletionSource.Task;
 		}
 

@@ -2297,8 +2297,8 @@ namespace Lanvafen.Olap.Core.Managers
 			}
 
 			/// <summary>
-			/// Builds an UPDATE CUBE statement. Filter members, row and column hierarchies and the
-			/// measure form the target tuple. The &lt;%...%&gt; placeholders are not filled here.
+			/// Builds the update template: the SET clause of an UPDATE CUBE statement. Filter members, row and
+			/// column hierarchies and the measure form the target tuple. The &lt;%...%&gt; placeholders are not filled here.
 			/// </summary>
 			public static string BuildUpdateScript(QueryBuilderParameters parameters)
 			{
@@ -2421,7 +2421,6 @@ namespace Lanvafen.Olap.Core.Managers
 
 				if (!string.IsNullOrEmpty(result))
 				{
-					var s1 = OlapHelper.CheckSquareBrackets(parameters.CubeName);
 					// The allocation keyword joins the method and the kind. For example equal
 					// allocation gives USE_EQUAL_ALLOCATION, and weighted increment gives
 					// USE_WEIGHTED_INCREMENT.
@@ -2435,9 +2434,9 @@ namespace Lanvafen.Olap.Core.Managers
 						s3 = String.Format(" BY {0}", parameters.MdxDesignerSetting.WriteBackSetting.WeighExpression);
 					}
 
-					// For example "UPDATE CUBE [Sales] SET ([Geo].&[DE]\r\n ,<%[Date].[Year]%>\r\n
-					// ,[Measures].[Amount]) = <%newValue%> USE_EQUAL_ALLOCATION ".
-					result = String.Format("UPDATE CUBE {0} SET ({1}) = <%newValue%> {2} {3}", s1, result, s2, s3);
+					// For example "([Geo].&[DE]\r\n ,<%[Date].[Year]%>\r\n ,[Measures].[Amount]) =
+					// <%newValue%> USE_EQUAL_ALLOCATION "; UpdateScriptBuilder puts "UPDATE CUBE [Sales] SET" before it.
+					result = String.Format("({0}) = <%newValue%> {1} {2}", result, s2, s3);
 				}
 
 				return result;
