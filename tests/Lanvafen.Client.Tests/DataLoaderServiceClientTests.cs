@@ -57,7 +57,7 @@ namespace Lanvafen.Client.Tests
             finally
             {
                 host.Close();
-                AppDomain.Unload(domain);
+                // The domain stays loaded: under Mono, a WCF client of a later domain crashes the process once one is unloaded.
                 File.Delete(config);
             }
         }
