@@ -1,5 +1,5 @@
 // Part of the stand-in OLAP server behind the ADOMD.NET stand-in: a calculated member of a query's WITH clause, a
-// measure whose value is an expression over other cells.
+// measure or a member of another hierarchy, whose value is an expression over other cells.
 namespace Microsoft.AnalysisServices.AdomdClient
 {
     internal sealed class MdxCalculatedMember

@@ -2,8 +2,10 @@
 // a name (a unique name, or a hierarchy's with .Levels(n), with .Members, .AllMembers, .Children or .CurrentMember after
 // it or not); a {…} set of the items; the cross join of the items, which (…) tuples, CrossJoin(…) and * give; a call of
 // a set function (Hierarchize, DrillDownMember, Descendants, Order, Extract, Generate, Ascendants,
-// StripCalculatedMembers, Iif), of COUNT or of an operator (- + between sets; + - * / and comparisons between values) on
-// the items; or a number.
+// StripCalculatedMembers, Iif, Subset, Head, Except, Union, Intersect, Filter, TopCount, TopPercent, ITEM for .Item(n)
+// and : for a member range), of a value function (COUNT, Iif, Round, Aggregate, Rank, InStr, Left, PROPERTIES for
+// .Properties(name), MEMBER_CAPTION) or of an operator (- + between sets; + - * /, comparisons, AND and OR between
+// values) on the items; a number; or a string.
 using System.Collections.Generic;
 
 namespace Microsoft.AnalysisServices.AdomdClient
@@ -34,6 +36,11 @@ namespace Microsoft.AnalysisServices.AdomdClient
             Number = number;
         }
 
+        public MdxExpression(string text)
+        {
+            Text = text;
+        }
+
         /// <summary>The parts of a name, each bracketed as in a unique name ("[Date]", "&amp;[2023]"); null otherwise.</summary>
         public List<string> Parts { get; private set; }
 
@@ -48,6 +55,9 @@ namespace Microsoft.AnalysisServices.AdomdClient
         public List<MdxExpression> Items { get; private set; }
 
         public double? Number { get; private set; }
+
+        /// <summary>Of a string: its text, without the quotes; null otherwise.</summary>
+        public string Text { get; private set; }
 
         public bool IsCall
         {

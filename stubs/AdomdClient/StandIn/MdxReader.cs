@@ -6,11 +6,14 @@
 //   UPDATE [CUBE] cube SET tuple = number [allocation], …
 //   BEGIN|COMMIT|ROLLBACK TRAN[SACTION]
 // A set is a unique name (a hierarchy's may go on with .Levels(n)), with .Members, .AllMembers, .Children or
-// .CurrentMember after it or not, {set, …}, (set, …), CrossJoin(set, …), set * set, set - set, set + set, or a call of
-// Hierarchize, DrillDownMember, Descendants, Order, Extract, Generate, Ascendants, StripCalculatedMembers or
-// Iif(condition, set, set). A value (of a calculated member) is a number, a member or tuple, Count(set) or set.Count,
-// or values joined by + - * /; a condition is two values compared by = <> < > <= >=. Any other function, and any other
-// statement, is answered with an AdomdErrorResponseException naming it.
+// .CurrentMember after it or not, member:member, {set, …}, (set, …), CrossJoin(set, …), set * set, set - set,
+// set + set, or a call of Hierarchize, DrillDownMember, Descendants, Order, Extract, Generate, Ascendants,
+// StripCalculatedMembers, Iif, Subset, Head, Except, Union, Intersect, Filter, TopCount or TopPercent; .Item(n) after a
+// set is its nth tuple. A value is a number, a "string", a member or tuple, Count(set) or set.Count, a call of Iif, Round,
+// Aggregate, Rank, InStr or Left, member.Properties("name") or member.MEMBER_CAPTION (a hierarchy's name stands for its
+// current member there), or values joined by * /, + -, comparisons (= <> < > <= >=), AND and OR. After [Measures]., a
+// name may go without brackets. Any other function, and any other statement, is answered with an
+// AdomdErrorResponseException naming it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -23,9 +26,19 @@ namespace Microsoft.AnalysisServices.AdomdClient
     {
         private static readonly string[] SetFunctions = { "MEMBERS", "ALLMEMBERS", "CHILDREN", "CURRENTMEMBER" };
         private static readonly string[] AxisNames = { "COLUMNS", "ROWS", "PAGES", "SECTIONS", "CHAPTERS" };
-        private static readonly string[] CallFunctions =
+        // The set functions, with the places of their arguments that are values (the others are sets).
+        private static readonly Dictionary<string, int[]> CallFunctions = new Dictionary<string, int[]>
         {
-            "HIERARCHIZE", "DRILLDOWNMEMBER", "DESCENDANTS", "ORDER", "EXTRACT", "GENERATE", "ASCENDANTS", "STRIPCALCULATEDMEMBERS", "IIF"
+            { "HIERARCHIZE", new int[0] }, { "DRILLDOWNMEMBER", new int[0] }, { "DESCENDANTS", new int[0] }, { "ORDER", new[] { 1 } },
+            { "EXTRACT", new int[0] }, { "GENERATE", new int[0] }, { "ASCENDANTS", new int[0] }, { "STRIPCALCULATEDMEMBERS", new int[0] },
+            { "IIF", new[] { 0 } }, { "SUBSET", new[] { 1, 2 } }, { "HEAD", new[] { 1 } }, { "EXCEPT", new int[0] }, { "UNION", new int[0] },
+            { "INTERSECT", new int[0] }, { "FILTER", new[] { 1 } }, { "TOPCOUNT", new[] { 1, 2 } }, { "TOPPERCENT", new[] { 1, 2 } }
+        };
+        // The value functions, with the places of their arguments that are sets (the others are values).
+        private static readonly Dictionary<string, int[]> ValueFunctions = new Dictionary<string, int[]>
+        {
+            { "COUNT", new[] { 0 } }, { "IIF", new int[0] }, { "ROUND", new int[0] }, { "AGGREGATE", new[] { 0 } },
+            { "RANK", new[] { 0, 1 } }, { "INSTR", new int[0] }, { "LEFT", new int[0] }
         };
         private static readonly string[] Comparisons = { "=", "<>", "<", ">", "<=", ">=" };
 
@@ -108,7 +121,7 @@ namespace Microsoft.AnalysisServices.AdomdClient
                 {
                     if (Skip("SET"))
                     {
-                        var name = ReadName().UniqueName;
+                        var name = ReadName(false).UniqueName;
                         Expect("AS");
                         select.NamedSets[name] = ReadSet();
                     }
@@ -152,7 +165,7 @@ namespace Microsoft.AnalysisServices.AdomdClient
         private MdxCalculatedMember ReadCalculatedMember()
         {
             Expect("MEMBER");
-            var member = new MdxCalculatedMember { Name = ReadName() };
+            var member = new MdxCalculatedMember { Name = ReadName(false) };
             Expect("AS");
             member.Value = ReadValue();
             while (Skip(","))
@@ -186,7 +199,7 @@ namespace Microsoft.AnalysisServices.AdomdClient
             {
                 Expect("PROPERTIES");
                 do
-                    axis.DimensionProperties.Add(ReadName());
+                    axis.DimensionProperties.Add(ReadName(false));
                 while (Skip(","));
             }
             Expect("ON");
@@ -279,56 +292,70 @@ namespace Microsoft.AnalysisServices.AdomdClient
                     Expect(")");
                     return new MdxExpression(false, items);
                 }
-                if (!CallFunctions.Contains(function))
+                if (!CallFunctions.ContainsKey(function))
                     throw Unsupported(function);
-                var arguments = new List<MdxExpression>();
-                if (function == "IIF")
-                {
-                    arguments.Add(ReadCondition());
-                    Expect(",");
-                }
-                do
-                    arguments.Add(IsSymbol(",") || IsSymbol(")") ? null : ReadSet());
-                while (Skip(","));
-                Expect(")");
-                return new MdxExpression(function, arguments);
+                return ReadPostfix(ReadArguments(function, place => !CallFunctions[function].Contains(place)), false);
             }
-            return ReadName();
+            var name = ReadName(false);
+            return Skip(":") ? new MdxExpression(":", new List<MdxExpression> { name, ReadName(false) }) : name;
         }
 
-        /// <summary>Two values compared: a call of the comparison on them.</summary>
-        private MdxExpression ReadCondition()
+        /// <summary>
+        /// A call: the first argument if given, then those after the "(", each a set where isSet says so (by its place),
+        /// else a value; null for one left out.
+        /// </summary>
+        private MdxExpression ReadArguments(string function, Func<int, bool> isSet, MdxExpression first = null)
         {
-            var left = ReadValue();
+            var arguments = first == null ? new List<MdxExpression>() : new List<MdxExpression> { first };
+            do
+                arguments.Add(IsSymbol(",") || IsSymbol(")") ? null : isSet(arguments.Count) ? ReadSet() : ReadValue());
+            while (Skip(","));
+            Expect(")");
+            return new MdxExpression(function, arguments);
+        }
+
+        /// <summary>A value: conditions joined by OR, conditions by AND.</summary>
+        private MdxExpression ReadValue()
+        {
+            return ReadJoined(() => ReadJoined(ReadComparison, "AND"), "OR");
+        }
+
+        /// <summary>A sum, or two sums compared: a call of the comparison on them.</summary>
+        private MdxExpression ReadComparison()
+        {
+            var left = ReadSum();
             var comparison = string.Empty;
             while (IsSymbol("=") || IsSymbol("<") || IsSymbol(">"))
                 comparison += _tokens[_next++].Text;
+            if (comparison.Length == 0)
+                return left;
             if (!Comparisons.Contains(comparison))
                 throw Unexpected();
-            return new MdxExpression(comparison, new List<MdxExpression> { left, ReadValue() });
+            return new MdxExpression(comparison, new List<MdxExpression> { left, ReadSum() });
         }
 
-        /// <summary>A value: terms joined by + and -, factors by * and /; a factor is a number, a name, Count(set) or (value, …).</summary>
-        private MdxExpression ReadValue()
+        /// <summary>Terms joined by + and -, factors by * and /.</summary>
+        private MdxExpression ReadSum()
         {
-            var value = ReadValueTerm();
-            while (IsSymbol("+") || IsSymbol("-"))
-                value = new MdxExpression(_tokens[_next++].Text, new List<MdxExpression> { value, ReadValueTerm() });
+            return ReadJoined(() => ReadJoined(ReadValueFactor, "*", "/"), "+", "-");
+        }
+
+        /// <summary>What read gives, joined by the operators from the left: calls of the operators (in upper case).</summary>
+        private MdxExpression ReadJoined(Func<MdxExpression> read, params string[] operators)
+        {
+            var value = read();
+            while (operators.Any(o => IsWord(o) || IsSymbol(o)))
+                value = new MdxExpression(_tokens[_next++].Text.ToUpperInvariant(), new List<MdxExpression> { value, read() });
             return value;
         }
 
-        private MdxExpression ReadValueTerm()
-        {
-            var value = ReadValueFactor();
-            while (IsSymbol("*") || IsSymbol("/"))
-                value = new MdxExpression(_tokens[_next++].Text, new List<MdxExpression> { value, ReadValueFactor() });
-            return value;
-        }
-
+        /// <summary>A factor: a number, a string, -factor, (value, …), a call of a value or set function, or a name.</summary>
         private MdxExpression ReadValueFactor()
         {
             if (Peek.Kind == MdxToken.Number)
                 return new MdxExpression(ReadNumber());
+            if (Peek.Kind == MdxToken.String)
+                return new MdxExpression(_tokens[_next++].Text);
             if (Skip("-"))
                 return new MdxExpression("-", new List<MdxExpression> { new MdxExpression(0), ReadValueFactor() });
             if (Skip("("))
@@ -340,16 +367,16 @@ namespace Microsoft.AnalysisServices.AdomdClient
                 Expect(")");
                 return items.Count == 1 ? items[0] : new MdxExpression(false, items);
             }
-            if (IsWord("COUNT") && _tokens[_next + 1].Text == "(")
-            {
-                _next += 2;
-                var set = ReadSet();
-                Expect(")");
-                return new MdxExpression("COUNT", new List<MdxExpression> { set });
-            }
             if (Peek.Kind == MdxToken.Word && _tokens[_next + 1].Text == "(")
-                throw Unsupported(Peek.Text);
-            return ReadName();
+            {
+                // A value function's call, else a set function's (which names a member or tuple).
+                var function = Peek.Text.ToUpperInvariant();
+                if (!ValueFunctions.ContainsKey(function))
+                    return ReadTerm();
+                _next += 2;
+                return ReadArguments(function, place => ValueFunctions[function].Contains(place));
+            }
+            return ReadName(true);
         }
 
         private List<MdxExpression> ReadList()
@@ -362,18 +389,18 @@ namespace Microsoft.AnalysisServices.AdomdClient
         }
 
         /// <summary>
-        /// A name's parts after the first are [names] or &amp;[keys]; a plain word after a dot is a function, of which
-        /// only Levels(n) and Members, AllMembers, Children and CurrentMember (at the end) are taken; .Count after it makes
-        /// the name a call of COUNT.
+        /// A name's parts after the first are [names] or &amp;[keys] (after [Measures], a plain word too); another plain
+        /// word after a dot is a function, of which only Levels(n) and Members, AllMembers, Children and CurrentMember (at
+        /// the end) are taken, then what ReadPostfix takes.
         /// </summary>
-        private MdxExpression ReadName()
+        private MdxExpression ReadName(bool value)
         {
             if (Peek.Kind != MdxToken.Word && Peek.Kind != MdxToken.Name)
                 throw Unexpected();
             var parts = new List<string> { SampleHierarchy.Bracket(_tokens[_next++].Text) };
             string function = null;
             int? levelNumber = null;
-            while (function == null && IsSymbol(".") && !IsCount(_next + 1))
+            while (function == null && IsSymbol(".") && !IsPostfix(_next + 1))
             {
                 _next++;
                 var token = _tokens[_next++];
@@ -388,6 +415,9 @@ namespace Microsoft.AnalysisServices.AdomdClient
                     parts.Add("&" + SampleHierarchy.Bracket(token.Text));
                 else if (token.Kind == MdxToken.Word && SetFunctions.Contains(token.Text.ToUpperInvariant()) && Peek.Text != "(")
                     function = token.Text.ToUpperInvariant();
+                else if (token.Kind == MdxToken.Word && Peek.Text != "("
+                    && parts.Count == 1 && string.Equals(parts[0], "[Measures]", StringComparison.OrdinalIgnoreCase))
+                    parts.Add(SampleHierarchy.Bracket(token.Text));
                 else if (token.Kind == MdxToken.Word)
                     throw Unsupported(token.Text);
                 else
@@ -396,15 +426,29 @@ namespace Microsoft.AnalysisServices.AdomdClient
                     throw Unexpected();
                 }
             }
-            var name = new MdxExpression(parts, function) { LevelNumber = levelNumber };
-            if (IsSymbol(".") && IsCount(_next + 1))
+            return ReadPostfix(new MdxExpression(parts, function) { LevelNumber = levelNumber }, value);
+        }
+
+        /// <summary>
+        /// What follows a name or a call: .Item(n) makes it a call of ITEM, .Count one of COUNT; in a value,
+        /// .Properties("name") one of PROPERTIES and .MEMBER_CAPTION one of MEMBER_CAPTION.
+        /// </summary>
+        private MdxExpression ReadPostfix(MdxExpression term, bool value)
+        {
+            while (IsSymbol(".") && IsPostfix(_next + 1))
             {
+                var word = _tokens[_next + 1].Text.ToUpperInvariant();
+                if (!value && (word == "PROPERTIES" || word == "MEMBER_CAPTION"))
+                    break;
                 _next += 2;
-                return new MdxExpression("COUNT", new List<MdxExpression> { name });
+                if (word == "COUNT" || word == "MEMBER_CAPTION")
+                    return new MdxExpression(word, new List<MdxExpression> { term });
+                Expect("(");
+                term = ReadArguments(word, place => false, term);
             }
             if (IsSymbol(".") && _tokens[_next + 1].Kind == MdxToken.Word)
                 throw Unsupported(_tokens[_next + 1].Text);
-            return name;
+            return term;
         }
 
         private string ReadCubeName()
@@ -426,10 +470,14 @@ namespace Microsoft.AnalysisServices.AdomdClient
             return Peek.Kind == MdxToken.Word && string.Equals(Peek.Text, word, StringComparison.OrdinalIgnoreCase);
         }
 
-        private bool IsCount(int index)
+        /// <summary>Whether the token is a word that ReadPostfix takes: Count and MEMBER_CAPTION, or Item and Properties before "(".</summary>
+        private bool IsPostfix(int index)
         {
-            return _tokens[index].Kind == MdxToken.Word && string.Equals(_tokens[index].Text, "COUNT", StringComparison.OrdinalIgnoreCase)
-                && _tokens[index + 1].Text != "(";
+            if (_tokens[index].Kind != MdxToken.Word)
+                return false;
+            var word = _tokens[index].Text.ToUpperInvariant();
+            var call = _tokens[index + 1].Text == "(";
+            return (!call && (word == "COUNT" || word == "MEMBER_CAPTION")) || (call && (word == "ITEM" || word == "PROPERTIES"));
         }
 
         private bool IsSymbol(string symbol)

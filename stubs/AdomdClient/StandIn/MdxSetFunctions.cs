@@ -1,20 +1,29 @@
-// Part of the stand-in OLAP server behind the ADOMD.NET stand-in: the set functions and the set operator - that a query
-// may call.
+// Part of the stand-in OLAP server behind the ADOMD.NET stand-in: the set functions and the set operators - + : that a
+// query may call.
 //   Hierarchize(set): the tuples in the hierarchies' order, by the first hierarchy, then the next... (calculated
 //     members after the others)
 //   DrillDownMember(set1, set2 [, hierarchy] [, RECURSIVE] [, INCLUDE_CALC_MEMBERS]): each tuple of set1 whose members
 //     on set2's hierarchies form a tuple of set2 is followed by its children on the hierarchy (set1's first by default),
 //     unless a child already follows it; with RECURSIVE the children are drilled the same way.
 //   Descendants(member, , SELF|AFTER|SELF_AND_AFTER): the member, or the members below it, or both.
-//   Order(set, member or tuple [, ASC|DESC|BASC|BDESC]): by the value of the tuple with the set's; BASC and BDESC sort
-//     the tuples alone, ASC and DESC keep each member under its parent and order the siblings.
+//   Order(set, value [, ASC|DESC|BASC|BDESC]): by the value (a number or a text, such as a member or tuple's cell or
+//     .MEMBER_CAPTION) with each tuple's members as the current ones; BASC and BDESC sort the tuples alone, ASC and DESC
+//     keep each member under its parent and order the siblings.
 //   Extract(set, hierarchy, …): the tuples of the set's members on those hierarchies, in their order, without repeats.
 //   Generate(set1, set2): set2 evaluated with each tuple of set1 as the current members, the results joined without
 //     repeats.
 //   Ascendants(member): the member, its parent and so on up to the top.
 //   StripCalculatedMembers(set): the tuples without calculated members.
 //   Iif(condition, set1, set2): set1 when the condition (with the current members) holds, else set2.
-//   set1 - set2: the tuples of set1 that are not in set2, without repeats; set1 + set2: those of both, without repeats.
+//   set1 - set2 and Except(set1, set2): the tuples of set1 that are not in set2, without repeats; set1 + set2 and
+//     Union(set1, set2, …): those of all, without repeats; Intersect(set1, set2): those of set1 that are in set2.
+//   Subset(set, start [, count]): count tuples (all without it) from the start'th on, counted from 0; none for a start
+//     below 0. Head(set [, count]): the first count tuples (1 without it). set.Item(n): the nth tuple, counted from 0.
+//   member1:member2: the members of their level from one to the other, in the level's order.
+//   Filter(set, condition): the tuples for which the condition holds, with their members as the current ones.
+//   TopCount(set, count [, value]): the count tuples of the largest values, largest first (the first count tuples
+//     without a value); TopPercent(set, percent, value): the tuples of the largest values, largest first, until their
+//     sum reaches that percent of the set's sum.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,9 +37,38 @@ namespace Microsoft.AnalysisServices.AdomdClient
             switch (call.Function)
             {
                 case "-":
-                    return Except(query.Evaluate(call.Items[0]), query.Evaluate(call.Items[1]));
+                case "EXCEPT":
+                    return Except(query.Evaluate(Argument(call, 0)), query.Evaluate(Argument(call, 1)));
                 case "+":
-                    return Distinct(MdxSet.Union(new List<MdxSet> { query.Evaluate(call.Items[0]), query.Evaluate(call.Items[1]) }));
+                case "UNION":
+                    return Distinct(MdxSet.Union(call.Items.Select(query.Evaluate).ToList()));
+                case "INTERSECT":
+                    var first = query.Evaluate(Argument(call, 0));
+                    var second = query.Evaluate(Argument(call, 1));
+                    return Distinct(new MdxSet(first.Hierarchies, first.Tuples.Where(t => second.Tuples.Any(s => s.SequenceEqual(t))).ToList()));
+                case "SUBSET":
+                case "HEAD":
+                case "ITEM":
+                    // set.Item(n) is the subset of one tuple from n on.
+                    var whole = query.Evaluate(Argument(call, 0));
+                    var start = call.Function == "HEAD" ? 0 : (int)Number(query, call, 1, 0);
+                    var count = (int)(call.Function == "SUBSET" ? Number(query, call, 2, int.MaxValue) : call.Function == "HEAD" ? Number(query, call, 1, 1) : 1);
+                    return new MdxSet(whole.Hierarchies, start < 0 ? new List<SampleMember[]>() : whole.Tuples.Skip(start).Take(count).ToList());
+                case ":":
+                    var from = query.Evaluate(Argument(call, 0));
+                    var to = query.Evaluate(Argument(call, 1));
+                    var level = from.Tuples.Count == 1 && to.Tuples.Count == 1 && from.Tuples[0][0].Level == to.Tuples[0][0].Level ? from.Tuples[0][0].Level : null;
+                    if (level == null)
+                        throw MdxReader.Error("The : operator expects two members of one level.");
+                    var ends = new[] { level.Members.IndexOf(from.Tuples[0][0]), level.Members.IndexOf(to.Tuples[0][0]) };
+                    return MdxSet.Of(level.Hierarchy, level.Members.Skip(ends.Min()).Take(Math.Abs(ends[1] - ends[0]) + 1));
+                case "FILTER":
+                    var filtered = query.Evaluate(Argument(call, 0));
+                    return new MdxSet(filtered.Hierarchies, filtered.Tuples
+                        .Where(t => SampleQuery.ToNumber(query.Calculate(Argument(call, 1), query.Coordinate(t))) != 0).ToList());
+                case "TOPCOUNT":
+                case "TOPPERCENT":
+                    return Top(query, call);
                 case "HIERARCHIZE":
                     if (call.Items.Count > 1)
                         throw MdxReader.Error("The stand-in OLAP server takes Hierarchize with a set only.");
@@ -58,8 +96,7 @@ namespace Microsoft.AnalysisServices.AdomdClient
                     var stripped = query.Evaluate(Argument(call, 0));
                     return new MdxSet(stripped.Hierarchies, stripped.Tuples.Where(t => t.All(m => Place(m) != int.MaxValue)).ToList());
                 case "IIF":
-                    var condition = query.Calculate(call.Items[0], query.Coordinate(new SampleMember[0]));
-                    return query.Evaluate(Argument(call, condition != null && condition != 0 ? 1 : 2));
+                    return query.Evaluate(Argument(call, Number(query, call, 0, 0) != 0 ? 1 : 2));
                 default:
                     throw MdxReader.Error("The {0} operator is not supported between sets by the stand-in OLAP server.", call.Function);
             }
@@ -70,6 +107,28 @@ namespace Microsoft.AnalysisServices.AdomdClient
             if (call.Items.Count <= index || call.Items[index] == null)
                 throw MdxReader.Error("The {0} function expects an argument at position {1}.", call.Function, index + 1);
             return call.Items[index];
+        }
+
+        /// <summary>The value argument at that place as a number, at the current members; the default without it.</summary>
+        private static double Number(SampleQuery query, MdxExpression call, int index, double missing)
+        {
+            return call.Items.Count <= index || call.Items[index] == null
+                ? missing
+                : SampleQuery.ToNumber(query.Calculate(call.Items[index], query.Coordinate(new SampleMember[0])));
+        }
+
+        private static MdxSet Top(SampleQuery query, MdxExpression call)
+        {
+            var set = query.Evaluate(Argument(call, 0));
+            if (call.Items.Count < 3)
+                return new MdxSet(set.Hierarchies, set.Tuples.Take((int)Number(query, call, 1, 0)).ToList());
+            var sorted = set.Tuples.Select(t => new { Tuple = t, Value = SampleQuery.ToNumber(query.Calculate(call.Items[2], query.Coordinate(t))) })
+                .OrderByDescending(t => t.Value).ToList();
+            if (call.Function == "TOPCOUNT")
+                return new MdxSet(set.Hierarchies, sorted.Take((int)Number(query, call, 1, 0)).Select(t => t.Tuple).ToList());
+            var goal = sorted.Sum(t => t.Value) * Number(query, call, 1, 0) / 100;
+            var sum = 0.0;
+            return new MdxSet(set.Hierarchies, sorted.TakeWhile(t => (sum += t.Value) - t.Value < goal).Select(t => t.Tuple).ToList());
         }
 
         private static int HierarchyOrder(SampleMember[] left, SampleMember[] right)
@@ -168,17 +227,14 @@ namespace Microsoft.AnalysisServices.AdomdClient
         private static MdxSet Order(SampleQuery query, MdxExpression call)
         {
             var set = query.Evaluate(Argument(call, 0));
-            var by = query.Evaluate(Argument(call, 1));
-            if (by.Tuples.Count != 1)
-                throw MdxReader.Error("The stand-in OLAP server orders by the value of one member or tuple.");
+            var by = Argument(call, 1);
             var flag = call.Items.Count > 2 && call.Items[2] != null ? call.Items[2].Keyword : "ASC";
             var direction = flag == "DESC" || flag == "BDESC" ? -1 : 1;
-            Func<IEnumerable<SampleMember>, double> valueOf = members =>
-                Convert.ToDouble(query.Value(query.Coordinate(members.Concat(by.Tuples[0]))) ?? 0.0);
+            Func<IEnumerable<SampleMember>, object> valueOf = members => query.Calculate(by, query.Coordinate(members));
 
             Comparison<SampleMember[]> compare;
             if (flag == "BASC" || flag == "BDESC")
-                compare = (left, right) => direction * valueOf(left).CompareTo(valueOf(right));
+                compare = (left, right) => direction * SampleQuery.Compare(valueOf(left), valueOf(right));
             else
             {
                 // Hierarchy by hierarchy, the paths from the top down to the two members: at the first place they part,
@@ -194,8 +250,8 @@ namespace Microsoft.AnalysisServices.AdomdClient
                         {
                             if (leftPath[d] == rightPath[d])
                                 continue;
-                            var compared = direction * valueOf(left.Take(k).Concat(new[] { leftPath[d] }))
-                                .CompareTo(valueOf(right.Take(k).Concat(new[] { rightPath[d] })));
+                            var compared = direction * SampleQuery.Compare(valueOf(left.Take(k).Concat(new[] { leftPath[d] })),
+                                valueOf(right.Take(k).Concat(new[] { rightPath[d] })));
                             return compared != 0 ? compared : HierarchyOrder(new[] { leftPath[d] }, new[] { rightPath[d] });
                         }
                         if (leftPath.Count != rightPath.Count)

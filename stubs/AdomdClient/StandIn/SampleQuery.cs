@@ -1,6 +1,7 @@
 // Part of the stand-in OLAP server behind the ADOMD.NET stand-in: a SELECT run on a cube of the session's database.
 // A cell is the sum of the facts under its tuple, the slicer (WHERE) and the sub-selects of FROM, with the default
-// member of each hierarchy that none of them names; a cell of a calculated measure (WITH MEMBER) is its value there.
+// member of each hierarchy that none of them names; a cell of a calculated member (WITH MEMBER: a measure, or a member
+// below the All member of another hierarchy) is its value there, a calculated measure's before another's.
 // On a hierarchy of a sub-select's axis, the axes show only the members of its set, their ascendants and descendants.
 // A named set of WITH SET is its set wherever the query names it.
 using System;
@@ -46,12 +47,16 @@ namespace Microsoft.AnalysisServices.AdomdClient
 
             foreach (var calculated in select.CalculatedMembers ?? new List<MdxCalculatedMember>())
             {
-                if (calculated.Name.Parts.Count != 2 || !string.Equals(calculated.Name.Parts[0], "[Measures]", StringComparison.OrdinalIgnoreCase))
-                    throw MdxReader.Error("The stand-in OLAP server takes calculated measures only: {0} is not one.", calculated.Name.UniqueName);
-                var name = calculated.Name.Parts[1];
-                var member = new SampleMember(Cube.Measures.Levels[0], null, null, name.Substring(1, name.Length - 2).Replace("]]", "]"),
-                    calculated.Name.UniqueName) { FormatString = calculated.FormatString };
+                // A name of one part is a measure's; else the parts before the last name its hierarchy.
+                var parts = calculated.Name.Parts;
+                var hierarchy = parts.Count == 1 ? Cube.Measures : Cube.Find(string.Join(".", parts.Take(parts.Count - 1))) as SampleHierarchy;
+                if (hierarchy == null)
+                    throw MdxReader.Error("The stand-in OLAP server takes calculated members of a hierarchy's top only: {0} is not one.", calculated.Name.UniqueName);
+                var name = parts.Last();
+                var member = new SampleMember(hierarchy.Levels[hierarchy.IsMeasures ? 0 : 1], hierarchy.IsMeasures ? null : hierarchy.DefaultMember, null,
+                    name.Substring(1, name.Length - 2).Replace("]]", "]"), hierarchy.UniqueName + "." + name) { FormatString = calculated.FormatString };
                 _calculatedByName[member.UniqueName] = member;
+                _calculatedByName[calculated.Name.UniqueName] = member;
                 _calculations[member] = calculated.Value;
             }
 
@@ -147,11 +152,16 @@ namespace Microsoft.AnalysisServices.AdomdClient
         /// <summary>The set evaluated with the tuple's members as the current members of their hierarchies (Generate).</summary>
         public MdxSet InContext(SampleMember[] tuple, MdxExpression set)
         {
+            return InContext(Coordinate(tuple), () => Evaluate(set));
+        }
+
+        private T InContext<T>(SampleMember[] current, Func<T> evaluate)
+        {
             var outer = _current;
-            _current = Coordinate(tuple);
+            _current = current;
             try
             {
-                return Evaluate(set);
+                return evaluate();
             }
             finally
             {
@@ -175,17 +185,16 @@ namespace Microsoft.AnalysisServices.AdomdClient
             return coordinate;
         }
 
-        /// <summary>The sum of the coordinate's measure over its facts (an int for an Integer measure); null without any.</summary>
+        /// <summary>
+        /// The sum of the coordinate's measure over its facts (an int for an Integer measure); null without any. A
+        /// calculated member of the coordinate (a calculated measure first) gives the value of its expression there.
+        /// </summary>
         public object Value(SampleMember[] coordinate)
         {
+            var calculated = coordinate.FirstOrDefault(_calculations.ContainsKey);
+            if (calculated != null)
+                return Calculate(_calculations[calculated], coordinate);
             var measure = coordinate[0];
-            MdxExpression calculation;
-            if (_calculations.TryGetValue(measure, out calculation))
-            {
-                // Count gives a whole number, as the server's does.
-                var calculated = Calculate(calculation, coordinate);
-                return calculation.Function == "COUNT" && calculated != null ? (object)(int)calculated.Value : calculated;
-            }
             double? sum = null;
             foreach (var fact in FactsUnder(coordinate))
             {
@@ -199,49 +208,127 @@ namespace Microsoft.AnalysisServices.AdomdClient
         }
 
         /// <summary>
-        /// A calculated measure's value at a coordinate: a member or tuple is the cell there (its members in their
-        /// hierarchies' places); COUNT is the number of tuples of its set; with + - * / an empty operand counts as 0, and
-        /// both empty give an empty value; a comparison (empty as 0) gives 1 when it holds, else 0.
+        /// A value at a coordinate, whose members are the current ones meanwhile: a number or a string is itself; a member
+        /// or tuple is the cell there (its members in their hierarchies' places; empty for no tuple); COUNT is the number
+        /// of tuples of its set (a whole number, as the server's); with + - * / an empty operand counts as 0, and both
+        /// empty give an empty value; a comparison (of texts, ignoring case, where one side is a text, else of numbers,
+        /// empty as 0), AND and OR give 1 when they hold, else 0. Iif, Round, InStr and Left do as the server's; Aggregate
+        /// is the sum of the value (the cell without one) at its set's tuples; Rank is the place from 1 of a tuple in a
+        /// set (0 outside it); PROPERTIES and MEMBER_CAPTION give a member's caption or property.
         /// </summary>
-        public double? Calculate(MdxExpression value, SampleMember[] coordinate)
+        public object Calculate(MdxExpression value, SampleMember[] coordinate)
         {
-            if (value.Number != null)
-                return value.Number;
-            if (value.IsCall && value.Function == "COUNT")
-                return Evaluate(value.Items[0]).Tuples.Count;
-            if (value.IsCall)
+            return InContext(coordinate, () =>
             {
-                var left = Calculate(value.Items[0], coordinate);
-                var right = Calculate(value.Items[1], coordinate);
-                double l = left ?? 0, r = right ?? 0;
+                if (value.Number != null)
+                    return value.Number.Value;
+                if (value.Text != null)
+                    return value.Text;
+                if (!value.IsCall)
+                    return CellOf(value);
+                var items = value.Items;
+                Func<int, object> argument = i => Calculate(items[i], coordinate);
                 switch (value.Function)
                 {
-                    case "=": return l == r ? 1 : 0;
-                    case "<>": return l != r ? 1 : 0;
-                    case "<": return l < r ? 1 : 0;
-                    case ">": return l > r ? 1 : 0;
-                    case "<=": return l <= r ? 1 : 0;
-                    case ">=": return l >= r ? 1 : 0;
+                    case "COUNT": return Evaluate(items[0]).Tuples.Count;
+                    case "IIF": return Calculate(items[IsTrue(argument(0)) ? 1 : 2], coordinate);
+                    case "ROUND": return Math.Round(ToNumber(argument(0)), items.Count > 1 ? (int)ToNumber(argument(1)) : 0);
+                    case "AGGREGATE":
+                        object total = null;
+                        foreach (var tuple in Evaluate(items[0]).Tuples)
+                        {
+                            var part = items.Count > 1 ? Calculate(items[1], Coordinate(tuple)) : Value(Coordinate(tuple));
+                            if (part != null)
+                                total = ToNumber(total) + ToNumber(part);
+                        }
+                        return total;
+                    case "RANK":
+                        var ranked = Evaluate(items[0]).Tuples.Single();
+                        return Evaluate(items[1]).Tuples.FindIndex(t => t.SequenceEqual(ranked)) + 1;
+                    case "INSTR": return Text(argument(1)).IndexOf(Text(argument(2)), (int)ToNumber(argument(0)) - 1, StringComparison.Ordinal) + 1;
+                    case "LEFT": return new string(Text(argument(0)).Take((int)ToNumber(argument(1))).ToArray());
+                    case "MEMBER_CAPTION": return MemberOf(items[0]).Caption;
+                    case "PROPERTIES": return Property(MemberOf(items[0]), Text(argument(1)));
+                    case "AND": return IsTrue(argument(0)) && IsTrue(argument(1)) ? 1.0 : 0.0;
+                    case "OR": return IsTrue(argument(0)) || IsTrue(argument(1)) ? 1.0 : 0.0;
+                    case "=": return Compare(argument(0), argument(1)) == 0 ? 1.0 : 0.0;
+                    case "<>": return Compare(argument(0), argument(1)) != 0 ? 1.0 : 0.0;
+                    case "<": return Compare(argument(0), argument(1)) < 0 ? 1.0 : 0.0;
+                    case ">": return Compare(argument(0), argument(1)) > 0 ? 1.0 : 0.0;
+                    case "<=": return Compare(argument(0), argument(1)) <= 0 ? 1.0 : 0.0;
+                    case ">=": return Compare(argument(0), argument(1)) >= 0 ? 1.0 : 0.0;
+                    case "+":
+                    case "-":
+                    case "*":
+                    case "/":
+                        var left = argument(0);
+                        var right = argument(1);
+                        if (left == null && right == null)
+                            return null;
+                        double l = ToNumber(left), r = ToNumber(right);
+                        return value.Function == "+" ? l + r : value.Function == "-" ? l - r : value.Function == "*" ? l * r : l / r;
+                    default:
+                        // A set function's call, such as .Item(n), names a member or tuple.
+                        return CellOf(value);
                 }
-                if (left == null && right == null)
-                    return null;
-                switch (value.Function)
-                {
-                    case "+": return l + r;
-                    case "-": return l - r;
-                    case "*": return l * r;
-                    default: return l / r;
-                }
-            }
+            });
+        }
 
-            var set = Evaluate(value);
-            if (set.Tuples.Count != 1)
-                throw MdxReader.Error("A value of a calculated member must name one member or tuple.");
-            var cell = (SampleMember[])coordinate.Clone();
-            foreach (var member in set.Tuples[0])
-                cell[member.Hierarchy.Index] = member;
-            var result = Value(cell);
-            return result == null ? (double?)null : Convert.ToDouble(result, CultureInfo.InvariantCulture);
+        /// <summary>The number of a value: 0 for an empty one.</summary>
+        public static double ToNumber(object value)
+        {
+            return value == null ? 0 : Convert.ToDouble(value, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>Two values compared as texts (ignoring case) where one is a text, else as numbers (empty as 0).</summary>
+        public static int Compare(object left, object right)
+        {
+            return left is string || right is string
+                ? string.Compare(Text(left), Text(right), StringComparison.InvariantCultureIgnoreCase)
+                : ToNumber(left).CompareTo(ToNumber(right));
+        }
+
+        private static bool IsTrue(object value)
+        {
+            return ToNumber(value) != 0;
+        }
+
+        private static string Text(object value)
+        {
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The cell of the member or tuple that the set expression names, at the current members; empty for none.</summary>
+        private object CellOf(MdxExpression set)
+        {
+            var tuples = Evaluate(set).Tuples;
+            if (tuples.Count > 1)
+                throw MdxReader.Error("A value must name one member or tuple.");
+            return tuples.Count == 0 ? null : Value(Coordinate(tuples[0]));
+        }
+
+        /// <summary>The member that a value names; a hierarchy's name stands for its current member.</summary>
+        private SampleMember MemberOf(MdxExpression expression)
+        {
+            var hierarchy = expression.Parts != null && expression.Function == null && expression.LevelNumber == null
+                ? Cube.Find(expression.UniqueName) as SampleHierarchy
+                : null;
+            var set = hierarchy == null ? Evaluate(expression) : MdxSet.Of(hierarchy, new[] { Coordinate(new SampleMember[0])[hierarchy.Index] });
+            if (set.Tuples.Count != 1 || set.Hierarchies.Count != 1)
+                throw MdxReader.Error("A member's property needs one member.");
+            return set.Tuples[0][0];
+        }
+
+        /// <summary>A member's Caption, or the property of that name of a level of its hierarchy (null on another level).</summary>
+        private static string Property(SampleMember member, string name)
+        {
+            if (string.Equals(name, "Caption", StringComparison.OrdinalIgnoreCase))
+                return member.Caption;
+            var property = member.Hierarchy.Levels.SelectMany(l => l.PropertyNames).FirstOrDefault(p => string.Equals(p, name, StringComparison.OrdinalIgnoreCase));
+            if (property == null)
+                throw MdxReader.Error("The property {0} was not found in the hierarchy {1}.", name, member.Hierarchy.UniqueName);
+            string value;
+            return member.Properties.TryGetValue(property, out value) ? value : null;
         }
 
         public CellSet ToCellSet()
@@ -272,7 +359,7 @@ namespace Microsoft.AnalysisServices.AdomdClient
                 var source = 0;
                 for (int a = 0, stride = 1; a < sizes.Length; stride *= sizes[a], a++)
                     source += kept[a][PositionOf(ordinal, keptSizes, a)] * stride;
-                cells.Add(BuildCell(ordinal, coordinates[source][0], values[source]));
+                cells.Add(BuildCell(ordinal, coordinates[source], values[source]));
             }
 
             return new CellSet(Cube.Name, new AxisCollection(axes), BuildFilterAxis(), new CellCollection(cells));
@@ -324,9 +411,10 @@ namespace Microsoft.AnalysisServices.AdomdClient
             return ordinal / stride % sizes[axis];
         }
 
-        private Cell BuildCell(int ordinal, SampleMember measure, object value)
+        private Cell BuildCell(int ordinal, SampleMember[] coordinate, object value)
         {
-            var formatted = value == null ? string.Empty : ((IFormattable)value).ToString(measure.FormatString, CultureInfo.InvariantCulture);
+            var measure = coordinate[0];
+            var formatted = value is IFormattable ? ((IFormattable)value).ToString(measure.FormatString, CultureInfo.InvariantCulture) : Text(value);
             var properties = (_select.CellProperties ?? DefaultCellProperties.ToList()).Select(name =>
             {
                 switch (name)
@@ -335,7 +423,13 @@ namespace Microsoft.AnalysisServices.AdomdClient
                     case "FORMATTED_VALUE": return new CellProperty(name, formatted);
                     case "FORMAT_STRING": return new CellProperty(name, measure.FormatString);
                     case "CELL_ORDINAL": return new CellProperty("CellOrdinal", ordinal);
-                    // Colours, fonts, UPDATEABLE and the like: the sample cube defines none.
+                    // UPDATE CUBE writes a cell of leaf members, none calculated (with the slicer's, which the pivot
+                    // editor writes too): such a cell is 1 (CELL_UPDATE_ENABLED; the editor reads the lowest bit), any
+                    // other 0.
+                    case "UPDATEABLE":
+                        var written = coordinate.Select(m => _slicer != null && _slicer.Tuples.Count == 1 ? _slicer.Tuples[0].FirstOrDefault(t => t.Hierarchy == m.Hierarchy) ?? m : m);
+                        return new CellProperty(name, written.All(m => m.Children.Count == 0 && !_calculations.ContainsKey(m)) ? 1 : 0);
+                    // Colours, fonts and the like: the sample cube defines none.
                     default: return new CellProperty(name, null);
                 }
             }).ToList();
@@ -371,7 +465,11 @@ namespace Microsoft.AnalysisServices.AdomdClient
             if (expression.Parts.Count == 1 && IntrinsicProperties.Contains(name.ToUpperInvariant()))
                 return new KeyValuePair<string, SampleLevel>(name.ToUpperInvariant(), null);
 
-            var level = Cube.Find(string.Join(".", expression.Parts.Take(expression.Parts.Count - 1))) as SampleLevel;
+            // Named under its hierarchy, a property is that of the hierarchy's level that has it.
+            var owner = Cube.Find(string.Join(".", expression.Parts.Take(expression.Parts.Count - 1)));
+            var level = owner is SampleHierarchy
+                ? ((SampleHierarchy)owner).Levels.FirstOrDefault(l => l.PropertyNames.Contains(name, StringComparer.OrdinalIgnoreCase))
+                : owner as SampleLevel;
             var property = level == null ? null : level.PropertyNames.FirstOrDefault(p => string.Equals(p, name, StringComparison.OrdinalIgnoreCase));
             if (property == null)
                 throw MdxReader.Error("The dimension property {0} was not found in the cube {1}.", expression.UniqueName, Cube.Name);
