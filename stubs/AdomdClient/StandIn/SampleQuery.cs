@@ -214,7 +214,8 @@ namespace Microsoft.AnalysisServices.AdomdClient
         /// empty give an empty value; a comparison (of texts, ignoring case, where one side is a text, else of numbers,
         /// empty as 0), AND and OR give 1 when they hold, else 0. Iif, Round, InStr and Left do as the server's; Aggregate
         /// is the sum of the value (the cell without one) at its set's tuples; Rank is the place from 1 of a tuple in a
-        /// set (0 outside it); PROPERTIES and MEMBER_CAPTION give a member's caption or property.
+        /// set (0 outside it); PROPERTIES and MEMBER_CAPTION give a member's caption or property (with TYPED, a number where
+        /// its text is one).
         /// </summary>
         public object Calculate(MdxExpression value, SampleMember[] coordinate)
         {
@@ -248,7 +249,11 @@ namespace Microsoft.AnalysisServices.AdomdClient
                     case "INSTR": return Text(argument(1)).IndexOf(Text(argument(2)), (int)ToNumber(argument(0)) - 1, StringComparison.Ordinal) + 1;
                     case "LEFT": return new string(Text(argument(0)).Take((int)ToNumber(argument(1))).ToArray());
                     case "MEMBER_CAPTION": return MemberOf(items[0]).Caption;
-                    case "PROPERTIES": return Property(MemberOf(items[0]), Text(argument(1)));
+                    case "PROPERTIES":
+                        var property = Property(MemberOf(items[0]), Text(argument(1)));
+                        double typed;
+                        return items.Count > 2 && items[2].Keyword == "TYPED" && double.TryParse(property, NumberStyles.Float, CultureInfo.InvariantCulture, out typed)
+                            ? (object)typed : property;
                     case "AND": return IsTrue(argument(0)) && IsTrue(argument(1)) ? 1.0 : 0.0;
                     case "OR": return IsTrue(argument(0)) || IsTrue(argument(1)) ? 1.0 : 0.0;
                     case "=": return Compare(argument(0), argument(1)) == 0 ? 1.0 : 0.0;
