@@ -108,8 +108,6 @@ namespace Lanvafen.Olap.Core
                 }
             }
 
-            var client = _olapDataServiceClientProvider.GetLoaderService();
-
             MdxQueryArgs args = schema as MdxQueryArgs;
             if (args != null)
             {
@@ -118,15 +116,26 @@ namespace Lanvafen.Olap.Core
                 args.SessionId = IdHolder[args.Connection];                
             }
 
+            string xml = Lanvafen.Olap.Common.Utilities.Serialization.XmlSerializationUtility
+                .Obj2XmlStr(schema, "Lanvafen.UILibrary.Olap");
+
+            PerformOlapServiceAction(schema.ActionType.ToString(), xml, state);
+        }
+
+        /// <summary>
+        /// Sends a request, as XML, as the service's action of that type; its answer raises DataLoaded
+        /// (for the sender of a CustomWrapper state, with the wrapped state).
+        /// </summary>
+        protected void PerformOlapServiceAction(string schemaType, string xml, object state)
+        {
+            var client = _olapDataServiceClientProvider.GetLoaderService();
+
             // The provider may return the same client each time. Removing first stops the
             // completion handler from piling up.
             client.PerformOlapServiceActionCompleted -= OnPerformOlapServiceActionCompleted;
             client.PerformOlapServiceActionCompleted += OnPerformOlapServiceActionCompleted;
 
-            string xml = Lanvafen.Olap.Common.Utilities.Serialization.XmlSerializationUtility
-                .Obj2XmlStr(schema, "Lanvafen.UILibrary.Olap");
-
-            client.PerformOlapServiceActionAsync(schema.ActionType.ToString(), xml, state);
+            client.PerformOlapServiceActionAsync(schemaType, xml, state);
         }
 
         void OnPerformOlapServiceActionCompleted(object sender, PerformOlapServiceActionCompletedEventArgs e)

@@ -1,4 +1,5 @@
 using System;
+using Lanvafen.Olap.Core;
 using Lanvafen.Olap.Core.Common;
 using Lanvafen.Olap.Core.Interfaces;
 using Lanvafen.Olap.Core.Types;
@@ -7,41 +8,26 @@ using Lanvafen.Olap.Core.Wrappers;
 namespace Lanvafen.AgOlap.Service
 {
     /// <summary>
-    /// Sends the storage controls' requests to the service as its StorageAction. The service client
-    /// reports each answer on the synchronization context of the call, and InvokeCompleted goes to
-    /// the sender's own handlers (to all of them when there is no sender), as OlapDataLoader does.
+    /// Sends the storage controls' requests to the service as its StorageAction, through the loader's
+    /// own path: each answer comes on the synchronization context of the call, and InvokeCompleted
+    /// goes to the sender's own handlers (to all of them when there is no sender).
     /// </summary>
-    public class StorageManager : IStorageManager
+    public class StorageManager : OlapDataLoaderBase, IStorageManager
     {
-        private readonly IOlapDataLoaderServiceClient _client = new OlapDataServiceClientProvider().GetLoaderService();
-
         public StorageManager()
+            : base(new OlapDataServiceClientProvider())
         {
-            _client.PerformOlapServiceActionCompleted += OnPerformOlapServiceActionCompleted;
         }
 
-        public event EventHandler<DataLoaderEventArgs> InvokeCompleted;
+        public event EventHandler<DataLoaderEventArgs> InvokeCompleted
+        {
+            add { DataLoaded += value; }
+            remove { DataLoaded -= value; }
+        }
 
         public void Invoke(object sender, string schema, object state)
         {
-            _client.PerformOlapServiceActionAsync(OlapActionTypes.StorageAction.ToString(), schema, new CustomWrapper<object, object>(sender, state));
-        }
-
-        void OnPerformOlapServiceActionCompleted(object sender, PerformOlapServiceActionCompletedEventArgs e)
-        {
-            var customWrapper = (CustomWrapper<object, object>)e.UserState;
-            var args = new DataLoaderEventArgs(e.Error == null ? InvokeResultDescriptor.Deserialize(e.Result) : null, e.Error, customWrapper.Object2);
-            var h = InvokeCompleted;
-            if (h != null)
-            {
-                foreach (var d in h.GetInvocationList())
-                {
-                    if (customWrapper.Object1 == null || d.Target == customWrapper.Object1)
-                    {
-                        ((EventHandler<DataLoaderEventArgs>)d)(this, args);
-                    }
-                }
-            }
+            PerformOlapServiceAction(OlapActionTypes.StorageAction.ToString(), schema, new CustomWrapper<object, object>(sender, state));
         }
     }
 }
