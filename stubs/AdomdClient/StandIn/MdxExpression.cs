@@ -1,10 +1,11 @@
 // Part of the stand-in OLAP server behind the ADOMD.NET stand-in: an expression of an MDX statement. It is one of:
-// a name (a unique name, or a hierarchy's with .Levels(n), with .Members, .AllMembers, .Children or .CurrentMember after
-// it or not); a {…} set of the items; the cross join of the items, which (…) tuples, CrossJoin(…) and * give; a call of
-// a set function (Hierarchize, DrillDownMember, Descendants, Order, Extract, Generate, Ascendants,
-// StripCalculatedMembers, Iif, Subset, Head, Tail, Except, Union, Intersect, Filter, TopCount, TopPercent, ITEM for
-// .Item(n) and : for a member range), of a value function (COUNT, Iif, Round, Aggregate, Rank, InStr, Left, PROPERTIES for
-// .Properties(name), MEMBER_CAPTION) or of an operator (- + between sets; + - * /, comparisons, AND and OR between
+// a name (a unique name, or a hierarchy's with .Levels(n), with .Members, .AllMembers, .Children, .CurrentMember or
+// .DefaultMember after it or not); a {…} set of the items; the cross join of the items, which (…) tuples, CrossJoin(…)
+// and * give; a call of a set function (Hierarchize, DrillDownMember, Descendants, Order, Extract, Generate, Ascendants,
+// StripCalculatedMembers, Iif, Subset, Head, Tail, Except, Union, Intersect, Filter, TopCount, TopPercent, TopSum,
+// BottomCount, BottomPercent, BottomSum, ITEM for .Item(n), CHILDREN for .Children after a function or a call and : for
+// a member range), of a value function (COUNT, Iif, Round, Aggregate, Rank, InStr, Left, Right, IsEmpty, PROPERTIES for
+// .Properties(name), MEMBER_CAPTION) or of an operator (- + between sets; + - * /, comparisons, NOT, AND and OR between
 // values) on the items; a number; or a string.
 using System.Collections.Generic;
 
@@ -44,7 +45,7 @@ namespace Microsoft.AnalysisServices.AdomdClient
         /// <summary>The parts of a name, each bracketed as in a unique name ("[Date]", "&amp;[2023]"); null otherwise.</summary>
         public List<string> Parts { get; private set; }
 
-        /// <summary>Of a name: MEMBERS, ALLMEMBERS, CHILDREN, CURRENTMEMBER or null. Of a call: its function or operator.</summary>
+        /// <summary>Of a name: MEMBERS, ALLMEMBERS, CHILDREN, CURRENTMEMBER, DEFAULTMEMBER or null. Of a call: its function or operator.</summary>
         public string Function { get; private set; }
 
         /// <summary>Of a hierarchy's name with .Levels(n) after it: n, the level's depth; null otherwise.</summary>

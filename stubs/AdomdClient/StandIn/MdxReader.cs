@@ -5,15 +5,16 @@
 //   DRILLTHROUGH [MAXROWS n] SELECT …
 //   UPDATE [CUBE] cube SET tuple = number [allocation], …
 //   BEGIN|COMMIT|ROLLBACK TRAN[SACTION]
-// A set is a unique name (a hierarchy's may go on with .Levels(n)), with .Members, .AllMembers, .Children or
-// .CurrentMember after it or not, member:member, {set, …}, (set, …), CrossJoin(set, …), set * set, set - set,
-// set + set, or a call of Hierarchize, DrillDownMember, Descendants, Order, Extract, Generate, Ascendants,
-// StripCalculatedMembers, Iif, Subset, Head, Tail, Except, Union, Intersect, Filter, TopCount or TopPercent; .Item(n)
-// after a set is its nth tuple. A value is a number, a "string", a member or tuple, Count(set) or set.Count, a call of Iif, Round,
-// Aggregate, Rank, InStr or Left, member.Properties("name") or member.MEMBER_CAPTION (a hierarchy's name stands for its
-// current member there), or values joined by * /, + -, comparisons (= <> < > <= >=), AND and OR. After [Measures]., a
-// name may go without brackets. Any other function, and any other statement, is answered with an
-// AdomdErrorResponseException naming it.
+// A set is a unique name (a hierarchy's may go on with .Levels(n)), with .Members, .AllMembers, .Children,
+// .CurrentMember or .DefaultMember after it or not, member:member, {set, …}, (set, …), CrossJoin(set, …), set * set,
+// set - set, set + set, or a call of Hierarchize, DrillDownMember, Descendants, Order, Extract, Generate, Ascendants,
+// StripCalculatedMembers, Iif, Subset, Head, Tail, Except, Union, Intersect, Filter, TopCount, TopPercent, TopSum,
+// BottomCount, BottomPercent or BottomSum; .Item(n) after a set is its nth tuple, .Children after a function or a call
+// (h.CurrentMember.Children) the children of its member. A value is a number, a "string", a member or tuple, Count(set)
+// or set.Count, a call of Iif, Round, Aggregate, Rank, InStr, Left, Right or IsEmpty, member.Properties("name") or
+// member.MEMBER_CAPTION (a hierarchy's name stands for its current member there), or values joined by * /, + -,
+// comparisons (= <> < > <= >=), NOT, AND and OR. After [Measures]., a name may go without brackets. Any other
+// function, and any other statement, is answered with an AdomdErrorResponseException naming it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -24,7 +25,7 @@ namespace Microsoft.AnalysisServices.AdomdClient
 {
     internal sealed class MdxReader
     {
-        private static readonly string[] SetFunctions = { "MEMBERS", "ALLMEMBERS", "CHILDREN", "CURRENTMEMBER" };
+        private static readonly string[] SetFunctions = { "MEMBERS", "ALLMEMBERS", "CHILDREN", "CURRENTMEMBER", "DEFAULTMEMBER" };
         private static readonly string[] AxisNames = { "COLUMNS", "ROWS", "PAGES", "SECTIONS", "CHAPTERS" };
         // The set functions, with the places of their arguments that are values (the others are sets).
         private static readonly Dictionary<string, int[]> CallFunctions = new Dictionary<string, int[]>
@@ -32,13 +33,14 @@ namespace Microsoft.AnalysisServices.AdomdClient
             { "HIERARCHIZE", new int[0] }, { "DRILLDOWNMEMBER", new int[0] }, { "DESCENDANTS", new int[0] }, { "ORDER", new[] { 1 } },
             { "EXTRACT", new int[0] }, { "GENERATE", new int[0] }, { "ASCENDANTS", new int[0] }, { "STRIPCALCULATEDMEMBERS", new int[0] },
             { "IIF", new[] { 0 } }, { "SUBSET", new[] { 1, 2 } }, { "HEAD", new[] { 1 } }, { "TAIL", new[] { 1 } }, { "EXCEPT", new int[0] }, { "UNION", new int[0] },
-            { "INTERSECT", new int[0] }, { "FILTER", new[] { 1 } }, { "TOPCOUNT", new[] { 1, 2 } }, { "TOPPERCENT", new[] { 1, 2 } }
+            { "INTERSECT", new int[0] }, { "FILTER", new[] { 1 } }, { "TOPCOUNT", new[] { 1, 2 } }, { "TOPPERCENT", new[] { 1, 2 } },
+            { "TOPSUM", new[] { 1, 2 } }, { "BOTTOMCOUNT", new[] { 1, 2 } }, { "BOTTOMPERCENT", new[] { 1, 2 } }, { "BOTTOMSUM", new[] { 1, 2 } }
         };
         // The value functions, with the places of their arguments that are sets (the others are values).
         private static readonly Dictionary<string, int[]> ValueFunctions = new Dictionary<string, int[]>
         {
             { "COUNT", new[] { 0 } }, { "IIF", new int[0] }, { "ROUND", new int[0] }, { "AGGREGATE", new[] { 0 } },
-            { "RANK", new[] { 0, 1 } }, { "INSTR", new int[0] }, { "LEFT", new int[0] }
+            { "RANK", new[] { 0, 1 } }, { "INSTR", new int[0] }, { "LEFT", new int[0] }, { "RIGHT", new int[0] }, { "ISEMPTY", new int[0] }
         };
         private static readonly string[] Comparisons = { "=", "<>", "<", ">", "<=", ">=" };
 
@@ -314,10 +316,25 @@ namespace Microsoft.AnalysisServices.AdomdClient
             return new MdxExpression(function, arguments);
         }
 
+        /// <summary>Reads a value, such as the MDX of a KPI's part.</summary>
+        public static MdxExpression ReadValue(string text)
+        {
+            var reader = new MdxReader(text);
+            var value = reader.ReadValue();
+            reader.ExpectEnd();
+            return value;
+        }
+
         /// <summary>A value: conditions joined by OR, conditions by AND.</summary>
         private MdxExpression ReadValue()
         {
-            return ReadJoined(() => ReadJoined(ReadComparison, "AND"), "OR");
+            return ReadJoined(() => ReadJoined(ReadNegation, "AND"), "OR");
+        }
+
+        /// <summary>NOT and a condition: a call of NOT on it; else a comparison.</summary>
+        private MdxExpression ReadNegation()
+        {
+            return Skip("NOT") ? new MdxExpression("NOT", new List<MdxExpression> { ReadNegation() }) : ReadComparison();
         }
 
         /// <summary>A sum, or two sums compared: a call of the comparison on them.</summary>
@@ -430,11 +447,13 @@ namespace Microsoft.AnalysisServices.AdomdClient
         }
 
         /// <summary>
-        /// What follows a name or a call: .Item(n) makes it a call of ITEM, .Count one of COUNT; in a value,
-        /// .Properties("name") one of PROPERTIES and .MEMBER_CAPTION one of MEMBER_CAPTION.
+        /// What follows a name or a call: .Item(n) makes it a call of ITEM, .Children one of CHILDREN, .Count one of COUNT;
+        /// in a value, .Properties("name") one of PROPERTIES and .MEMBER_CAPTION one of MEMBER_CAPTION.
         /// </summary>
         private MdxExpression ReadPostfix(MdxExpression term, bool value)
         {
+            for (; IsSymbol(".") && _tokens[_next + 1].Kind == MdxToken.Word && _tokens[_next + 1].Text.ToUpperInvariant() == "CHILDREN"; _next += 2)
+                term = new MdxExpression("CHILDREN", new List<MdxExpression> { term });
             while (IsSymbol(".") && IsPostfix(_next + 1))
             {
                 var word = _tokens[_next + 1].Text.ToUpperInvariant();

@@ -5,14 +5,16 @@
 //   DrillDownMember(set1, set2 [, hierarchy] [, RECURSIVE] [, INCLUDE_CALC_MEMBERS]): each tuple of set1 whose members
 //     on set2's hierarchies form a tuple of set2 is followed by its children on the hierarchy (set1's first by default),
 //     unless a child already follows it; with RECURSIVE the children are drilled the same way.
-//   Descendants(member, , SELF|AFTER|SELF_AND_AFTER): the member, or the members below it, or both.
+//   Descendants(member, , SELF|AFTER|SELF_AND_AFTER|LEAVES): the member, or the members below it, or both, or the
+//     members without children among them.
 //   Order(set, value [, ASC|DESC|BASC|BDESC]): by the value (a number or a text, such as a member or tuple's cell or
 //     .MEMBER_CAPTION) with each tuple's members as the current ones; BASC and BDESC sort the tuples alone, ASC and DESC
 //     keep each member under its parent and order the siblings.
 //   Extract(set, hierarchy, …): the tuples of the set's members on those hierarchies, in their order, without repeats.
 //   Generate(set1, set2): set2 evaluated with each tuple of set1 as the current members, the results joined without
 //     repeats.
-//   Ascendants(member): the member, its parent and so on up to the top.
+//   Ascendants(member): the member, its parent and so on up to the top. member.Children (a call of CHILDREN on a
+//     function's or a call's member, such as h.CurrentMember.Children): its children.
 //   StripCalculatedMembers(set): the tuples without calculated members.
 //   Iif(condition, set1, set2): set1 when the condition (with the current members) holds, else set2.
 //   set1 - set2 and Except(set1, set2): the tuples of set1 that are not in set2, without repeats; set1 + set2 and
@@ -24,7 +26,9 @@
 //   Filter(set, condition): the tuples for which the condition holds, with their members as the current ones.
 //   TopCount(set, count [, value]): the count tuples of the largest values, largest first (the first count tuples
 //     without a value); TopPercent(set, percent, value): the tuples of the largest values, largest first, until their
-//     sum reaches that percent of the set's sum.
+//     sum reaches that percent of the set's sum; TopSum(set, sum, value): until their sum reaches that sum.
+//     BottomCount, BottomPercent and BottomSum do the same with the smallest values, smallest first (BottomCount
+//     without a value: the last count tuples).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -70,6 +74,10 @@ namespace Microsoft.AnalysisServices.AdomdClient
                         .Where(t => SampleQuery.ToNumber(query.Calculate(Argument(call, 1), query.Coordinate(t))) != 0).ToList());
                 case "TOPCOUNT":
                 case "TOPPERCENT":
+                case "TOPSUM":
+                case "BOTTOMCOUNT":
+                case "BOTTOMPERCENT":
+                case "BOTTOMSUM":
                     return Top(query, call);
                 case "HIERARCHIZE":
                     if (call.Items.Count > 1)
@@ -90,10 +98,11 @@ namespace Microsoft.AnalysisServices.AdomdClient
                     var source = query.Evaluate(Argument(call, 0));
                     return Distinct(MdxSet.Union(source.Tuples.Select(t => query.InContext(t, Argument(call, 1))).ToList()));
                 case "ASCENDANTS":
+                case "CHILDREN":
                     var member = query.Evaluate(Argument(call, 0));
                     if (member.Tuples.Count != 1 || member.Hierarchies.Count != 1)
-                        throw MdxReader.Error("The ASCENDANTS function expects one member.");
-                    return MdxSet.Of(member.Hierarchies[0], Path(member.Tuples[0][0]).AsEnumerable().Reverse());
+                        throw MdxReader.Error("The {0} function expects one member.", call.Function);
+                    return MdxSet.Of(member.Hierarchies[0], call.Function == "CHILDREN" ? member.Tuples[0][0].Children : Path(member.Tuples[0][0]).AsEnumerable().Reverse());
                 case "STRIPCALCULATEDMEMBERS":
                     var stripped = query.Evaluate(Argument(call, 0));
                     return new MdxSet(stripped.Hierarchies, stripped.Tuples.Where(t => t.All(m => Place(m) != int.MaxValue)).ToList());
@@ -122,13 +131,15 @@ namespace Microsoft.AnalysisServices.AdomdClient
         private static MdxSet Top(SampleQuery query, MdxExpression call)
         {
             var set = query.Evaluate(Argument(call, 0));
+            var bottom = call.Function.StartsWith("BOTTOM", StringComparison.Ordinal);
+            var count = (int)Number(query, call, 1, 0);
             if (call.Items.Count < 3)
-                return new MdxSet(set.Hierarchies, set.Tuples.Take((int)Number(query, call, 1, 0)).ToList());
+                return new MdxSet(set.Hierarchies, set.Tuples.Skip(bottom ? Math.Max(0, set.Tuples.Count - count) : 0).Take(count).ToList());
             var sorted = set.Tuples.Select(t => new { Tuple = t, Value = SampleQuery.ToNumber(query.Calculate(call.Items[2], query.Coordinate(t))) })
-                .OrderByDescending(t => t.Value).ToList();
-            if (call.Function == "TOPCOUNT")
-                return new MdxSet(set.Hierarchies, sorted.Take((int)Number(query, call, 1, 0)).Select(t => t.Tuple).ToList());
-            var goal = sorted.Sum(t => t.Value) * Number(query, call, 1, 0) / 100;
+                .OrderBy(t => bottom ? t.Value : -t.Value).ToList();
+            if (call.Function.EndsWith("COUNT", StringComparison.Ordinal))
+                return new MdxSet(set.Hierarchies, sorted.Take(count).Select(t => t.Tuple).ToList());
+            var goal = call.Function.EndsWith("SUM", StringComparison.Ordinal) ? Number(query, call, 1, 0) : sorted.Sum(t => t.Value) * Number(query, call, 1, 0) / 100;
             var sum = 0.0;
             return new MdxSet(set.Hierarchies, sorted.TakeWhile(t => (sum += t.Value) - t.Value < goal).Select(t => t.Tuple).ToList());
         }
@@ -220,10 +231,10 @@ namespace Microsoft.AnalysisServices.AdomdClient
         {
             var members = query.Evaluate(Argument(call, 0));
             var flag = Argument(call, 2).Keyword;
-            if ((call.Items[1] != null) || (flag != "SELF" && flag != "AFTER" && flag != "SELF_AND_AFTER") || members.Hierarchies.Count != 1)
-                throw MdxReader.Error("The stand-in OLAP server takes Descendants(member, , SELF|AFTER|SELF_AND_AFTER) only.");
+            if ((call.Items[1] != null) || (flag != "SELF" && flag != "AFTER" && flag != "SELF_AND_AFTER" && flag != "LEAVES") || members.Hierarchies.Count != 1)
+                throw MdxReader.Error("The stand-in OLAP server takes Descendants(member, , SELF|AFTER|SELF_AND_AFTER|LEAVES) only.");
             return MdxSet.Of(members.Hierarchies[0], members.Tuples.SelectMany(t => t[0].Hierarchy.Members
-                .Where(m => t[0].Contains(m) && (m == t[0] ? flag != "AFTER" : flag != "SELF"))));
+                .Where(m => t[0].Contains(m) && (flag == "LEAVES" ? m.Children.Count == 0 : m == t[0] ? flag != "AFTER" : flag != "SELF"))));
         }
 
         private static MdxSet Order(SampleQuery query, MdxExpression call)

@@ -1,5 +1,5 @@
 // Part of the stand-in OLAP server behind the ADOMD.NET stand-in: a cube of SampleDatabase.xml, with its hierarchies
-// (the measures first), named sets, KPIs and fact rows, and its objects by unique name.
+// (the measures first), named sets, KPIs and fact rows, and its objects by unique name (the KPIs' hidden measures too).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,7 +34,9 @@ namespace Microsoft.AnalysisServices.AdomdClient
             NamedSets = element.Elements("NamedSet").Select(n => new SampleNamedSet((string)n.Attribute("Name"), (string)n.Attribute("Expression"))).ToList();
             foreach (var namedSet in NamedSets)
                 _objects[SampleHierarchy.Bracket(namedSet.Name)] = namedSet;
-            Kpis = element.Elements("Kpi").Select(k => new SampleKpi(k)).ToList();
+            Kpis = element.Elements("Kpi").Select(k => new SampleKpi(k, Measures)).ToList();
+            foreach (var measure in Kpis.SelectMany(k => k.Calculations.Keys))
+                _objects[measure.UniqueName] = measure;
 
             Facts = measureGroup.Elements("Row").Select(r => SampleFact.Read(this, r)).ToList();
         }

@@ -1,7 +1,8 @@
 // Part of the stand-in OLAP server behind the ADOMD.NET stand-in: a SELECT run on a cube of the session's database.
 // A cell is the sum of the facts under its tuple, the slicer (WHERE) and the sub-selects of FROM, with the default
 // member of each hierarchy that none of them names; a cell of a calculated member (WITH MEMBER: a measure, or a member
-// below the All member of another hierarchy) is its value there, a calculated measure's before another's.
+// below the All member of another hierarchy) or of a KPI's hidden measure is its value there, a calculated measure's
+// before another's.
 // On a hierarchy of a sub-select's axis, the axes show only the members of its set, their ascendants and descendants.
 // A named set of WITH SET is its set wherever the query names it.
 using System;
@@ -59,6 +60,9 @@ namespace Microsoft.AnalysisServices.AdomdClient
                 _calculatedByName[calculated.Name.UniqueName] = member;
                 _calculations[member] = calculated.Value;
             }
+
+            foreach (var kpi in Cube.Kpis.SelectMany(k => k.Calculations))
+                _calculations[kpi.Key] = kpi.Value;
 
             // The slicer and the default members come first: Order asks for cell values while the axes are evaluated.
             _slicer = select.Where == null ? null : Evaluate(select.Where);
@@ -137,9 +141,10 @@ namespace Microsoft.AnalysisServices.AdomdClient
                         throw MdxReader.Error("The CHILDREN function expects a member: {0} is not one.", expression.UniqueName);
                     return MdxSet.Of(member.Hierarchy, member.Children);
                 case "CURRENTMEMBER":
+                case "DEFAULTMEMBER":
                     if (hierarchy == null)
-                        throw MdxReader.Error("The CURRENTMEMBER function expects a hierarchy: {0} is not one.", expression.UniqueName);
-                    return MdxSet.Of(hierarchy, new[] { Coordinate(new SampleMember[0])[hierarchy.Index] });
+                        throw MdxReader.Error("The {0} function expects a hierarchy: {1} is not one.", expression.Function, expression.UniqueName);
+                    return MdxSet.Of(hierarchy, new[] { expression.Function == "DEFAULTMEMBER" ? hierarchy.DefaultMember : Coordinate(new SampleMember[0])[hierarchy.Index] });
                 default:
                     if (level != null)
                         return MdxSet.Of(level.Hierarchy, level.Members);
@@ -212,10 +217,10 @@ namespace Microsoft.AnalysisServices.AdomdClient
         /// or tuple is the cell there (its members in their hierarchies' places; empty for no tuple); COUNT is the number
         /// of tuples of its set (a whole number, as the server's); with + - * / an empty operand counts as 0, and both
         /// empty give an empty value; a comparison (of texts, ignoring case, where one side is a text, else of numbers,
-        /// empty as 0), AND and OR give 1 when they hold, else 0. Iif, Round, InStr and Left do as the server's; Aggregate
-        /// is the sum of the value (the cell without one) at its set's tuples; Rank is the place from 1 of a tuple in a
-        /// set (0 outside it); PROPERTIES and MEMBER_CAPTION give a member's caption or property (with TYPED, a number where
-        /// its text is one).
+        /// empty as 0), NOT, AND and OR give 1 when they hold, else 0; IsEmpty gives 1 for an empty value, else 0. Iif,
+        /// Round, InStr, Left and Right do as the server's; Aggregate is the sum of the value (the cell without one) at its
+        /// set's tuples; Rank is the place from 1 of a tuple in a set (0 outside it); PROPERTIES and MEMBER_CAPTION give a
+        /// member's caption or property (with TYPED, a number where its text is one).
         /// </summary>
         public object Calculate(MdxExpression value, SampleMember[] coordinate)
         {
@@ -248,6 +253,11 @@ namespace Microsoft.AnalysisServices.AdomdClient
                         return Evaluate(items[1]).Tuples.FindIndex(t => t.SequenceEqual(ranked)) + 1;
                     case "INSTR": return Text(argument(1)).IndexOf(Text(argument(2)), (int)ToNumber(argument(0)) - 1, StringComparison.Ordinal) + 1;
                     case "LEFT": return new string(Text(argument(0)).Take((int)ToNumber(argument(1))).ToArray());
+                    case "RIGHT":
+                        var text = Text(argument(0));
+                        return text.Substring(Math.Max(0, text.Length - (int)ToNumber(argument(1))));
+                    case "ISEMPTY": return argument(0) == null ? 1.0 : 0.0;
+                    case "NOT": return IsTrue(argument(0)) ? 0.0 : 1.0;
                     case "MEMBER_CAPTION": return MemberOf(items[0]).Caption;
                     case "PROPERTIES":
                         var property = Property(MemberOf(items[0]), Text(argument(1)));
@@ -324,11 +334,16 @@ namespace Microsoft.AnalysisServices.AdomdClient
             return set.Tuples[0][0];
         }
 
-        /// <summary>A member's Caption, or the property of that name of a level of its hierarchy (null on another level).</summary>
+        /// <summary>
+        /// A member's Caption, its Name (the caption, as a Member's Name), its UNIQUE_NAME, or the property of that name of a
+        /// level of its hierarchy (null on another level).
+        /// </summary>
         private static string Property(SampleMember member, string name)
         {
-            if (string.Equals(name, "Caption", StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(name, "Caption", StringComparison.OrdinalIgnoreCase) || string.Equals(name, "Name", StringComparison.OrdinalIgnoreCase))
                 return member.Caption;
+            if (string.Equals(name, "UNIQUE_NAME", StringComparison.OrdinalIgnoreCase))
+                return member.UniqueName;
             var property = member.Hierarchy.Levels.SelectMany(l => l.PropertyNames).FirstOrDefault(p => string.Equals(p, name, StringComparison.OrdinalIgnoreCase));
             if (property == null)
                 throw MdxReader.Error("The property {0} was not found in the hierarchy {1}.", name, member.Hierarchy.UniqueName);

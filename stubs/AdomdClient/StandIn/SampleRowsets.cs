@@ -56,7 +56,7 @@ namespace Microsoft.AnalysisServices.AdomdClient
                     new[] { "MEASUREGROUP_NAME", "DIMENSION_UNIQUE_NAME" },
                     dimensions.Where(d => !d.Hierarchy.IsMeasures).Select(d => row(d.Cube, new object[] { d.Cube.MeasureGroupName, d.Dimension })));
             if (schema == AdomdSchemaGuid.Kpis)
-                // A server names a hidden measure for each part; the file holds each part's MDX, which stands in its place.
+                // Each part's measure (SampleKpi), as a server names it.
                 return Rowset("MDSCHEMA_KPIS", 3, restrictions,
                     new[] { "MEASUREGROUP_NAME", "KPI_NAME", "KPI_CAPTION", "KPI_DISPLAY_FOLDER", "KPI_VALUE", "KPI_GOAL", "KPI_STATUS", "KPI_TREND", "KPI_STATUS_GRAPHIC", "KPI_TREND_GRAPHIC" },
                     cubes.SelectMany(c => c.Kpis.Select(k => row(c, new object[] { c.MeasureGroupName, k.Name, k.Name, string.Empty, k.Value, k.Goal, k.Status, k.Trend, null, null }))));
