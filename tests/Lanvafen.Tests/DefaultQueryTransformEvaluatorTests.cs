@@ -130,6 +130,31 @@ namespace Lanvafen.Tests
         }
 
         [Fact]
+        public void ValueSortOpenedFromAMeasuresCellOrdersByTheTupleThatHoldsTheMeasure()
+        {
+            const string query = "SELECT [Date].[Calendar].[Year].Members * {[Measures].[Sales Amount], [Measures].[Order Count]} ON 0, " +
+                "[Product].[Products].[Category].Members ON 1 FROM [Sales]";
+            var transform = new QueryTransform();
+            // As the sort dialog files the cell's column tuple: the measure in the tuple, no Measure of its own.
+            transform.ImportSortDetails(new PivotGridSortDetails
+            {
+                Rows_SortByValue = new SortByValueDescriptor
+                {
+                    Type = SortTypes.Desc,
+                    Tuple =
+                    {
+                        { Calendar, new ShortMemberInfo(Calendar, Year + "2024]", "2024") },
+                        { "[Measures]", new ShortMemberInfo("[Measures]", "[Measures].[Order Count]", "Order Count") }
+                    }
+                }
+            });
+
+            var mdx = new DefaultQueryTransformEvaluator(QueryBuilderKind.Default).ApplyTransform(query, transform);
+
+            Assert.Equal(new[] { "Accessories", "Clothing", "Bikes" }, Captions(Run(mdx), 1));
+        }
+
+        [Fact]
         public void RotationMovesTheAxesWithTheirActionsAndProperties()
         {
             const string query = "SELECT [Product].[Products].[Category].Members ON COLUMNS, {[Measures].[Sales Amount]} ON ROWS FROM [Sales]";

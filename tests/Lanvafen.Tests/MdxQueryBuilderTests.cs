@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Lanvafen.Olap.Core.Data;
 using Lanvafen.Olap.Core.Managers;
+using Lanvafen.Olap.Core.Metadata;
 using Lanvafen.Olap.Core.Types;
 using Lanvafen.Olap.Core.Wrappers;
 using Xunit;
@@ -48,6 +49,27 @@ namespace Lanvafen.Tests
             Assert.Equal(new[] { "Sales Amount", "Average Order" }, DefaultQueryTransformEvaluatorTests.Captions(cellSet, 0));
             Assert.Equal(new[] { "2023", "2024" }, DefaultQueryTransformEvaluatorTests.Captions(cellSet, 1));
             Assert.Equal(new[] { "10,593.00", "460.57", "5,291.00", "311.24" }, cellSet.Cells.Select(c => c.FormattedValue));
+        }
+
+        [Fact]
+        public void ValuesSetLeavesOutAKpiPartWithNoExpression()
+        {
+            // The cube's KPI has no trend; the designer's data area holds its value and its trend.
+            var kpi = new KpiInfo { Name = "Sales Target", Custom_KpiValue = "[Measures].[Sales Amount]" };
+            var mdx = MdxQueryBuilder.Default.BuildQuery(new QueryBuilderParameters
+            {
+                CubeName = "Sales",
+                MdxDesignerSetting = new MDXDesignerSettingWrapper(),
+                AreaWrappersRows = new List<AreaItemWrapper> { new Level_AreaItemWrapper { UniqueName = "[Date].[Calendar].[Year]", HierarchyUniqueName = "[Date].[Calendar]" } },
+                AreaWrappersColumns = new List<AreaItemWrapper> { new Values_AreaItemWrapper() },
+                AreaWrappersData = new List<AreaItemWrapper> { new Kpi_AreaItemWrapper(kpi, KpiControlType.Value), new Kpi_AreaItemWrapper(kpi, KpiControlType.Trend) },
+                AreaWrappersFilter = new List<AreaItemWrapper>(),
+                CalculatedMembers = new List<CalcMemberInfo>(),
+                CalculatedNamedSets = new List<CalculatedNamedSetInfo>()
+            });
+
+            Assert.Contains("{[Measures].[Sales Amount]}", mdx);
+            Assert.Equal(new[] { "Sales Amount" }, DefaultQueryTransformEvaluatorTests.Captions(DefaultQueryTransformEvaluatorTests.Run(mdx), 0));
         }
     }
 }

@@ -2388,7 +2388,13 @@ namespace Lanvafen.AgOlap.Controls.DynamicPivotGrid
         internal void IDrillDownByMentor_RemoveAreaItem(PivotAreaContainer container, AreaItemControl areaItemControl)
         {
             DetachAreaItemControlEvents(areaItemControl);
+            // As in MoveItem, the drill-by's removal is no delete: for a Values item, which the
+            // drill-by puts back, AreaContainer_ItemRemoved would empty the data area. The item's
+            // cached filter builder is still disposed.
+            container.ItemRemoved -= AreaContainer_ItemRemoved;
             container.RemoveItem(areaItemControl, false);
+            container.ItemRemoved += AreaContainer_ItemRemoved;
+            DeleteFilterWindow(areaItemControl);
         }
         #endregion
     }

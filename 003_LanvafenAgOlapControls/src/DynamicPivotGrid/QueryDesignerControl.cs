@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -11,6 +12,7 @@ using Lanvafen.Olap.Core.Data;
 using Lanvafen.Olap.Core.Helpers;
 using Lanvafen.Olap.Core.Interfaces;
 using Lanvafen.Olap.Core.Metadata;
+using Lanvafen.Olap.Core.Wrappers;
 using garsaNex.Core;
 
 namespace Lanvafen.AgOlap.Controls.DynamicPivotGrid
@@ -27,6 +29,8 @@ namespace Lanvafen.AgOlap.Controls.DynamicPivotGrid
     {
         private readonly UpdateablePivotGridControl _pivotGrid;
         private readonly DrillByControl _drillByControl;
+        // The designer's areas that go with the transforms of a drill-by's history entry.
+        private readonly ConditionalWeakTable<QueryTransform, MdxLayoutWrapper> _areas = new ConditionalWeakTable<QueryTransform, MdxLayoutWrapper>();
 
         public QueryDesignerControl()
         {
@@ -112,12 +116,19 @@ namespace Lanvafen.AgOlap.Controls.DynamicPivotGrid
         }
 
         /// <summary>
-        /// The designer's transform: the grid's drills and sorts, which its query carries.
+        /// The designer's transform: the grid's drills and sorts, which its query carries. A
+        /// transform of a drill-by's history entry, set by undo or redo, puts its areas back too.
         /// </summary>
         public QueryTransform QueryTransform
         {
             get { return Designer.QueryTransform; }
-            set { Designer.QueryTransform = value; }
+            set
+            {
+                Designer.QueryTransform = value;
+                MdxLayoutWrapper areas;
+                if (_areas.TryGetValue(value, out areas))
+                    Designer.ImportLayout(areas);
+            }
         }
 
         /// <summary>
@@ -170,12 +181,31 @@ namespace Lanvafen.AgOlap.Controls.DynamicPivotGrid
 
         /// <summary>
         /// The change that follows, until the result is disposed, is one entry of the history: the
-        /// transform in force before it.
+        /// transform in force before it, with the designer's areas before it and after it.
         /// </summary>
         IDisposable IDrillDownByMentor.EnterHistoryChange()
         {
             QueryTransform previous = QueryTransform;
-            return new DelegateDisposable(() => HistoryManager.AddHistoryItem(previous));
+            MdxLayoutWrapper areas = GetAreas();
+            return new DelegateDisposable(() =>
+            {
+                _areas.Remove(QueryTransform);
+                _areas.Add(QueryTransform, GetAreas());
+                _areas.Remove(previous);
+                _areas.Add(previous, areas);
+                HistoryManager.AddHistoryItem(previous);
+            });
+        }
+
+        private MdxLayoutWrapper GetAreas()
+        {
+            return new MdxLayoutWrapper
+            {
+                Filters = Designer.m_FilterAreaContainer.GetItemWrappers(),
+                Rows = Designer.m_RowsAreaContainer.GetItemWrappers(),
+                Columns = Designer.m_ColumnsAreaContainer.GetItemWrappers(),
+                Data = Designer.m_DataAreaContainer.GetItemWrappers()
+            };
         }
 
         /// <summary>

@@ -18,7 +18,8 @@ namespace Lanvafen.Olap.Core.Common
     /// axis has other hierarchies;
     /// expand: DrillDownMember(set, Hierarchize({tuples}), h, RECURSIVE);
     /// collapse: {{set} - {tuples with m replaced by Descendants(m, , AFTER)}};
-    /// a sort by value: Order(set, (measure, tuple members), ASC|DESC), hierarchy kept; a sort by
+    /// a sort by value: Order(set, (measure, tuple members), ASC|DESC), hierarchy kept, where the
+    /// measure may stand in the tuple (a sort opened from a measure's cell); a sort by
     /// property (CellSetSortInfo, by hierarchy, of the same axis as the sort by value):
     /// Order(set, h.CurrentMember.Properties("property", TYPED), ASC|DESC), hierarchy kept;
     /// hide empty: NON EMPTY (a flag left off takes nothing away); custom dimension properties: added
@@ -65,7 +66,7 @@ namespace Lanvafen.Olap.Core.Common
 
                     var transformInfo = queryTransform.GetAxisActionInfo(shownOn, true);
                     var sort = transformInfo.MeasuresSort as SortByValueDescriptor;
-                    if (sort != null && sort.Measure != null)
+                    if (sort != null && (sort.Measure != null || (sort.Tuple != null && sort.Tuple.ContainsKey("[Measures]"))))
                         axis.Expression = Order(provider, axis.Expression, sort);
                     if (queryTransform.CellSetSortInfo != null)
                         foreach (var property in (axisType == AxisType.Columns ? queryTransform.CellSetSortInfo.ColumnsSortInfo : queryTransform.CellSetSortInfo.RowsSortInfo)
@@ -237,7 +238,7 @@ namespace Lanvafen.Olap.Core.Common
         /// </summary>
         private static MdxExpression Order(MdxDomProvider provider, MdxExpression set, SortByValueDescriptor sort)
         {
-            var members = new List<string> { sort.Measure.UniqueName };
+            var members = sort.Measure == null ? new List<string>() : new List<string> { sort.Measure.UniqueName };
             if (sort.Tuple != null)
                 members.AddRange(sort.Tuple.Values.Select(m => m.UniqueName));
             var tuple = (MdxExpression)provider.ParseMdx("(" + string.Join(", ", members) + ")");

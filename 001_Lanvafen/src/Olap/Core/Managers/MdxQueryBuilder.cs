@@ -126,15 +126,10 @@ namespace Lanvafen.Olap.Core.Managers
 							{
 								// The call passes a setting rather than a wrapper list, so it
 								// picks the overload without the Values branch and cannot recurse
-								// into it.
-								string tmpKpiName = BuildSet_DesignerAreaItem(wrapper, getCalculatedMember,
+								// into it. A part with no expression gives an empty name, which is
+								// skipped below as an empty measure name is.
+								tmpMeasureName = BuildSet_DesignerAreaItem(wrapper, getCalculatedMember,
 									getCalculatedNamedSet, setting);
-								if (!String.IsNullOrEmpty(result))
-								{
-									result += ", ";
-								}
-
-								result += tmpKpiName;
 							}
 
 							CalculatedMember_AreaItemWrapper unwrappedCalcMember = wrapper as CalculatedMember_AreaItemWrapper;
