@@ -67,7 +67,7 @@ namespace Lanvafen.Client.Tests
         }
 
         [Fact]
-        public void StorageManager_ListsSavesMovesAFileIntoAFolderAndDeletesTheFolder()
+        public void StorageManager_ListsSavesMovesFilesIntoFoldersAndGlobalAndDeletesAFolder()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -106,8 +106,27 @@ namespace Lanvafen.Client.Tests
                 var files = list();
                 Assert.Equal(new[] { "A", "B" }, files.Select(d => d.Description.Name).OrderBy(n => n));
 
-                // B is put into a folder: its listed description saved again, without content.
+                // As FolderChoiceCtrl saves the folders it makes: the whole structure as XML in Content.
                 var folder = new StorageFolderDescription("Reports", root);
+                var global = new StorageFolderDescription("Global", root, true);
+                args.ActionType = StorageActionTypes.SaveFolder;
+                args.Content = XmlSerializationUtility.Obj2XmlStr(root, "Lanvafen.UILibrary.Olap");
+                client.Invoke(XmlSerializationUtility.Obj2XmlStr(args, "Lanvafen.UILibrary.Olap"));
+
+                // A is moved into Global as ObjectDescriptionListControl moves across sides: listed once, with its content.
+                args.FileDescription = files.Single(d => d.Description.Name == "A");
+                args.FileDescription.FolderId = global.Id;
+                args.FileDescription.Description.IsSystem = true;
+                args.ActionType = StorageActionTypes.MoveFileToFolder;
+                args.Content = "";
+                send();
+                Assert.Equal(new[] { "A", "B" }, list().Select(d => d.Description.Name).OrderBy(n => n));
+                args.FileDescription = list().Single(d => d.Description.Name == "A");
+                Assert.True(args.FileDescription.Description.IsSystem);
+                args.ActionType = StorageActionTypes.Load;
+                Assert.Equal("<MdxLayoutWrapper>A</MdxLayoutWrapper>", send());
+
+                // B is put into a folder: its listed description saved again, without content.
                 args.FileDescription = files.Single(d => d.Description.Name == "B");
                 args.FileDescription.FolderId = folder.Id;
                 args.ActionType = StorageActionTypes.Save;
@@ -121,6 +140,8 @@ namespace Lanvafen.Client.Tests
                 args.Content = XmlSerializationUtility.Obj2XmlStr(folder, "Lanvafen.UILibrary.Olap");
                 client.Invoke(XmlSerializationUtility.Obj2XmlStr(args, "Lanvafen.UILibrary.Olap"));
                 Assert.Equal(new[] { "A" }, list().Select(d => d.Description.Name));
+                args.ActionType = StorageActionTypes.GetFolders;
+                Assert.Equal(new[] { global.Id }, XmlSerializationUtility.XmlStr2Obj<StorageFolderDescription>(send()).Folders.Select(f => f.Id));
             }
             finally
             {

@@ -80,7 +80,7 @@ namespace Lanvafen.AgOlap.Controls.Storage
             }
 
             // The base class calls this delegate to save whichever file is selected.
-            SaveChangedFileDescription = SaveChangedFile;
+            SaveChangedFileDescription = file => SaveChangedFile(file, StorageActionTypes.Save);
         }
       
         /// <summary>
@@ -112,18 +112,18 @@ namespace Lanvafen.AgOlap.Controls.Storage
             }
         }
 
-        private void SaveChangedFile()
+        private void SaveChangedFile(StorageActionTypes actionType)
         {
-            SaveChangedFile(SelectedFileDescription);
+            SaveChangedFile(SelectedFileDescription, actionType);
         }
 
         /// <summary>
         /// This mutates the passed description by stamping CreationDate with local time. The args
         /// are sent both serialized to XML and as the call's user state.
         /// </summary>
-        private void SaveChangedFile(StorageFileDescription fileDescription)
+        private void SaveChangedFile(StorageFileDescription fileDescription, StorageActionTypes actionType)
         {
-            StorageActionArgs.ActionType = StorageActionTypes.Save;
+            StorageActionArgs.ActionType = actionType;
             StorageActionArgs.ContentType = ContentType;
             StorageActionArgs.FileDescription = fileDescription;
             StorageActionArgs.FileDescription.CreationDate = DateTime.Now;
@@ -633,6 +633,8 @@ namespace Lanvafen.AgOlap.Controls.Storage
                             return;
                         }
                         var existingFile = ExistingFileInFolderToMove(fileDescriptionToMove, folderToMove);
+                        // A move between the user's side and the shared one moves the stored object across.
+                        var actionType = SelectedFileDescription.Description.IsSystem != folderToMove.IsSystem ? StorageActionTypes.MoveFileToFolder : StorageActionTypes.Save;
                         // The overwrite prompt is asynchronous. The closed event below is raised
                         // before the user answers.
                         if (existingFile != null)
@@ -658,7 +660,7 @@ namespace Lanvafen.AgOlap.Controls.Storage
                                                                     // before saving, so the moved file is the only one
                                                                     // with that name in the target.
                                                                     List.Remove(existingFile);
-                                                                    SaveChangedFile();
+                                                                    SaveChangedFile(actionType);
                                                                     var currentFolder = FoldersTree.GetSelectedFolder();
                                                                     if (currentFolder != null)
                                                                     {
@@ -676,7 +678,7 @@ namespace Lanvafen.AgOlap.Controls.Storage
                             SelectedFileDescription.FolderId = folderToMove.Id;
                             SelectedFileDescription.CreationDate = DateTime.Now;
                             SelectedFileDescription.Description.IsSystem = folderToMove.IsSystem;
-                            SaveChangedFile();
+                            SaveChangedFile(actionType);
                             var currentFolder = FoldersTree.GetSelectedFolder();
                             if (currentFolder != null)
                             {

@@ -145,7 +145,7 @@ namespace Lanvafen.Olap.Core.Providers
 
         /// <summary>
         /// Deletes the user's objects of that kind that lie in the folder (a StorageFolderDescription
-        /// as XML).
+        /// as XML) and takes the folder out of the user's folder structure.
         /// </summary>
         public void DeleteFolder(string userName, string folder, StorageContentTypes contentType)
         {
@@ -161,6 +161,9 @@ namespace Lanvafen.Olap.Core.Providers
                     File.Delete(path);
                 }
             }
+            var root = XmlSerializationUtility.XmlStr2Obj<StorageFolderDescription>(LoadFolderStructure(userName, contentType));
+            RemoveFolder(root, folderId);
+            SaveFolderStructure(userName, XmlSerializationUtility.Obj2XmlStr(root), contentType);
         }
 
         /// <summary>
@@ -183,6 +186,17 @@ namespace Lanvafen.Olap.Core.Providers
         private static string GetFolderStructureFileName(StorageContentTypes contentType)
         {
             return "folders." + GetFilteExtension(contentType);
+        }
+
+        private static void RemoveFolder(StorageFolderDescription parent, string folderId)
+        {
+            foreach (var folder in parent.Folders.ToList())
+            {
+                if (folder.Id == folderId)
+                    parent.Folders.Remove(folder);
+                else
+                    RemoveFolder(folder, folderId);
+            }
         }
 
         private HashSet<string> ReadHidden(string userName)
