@@ -38,8 +38,8 @@ namespace Lanvafen.AgOlap.Controls.Filters
         }
 
         /// <summary>
-        /// Offers the level's member properties (caption, name and unique name when there are none) and
-        /// starts anew with one condition.
+        /// Offers caption, name and unique name, then the level's member properties, and starts anew with
+        /// one condition.
         /// </summary>
         public void Initialize(List<LevelPropertyInfo> properties)
         {
@@ -76,7 +76,13 @@ namespace Lanvafen.AgOlap.Controls.Filters
             var condition = new LabelFilterControl();
             if (_properties != null && _properties.Count > 0)
             {
-                condition.SetProperties(_properties);
+                // Caption, Name and UNIQUE_NAME first, then the level's properties, each name once.
+                condition.SetProperties(new[]
+                    {
+                        new LevelPropertyInfo(Localization.Olap_Caption, "Caption"),
+                        new LevelPropertyInfo(Localization.Olap_Name, "Name"),
+                        new LevelPropertyInfo(Localization.Olap_UniqueName, "UNIQUE_NAME")
+                    }.Concat(_properties).GroupBy(p => p.Name).Select(g => g.First()));
             }
             var remove = new Button { Content = "\u2715", Margin = new Thickness(4, 0, 0, 0) };
             var row = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 0, 0, 4) };

@@ -1,6 +1,7 @@
 // Part of the stand-in OLAP server behind the ADOMD.NET stand-in: an expression of an MDX statement. It is one of:
-// a name (a unique name, or a hierarchy's with .Levels(n), with .Members, .AllMembers, .Children or .CurrentMember after
-// it or not); a {…} set of the items; the cross join of the items, which (…) tuples, CrossJoin(…) and * give; a call of
+// a name (a unique name, a level's or member's with .Hierarchy, or a hierarchy's with .Levels(n), with .Members,
+// .AllMembers, .Children or .CurrentMember after it or not); a {…} set of the items; the cross join of the items,
+// which (…) tuples, CrossJoin(…) and * give; a call of
 // a set function (Hierarchize, DrillDownMember, Descendants, Order, Extract, Generate, Ascendants,
 // StripCalculatedMembers, Iif, Subset, Head, Tail, Except, Union, Intersect, Filter, TopCount, TopPercent, ITEM for
 // .Item(n) and : for a member range), of a value function (COUNT, Iif, Round, Aggregate, Rank, InStr, Left, PROPERTIES for
@@ -49,6 +50,9 @@ namespace Microsoft.AnalysisServices.AdomdClient
 
         /// <summary>Of a hierarchy's name with .Levels(n) after it: n, the level's depth; null otherwise.</summary>
         public int? LevelNumber { get; set; }
+
+        /// <summary>Of a level's or member's name with .Hierarchy after it: true, the name stands for the hierarchy.</summary>
+        public bool OfHierarchy { get; set; }
 
         public bool IsSet { get; private set; }
 

@@ -5,9 +5,10 @@
 //   DRILLTHROUGH [MAXROWS n] SELECT …
 //   UPDATE [CUBE] cube SET tuple = number [allocation], …
 //   BEGIN|COMMIT|ROLLBACK TRAN[SACTION]
-// A set is a unique name (a hierarchy's may go on with .Levels(n)), with .Members, .AllMembers, .Children or
-// .CurrentMember after it or not, member:member, {set, …}, (set, …), CrossJoin(set, …), set * set, set - set,
-// set + set, or a call of Hierarchize, DrillDownMember, Descendants, Order, Extract, Generate, Ascendants,
+// A set is a unique name (a level's or member's may go on with .Hierarchy, a hierarchy's with .Levels(n)), with
+// .Members, .AllMembers, .Children or .CurrentMember after it or not, member:member, {set, …}, (set, …),
+// CrossJoin(set, …), set * set, set - set, set + set, or a call of Hierarchize, DrillDownMember, Descendants, Order,
+// Extract, Generate, Ascendants,
 // StripCalculatedMembers, Iif, Subset, Head, Tail, Except, Union, Intersect, Filter, TopCount or TopPercent; .Item(n)
 // after a set is its nth tuple. A value is a number, a "string", a member or tuple, Count(set) or set.Count, a call of Iif, Round,
 // Aggregate, Rank, InStr or Left, member.Properties("name") or member.MEMBER_CAPTION (a hierarchy's name stands for its
@@ -390,8 +391,8 @@ namespace Microsoft.AnalysisServices.AdomdClient
 
         /// <summary>
         /// A name's parts after the first are [names] or &amp;[keys] (after [Measures], a plain word too); another plain
-        /// word after a dot is a function, of which only Levels(n) and Members, AllMembers, Children and CurrentMember (at
-        /// the end) are taken, then what ReadPostfix takes.
+        /// word after a dot is a function, of which only Hierarchy (after a level's or member's name), Levels(n) and
+        /// Members, AllMembers, Children and CurrentMember (at the end) are taken, then what ReadPostfix takes.
         /// </summary>
         private MdxExpression ReadName(bool value)
         {
@@ -400,6 +401,7 @@ namespace Microsoft.AnalysisServices.AdomdClient
             var parts = new List<string> { SampleHierarchy.Bracket(_tokens[_next++].Text) };
             string function = null;
             int? levelNumber = null;
+            var ofHierarchy = false;
             while (function == null && IsSymbol(".") && !IsPostfix(_next + 1))
             {
                 _next++;
@@ -409,6 +411,8 @@ namespace Microsoft.AnalysisServices.AdomdClient
                     levelNumber = (int)ReadNumber();
                     Expect(")");
                 }
+                else if (levelNumber == null && !ofHierarchy && token.Kind == MdxToken.Word && token.Text.ToUpperInvariant() == "HIERARCHY" && Peek.Text != "(")
+                    ofHierarchy = true;
                 else if (token.Kind == MdxToken.Name)
                     parts.Add(SampleHierarchy.Bracket(token.Text));
                 else if (token.Kind == MdxToken.Key)
@@ -426,7 +430,7 @@ namespace Microsoft.AnalysisServices.AdomdClient
                     throw Unexpected();
                 }
             }
-            return ReadPostfix(new MdxExpression(parts, function) { LevelNumber = levelNumber }, value);
+            return ReadPostfix(new MdxExpression(parts, function) { LevelNumber = levelNumber, OfHierarchy = ofHierarchy }, value);
         }
 
         /// <summary>

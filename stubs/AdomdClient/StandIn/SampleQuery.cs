@@ -107,6 +107,12 @@ namespace Microsoft.AnalysisServices.AdomdClient
 
             SampleMember calculatedMember;
             var found = _calculatedByName.TryGetValue(expression.UniqueName, out calculatedMember) ? calculatedMember : Cube.Find(expression.UniqueName);
+            if (expression.OfHierarchy)
+            {
+                if (!(found is SampleLevel) && !(found is SampleMember))
+                    throw MdxReader.Error("The HIERARCHY function expects a level or a member: {0} is not one.", expression.UniqueName);
+                found = found is SampleLevel ? ((SampleLevel)found).Hierarchy : ((SampleMember)found).Hierarchy;
+            }
             if (expression.LevelNumber != null)
             {
                 var levels = found is SampleHierarchy ? ((SampleHierarchy)found).Levels : null;
@@ -316,7 +322,7 @@ namespace Microsoft.AnalysisServices.AdomdClient
         private SampleMember MemberOf(MdxExpression expression)
         {
             var hierarchy = expression.Parts != null && expression.Function == null && expression.LevelNumber == null
-                ? Cube.Find(expression.UniqueName) as SampleHierarchy
+                ? (expression.OfHierarchy ? Evaluate(expression).Hierarchies[0] : Cube.Find(expression.UniqueName) as SampleHierarchy)
                 : null;
             var set = hierarchy == null ? Evaluate(expression) : MdxSet.Of(hierarchy, new[] { Coordinate(new SampleMember[0])[hierarchy.Index] });
             if (set.Tuples.Count != 1 || set.Hierarchies.Count != 1)

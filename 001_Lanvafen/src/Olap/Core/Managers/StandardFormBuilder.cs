@@ -117,6 +117,8 @@ namespace Lanvafen.Olap.Core.Managers
                 // level's hierarchy, so the sort key is a property value rather than a measure.
                 sortMeasureName = string.Format("{0}.Hierarchy.CurrentMember.Properties('{1}')", levelPropertyInfo.ParentLevelId, levelPropertyInfo.Name);
             }
+            else if (itemSortBy is MemberPropertyInfo)
+                sortMeasureName = string.Format("{0}.CurrentMember.Properties('{1}')", hirerachyName, ((MemberPropertyInfo)itemSortBy).Name);
 
             string expr = string.Empty;
             // This only reorders the items already selected into [Топ]. The choice of which items
@@ -240,6 +242,8 @@ namespace Lanvafen.Olap.Core.Managers
                 LevelPropertyInfo levelPropertyInfo = (LevelPropertyInfo)rowItemSortBy;
                 sortMeasureName = string.Format("{0}.Hierarchy.CurrentMember.Properties('{1}')", levelPropertyInfo.ParentLevelId, levelPropertyInfo.Name);
             }
+            else if (rowItemSortBy is MemberPropertyInfo)
+                sortMeasureName = string.Format("{0}.CurrentMember.Properties('{1}')", hirerachyName, ((MemberPropertyInfo)rowItemSortBy).Name);
 
             string expr = string.Empty;
             if (rowSortType == SortTypes.Descending)
@@ -316,6 +320,8 @@ namespace Lanvafen.Olap.Core.Managers
                 LevelPropertyInfo levelPropertyInfo = (LevelPropertyInfo)columnItemSortBy;
                 sortMeasureNameColumns = string.Format("{0}.Hierarchy.CurrentMember.Properties('{1}')", levelPropertyInfo.ParentLevelId, levelPropertyInfo.Name);
             }
+            else if (columnItemSortBy is MemberPropertyInfo)
+                sortMeasureNameColumns = string.Format("{0}.CurrentMember.Properties('{1}')", hirerachyNameColumns, ((MemberPropertyInfo)columnItemSortBy).Name);
 
             string exprColumns = string.Empty;
             if (columnSortType == SortTypes.Descending)
@@ -604,6 +610,8 @@ namespace Lanvafen.Olap.Core.Managers
                 LevelPropertyInfo levelPropertyInfo = (LevelPropertyInfo)itemSortBy;
                 sortMeasureName = string.Format("{0}.Hierarchy.CurrentMember.Properties('{1}')", levelPropertyInfo.ParentLevelId, levelPropertyInfo.Name);
             }
+            else if (itemSortBy is MemberPropertyInfo)
+                sortMeasureName = string.Format("{0}.CurrentMember.Properties('{1}')", hirerachyName, ((MemberPropertyInfo)itemSortBy).Name);
 
             string expr = string.Empty;
             if (sortType == SortTypes.Descending)
@@ -815,6 +823,8 @@ namespace Lanvafen.Olap.Core.Managers
                 LevelPropertyInfo levelPropertyInfo = (LevelPropertyInfo)itemSortBy;
                 sortMeasureName = string.Format("{0}.Hierarchy.CurrentMember.Properties('{1}')", levelPropertyInfo.ParentLevelId, levelPropertyInfo.Name);
             }
+            else if (itemSortBy is MemberPropertyInfo)
+                sortMeasureName = string.Format("{0}.CurrentMember.Properties('{1}')", hirerachyName, ((MemberPropertyInfo)itemSortBy).Name);
 
             string expr = string.Empty;
             if (sortType == SortTypes.Descending)
@@ -985,6 +995,8 @@ namespace Lanvafen.Olap.Core.Managers
                 LevelPropertyInfo levelPropertyInfo = (LevelPropertyInfo)itemSortBy;
                 sortMeasureName = string.Format("{0}.Hierarchy.CurrentMember.Properties('{1}')", levelPropertyInfo.ParentLevelId, levelPropertyInfo.Name);
             }
+            else if (itemSortBy is MemberPropertyInfo)
+                sortMeasureName = string.Format("{0}.CurrentMember.Properties('{1}')", hirerachyName, ((MemberPropertyInfo)itemSortBy).Name);
 
             string expr = string.Empty;
             if (sortType == SortTypes.Descending)
