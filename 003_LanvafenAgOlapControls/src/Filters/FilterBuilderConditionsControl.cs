@@ -77,12 +77,7 @@ namespace Lanvafen.AgOlap.Controls.Filters
             if (_properties != null && _properties.Count > 0)
             {
                 // Caption, Name and UNIQUE_NAME first, then the level's properties, each name once.
-                condition.SetProperties(new[]
-                    {
-                        new LevelPropertyInfo(Localization.Olap_Caption, "Caption"),
-                        new LevelPropertyInfo(Localization.Olap_Name, "Name"),
-                        new LevelPropertyInfo(Localization.Olap_UniqueName, "UNIQUE_NAME")
-                    }.Concat(_properties).GroupBy(p => p.Name).Select(g => g.First()));
+                condition.SetProperties(LabelFilterControl.MemberProperties.Concat(_properties).GroupBy(p => p.Name).Select(g => g.First()));
             }
             var remove = new Button { Content = "\u2715", Margin = new Thickness(4, 0, 0, 0) };
             var row = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 0, 0, 4) };

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using Lanvafen.AgOlap.Controls.General;
 using garsaNex.UI.Controls;
 
 namespace Lanvafen.AgOlap.Controls.Slicer
@@ -21,23 +22,10 @@ namespace Lanvafen.AgOlap.Controls.Slicer
             var grid = new Grid { Margin = new Thickness(5) };
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
             grid.ColumnDefinitions.Add(new ColumnDefinition());
-            AddRow(grid, "Button width, cm", buttonWidth);
-            AddRow(grid, "Button height, cm", buttonHeight);
-            AddRow(grid, "Buttons in a line", columnsNumber);
+            UiHelper.AddRow(grid, "Button width, cm", buttonWidth);
+            UiHelper.AddRow(grid, "Button height, cm", buttonHeight);
+            UiHelper.AddRow(grid, "Buttons in a line", columnsNumber);
             Content = grid;
-        }
-
-        private static void AddRow(Grid grid, string caption, Control editor)
-        {
-            var row = grid.RowDefinitions.Count;
-            grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-            var label = new TextBlock { Text = caption, Margin = new Thickness(0, 0, 5, 5), VerticalAlignment = VerticalAlignment.Center };
-            editor.Margin = new Thickness(0, 0, 0, 5);
-            Grid.SetRow(label, row);
-            Grid.SetRow(editor, row);
-            Grid.SetColumn(editor, 1);
-            grid.Children.Add(label);
-            grid.Children.Add(editor);
         }
     }
 }

@@ -35,12 +35,7 @@ namespace Lanvafen.AgOlap.Controls.MdxDesigner.Filters
 
         public LabelFilterControl()
         {
-            SetProperties(new[]
-                {
-                    new LevelPropertyInfo(Localization.Olap_Caption, "Caption"),
-                    new LevelPropertyInfo(Localization.Olap_Name, "Name"),
-                    new LevelPropertyInfo(Localization.Olap_UniqueName, "UNIQUE_NAME")
-                });
+            SetProperties(MemberProperties);
             _condition.ItemsSource = ConditionCaptions.Select((caption, i) => new ComboBoxItemData<LabelFilterTypes>((LabelFilterTypes)i) { Text = caption }).ToList();
             _condition.SelectionChanged += (sender, e) => UpdateSecondText();
 
@@ -86,6 +81,22 @@ namespace Lanvafen.AgOlap.Controls.MdxDesigner.Filters
                                       ?? _condition.Items[0];
             _text1.Text = filter.Text1 ?? string.Empty;
             _text2.Text = filter.Text2 ?? string.Empty;
+        }
+
+        /// <summary>
+        /// The properties of every member: caption, name and unique name.
+        /// </summary>
+        internal static IEnumerable<LevelPropertyInfo> MemberProperties
+        {
+            get
+            {
+                return new[]
+                    {
+                        new LevelPropertyInfo(Localization.Olap_Caption, "Caption"),
+                        new LevelPropertyInfo(Localization.Olap_Name, "Name"),
+                        new LevelPropertyInfo(Localization.Olap_UniqueName, "UNIQUE_NAME")
+                    };
+            }
         }
 
         /// <summary>

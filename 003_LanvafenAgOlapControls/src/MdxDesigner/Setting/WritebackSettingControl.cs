@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using Lanvafen.AgOlap.Controls.General;
 using Lanvafen.Olap.Core.Types;
 using Lanvafen.Olap.Core.Wrappers;
 
@@ -22,9 +23,9 @@ namespace Lanvafen.AgOlap.Controls.MdxDesigner.Setting
             var grid = new Grid { Margin = new Thickness(5) };
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
             grid.ColumnDefinitions.Add(new ColumnDefinition());
-            AddRow(grid, Localization.SettingControl_Writeback_CalculateMode_MethodAllocation, _methodAllocation);
-            AddRow(grid, Localization.SettingControl_Writeback_CalculateMode_ValueAllocate, _valueAllocate);
-            AddRow(grid, Localization.SettingControl_Writeback_CalculateMode_WeighExpression, _weighExpression);
+            UiHelper.AddRow(grid, Localization.SettingControl_Writeback_CalculateMode_MethodAllocation, _methodAllocation);
+            UiHelper.AddRow(grid, Localization.SettingControl_Writeback_CalculateMode_ValueAllocate, _valueAllocate);
+            UiHelper.AddRow(grid, Localization.SettingControl_Writeback_CalculateMode_WeighExpression, _weighExpression);
             _methodAllocation.SelectionChanged += (sender, args) => UpdateWeighExpressionState();
             Content = grid;
         }
@@ -53,19 +54,6 @@ namespace Lanvafen.AgOlap.Controls.MdxDesigner.Setting
         private void UpdateWeighExpressionState()
         {
             _weighExpression.IsEnabled = Equals(_methodAllocation.SelectedItem, WritebackMethodAllocationType.Weighted);
-        }
-
-        private static void AddRow(Grid grid, string caption, Control editor)
-        {
-            var row = grid.RowDefinitions.Count;
-            grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-            var label = new TextBlock { Text = caption, Margin = new Thickness(0, 0, 5, 5), VerticalAlignment = VerticalAlignment.Center };
-            editor.Margin = new Thickness(0, 0, 0, 5);
-            Grid.SetRow(label, row);
-            Grid.SetRow(editor, row);
-            Grid.SetColumn(editor, 1);
-            grid.Children.Add(label);
-            grid.Children.Add(editor);
         }
     }
 }
