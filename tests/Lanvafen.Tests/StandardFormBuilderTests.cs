@@ -29,6 +29,7 @@ namespace Lanvafen.Tests
             var mdx = MdxQueryBuilder.Default.BuildQuery(new QueryBuilderParameters
             {
                 CubeName = layout.CubeName,
+                SubCube = layout.SubCubeGlobal,
                 MdxDesignerSetting = layout.DesignerSetting,
                 AreaWrappersRows = layout.Rows,
                 AreaWrappersColumns = layout.Columns,
