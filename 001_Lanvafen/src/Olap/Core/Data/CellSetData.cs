@@ -752,7 +752,7 @@ namespace Lanvafen.Olap.Core.Data
                 foreach (object[] p in props.Take(props.Count - 1))
                 {
                     var propsCollection = new PropertyCollection();
-                    for (int i = 0; i < props1.Length; i++)
+                    for (int i = 0; i < props1.Length && i < p.Length; i++)
                     {
                         // Quotes and backslashes are stripped from names and string values before
                         // they are stored.
