@@ -51,6 +51,7 @@ namespace Lanvafen.Olap.Core.Managers
                                     result = new InvokeResultDescriptor(
                                         XmlSerializationUtility.Obj2XmlStr(metadata.Values.ToList()), InvokeContentType.MultidimData);
                                     Raise_DataLoaded(sender, new DataLoaderEventArgs(result, null, state));
+                                    return;
                                 }
                                 break;
                             }
