@@ -784,8 +784,11 @@ namespace Lanvafen.Olap.Core.Managers
             // The checks run in order, so an item in [A] is labelled 'A' before the later checks
             // run. An item matching no set gets an empty string.
             memberInfo.Expression =
-                string.Format("iif(Intersect({0}.CurrentMember,[A]).Count > 0, 'A', iif(Intersect({0}.CurrentMember,[PickData_ABC_B]).Count > 0, 'B', iif(Intersect({0}.CurrentMember,[PickData_ABC_С]).Count > 0, 'C', '')))", hirerachyName);
+                string.Format("iif(Intersect({0}.CurrentMember,[A]).Count > 0, 'A', iif(Intersect({0}.CurrentMember,[B]).Count > 0, 'B', iif(Intersect({0}.CurrentMember,[C]).Count > 0, 'C', '')))", hirerachyName);
             mdxLayoutWrapper.CalculatedMembers.Add(memberInfo);
+
+            memberInfoItem = new CalculatedMember_AreaItemWrapper(memberInfo);
+            mdxLayoutWrapper.Data.Add(memberInfoItem);
 
             // Многомерное множество, включающее необходимое количество первых или последних элементов из данных, полученных операцией отфильтрованные 50 элементов
             setInfo = new CalculatedNamedSetInfo();
