@@ -69,6 +69,11 @@ namespace Lanvafen.Tests
             Assert.Equal("Sales by year", xml.Element("Header").Value);
             Assert.Equal(new[] { "Bikes", "24,000.00", "18,600.00" }, xml.Elements("Row").ElementAt(1).Elements("Cell").Select(c => c.Value));
             Assert.Equal("515", xml.Elements("Row").Last().Elements("Cell").Last().Attribute("Value").Value);
+
+            // A date value is written as the ISO text of a date cell.
+            grid["cells"]["values"][0][0] = "2024-01-02T00:00:00";
+            rows = ExportTests.ReadRows(Download((string)Call("api/export/excel", new { captionPage = "Sales", cellSetData = grid })), out sheetName);
+            Assert.Contains(rows, r => r.SequenceEqual(new[] { "Bikes", "2024-01-02T00:00:00", "18600" }));
         }
 
         [Fact]

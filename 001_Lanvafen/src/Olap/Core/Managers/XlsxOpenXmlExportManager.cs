@@ -622,7 +622,7 @@ namespace Lanvafen.Olap.Core.Managers
                                     else if (cellDataValueType == "DateTime")
                                     {
                                         dataCell.DataType = CellValues.Date;
-                                        dataCell.Append(new CellValue { Text = cellValueData.Value.ToString() });
+                                        dataCell.Append(new CellValue { Text = Convert.ToDateTime(cellValueData.Value).ToString("s", CultureInfo.InvariantCulture) });
                                     }
                                     else
                                     {
