@@ -65,7 +65,7 @@ namespace Lanvafen.Olap.Core.PivotEditor
 
             customPropertiesMdx += " ON 2 ";
 
-            customPropertiesMdx += " FROM " + _pivotEditorQueryData.CubeName;
+            customPropertiesMdx += " FROM " + this.AddMdxBrackets(_pivotEditorQueryData.CubeName);
 
             return customPropertiesMdx;
         }
@@ -149,7 +149,7 @@ namespace Lanvafen.Olap.Core.PivotEditor
                 }
             }
 
-            customPropertiesMdx += " FROM " + _pivotEditorQueryData.CubeName;
+            customPropertiesMdx += " FROM " + this.AddMdxBrackets(_pivotEditorQueryData.CubeName);
 
             return customPropertiesMdx;
         }
