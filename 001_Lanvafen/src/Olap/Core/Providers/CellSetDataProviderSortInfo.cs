@@ -138,10 +138,10 @@ namespace Lanvafen.Olap.Core.Providers
         {
             unchecked
             {
-                // Hashes the dictionary references, not their contents, so two instances that
-                // Equals reports equal can still yield different hash codes.
-                return (ColumnsSortInfo != null ? ColumnsSortInfo.GetHashCode() : 0)*397
-                       ^ (RowsSortInfo != null ? RowsSortInfo.GetHashCode() : 0);
+                // Hashes each dictionary's entry count and keys, so instances that Equals reports
+                // equal yield the same hash code.
+                return (ColumnsSortInfo != null ? ColumnsSortInfo.Keys.Aggregate(ColumnsSortInfo.Count, (h, k) => h ^ k.GetHashCode()) : 0)*397
+                       ^ (RowsSortInfo != null ? RowsSortInfo.Keys.Aggregate(RowsSortInfo.Count, (h, k) => h ^ k.GetHashCode()) : 0);
             }
         }
 
