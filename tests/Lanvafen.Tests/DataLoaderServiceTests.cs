@@ -59,6 +59,10 @@ namespace Lanvafen.Tests
             Assert.Equal(InvokeContentType.MultidimData, result.ContentType);
             Assert.Equal(new[] { "(All)", "Category", "Product" },
                 XmlSerializationUtility.XmlStr2Obj<List<LevelInfo>>(Content(result)).Select(l => l.Name));
+
+            // A cube that the database lacks answers the error.
+            var error = Perform(OlapActionTypes.GetMetadata, new MetadataQuery { Connection = Sample, CubeName = "Budget", QueryType = MetadataQueryType.GetCubeMetadata });
+            Assert.Equal(InvokeContentType.Error, error.ContentType);
         }
 
         [Fact]
@@ -71,6 +75,10 @@ namespace Lanvafen.Tests
             Assert.Equal(42600, Convert.ToDouble(cellSet.GetCellDescription(0, 0).Value.Value));
             Assert.Equal("Sample", cellSet.Connection.ConnectionString.Split('=').Last());
             Assert.False(string.IsNullOrEmpty(result.Headers.Single(h => h.Name == "SessionId").Value));
+
+            // A query without a connection answers the error instead of an empty cell set.
+            var error = Perform(OlapActionTypes.ExecuteQuery, new MdxQueryArgs { Type = QueryTypes.Select, Query = CategoriesQuery });
+            Assert.Equal(InvokeContentType.Error, error.ContentType);
         }
 
         [Fact]

@@ -1318,6 +1318,9 @@ namespace Lanvafen.Web.Olap {
                 return InvokeResultDescriptor.Serialize(resultDescriptor);
             } catch (Exception exc) {
                 logData.Exc = exc;
+                resultDescriptor.Content = exc.ToString();
+                resultDescriptor.ContentType = InvokeContentType.Error;
+                resultDescriptor.IsArchive = false;
             } finally {
                 if (logData.Exc == null) {
                     log.Info(logData);
@@ -1429,6 +1432,7 @@ namespace Lanvafen.Web.Olap {
                 return content;
             } catch (Exception exc) {
                 logData.Exc = exc;
+                throw;
             } finally {
                 if (logData.Exc == null) {
                     log.Info(logData);
@@ -1476,6 +1480,7 @@ namespace Lanvafen.Web.Olap {
                 return Lanvafen.Olap.Common.Utilities.Serialization.XmlSerializationUtility.Obj2XmlStr(dimInfo, "Lanvafen.UILibrary.Olap");
             } catch (Exception exc) {
                 logData.Exc = exc;
+                throw;
             } finally {
                 if (logData.Exc == null) {
                     log.Info(logData);
@@ -1498,6 +1503,7 @@ namespace Lanvafen.Web.Olap {
                 return Lanvafen.Olap.Common.Utilities.Serialization.XmlSerializationUtility.Obj2XmlStr(dims.Values.ToList(), "Lanvafen.UILibrary.Olap");
             } catch (Exception exc) {
                 logData.Exc = exc;
+                throw;
             } finally {
                 if (logData.Exc == null) {
                     log.Info(logData);
@@ -1520,6 +1526,7 @@ namespace Lanvafen.Web.Olap {
                 return Lanvafen.Olap.Common.Utilities.Serialization.XmlSerializationUtility.Obj2XmlStr(hies.Values.ToList(), "Lanvafen.UILibrary.Olap");
             } catch (Exception exc) {
                 logData.Exc = exc;
+                throw;
             } finally {
                 if (logData.Exc == null) {
                     log.Info(logData);
@@ -1543,6 +1550,7 @@ namespace Lanvafen.Web.Olap {
                 return Lanvafen.Olap.Common.Utilities.Serialization.XmlSerializationUtility.Obj2XmlStr(hieInfo, "Lanvafen.UILibrary.Olap");
             } catch (Exception exc) {
                 logData.Exc = exc;
+                throw;
             } finally {
                 if (logData.Exc == null) {
                     log.Info(logData);
@@ -1565,6 +1573,7 @@ namespace Lanvafen.Web.Olap {
                 return Lanvafen.Olap.Common.Utilities.Serialization.XmlSerializationUtility.Obj2XmlStr(kpis.Values.ToList(), "Lanvafen.UILibrary.Olap");
             } catch (Exception exc) {
                 logData.Exc = exc;
+                throw;
             } finally {
                 if (logData.Exc == null) {
                     log.Info(logData);
@@ -1596,6 +1605,7 @@ namespace Lanvafen.Web.Olap {
                 return Lanvafen.Olap.Common.Utilities.Serialization.XmlSerializationUtility.Obj2XmlStr(propsList, "Lanvafen.UILibrary.Olap");
             } catch (Exception exc) {
                 logData.Exc = exc;
+                throw;
             } finally {
                 if (logData.Exc == null) {
                     log.Info(logData);
@@ -1619,6 +1629,7 @@ namespace Lanvafen.Web.Olap {
                 return Lanvafen.Olap.Common.Utilities.Serialization.XmlSerializationUtility.Obj2XmlStr(lvls.Values.ToList(), "Lanvafen.UILibrary.Olap");
             } catch (Exception exc) {
                 logData.Exc = exc;
+                throw;
             } finally {
                 if (logData.Exc == null) {
                     log.Info(logData);
@@ -1643,6 +1654,7 @@ namespace Lanvafen.Web.Olap {
                 return Lanvafen.Olap.Common.Utilities.Serialization.XmlSerializationUtility.Obj2XmlStr(groups, "Lanvafen.UILibrary.Olap");
             } catch (Exception exc) {
                 logData.Exc = exc;
+                throw;
             } finally {
                 if (logData.Exc == null) {
                     log.Info(logData);
@@ -1665,6 +1677,7 @@ namespace Lanvafen.Web.Olap {
                 return Lanvafen.Olap.Common.Utilities.Serialization.XmlSerializationUtility.Obj2XmlStr(measures.Values.ToList(), "Lanvafen.UILibrary.Olap");
             } catch (Exception exc) {
                 logData.Exc = exc;
+                throw;
             } finally {
                 if (logData.Exc == null) {
                     log.Info(logData);
