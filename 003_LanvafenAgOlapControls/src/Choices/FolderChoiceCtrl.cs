@@ -107,7 +107,8 @@ namespace Lanvafen.AgOlap.Controls.Choices
         void m_ContextMenuTree_Opened(object sender, EventArgs e)
         {
             FolderTreeNode node = FoldersTree.GetSelectedNode() as FolderTreeNode;
-            string id = GetSelectedFolderDescription().Id;
+            StorageFolderDescription selectedDescription = GetSelectedFolderDescription();
+            string id = selectedDescription != null ? selectedDescription.Id : null;
             // Index 0 is taken as the user root and index 1 as the system root, the same order
             // BuildTreeFolder uses. RootFolderDescription must be set and hold at least two
             // folders before the menu opens.
@@ -160,9 +161,12 @@ namespace Lanvafen.AgOlap.Controls.Choices
         }
         private void DeleteFolder_ContextMenuItem_Click(object sender, EventArgs e)
         {
-            // The confirmation text starts with the selected node's caption, so a node must be
-            // selected when delete is clicked.
-            string MsgText = FoldersTree.GetSelectedNode().Text;
+            // The confirmation text starts with the selected node's caption; with no node
+            // selected there is nothing to delete.
+            var selectedNode = FoldersTree.GetSelectedNode();
+            if (selectedNode == null)
+                return;
+            string MsgText = selectedNode.Text;
 
             LanvafenMessageWindow.Show(this, MsgText + "\r\n" + Localization.DeleteCurrent_Question, Localization.MessageBox_Warning,
                         MessageWindowButtons.OKCancel, (result) =>
@@ -238,8 +242,9 @@ namespace Lanvafen.AgOlap.Controls.Choices
             // The namespace string passed to the serializer must match what the storage side
             // expects for these types.
             StorageActionArgs.Content = XmlSerializationUtility.Obj2XmlStr(RootFolderDescription, "Lanvafen.UILibrary.Olap");
-            StorageManager.Invoke(this, XmlSerializationUtility.Obj2XmlStr(StorageActionArgs, "Lanvafen.UILibrary.Olap"), StorageActionArgs);
+            StorageManager.InvokeCompleted -= new EventHandler<Lanvafen.Olap.Core.Common.DataLoaderEventArgs>(StorageManager_InvokeCompleted);
             StorageManager.InvokeCompleted += new EventHandler<Lanvafen.Olap.Core.Common.DataLoaderEventArgs>(StorageManager_InvokeCompleted);
+            StorageManager.Invoke(this, XmlSerializationUtility.Obj2XmlStr(StorageActionArgs, "Lanvafen.UILibrary.Olap"), StorageActionArgs);
         }
 
         public void DeleteFolder(StorageFolderDescription folderDescription)
@@ -248,8 +253,9 @@ namespace Lanvafen.AgOlap.Controls.Choices
             StorageActionArgs.ContentType = ContentType;
             StorageActionArgs.ProjectName = ProjectName;
             StorageActionArgs.Content = XmlSerializationUtility.Obj2XmlStr(folderDescription, "Lanvafen.UILibrary.Olap");
-            StorageManager.Invoke(this, XmlSerializationUtility.Obj2XmlStr(StorageActionArgs, "Lanvafen.UILibrary.Olap"), StorageActionArgs);
+            StorageManager.InvokeCompleted -= new EventHandler<Lanvafen.Olap.Core.Common.DataLoaderEventArgs>(StorageManager_InvokeCompleted);
             StorageManager.InvokeCompleted += new EventHandler<Lanvafen.Olap.Core.Common.DataLoaderEventArgs>(StorageManager_InvokeCompleted);
+            StorageManager.Invoke(this, XmlSerializationUtility.Obj2XmlStr(StorageActionArgs, "Lanvafen.UILibrary.Olap"), StorageActionArgs);
         }
 
         void StorageManager_InvokeCompleted(object sender, Lanvafen.Olap.Core.Common.DataLoaderEventArgs e)
@@ -265,7 +271,7 @@ namespace Lanvafen.AgOlap.Controls.Choices
             FolderTreeNode selelectedTreeNode = FoldersTree.GetSelectedNode() as FolderTreeNode;
             // The new folder takes the selected folder as its parent and inherits its IsSystem
             // flag. A folder must therefore be selected when the dialog reports a name.
-            StorageFolderDescription newFolderDescription = new StorageFolderDescription(e.FolderName, selectedFolderDescription, selectedFolderDescription.IsSystem);
+            StorageFolderDescription newFolderDescription = new StorageFolderDescription(e.FolderName, selectedFolderDescription, selectedFolderDescription != null && selectedFolderDescription.IsSystem);
 
             if (selelectedTreeNode != null)
             {
@@ -432,6 +438,7 @@ namespace Lanvafen.AgOlap.Controls.Choices
             // foldersId is rebuilt from scratch by CreateFolderTreeNode. ContainsFileInFolder only
             // answers for folders present in the latest build.
             foldersId.Clear();
+            folderTreeNodeToExpand = null;
             if(RootFolderNodeUser != null)
                 RootFolderNodeUser.Items.Clear();
             if (RootFolderNodeSystem != null)
