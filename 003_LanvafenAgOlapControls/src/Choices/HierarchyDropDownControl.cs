@@ -106,7 +106,7 @@ namespace Lanvafen.AgOlap.Controls.Choices
 
         /// <summary>
         /// Shows matching nodes plus their ancestors and expands those ancestors. Blank or
-        /// whitespace text returns early and leaves the current hidden or shown state as it is.
+        /// whitespace text shows every node again and returns early.
         /// </summary>
         private void ApplySearchFilter()
         {
@@ -115,6 +115,15 @@ namespace Lanvafen.AgOlap.Controls.Choices
 
             string searchString = _searchBox.ActualSearchText;
             if (string.IsNullOrWhiteSpace(searchString))
+            {
+                foreach (var item in EnumerateItems())
+                {
+                    item.Show();
+                }
+                return;
+            }
+
+            if (CubeInfo == null)
             {
                 return;
             }
