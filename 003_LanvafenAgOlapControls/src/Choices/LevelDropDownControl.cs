@@ -96,9 +96,17 @@ namespace Lanvafen.AgOlap.Controls.Choices
             Dispatcher.BeginInvoke(focusAction);
 
             var searchString = _searchBox.ActualSearchText;
-            // A blank search text returns without touching the tree, so the items stay shown or
-            // hidden as the previous filter left them.
+            // A blank search text shows every item again and returns.
             if (string.IsNullOrWhiteSpace(searchString))
+            {
+                foreach (var viewItem in EnumerateItems())
+                {
+                    viewItem.Show();
+                }
+                return;
+            }
+
+            if (CubeInfo == null)
             {
                 return;
             }
@@ -184,10 +192,9 @@ namespace Lanvafen.AgOlap.Controls.Choices
 
         private void OnSelectedTreeViewItemChanged(object sender, RoutedPropertyChangedEventArgs<object> routedPropertyChangedEventArgs)
         {
-            // The cast assumes every tree item is an OlapTreeViewItem. When the selection is
-            // cleared, SelectedItem is null and the next line throws.
-            var selectedInfo = (OlapTreeViewItem)_treeView.SelectedItem;
-            var levelInfo = selectedInfo.OlapInfo as LevelInfo;
+            // When the selection is cleared, SelectedItem is null and nothing is chosen.
+            var selectedInfo = _treeView.SelectedItem as OlapTreeViewItem;
+            var levelInfo = selectedInfo == null ? null : selectedInfo.OlapInfo as LevelInfo;
             // Only a level can be chosen. Picking a dimension or hierarchy node leaves
             // SelectedInfo as it was.
             if (levelInfo != null)
