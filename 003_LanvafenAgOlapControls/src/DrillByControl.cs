@@ -483,6 +483,7 @@ namespace Lanvafen.AgOlap.Controls
         private void UpdateDrillDownButton()
         {
             _drillByButton.Opacity = DrillDownByHierarchy == null ? 0 : 1;
+            _drillByButton.IsEnabled = DrillDownByHierarchy != null;
 
             // When the target equals the clicked hierarchy, the button says plain drill down and
             // the caption is hidden. This also holds when both are null.
