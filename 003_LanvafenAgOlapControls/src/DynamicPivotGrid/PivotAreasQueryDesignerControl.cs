@@ -956,7 +956,7 @@ namespace Lanvafen.AgOlap.Controls.DynamicPivotGrid
                 newInfo.Type = type;
 
                 // Удаление из противоположных областей
-                var concurent = FindConcurent(container, info);
+                var concurent = FindConcurent(container, newInfo);
                 container.RemoveItem(concurent, false);
                 if (container != m_FilterAreaContainer)
                 {
@@ -966,7 +966,7 @@ namespace Lanvafen.AgOlap.Controls.DynamicPivotGrid
                     concurent = FindConcurent(m_RowsAreaContainer, info);
                     m_RowsAreaContainer.RemoveItem(concurent, false);
 
-                    concurent = FindConcurent(m_DataAreaContainer, info);
+                    concurent = FindConcurent(m_DataAreaContainer, newInfo);
                     m_DataAreaContainer.RemoveItem(concurent, false);
                 }
 
@@ -1888,6 +1888,11 @@ namespace Lanvafen.AgOlap.Controls.DynamicPivotGrid
             FilterBuilderControl fbc = _filterCache.GetValueOrDefault(key, null);
             if (fbc == null)
                 return;
+
+            fbc.ChoiceControl.MembersForFiltersLoaded -= ChoiceControl_MembersForFiltersLoaded;
+            FilterBuilderControl registered;
+            if (_helperfiltersDict.TryGetValue(fbc.ChoiceControl.HierarchyUniqueName, out registered) && registered == fbc)
+                _helperfiltersDict.Remove(fbc.ChoiceControl.HierarchyUniqueName);
 
             fbc.Dispose();
             _filterCache.Remove(key);
