@@ -134,7 +134,7 @@ namespace Lanvafen.AgOlap.Controls.Gauge
                     gaugeSector.LengthChanged += OnSectorLengthChanged;
             }
 
-            UpdateSectors();
+            BuildSectors();
         }
 
         private static void OnSectorsPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -186,20 +186,22 @@ namespace Lanvafen.AgOlap.Controls.Gauge
 
         private void OnGaugeSectorCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            // Only length subscriptions are maintained here; new sectors get no control until
-            // BuildSectors runs again.
+            // Length subscriptions are maintained here and the controls are rebuilt on every
+            // change of the collection.
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
                     foreach (RoundSector gaugeSector in e.NewItems)
                         gaugeSector.LengthChanged += OnSectorLengthChanged;
+                    BuildSectors();
                     break;
                 case NotifyCollectionChangedAction.Remove:
                     foreach (RoundSector gaugeSector in e.OldItems)
                         gaugeSector.LengthChanged -= OnSectorLengthChanged;
+                    BuildSectors();
                     break;
                 default:
-                    // nothing to do
+                    BuildSectors();
                     break;
             }
         }
