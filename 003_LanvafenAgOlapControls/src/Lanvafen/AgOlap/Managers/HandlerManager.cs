@@ -95,7 +95,15 @@ namespace Lanvafen.AgOlap.Managers
 
         private void GetResponseCallbackAutoOpenFileHandler(IAsyncResult asynchronousResult)
         {
-            ((HttpWebRequest)asynchronousResult.AsyncState).EndGetResponse(asynchronousResult).Close();
+            try
+            {
+                ((HttpWebRequest)asynchronousResult.AsyncState).EndGetResponse(asynchronousResult).Close();
+            }
+            catch (WebException)
+            {
+                Application.Current.Dispatcher.BeginInvoke(() => OnHandlerFinishedEvent());
+                return;
+            }
             // The finished event and the file's opening are marshalled to the UI thread.
             Application.Current.Dispatcher.BeginInvoke(() =>
             {
@@ -265,7 +273,15 @@ namespace Lanvafen.AgOlap.Managers
             HttpWebResponse response = null;
             if (request != null)
             {
-                response = (HttpWebResponse)request.EndGetResponse(asynchronousResult);
+                try
+                {
+                    response = (HttpWebResponse)request.EndGetResponse(asynchronousResult);
+                }
+                catch (WebException)
+                {
+                    Application.Current.Dispatcher.BeginInvoke(() => OnHandlerFinishedEvent());
+                    return;
+                }
             }
             if (response != null)
             {
@@ -317,7 +333,15 @@ namespace Lanvafen.AgOlap.Managers
             HttpWebResponse response = null;
             if (request != null)
             {
-                response = (HttpWebResponse)request.EndGetResponse(asynchronousResult);
+                try
+                {
+                    response = (HttpWebResponse)request.EndGetResponse(asynchronousResult);
+                }
+                catch (WebException)
+                {
+                    Application.Current.Dispatcher.BeginInvoke(() => OnHandlerFinishedEvent());
+                    return;
+                }
             }
             if (response != null)
             {
