@@ -182,7 +182,7 @@ namespace Lanvafen.AgOlap.Controls
         {
             get 
             {
-                if (_olapDataLoader == null || _olapDataLoader is OlapDataLoader)
+                if (_olapDataLoader == null)
                     _olapDataLoader = new OlapDataLoader();
 
                 return _olapDataLoader;
