@@ -25,7 +25,10 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Ext
 			    {
 			        var arr = str.Split(Convert.ToChar(nfi.NumberDecimalSeparator));
 			        if (arr.Length < 2)
+			        {
 			            arr = formatStr.Split(Convert.ToChar(nfi.NumberDecimalSeparator));
+			            arr[0] = str;
+			        }
 
 			        if (arr.Length != 1)
 			        {
