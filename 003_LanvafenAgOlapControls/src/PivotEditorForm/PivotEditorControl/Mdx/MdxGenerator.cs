@@ -252,8 +252,8 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Mdx
 
         /// <summary>
         /// Builds empty axes 0 and 1 so that only axis 2 returns data, which carries the requested
-        /// dimension properties of the members. Names are joined as given, with no brackets or
-        /// escaping.
+        /// dimension properties of the members. Member and property names are joined as given,
+        /// with no brackets or escaping.
         /// </summary>
         public string GetCustomPropertiesMdx(List<MemberData> members, List<string> properties)
         {
@@ -280,8 +280,8 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Mdx
 
             mdx += " ON 2 ";
 
-            // CubeName is concatenated as is here, without the brackets added by AddMdxBrackets.
-            mdx = mdx + " FROM " + CubeName;
+            // CubeName is wrapped by AddMdxBrackets, as in the other generator methods.
+            mdx = mdx + " FROM " + AddMdxBrackets(CubeName);
 
             return mdx;
         }
@@ -611,7 +611,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Mdx
                 }
             }
 
-            mdx = mdx + " FROM " + CubeName;
+            mdx = mdx + " FROM " + AddMdxBrackets(CubeName);
 
             return mdx;
         }
