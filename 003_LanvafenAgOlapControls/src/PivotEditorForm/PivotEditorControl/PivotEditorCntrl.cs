@@ -222,7 +222,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
                 : new CalculatedMemberDesign[0];
             MdxGenerator = new MdxGenerator(CubeName, _subCubeProvider, _slicer, _calculatedMemberDesigns, settings.SetToHierarchyForSubCube);
 
-            CustomPropsController = new CustomPropertiesController(MdxGenerator, CommandProvider);
+            CustomPropsController = new CustomPropertiesController(MdxGenerator, CommandProvider, _logService);
             CustomPropsController.DisplayedCustomPropertiesUpdated += OnDisplayedCustomPropertiesUpdated;
             CubeMetaDataController = new CubeMetadataProvider(_logService)
             {

@@ -48,6 +48,8 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Other
         /// Mdx команды отправляемые на сервер
         /// </summary>
         private SessionCommandProvider _mdxCommandProvider;
+
+        private readonly General.ILogService _logService;
         
        
         
@@ -68,10 +70,11 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Other
         #endregion
 
         #region Конструкторы
-        public CustomPropertiesController(MdxGenerator mdxGenerator, SessionCommandProvider mdxCommandProvider)
+        public CustomPropertiesController(MdxGenerator mdxGenerator, SessionCommandProvider mdxCommandProvider, General.ILogService logService)
         {
             _mdxGenerator = mdxGenerator;
             _mdxCommandProvider = mdxCommandProvider;
+            _logService = logService;
         }
         #endregion
 
@@ -190,9 +193,18 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Other
         {
           
             var submitTask = _mdxCommandProvider.Select(query);
-            // Runs off the UI thread when the query completes; reading result.Result rethrows any
-            // query failure inside the continuation.
-            submitTask.ContinueWith(result => ExtractCustomProperties(result.Result.Axes, true));
+            // Runs off the UI thread when the query completes; a failed query is logged, as
+            // OriginalStructureGenerator and PivotEditorCntrl.UpdateData log theirs, and the shown
+            // values stay as they were.
+            submitTask.ContinueWith(result =>
+                {
+                    if (result.IsFaulted)
+                    {
+                        _logService.LogError(this, result.Exception);
+                        return;
+                    }
+                    ExtractCustomProperties(result.Result.Axes, true);
+                });
            
         }
 
