@@ -72,6 +72,11 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Other
                     _logService.LogError(this, exception);
                     taskSource.SetException(aEx);
                 }
+                catch (Exception ex)
+                {
+                    _logService.LogError(this, ex);
+                    taskSource.TrySetException(ex);
+                }
             });
 
             return taskSource.Task;
@@ -103,7 +108,15 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Other
 
                                                                                       // axisNum must be a valid index into the returned
                                                                                       // axes.
-                                                                                      axis = resultAxis.Result.Axes[axisNum];
+                                                                                      try
+                                                                                      {
+                                                                                          axis = resultAxis.Result.Axes[axisNum];
+                                                                                      }
+                                                                                      catch (Exception ex)
+                                                                                      {
+                                                                                          taskSource.TrySetException(ex);
+                                                                                          _logService.LogError(this, ex);
+                                                                                      }
                                                                                   });
                                       var tasks = new[]
                                                   {
@@ -114,11 +127,15 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Other
                                       // final when it is read below.
                                       Task.WaitAll(tasks);
 
-                                      // If the query fails or the axis found is null, no result is
-                                      // set here.
+                                      // If the query fails or the axis found is null, an exception
+                                      // is set instead of a result.
                                       if (axis != null)
                                       {
                                           taskSource.SetResult(axis);
+                                      }
+                                      else
+                                      {
+                                          taskSource.TrySetException(new InvalidOperationException("Axis " + axisNum + " was not returned."));
                                       }
                                   });
 
