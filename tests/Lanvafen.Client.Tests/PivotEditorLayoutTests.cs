@@ -1,6 +1,9 @@
 using System.Linq;
+using Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Args;
+using Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Other;
 using Lanvafen.AgOlap.Controls.PivotEditorForm.PivotTable;
 using Lanvafen.Olap.Core.Data;
+using Lanvafen.Olap.Core.Metadata;
 using Lanvafen.Olap.Mdx;
 using Xunit;
 
@@ -43,6 +46,16 @@ namespace Lanvafen.Client.Tests
             Assert.Equal("[Measures].[Sales]", sales2024.MemberData.UniqueName);
             year2023 = rows.EnumerateCellRanges(0, 1, 1, 1).Cast<MemberCellRange>().Single();
             Assert.Equal(new[] { 0, 0, 1, 2 }, new[] { year2023.Column, year2023.Row, year2023.ColumnSpan, year2023.RowSpan });
+
+            // A measure added from the measures' header goes after the first measure of each year, so each year keeps
+            // one header over its measures.
+            new UpdateSkeletonManager(null, () => { }, null, null, null, null, "[Sales]", null).AddElements(
+                new HierarchyHeaderEventArgs(axis.Hierarchies[1], axis), new[] { new MeasureInfo { UniqueName = "[Measures].[Margin]" } });
+            Assert.Equal(new[] { "[Sales]", "[Margin]", "[Count]", "[Sales]", "[Margin]" },
+                axis.Positions.Select(p => axis.Members[p.Members[1].Id].UniqueName.Substring("[Measures].".Length)));
+            columns.Init(axis, null, null, true, 60f, 24f);
+            year2023 = columns.EnumerateCellRanges(0, 0, 1, 1).Cast<MemberCellRange>().Single();
+            Assert.Equal(3, year2023.ColumnSpan);
         }
     }
 }

@@ -341,11 +341,29 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl.Other
                 throw new NullReferenceException("_updateAction");
             }
 
-            // An empty list of positions is passed here, and positions.Last() in the inner
-            // AddElements throws on an empty list.
-            AddElements(activeHeader.AxisData, new List<PositionData>(),
-                        ToMemberDataList(measures),
-                        activeHeader.AxisData.Hierarchies.IndexOf(activeHeader.Hierarchy));
+            // From the header there is no clicked member: each run of positions with the same members
+            // left of the measures (one outer header cell) takes the measures after the positions of
+            // its first measure, as a click on that measure's cell would insert them.
+            AxisData axis = activeHeader.AxisData;
+            int hierarchyIndex = axis.Hierarchies.IndexOf(activeHeader.Hierarchy);
+            var measureMembers = ToMemberDataList(measures);
+            var runs = new List<List<PositionData>>();
+            foreach (var position in axis.Positions)
+            {
+                var run = runs.LastOrDefault();
+                if (run == null || !run[0].Members.Take(hierarchyIndex).Select(m => m.Id)
+                        .SequenceEqual(position.Members.Take(hierarchyIndex).Select(m => m.Id)))
+                {
+                    runs.Add(run = new List<PositionData>());
+                }
+                run.Add(position);
+            }
+            foreach (var run in runs)
+            {
+                int firstMeasureId = run[0].Members[hierarchyIndex].Id;
+                AddElements(axis, run.Where(p => p.Members[hierarchyIndex].Id == firstMeasureId).ToList(),
+                            measureMembers, hierarchyIndex);
+            }
             _updateAction();
         }
 
