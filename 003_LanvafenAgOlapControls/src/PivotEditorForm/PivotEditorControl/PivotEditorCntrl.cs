@@ -1328,8 +1328,8 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
 
             _pivotTable.CommentManager = CommentManager;
             _pivotTable.UIService = UIService;
-            _pivotTable.FixedRowMemberUniqueName = FixedRowMemberUniqueName;
-            _pivotTable.FixedColumnMemberUniqueName = FixedColumnMemberUniqueName;
+            _pivotTable.FixedRowMemberUniqueName = _fixedRowMemberUniqueName;
+            _pivotTable.FixedColumnMemberUniqueName = _fixedColumnMemberUniqueName;
             _pivotTable.FocusRangeChanged +=
                     PivotTableOnFocusRangeChanged;
 
