@@ -900,6 +900,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
         {
             // The text is stored first; if it matches the original value, IsChanged is false and
             // the edit is reported as cancelled instead of validated.
+            var oldText = cell.PivotCellRange.LocalValue;
             cell.PivotCellRange.LocalValue = text;
             if (!cell.PivotCellRange.IsChanged)
             {
@@ -907,7 +908,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
                 return;
             }
 
-            var cellChange = new CellChange(cell.CellData, text, cell.PivotCellRange.LocalValue);
+            var cellChange = new CellChange(cell.CellData, text, oldText);
             var validation = new CellValidation(cellChange);
             var validationEvent = new ValidateTextChangeEventArgs(new List<CellValidation> { validation });
             OnValidateTextChange(validationEvent);
@@ -1333,7 +1334,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
                 int foundIndex = FindLastMemberIndex(CellSet.Axes[0], FixedColumnMemberUniqueName);
                 // The 1-based result N freezes positions 0 to N-1, so the named member's last
                 // position is the last fixed one.
-                if (foundIndex != 1)
+                if (foundIndex != -1)
                 {
                     FixedColumnRange = new Range<int>(0, foundIndex - 1);
                 }
@@ -1342,7 +1343,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
             if (FixedRowMemberUniqueName != null)
             {
                 int foundIndex = FindLastMemberIndex(CellSet.Axes[1], FixedRowMemberUniqueName);
-                if (foundIndex != 1)
+                if (foundIndex != -1)
                 {
                     FixedRowRange = new Range<int>(0, foundIndex - 1);
                 }
