@@ -54,6 +54,16 @@ namespace Lanvafen.Client.Tests
 
             public List<string> Sent { get; private set; }
 
+            /// <summary>Keeps each select's answer back until Release gives it, as a slow server would.</summary>
+            public bool Hold { get; set; }
+
+            private readonly Queue<Action> _held = new Queue<Action>();
+
+            public void Release()
+            {
+                _held.Dequeue()();
+            }
+
             public event EventHandler<ExecuteQueryResultEventArgs> ExecuteSelectCompleted;
             public event EventHandler<MdxCommandResultEventArgs> ExecuteUpdateCompleted;
             public event EventHandler<GetCubeMetadataResultEventArgs> GetCubeMetadataCompleted { add { } remove { } }
@@ -61,11 +71,18 @@ namespace Lanvafen.Client.Tests
             public void ExecuteSelect(string query, object state)
             {
                 Sent.Add(query);
-                string sessionId = _connection.SessionID, cellSet = null;
-                Exception error = null;
-                try { cellSet = _executer.GetCellSetDescription(query, ref sessionId); }
-                catch (AdomdException e) { error = e; }
-                ExecuteSelectCompleted(this, error == null ? new ExecuteQueryResultEventArgs(cellSet, state, sessionId) : new ExecuteQueryResultEventArgs(error, state, sessionId));
+                Action answer = () =>
+                {
+                    string sessionId = _connection.SessionID, cellSet = null;
+                    Exception error = null;
+                    try { cellSet = _executer.GetCellSetDescription(query, ref sessionId); }
+                    catch (AdomdException e) { error = e; }
+                    ExecuteSelectCompleted(this, error == null ? new ExecuteQueryResultEventArgs(cellSet, state, sessionId) : new ExecuteQueryResultEventArgs(error, state, sessionId));
+                };
+                if (Hold)
+                    _held.Enqueue(answer);
+                else
+                    answer();
             }
 
             public void ExecuteUpdate(string query, object state)
@@ -217,6 +234,25 @@ namespace Lanvafen.Client.Tests
 
                 Assert.True(commands.Select("SELECT [Measures].[Sales Amount] ON 0 FROM [Sales]").Wait(Timeout));
                 Assert.Equal(new[] { "begin", "UPDATE", "rollback", "SELECT" }, server.Sent.Select(q => q.Split(' ')[0]));
+            }
+        }
+
+        [Fact]
+        public void PivotEditor_Commands_GoToTheServerOneAtATime()
+        {
+            using (var server = new ServerCommands { Hold = true })
+            {
+                var commands = new SessionCommandProvider(server, new UpdateSource("[Sales]", null, null, null));
+
+                var first = commands.Select("SELECT [Measures].[Sales Amount] ON 0 FROM [Sales]");
+                var second = commands.Select("SELECT [Measures].[Order Count] ON 0 FROM [Sales]");
+                Assert.Single(server.Sent);
+
+                server.Release();
+                Assert.True(first.Wait(Timeout));
+                Assert.Equal(2, server.Sent.Count);
+                server.Release();
+                Assert.True(second.Wait(Timeout));
             }
         }
     }

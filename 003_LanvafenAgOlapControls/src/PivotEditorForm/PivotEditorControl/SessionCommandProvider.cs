@@ -24,6 +24,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
 		private readonly UpdateSource updateSource;
 		private readonly Queue<SessionCommandBase> invocationChain = new Queue<SessionCommandBase>();
 		private string sessionId;
+		private bool commandRunning;
 
 		public SessionCommandProvider(IMdxCommandProvider innerCommander, UpdateSource updateSource)
 		{
@@ -89,19 +90,23 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
 		private void HandleResult(MdxCommandResultEventArgs e)
 		{
 			var commandArgs = (InvokeCommandArgs)e.UserState;
-			// Commands with ShouldRestore false (rollback and the replay steps themselves) never
-			// start another restore, which keeps a failing replay from looping.
-			if (commandArgs.ShouldRestore && ShouldRestoreSession(e))
+			lock (this.invocationChain)
 			{
-				// Восстанавливаем сессию с восстановлением последней команды (после чего отсюда придет извещение о 
-				// результате восстановления сессии, а затем уже на основе этого известия произойдет обработка 
-				// результата команды)
-				this.RestoreSession(commandArgs.RestoreCommand, false);
-			}
-			else
-			{
-				// Вызываем реальный обработчик резульата команды
-				commandArgs.NextAction(e);
+				this.commandRunning = false;
+				// Commands with ShouldRestore false (rollback and the replay steps themselves) never
+				// start another restore, which keeps a failing replay from looping.
+				if (commandArgs.ShouldRestore && ShouldRestoreSession(e))
+				{
+					// Восстанавливаем сессию с восстановлением последней команды (после чего отсюда придет извещение о 
+					// результате восстановления сессии, а затем уже на основе этого известия произойдет обработка 
+					// результата команды)
+					this.RestoreSession(commandArgs.RestoreCommand, false);
+				}
+				else
+				{
+					// Вызываем реальный обработчик резульата команды
+					commandArgs.NextAction(e);
+				}
 			}
 			// Продолжаем выполнять команды
 			this.ProceedNextCommand();
@@ -195,8 +200,8 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
 		}
 
 		/// <summary>
-		/// Queues behind any running command; ProceedNextCommand sends it right away only if
-		/// nothing else is already waiting.
+		/// Queues behind any running command; ProceedNextCommand sends it right away only if no
+		/// command is running or waiting.
 		/// </summary>
 		private void Invoke(SessionCommandBase command)
 		{
@@ -211,11 +216,12 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
 		{
 			lock (this.invocationChain)
 			{
-				if (this.invocationChain.Count == 0)
+				if (this.commandRunning || this.invocationChain.Count == 0)
 				{
 					return;
 				}
 				SessionCommandBase command = this.invocationChain.Dequeue();
+				this.commandRunning = true;
 				this.InvokeImpl(command);
 			}
 		}
@@ -266,6 +272,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
 												commands.Dequeue();
 												if (commands.Any())
 												{
+													this.commandRunning = true;
 													this.InvokeSessionCommand(commands.Peek(), args);
 												}
 												else
