@@ -174,7 +174,8 @@ namespace Lanvafen.AgOlap.Controls.Storage
             // DeleteButtonClick with the selected file.
             if (e.Key == Key.Delete)
             {
-                LanvafenMessageWindow.Show(this, FoldersTree.GetSelectedFolder().Text + "\r\n" + Localization.DeleteCurrent_Question, Localization.MessageBox_Warning,
+                var selectedFolder = FoldersTree.GetSelectedFolder();
+                LanvafenMessageWindow.Show(this, (selectedFolder != null ? selectedFolder.Text : string.Empty) + "\r\n" + Localization.DeleteCurrent_Question, Localization.MessageBox_Warning,
                     MessageWindowButtons.OkCancel,
                     result =>
                     {
@@ -194,8 +195,8 @@ namespace Lanvafen.AgOlap.Controls.Storage
             StorageActionArgs.ContentType = ContentType;
             StorageActionArgs.ProjectName = ProjectName;
             StorageActionArgs.Content = "";
-            // The handler is attached for every load and is detached at the end of a completed,
-            // error-free load.
+            // The handler is attached for every load and is detached as soon as the load
+            // completes, with or without an error.
             StorageManager.InvokeCompleted += StorageManager_InvokeCompleted;
             StorageManager.Invoke(this, 
                 XmlSerializationUtility.Obj2XmlStr(StorageActionArgs),
@@ -204,6 +205,7 @@ namespace Lanvafen.AgOlap.Controls.Storage
 
         void StorageManager_InvokeCompleted(object sender, Lanvafen.Olap.Core.Common.DataLoaderEventArgs e)
         {
+            StorageManager.InvokeCompleted -= StorageManager_InvokeCompleted;
             if (e.Error != null)
             {
                 LogManager.LogError(this, e.Error);
@@ -225,7 +227,6 @@ namespace Lanvafen.AgOlap.Controls.Storage
                 RootFolderDescription.FolderName = "[RootFolder]";
             FixRootFolderDescription();
             OnRootFolderLoadedEvent(new RootFolderEventArgs { Folder = RootFolderDescription });
-            StorageManager.InvokeCompleted -= StorageManager_InvokeCompleted;
         }
 
         /// <summary>
