@@ -9,13 +9,13 @@ namespace Lanvafen.Analytics.WebViewer.Olap
     public class MemberChoiceHelper
     {
         /// <summary>
-        /// Reads members from a cell set for the member picker. Only axis 0 is read; the indexAxis
-        /// argument is passed on to nothing.
+        /// Reads members from a cell set for the member picker, from the axis given by indexAxis
+        /// at levelInAxis within each tuple.
         /// </summary>
         public static List<MemberDataExtended> GetDataMembers(CellSet cellSetData, int indexAxis, int levelInAxis = 0)
         {
             var time = DateTime.Now;
-            var dataMembers = GetMembers(cellSetData, 0);
+            var dataMembers = GetMembers(cellSetData, indexAxis, levelInAxis);
             return dataMembers;
         }
 
