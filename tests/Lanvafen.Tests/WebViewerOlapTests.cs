@@ -33,6 +33,13 @@ namespace Lanvafen.Tests
             Assert.Equal(new[] { "Bikes", "Mountain Bike", "Road Bike", "Clothing" }, rowMembers.Select(m => m.Caption));
             Assert.Equal(new[] { "2023", "2024" }, data.Columns.Positions.Select(p => data.Columns.Members[p.Positions[0].Id].Caption));
 
+            // On a cross-joined axis each category's year comes before all four of its quarters.
+            var crossJoined = new OlapDataProvider(connection).GetCustomCellSet("SELECT {[Measures].[Sales Amount]} ON 0, " +
+                "CrossJoin({[Product].[Products].[Category].&[Bikes], [Product].[Products].[Category].&[Clothing]}, " +
+                "{[Date].[Calendar].[Year].&[2023].Children, [Date].[Calendar].[Year].&[2023]}) ON 1 FROM [Sales]", null, null, null, null, ClientLocalization.ResourceManager);
+            Assert.Equal(new[] { "2023", "Q1 2023", "Q2 2023", "Q3 2023", "Q4 2023", "2023", "Q1 2023", "Q2 2023", "Q3 2023", "Q4 2023" },
+                crossJoined.Rows.Positions.Select(p => crossJoined.Rows.Members[p.Positions[1].Id].Caption));
+
             // The client sends the grid back as it got it, for export.
             var back = JsonConvert.DeserializeObject<CellSetData>(JsonConvert.SerializeObject(data));
             Assert.Equal(rowMembers.Select(m => m.Caption), back.Rows.Positions.Select(p => back.Rows.Members[p.Positions[0].Id].Caption));

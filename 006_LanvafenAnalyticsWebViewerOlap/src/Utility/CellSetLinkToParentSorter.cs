@@ -340,6 +340,7 @@ namespace Lanvafen.Analytics.WebViewer.Olap.Utility
                         // so siblings share the same parent key.
                         currentParentKeys[currentParentKeys.Count - 1] = member.ParentUniqueNameMemberProperty;
                         String parentKey = String.Join("+", currentParentKeys.ToArray());
+                        currentParentKeys[currentParentKeys.Count - 1] = member.UniqueName;
 
                         //Во все уровни иерархии прокидываем ссылки для всех позиций
                         var mapHierLevel = levelGroups[indexLevel];
