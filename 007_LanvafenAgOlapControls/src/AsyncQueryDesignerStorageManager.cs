@@ -59,11 +59,12 @@ namespace Lanvafen.AgOlap.Controls
             if (!IsStorageSet)
                 return;
 
-            foreach (var pendingOperation in _pendingOperations)
+            while (_pendingOperations.Count > 0)
             {
+                var pendingOperation = _pendingOperations[0];
+                _pendingOperations.RemoveAt(0);
                 pendingOperation.Invoke(Storage);
             }
-            _pendingOperations.Clear();
         }
 
         public UserSettingsStorageMode Mode { get { return UserSettingsStorageMode.Async; } }
@@ -127,14 +128,15 @@ namespace Lanvafen.AgOlap.Controls
         public void SetQueryDesignerSettings(QueryDesignerSettings settings)
         {
             _storage = settings;
-            foreach (var pendingStorage in _pendingStorages)
+            // Set to true even when settings is null, so storages created later (also from a
+            // pending operation run below) are already set and run against null.
+            _isStorageSet = true;
+            var pendingStorages = _pendingStorages.ToArray();
+            _pendingStorages.Clear();
+            foreach (var pendingStorage in pendingStorages)
             {
                 pendingStorage.SetStorage(_storage);
             }
-            _pendingStorages.Clear();
-            // Set to true even when settings is null, so storages created later are already set
-            // and run against null.
-            _isStorageSet = true;
         }
 
         public IUserSettingsStorage<T> GetStorage<T>() where T : class
