@@ -13,6 +13,7 @@ namespace Lanvafen.AgOlap.DataVirtualization
         private SparseList<T> cachedItems;
         private int? itemsCount = null;
         private Task<int> loadingCount = null;
+        private readonly object syncRoot = new object();
 
         protected abstract Task<int> FetchCountAsyncOverride();
         protected abstract Task<IList<T>> FetchPageAsyncOverride(int start, int count);
@@ -68,10 +69,14 @@ namespace Lanvafen.AgOlap.DataVirtualization
                 var tcs = new TaskCompletionSource<IList<T>>();
                 this.FetchCountAsync().ContinueWith((tc) =>
                 {
+                    if (tc.IsFaulted) { tcs.SetException(tc.Exception.InnerExceptions); return; }
+                    if (tc.IsCanceled) { tcs.SetCanceled(); return; }
                     this.FetchPageAsyncImpl(start, count)
                         .ContinueWith((t) =>
                         {
-                            tcs.SetResult(t.Result);
+                            if (t.IsFaulted) tcs.SetException(t.Exception.InnerExceptions);
+                            else if (t.IsCanceled) tcs.SetCanceled();
+                            else tcs.SetResult(t.Result);
                         });
                 }, CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
                 return tcs.Task;
@@ -89,14 +94,18 @@ namespace Lanvafen.AgOlap.DataVirtualization
             var fetchPagesCount = endPageIndex - startPageIndex + (rowsInLastPage > 0 ? 1 : 0);
             // Only pages not yet cached are requested. Pages that are still in flight are not in
             // fetchedPages, so a second call for the same range requests them again.
-            var unloadedPages = Enumerable.Range(startPageIndex, fetchPagesCount).Except(this.fetchedPages).ToList();
+            List<int> unloadedPages;
+            lock (this.syncRoot)
+                unloadedPages = Enumerable.Range(startPageIndex, fetchPagesCount).Except(this.fetchedPages).ToList();
             var tasks = unloadedPages.Select(p => FetchPageAsyncOverride(p * this.pageSize, this.pageSize)).ToArray();
             var itemsCount = this.itemsCount.Value;
             Func<IList<T>> getResult = () => 
                 {
                     // The range is clipped to the total count. Example: itemsCount 95, start 90,
                     // count 10 returns 5 items.
-                    IList<T> list = Enumerable.Range(start, (start + count) > itemsCount ? itemsCount - start : count).Select(i => this.cachedItems[i]).ToList();
+                    IList<T> list;
+                    lock (this.syncRoot)
+                        list = Enumerable.Range(start, (start + count) > itemsCount ? itemsCount - start : count).Select(i => this.cachedItems[i]).ToList();
                     return list;
                 };
             if (tasks.Length > 0)
@@ -107,9 +116,12 @@ namespace Lanvafen.AgOlap.DataVirtualization
                     {
                         // Task results line up with unloadedPages by index, because tasks was
                         // built from that list in the same order.
-                        for (int i = 0; i < unloadedPages.Count; i++)
+                        lock (this.syncRoot)
                         {
-                            UpdatePage(unloadedPages[i], t[i].Result);
+                            for (int i = 0; i < unloadedPages.Count; i++)
+                            {
+                                UpdatePage(unloadedPages[i], t[i].Result);
+                            }
                         }
                         return getResult();
                     });
