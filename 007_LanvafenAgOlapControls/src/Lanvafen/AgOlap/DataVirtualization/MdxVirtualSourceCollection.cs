@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Lanvafen.Olap.Core.Data;
 using Lanvafen.Olap.Core.Interfaces;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Lanvafen.AgOlap.DataVirtualization
@@ -80,16 +81,18 @@ namespace Lanvafen.AgOlap.DataVirtualization
             // The counter goes up before the request starts and comes down in its continuation.
             // This keeps the value equal to the number of requests still running, and it comes
             // down again even when a request fails.
-            this.ActiveTaskCount++;
-            return base.FetchCountAsyncOverride().ContinueWith(t=> { this.ActiveTaskCount--; return t.Result; });            
+            Interlocked.Increment(ref this._activeTaskCount);
+            this.OnActiveTaskCountChanged();
+            return base.FetchCountAsyncOverride().ContinueWith(t=> { Interlocked.Decrement(ref this._activeTaskCount); this.OnActiveTaskCountChanged(); return t.Result; });
         }
 
         protected override Task<IList<T>> FetchPageAsyncOverride(int start, int count)
         {
-            this.ActiveTaskCount++;
+            Interlocked.Increment(ref this._activeTaskCount);
+            this.OnActiveTaskCountChanged();
            // The continuation reads t.Result, so a failure of the fetcher is passed on to the
            // caller.
-           return base.FetchPageAsyncOverride(start, count).ContinueWith(t=> { this.ActiveTaskCount--; return t.Result; });
+           return base.FetchPageAsyncOverride(start, count).ContinueWith(t=> { Interlocked.Decrement(ref this._activeTaskCount); this.OnActiveTaskCountChanged(); return t.Result; });
         }
 
         protected virtual void OnActiveTaskCountChanged()
