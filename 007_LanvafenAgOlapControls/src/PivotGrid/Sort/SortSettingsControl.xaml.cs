@@ -199,8 +199,7 @@ namespace Lanvafen.AgOlap.Controls.PivotGrid.Sort
 
         private void SortByValue_ChangeMemberButtonClick(object sender, CustomEventArgs<TupleItem> e)
         {
-            // Only the [Measures] row opens a picker. For other hierarchies this handler does
-            // nothing.
+            // The [Measures] row opens the measure picker. Other hierarchies open a member picker.
             if (e.Args != null && e.Args.HierarchyUniqueName == "[Measures]")
             {
                 MeasureChoiceDialog dlg = this.GetMeasureChoiceDialog() as MeasureChoiceDialog;
@@ -208,6 +207,15 @@ namespace Lanvafen.AgOlap.Controls.PivotGrid.Sort
                 {
                     // The dialog is shared by both axes, so Tag records which grid opened it. Its
                     // OK and Cancel handlers then update that grid's selected row.
+                    dlg.Tag = sender as SortByTupleDetailsControl;
+                    dlg.Show();
+                }
+            }
+            else if (e.Args != null)
+            {
+                MemberChoiceDialog dlg = this.GetMemberChoiceDialog(e.Args.HierarchyUniqueName) as MemberChoiceDialog;
+                if (dlg != null)
+                {
                     dlg.Tag = sender as SortByTupleDetailsControl;
                     dlg.Show();
                 }
