@@ -109,23 +109,25 @@ namespace Lanvafen.Analytics.PivotGrid.Controllers
                 }
                 var measures = new List<BaseItemMetadata>();
 
-                var adomdConn = new AdomdConnection(connection);
-                adomdConn.Open();
-                mdxQuery = string.Format(
-                    "SELECT {{}} on 0, {{}} on 1, {0} Dimension Properties KEY0, HIERARCHY_UNIQUE_NAME, PARENT_UNIQUE_NAME ON 2 FROM {1}",
-                    layoutCnpValues,
-                    cubeName
-                );
-                AdomdCommand cmd = new AdomdCommand(mdxQuery, adomdConn);
-                CellSet cellset = cmd.ExecuteCellSet();
-                foreach (var memberPosition in cellset.Axes[2].Positions)
+                using (var adomdConn = new AdomdConnection(connection))
                 {
-                    var member = memberPosition.Members[0];
-                    var measure = new Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata.Measure { UniqueName = member.UniqueName };
-                    measures.Add(measure);
-                }
+                    adomdConn.Open();
+                    mdxQuery = string.Format(
+                        "SELECT {{}} on 0, {{}} on 1, {0} Dimension Properties KEY0, HIERARCHY_UNIQUE_NAME, PARENT_UNIQUE_NAME ON 2 FROM {1}",
+                        layoutCnpValues,
+                        cubeName
+                    );
+                    AdomdCommand cmd = new AdomdCommand(mdxQuery, adomdConn);
+                    CellSet cellset = cmd.ExecuteCellSet();
+                    foreach (var memberPosition in cellset.Axes[2].Positions)
+                    {
+                        var member = memberPosition.Members[0];
+                        var measure = new Lanvafen.Analytics.WebViewer.Olap.CustomCubeMetadata.Measure { UniqueName = member.UniqueName };
+                        measures.Add(measure);
+                    }
 
-                return measures;
+                    return measures;
+                }
             }
             catch (Exception ex)
             {
@@ -206,17 +208,19 @@ namespace Lanvafen.Analytics.PivotGrid.Controllers
 
         private string GetHierarchyUniqueNameForLevel(string connection, string cubeName, string levelUniqueName)
         {
-            var adomdConn = new AdomdConnection(connection);
-            adomdConn.Open();
-            var mdxQuery = string.Format(
-                "SELECT {{}} on 0, {{}} on 1, {{{0}}} Dimension Properties KEY0, HIERARCHY_UNIQUE_NAME, PARENT_UNIQUE_NAME ON 2 FROM {1}",
-                levelUniqueName,
-                cubeName
-            );
-            AdomdCommand cmd = new AdomdCommand(mdxQuery, adomdConn);
-            CellSet cellset = cmd.ExecuteCellSet();
-            var hierarchyUniqueName = cellset.Axes[2].Set.Hierarchies[0].UniqueName;
-            return hierarchyUniqueName;
+            using (var adomdConn = new AdomdConnection(connection))
+            {
+                adomdConn.Open();
+                var mdxQuery = string.Format(
+                    "SELECT {{}} on 0, {{}} on 1, {{{0}}} Dimension Properties KEY0, HIERARCHY_UNIQUE_NAME, PARENT_UNIQUE_NAME ON 2 FROM {1}",
+                    levelUniqueName,
+                    cubeName
+                );
+                AdomdCommand cmd = new AdomdCommand(mdxQuery, adomdConn);
+                CellSet cellset = cmd.ExecuteCellSet();
+                var hierarchyUniqueName = cellset.Axes[2].Set.Hierarchies[0].UniqueName;
+                return hierarchyUniqueName;
+            }
         }
 
         private CompositeFilter GetFilter(string connection, string cubeName, string hierarchyUniqueName, string layoutItemFilterSet, List<string> someNotifications, AreaType areaType)
@@ -250,12 +254,15 @@ namespace Lanvafen.Analytics.PivotGrid.Controllers
 
         private List<WebViewer.Olap.MemberChoice.MemberChoiceTreeNode> GetSelectedNodes(string connection, string cubeName, string hierarchyUniqueName, string layoutItemFilterSet, List<string> someNotifications, AreaType areaType)
         {
-            var adomdConn = new AdomdConnection(connection);
-            adomdConn.Open();
-           var selectedNodes = MembersFilterConverter.Convert(new WebViewer.Olap.OlapDataProvider(adomdConn), cubeName, layoutItemFilterSet, hierarchyUniqueName, newNode =>
+            List<WebViewer.Olap.MemberChoice.MemberChoiceTreeNode> selectedNodes;
+            using (var adomdConn = new AdomdConnection(connection))
             {
-                newNode.Self = true;
-            });
+                adomdConn.Open();
+                selectedNodes = MembersFilterConverter.Convert(new WebViewer.Olap.OlapDataProvider(adomdConn), cubeName, layoutItemFilterSet, hierarchyUniqueName, newNode =>
+                {
+                    newNode.Self = true;
+                });
+            }
             string areaCaption;
             switch (areaType)
             {
