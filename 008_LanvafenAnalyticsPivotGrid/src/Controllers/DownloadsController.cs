@@ -43,8 +43,10 @@ namespace Lanvafen.Analytics.PivotGrid.Controllers
             try
             {
                 var storage = ReportStorageProvider.Instance;
-                var connection = new Microsoft.AnalysisServices.AdomdClient.AdomdConnection(reportModel.ConnectionString);
-                connection.Open();
+                using (var connection = new Microsoft.AnalysisServices.AdomdClient.AdomdConnection(reportModel.ConnectionString))
+                {
+                    connection.Open();
+                }
 
                 var storageEntry = (DescriptionStorageEntry)storage.GetItem(key.GetStorageEntry());
                 var report = ServerClientStorageConverter.ConvertStorageEntryToReport(storageEntry);
