@@ -41,7 +41,8 @@ namespace Lanvafen.Analytics.PivotGrid.Controllers
 			var time = DateTime.Now;
 			try
 			{
-				AdomdConnection connection = this.GetAdomdConnection(hierarchyLevelsModel.Connection);
+				using (AdomdConnection connection = this.GetAdomdConnection(hierarchyLevelsModel.Connection))
+				{
 				MappedDiagnosticsContext.Set("Connection string", MaskConnectionString(connection.ConnectionString));
 				MappedDiagnosticsContext.Set("CubeName", hierarchyLevelsModel.CubeName);
 				MappedDiagnosticsContext.Set("HierarchyUniqueName", hierarchyLevelsModel.HierarchyUniqueName);
@@ -73,6 +74,7 @@ namespace Lanvafen.Analytics.PivotGrid.Controllers
 				Log.Info("Memberchoice got its {0} levels", levelsWithProps.Levels.Count());
 
 				return levelsWithProps;
+				}
 			}
 			catch (Exception e)
 			{
@@ -118,13 +120,14 @@ namespace Lanvafen.Analytics.PivotGrid.Controllers
 			var time = DateTime.Now;
 			try
 			{
-				var cn = GetAdomdConnection(request.Connection);
+				using (var cn = GetAdomdConnection(request.Connection))
+				{
 				var cmd = new AdomdCommand((string)request.Query, cn);
-
 				var cs = (CellSet)cmd.Execute();
 				var count = (Int32)cs.Cells[0].Value;
 
 				return count;
+				}
 			}
 			catch (Exception e)
 			{
@@ -138,7 +141,8 @@ namespace Lanvafen.Analytics.PivotGrid.Controllers
 		{
 			DateTime date = DateTime.Now;
 
-			AdomdConnection cn = this.GetAdomdConnection(connection);
+			using (AdomdConnection cn = this.GetAdomdConnection(connection))
+			{
 			MappedDiagnosticsContext.Set("Query", query);
 			MappedDiagnosticsContext.Set("Connection string", MaskConnectionString(cn.ConnectionString));
 
@@ -151,6 +155,7 @@ namespace Lanvafen.Analytics.PivotGrid.Controllers
 			Log.Info("Execute query");
 
 			return result;
+			}
 		}
 
 		#endregion
@@ -194,7 +199,9 @@ namespace Lanvafen.Analytics.PivotGrid.Controllers
 
 			set = "{" + set + "}";
 
-			var selectionTree2 = MembersFilterConverter.Convert(new OlapDataProvider(this.GetAdomdConnection(request.Connection)),
+			using (var cn = this.GetAdomdConnection(request.Connection))
+			{
+			var selectionTree2 = MembersFilterConverter.Convert(new OlapDataProvider(cn),
 				request.CubeName, set, request.HierarchyUniqueName,
 				newNode =>
 				{
@@ -213,6 +220,7 @@ namespace Lanvafen.Analytics.PivotGrid.Controllers
 				});
 
 			return selectionTree2;
+			}
 		}
 
 		private void ConvertSelectionTree(List<MemberChoiceTreeNode> selectionTree, Dictionary<string, bool> selectedSelfUniqueNames, Dictionary<string, bool> selectedChildrenUniqueNames, Dictionary<string, bool> selectedDescendants)
