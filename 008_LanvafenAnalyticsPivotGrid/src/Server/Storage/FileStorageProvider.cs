@@ -82,7 +82,7 @@ namespace Lanvafen.Analytics.PivotGrid.Server.Storage
             string pathDescriptionsRootDir = GetPath(descriptionEntry);
             string pathDescription = EnsureInFolder(pathDescriptionsRootDir,
                                                     string.Format("{0}//{1}{2}", pathDescriptionsRootDir, descriptionEntry.Id,
-                                                                  ExtDescriptionEntry));
+                                                                  descriptionEntry is DescriptionStorageFolder ? ExtDescriptionFolder : ExtDescriptionEntry));
 
             var folder = descriptionEntry as DescriptionStorageFolder;
             if (folder != null)
