@@ -193,6 +193,16 @@ namespace Lanvafen.Tests
             Assert.Contains(categories, r => r.SequenceEqual(new[] { "Clothing", "1175" }));
             var countries = ExportTests.ReadRows(ExportRoutesTests.Download((string)ids[1]), out sheetName);
             Assert.Contains(countries, r => r.SequenceEqual(new[] { "Germany", "15884" }));
+
+            // A page filtered by a member tree as the member choice sends it: the flags on the chosen node, none on its ancestor.
+            var germany = JObject.FromObject(page("6f1c2a52-0d7e-4f57-9d43-2f4f4b1f7a13", "[Product].[Products].[Category]"));
+            germany["layout"]["filters"] = JArray.Parse(@"[ { 'type': 'hierarchy', 'uniqueName': '[Geography].[Geography]', 'filter': { 'customFilter': { 'isUsed': false, 'labelFilter': {} }, 'smartCustomFilter': { 'isUsed': false }, 'membersFilter': {
+                'isUsed': true, 'set': '{[Geography].[Geography].[Country].&[Germany]}', 'selectionNodes': [ { 'uniqueName': '[Geography].[Geography].[All]',
+                'childNodes': [ { 'uniqueName': '[Geography].[Geography].[Country].&[Germany]', 'selectedSelf': true, 'childNodes': [] } ] } ] } } } ]");
+            PostOk("api/reportsStorage/saveReport", new { id = "r2", caption = "Germany", isPublic = true, content = new { pages = new[] { germany } } });
+            ids = PostOk("api/exportReport/reportContent/xls", new { reportId = "r2", connectionString = "Data Source=localhost;Catalog=Sample", isPublic = true });
+            var germanyCategories = ExportTests.ReadRows(ExportRoutesTests.Download((string)ids.Single()), out sheetName);
+            Assert.Contains(germanyCategories, r => r.SequenceEqual(new[] { "Bikes", "15000" }));
         }
 
         [Fact]

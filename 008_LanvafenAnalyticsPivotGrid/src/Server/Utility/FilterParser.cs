@@ -304,9 +304,8 @@ namespace Lanvafen.Analytics.PivotGrid.Server.Utility
 
                 if (treeFilter.ChildNodes.Count > 0)
                 {
-                    // Self and Descendants are read with .Value here, so a node that has child
-                    // nodes throws InvalidOperationException if either flag is null.
-                    includeChildren = treeFilter.Descendants.Value || treeFilter.Self.Value ? true : includeInParent;
+                    // A null Self or Descendants flag counts as not set.
+                    includeChildren = treeFilter.Descendants == true || treeFilter.Self == true ? true : includeInParent;
                     childFilterName = ParseMembers(treeFilter.ChildNodes, ref uniqueNames, includeChildren);
                     if (childFilterName != "")
                     {
