@@ -99,7 +99,7 @@ namespace Lanvafen.Analytics.PivotGrid.Server.Utility
                  NonEmptyBehaviors = new List<string>(calcMemberInfo.NonEmptyBehavior),
                  FormatString = calcMemberInfo.FormatString,
                  BackColor = new CustomColor(calcMemberInfo.BackColor.A, calcMemberInfo.BackColor.R, calcMemberInfo.BackColor.G, calcMemberInfo.BackColor.B),
-                 ForeColor = new CustomColor(calcMemberInfo.BackColor.A, calcMemberInfo.BackColor.R, calcMemberInfo.BackColor.G, calcMemberInfo.BackColor.B),
+                 ForeColor = new CustomColor(calcMemberInfo.ForeColor.A, calcMemberInfo.ForeColor.R, calcMemberInfo.ForeColor.G, calcMemberInfo.ForeColor.B),
                  Name = calcMemberInfo.Name
 
              }).ToList();
