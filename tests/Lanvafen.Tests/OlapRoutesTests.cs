@@ -99,6 +99,15 @@ namespace Lanvafen.Tests
                     { 'actionType': 'expand', 'header': { 'uniqueName': '[Date].[Calendar].[Year].&[2023]', 'hierarchyUniqueName': '[Date].[Calendar]', 'axisType': 'columns' } } ]");
             Assert.Equal(new[] { "expand [Date].[Calendar].[Year].&[2023]", "drillDown [Product].[Products].[Category].&[Bikes]" },
                 actions.Select(a => a["actionType"] + " " + a["header"]["uniqueName"]));
+
+            // An expand on the edited axis is kept beside its drill-downs.
+            actions = Call("api/olap/getActualActions", Connection + @", 'cubeName': '[Sales]', 'axisType': 'rows',
+                'set': '{[Product].[Products].[Category].&[Bikes], [Product].[Products].[Category].&[Clothing]}',
+                'actions': [
+                    { 'actionType': 'drillDown', 'header': { 'uniqueName': '[Product].[Products].[Category].&[Bikes]', 'hierarchyUniqueName': '[Product].[Products]', 'axisType': 'rows' } },
+                    { 'actionType': 'expand', 'header': { 'uniqueName': '[Product].[Products].[Category].&[Clothing]', 'hierarchyUniqueName': '[Product].[Products]', 'axisType': 'rows' } } ]");
+            Assert.Equal(new[] { "drillDown [Product].[Products].[Category].&[Bikes]", "expand [Product].[Products].[Category].&[Clothing]" },
+                actions.Select(a => a["actionType"] + " " + a["header"]["uniqueName"]));
         }
 
         [Fact]

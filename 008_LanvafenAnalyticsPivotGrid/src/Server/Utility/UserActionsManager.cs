@@ -45,7 +45,7 @@ namespace Lanvafen.Analytics.PivotGrid.Server.Utility
                 }
             }
 
-            var drilldownActions = userActions.Where(p => p.ActionType == MemberActionType.DrillDown && res.Contains(p.Header.UniqueName)).ToList();
+            var drilldownActions = userActions.Where(p => p.ActionType != MemberActionType.DrillDown || res.Contains(p.Header.UniqueName)).ToList();
 
             return drilldownActions;
         }
