@@ -130,7 +130,7 @@ namespace Lanvafen.Analytics.Solutions.DynamicPivotGrid.Controllers
 				if (setting.Property("connectionString") == null) throw new InvalidOperationException("ConnectionString is null.");
 				connectionString = r.connectionString.ToString();
 
-				if (setting.Property("actions") != null)
+				if (setting.Property("actions") != null && setting["actions"].HasValues)
 				{
 					List<ActionHeaderDescription> actions = ConvertPivotTableActions(r.actions);
 					if (actions.Any())
@@ -431,7 +431,7 @@ namespace Lanvafen.Analytics.Solutions.DynamicPivotGrid.Controllers
 		{
 			if (text == null)
 				return null;
-			return Regex.Replace(text, @"(?i)\b(password|pwd)\s*=\s*[^;""]*", "$1=*****");
+			return Regex.Replace(text, @"(?i)\b(password|pwd)\s*=\s*(?:""[^""]*""|[^;""]*)", "$1=*****");
 		}
 
 		private string GetQueryLoadHierarchiesForNamedSet(string name, string cubeName)
