@@ -27,7 +27,7 @@ namespace Lanvafen.Analytics.Solutions.DynamicPivotGrid.Server.Storage
             get
             {
                 var path = string.Format("{0}{1}", AppDomain.CurrentDomain.SetupInformation.ApplicationBase, @"App_Data\UserStorage");
-                var userName = Directory.GetDirectories(path).FirstOrDefault(p => p.EndsWith("SYSTEM") == false);
+                var userName = Directory.GetDirectories(path).FirstOrDefault(p => p.EndsWith("SYSTEM", StringComparison.OrdinalIgnoreCase) == false);
                 if (userName == null) return new string[0];
                 return Directory.GetDirectories(userName);
             }
