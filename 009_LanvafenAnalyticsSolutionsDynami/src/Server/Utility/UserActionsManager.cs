@@ -42,7 +42,7 @@ namespace Lanvafen.Analytics.Solutions.DynamicPivotGrid.Server.Utility
                 }
             }
 
-            var result = userActions.Where(p => p.ActionType == MemberActionType.DrillDown && hashSet.Contains(p.Header.UniqueName)).ToList();
+            var result = userActions.Where(p => p.ActionType != MemberActionType.DrillDown || hashSet.Contains(p.Header.UniqueName)).ToList();
 
             return result;
         }
