@@ -667,12 +667,16 @@ namespace garsaNex.Behaviors.DraggableBehavior {
     /// element, because OnDragStart checks Mouse.HostPoint against the header.
     /// </summary>
     public static void BeginDragMove(UIElement element) {
-      if (!IsInitialized(element)) {
+      bool initializedHere = !IsInitialized(element);
+      if (initializedHere)
         Behaviors.DraggableBehavior.DraggableBehavior.Initialize(element, element, null);
-        ImplicitlyInitialized = true;
-      }
 
-      OnDragStart(element, element);
+      // The flag is set only for a drag that started, so a refused start neither leaves the
+      // behaviour attached nor marks another drag's target for removal.
+      if (OnDragStart(element, element))
+        ImplicitlyInitialized = initializedHere;
+      else if (initializedHere)
+        Deinitialize(element);
     }
 
     [TypeConverter(typeof (XamlCore.Converters.NullableTypeConverter<double>))]
