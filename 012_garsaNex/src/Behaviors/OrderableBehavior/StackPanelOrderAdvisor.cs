@@ -156,10 +156,14 @@ namespace garsaNex.Behaviors.OrderableBehavior
             }
             else
             {
-                // Child-position mode moves only the dragged child; the others keep their relative
-                // order, which a single drag preserves.
-                stackPanel.Children.Remove(element.Element);
-                stackPanel.Children.Insert(elements.IndexOf(element), element.Element);
+                // Child-position mode moves each child to its place in the new sequence, so the
+                // panel's child order matches the sequence.
+                for (int j = 0; j < elements.Count; j++)
+                {
+                    var uiChild = ((UIElementSite)elements[j]).Element;
+                    stackPanel.Children.Remove(uiChild);
+                    stackPanel.Children.Insert(j, uiChild);
+                }
             }
 
             // Forces layout so the slots read below reflect the new order.
