@@ -86,8 +86,11 @@ namespace garsaNex.UI.Controls
                         OnItemRemoved(item);
                     }
                     break;
+                case System.Collections.Specialized.NotifyCollectionChangedAction.Move:
+                    // Move keeps the same items, so the tracked list does not change.
+                    break;
                 default:
-                    // Other actions, such as Move, throw here.
+                    // Other actions throw here.
                     throw new ArgumentOutOfRangeException();
             }
         }
