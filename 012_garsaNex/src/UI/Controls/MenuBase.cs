@@ -123,6 +123,12 @@ namespace garsaNex.UI.Controls
                         DetachMenuItem(menuItem, false);
                     }
                     break;
+                case NotifyCollectionChangedAction.Replace:
+                    foreach (var menuItem in e.OldItems.OfType<MenuItem>())
+                        DetachMenuItem(menuItem, false);
+                    foreach (var menuItem in e.NewItems.OfType<MenuItem>())
+                        AttachMenuItem(menuItem, false);
+                    break;
                 case NotifyCollectionChangedAction.Reset:
                     // Iterate over a copy, because DetachMenuItem removes each entry from
                     // menuItems and changing a list while enumerating it throws.
