@@ -226,8 +226,11 @@ namespace garsaNex.UI.Controls.TabControl
 					tabItems.ApplyForEach(t => RemoveTabItem(t, true)).ExecuteQuery();
 					Items.Cast<object>().Select(GetTabItem).SkipNull().ApplyForEach(AddTabItem).ExecuteQuery();
 					break;
+				// Move keeps the same tabs: none is added or removed, and the strips keep their order.
+				case NotifyCollectionChangedAction.Move:
+					break;
 				default:
-					// Move and any other action are not handled and throw.
+					// Any other action is not handled and throws.
 					throw new ArgumentOutOfRangeException();
 			}
 
@@ -420,7 +423,7 @@ namespace garsaNex.UI.Controls.TabControl
 			if (_selectionChangedSuspender.IsSuspended)
 				return;
 
-			_selectionScope.SelectedObject = (TabItem)SelectedItem;
+			_selectionScope.SelectedObject = SelectedItem != null ? FindTabItem(SelectedItem) : null;
 		}
 
 		private void OnTabItemTabStripPlacementChanged(object sender, PropertyChangedEventArgsEx e)
