@@ -51,6 +51,8 @@ namespace garsaNex.UI.Controls.ToolBar
         public void Dispose()
         {
             Content = null;
+            if (OverflowHost != null && OverflowHost.Content == Element)
+                OverflowHost.Content = null;
         }
     }
 }
