@@ -93,7 +93,7 @@ namespace garsaNex.UI.Controls.ToolBar
         {
             // Bands are built lazily here, not in the change handlers, so the Grid is reshaped
             // once per layout pass.
-            if (_isBandsDirty)
+            if (_isBandsDirty && _toolBarHost != null)
             {
                 BuildBands();
             }
