@@ -146,6 +146,7 @@ namespace garsaNex.XamlCore.Input
 
         public void Dispose()
         {
+            Release();
             DetachEvents(InputRelative);
         }
 
