@@ -37,7 +37,7 @@ namespace garsaNex.XamlCore.Interactivity
 			var name = property.Name;
 
 			return DependencyPropertyManager.RegisterAttached(
-					"__generated_ActiveSetterValue_" + name,
+					"__generated_ActiveSetterValue_" + name + "_" + generatedProperties.Count,
 					typeof(object),
 					typeof(ActiveSetterValue), new PropertyMetadata(null));
 		}
