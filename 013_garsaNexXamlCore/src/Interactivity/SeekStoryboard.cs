@@ -32,7 +32,7 @@ namespace garsaNex.XamlCore.Interactivity
       // Seeking does not change the tracked State, so a paused storyboard stays marked paused
       // after the jump.
       if (BeginStoryboard == null) return;
-      BeginStoryboard.Storyboard.Seek(Offset.TimeSpan);
+      BeginStoryboard.Storyboard.Seek(Offset.Type == KeyTimeType.TimeSpan ? Offset.TimeSpan : TimeSpan.Zero);
     }
   }
 }
