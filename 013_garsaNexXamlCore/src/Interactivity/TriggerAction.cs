@@ -138,6 +138,14 @@ namespace garsaNex.XamlCore.Interactivity
 					registeredStrStoryboards[beginStoryboard.Name] = beginStoryboard;
 				}
 			}
+
+			public void UnregisterStoryBoard(BeginStoryboard beginStoryboard)
+			{
+				if (beginStoryboard.Name != null && GetBeginStoryboard(beginStoryboard.Name) == beginStoryboard)
+				{
+					registeredStrStoryboards.Remove(beginStoryboard.Name);
+				}
+			}
 		}
 		private readonly Dictionary<string, TimelineTargetResolver> timelineTargetResolvers = new Dictionary<string, TimelineTargetResolver>();
 		private string name;
@@ -179,7 +187,7 @@ namespace garsaNex.XamlCore.Interactivity
 				resolver.Dispose();
 			}
 			timelineTargetResolvers.Clear();
-			DataObject.Do(t => t.RemoveService<BeginStoryboardManager>());
+			DataObject.Do(t => t.GetService<BeginStoryboardManager>().Do(m => m.UnregisterStoryBoard(this)));
 
 		}
 		/// <summary>
