@@ -124,8 +124,9 @@ namespace garsaNex.XamlCore.Interactivity
     public override void Dispose()
     {
       base.Dispose();
-      // An open trigger is closed before disposal so setters are undone and exit actions run.
-      if(state == TriggerState.Opened) CloseTrigger();
+      // An open, enabled trigger is closed before disposal so setters are undone and exit actions
+      // run; a disabled one applied nothing and runs no actions.
+      if(state == TriggerState.Opened && IsEnabled) CloseTrigger();
       // Uses the fields directly; a collection never accessed or copied is still null here.
       triggers.Dispose();
       setters.Dispose();
@@ -179,7 +180,7 @@ namespace garsaNex.XamlCore.Interactivity
           break;
         case TriggerState.Closed:
           // Closing from the initial state runs no exit actions because nothing was opened.
-          if (prevState == TriggerState.Opened)
+          if (prevState == TriggerState.Opened && IsEnabled)
             CloseTrigger();
           break;
         default:
