@@ -13,10 +13,13 @@ namespace garsaNex.XamlCore {
 
 		/// <summary>
 		/// Creates the style's collection on first access, then appends deep clones of every base
-		/// style's setters. Each call appends them again.
+		/// style's setters. They are appended only when the collection is created.
 		/// </summary>
 		public static SetterCollection GetSetters(Style style) {
-			var setters = style.GetValueOrCreate(SettersProperty, () => new StyleSetterCollection());
+			bool created = false;
+			var setters = style.GetValueOrCreate(SettersProperty, () => { created = true; return new StyleSetterCollection(); });
+			if (!created)
+				return setters;
 			// Null collections on base styles are skipped.
 			var baseSetters = StyleHelper.EnumerateBaseStyles(style).Select(baseStyle => baseStyle.GetValue<SetterCollection>(SettersProperty)).SkipNull();
             foreach (var setter in baseSetters.SelectMany(sc => sc.Select(s => s.DeepClone()))) {
@@ -26,10 +29,13 @@ namespace garsaNex.XamlCore {
 		}
 
 		/// <summary>
-		/// Works like GetSetters: base triggers are deep-cloned and appended on every call.
+		/// Works like GetSetters: base triggers are deep-cloned and appended when the collection is created.
 		/// </summary>
 		public static StyleTriggerCollection GetTriggers(Style style) {
-            var triggers = style.GetValueOrCreate(TriggersProperty, () => new StyleTriggerCollection());
+            bool created = false;
+            var triggers = style.GetValueOrCreate(TriggersProperty, () => { created = true; return new StyleTriggerCollection(); });
+            if (!created)
+                return triggers;
 			var baseTriggers = StyleHelper.EnumerateBaseStyles(style).Select(baseStyle => baseStyle.GetValue<StyleTriggerCollection>(TriggersProperty)).SkipNull();
             foreach (var trigger in baseTriggers.SelectMany(tc => tc.Select(s => s.DeepClone()))) {
 				triggers.Add(trigger);
