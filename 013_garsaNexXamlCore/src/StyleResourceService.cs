@@ -23,8 +23,8 @@ namespace garsaNex.XamlCore {
 		}
 
 		public static ResourceDictionary GetResources(Style style) {
-			// Base-style entries are added into the style's own stored dictionary. A key already
-			// present throws, and calling this twice adds the base keys again.
+			// Base-style entries are added into the style's own stored dictionary, each key once: a
+			// key already there keeps its value (the style's own, or the nearer base's).
 			var resources = style.GetValueOrCreate(StyleEx.ResourcesProperty, () => new ResourceDictionary());
 
 			// Walks the whole BasedOn chain, nearest base first.
@@ -32,7 +32,9 @@ namespace garsaNex.XamlCore {
 				var baseStyleResources = (ResourceDictionary)style.GetValue(StyleEx.ResourcesProperty);
 				if (baseStyleResources != null) {
 					foreach (var key in baseStyleResources.Keys.OfType<object>()) {
-						resources.Add(key, baseStyleResources[key]);
+						if (!resources.Contains(key)) {
+							resources.Add(key, baseStyleResources[key]);
+						}
 					}
 				}
 			}
