@@ -33,6 +33,7 @@ namespace garsaNex.XamlCore.Theming
         {
             // The sender is the ThemeResource whose property changed.
             var themeResource = sender.DirectCast<ThemeResource>();
+            skinResourceDict[themeResource.Key] = themeResource.Value;
             OnResourceChanged(new ResourcesChangedEventArgs(themeResource.Key));
         }
 
@@ -40,6 +41,7 @@ namespace garsaNex.XamlCore.Theming
         {
             base.OnObjectRemoved(value);
 
+            value.PropertyChanged -= OnResourceChanged;
             skinResourceDict.Remove(value.Key);
             OnResourceRemoved(new ResourcesChangedEventArgs(value.Key));
         }
