@@ -70,7 +70,7 @@ namespace Lanvafen.Analytics.Solutions.DynamicPivotGrid.Controllers
                 LogicalThreadContext.Properties["Query"] = query;
                 LogicalThreadContext.Properties["Connection string"] = connectionString == null
                     ? null
-                    : Regex.Replace(connectionString, @"(?i)(password|pwd)\s*=[^;]*", "$1=*****");
+                    : Regex.Replace(connectionString, @"(?i)(password|pwd)\s*=\s*(?:""[^""]*""|[^;]*)", "$1=*****");
 
                 MemberChoiceDataManager memberChoiceDataManager = new MemberChoiceDataManager(new OlapDataProvider(connectionString));
                 List<MemberDataExtended> memberDataExtendedList = memberChoiceDataManager.GetMembers(query, 0);

@@ -50,7 +50,7 @@ namespace Lanvafen.Analytics.Solutions.DynamicPivotGrid.Server.Utility
         private static string MaskPassword(string connectionString)
         {
             if (connectionString == null) return null;
-            return Regex.Replace(connectionString, @"(password|pwd)\s*=\s*[^;]*", "$1=*****", RegexOptions.IgnoreCase);
+            return Regex.Replace(connectionString, @"(password|pwd)\s*=\s*(?:""[^""]*""|[^;]*)", "$1=*****", RegexOptions.IgnoreCase);
         }
     }
 }
