@@ -442,15 +442,16 @@ namespace Lanvafen.AgOlap.Controls.General
 		private void m_DeleteButton_Click(object sender, RoutedEventArgs e)
 		{
 			string deleteItemName;
-			// With no file selected the prompt names the selected tree folder instead. That call
-			// assumes a folder is selected, otherwise it throws.
+			// With no file selected the prompt names the selected tree folder instead, if there is
+			// one.
 			if(this.SelectedFileDescription != null && this.SelectedFileDescription.Description != null)
 			{
 				deleteItemName = String.Format("[{0}]", this.SelectedFileDescription.Description.Name);
 			}
 			else
 			{
-				deleteItemName = this.FoldersTree.GetSelectedFolder().Text;
+				var selectedFolder = this.FoldersTree.GetSelectedFolder();
+				deleteItemName = selectedFolder != null ? selectedFolder.Text : string.Empty;
 			}
 			// Deletion is left to OnDeleteButtonClick and runs only after the user answers OK in
 			// the asynchronous message window.
