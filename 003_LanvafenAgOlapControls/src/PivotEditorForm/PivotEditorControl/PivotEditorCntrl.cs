@@ -222,7 +222,7 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
                 : new CalculatedMemberDesign[0];
             MdxGenerator = new MdxGenerator(CubeName, _subCubeProvider, _slicer, _calculatedMemberDesigns, settings.SetToHierarchyForSubCube);
 
-            CustomPropsController = new CustomPropertiesController(MdxGenerator, CommandProvider);
+            CustomPropsController = new CustomPropertiesController(MdxGenerator, CommandProvider, _logService);
             CustomPropsController.DisplayedCustomPropertiesUpdated += OnDisplayedCustomPropertiesUpdated;
             CubeMetaDataController = new CubeMetadataProvider(_logService)
             {
@@ -1328,8 +1328,8 @@ namespace Lanvafen.AgOlap.Controls.PivotEditorForm.PivotEditorControl
 
             _pivotTable.CommentManager = CommentManager;
             _pivotTable.UIService = UIService;
-            _pivotTable.FixedRowMemberUniqueName = FixedRowMemberUniqueName;
-            _pivotTable.FixedColumnMemberUniqueName = FixedColumnMemberUniqueName;
+            _pivotTable.FixedRowMemberUniqueName = _fixedRowMemberUniqueName;
+            _pivotTable.FixedColumnMemberUniqueName = _fixedColumnMemberUniqueName;
             _pivotTable.FocusRangeChanged +=
                     PivotTableOnFocusRangeChanged;
 

@@ -42,7 +42,7 @@ namespace Lanvafen.Analytics.Solutions.DynamicPivotGrid.Server.Utility
                 }
             }
 
-            var result = userActions.Where(p => p.ActionType == MemberActionType.DrillDown && hashSet.Contains(p.Header.UniqueName)).ToList();
+            var result = userActions.Where(p => p.ActionType != MemberActionType.DrillDown || hashSet.Contains(p.Header.UniqueName)).ToList();
 
             return result;
         }
@@ -50,7 +50,7 @@ namespace Lanvafen.Analytics.Solutions.DynamicPivotGrid.Server.Utility
         private static string MaskPassword(string connectionString)
         {
             if (connectionString == null) return null;
-            return Regex.Replace(connectionString, @"(password|pwd)\s*=\s*[^;]*", "$1=*****", RegexOptions.IgnoreCase);
+            return Regex.Replace(connectionString, @"(password|pwd)\s*=\s*(?:""[^""]*""|[^;]*)", "$1=*****", RegexOptions.IgnoreCase);
         }
     }
 }
