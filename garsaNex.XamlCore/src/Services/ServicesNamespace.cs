@@ -1,7 +1,7 @@
 namespace garsaNex.XamlCore.Services
 {
     /// <summary>
-    /// Only makes the namespace exist: 003's PivotEditorGridCellControl.cs imports it; nothing it uses is known
+    /// Only makes the namespace exist: Lanvafen.AgOlap.Controls' PivotEditorGridCellControl.cs imports it; nothing it uses is known
     /// to live here.
     /// </summary>
     internal static class ServicesNamespace

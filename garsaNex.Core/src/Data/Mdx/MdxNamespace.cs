@@ -1,7 +1,7 @@
 namespace garsaNex.Core.Data.Mdx
 {
     /// <summary>
-    /// Only makes the namespace exist: 003's SelectPositionsCommandBase.cs imports it but uses nothing from it.
+    /// Only makes the namespace exist: Lanvafen.AgOlap.Controls' SelectPositionsCommandBase.cs imports it but uses nothing from it.
     /// </summary>
     internal static class MdxNamespace
     {

@@ -1,7 +1,7 @@
 namespace garsaNex.UI.Services
 {
     /// <summary>
-    /// Only makes the namespace exist: 003's PivotEditorTupleSelector.xaml.cs imports it but uses nothing from it.
+    /// Only makes the namespace exist: Lanvafen.AgOlap.Controls' PivotEditorTupleSelector.xaml.cs imports it but uses nothing from it.
     /// </summary>
     internal static class ServicesNamespace
     {

@@ -2,7 +2,7 @@ namespace Lanvafen.Olap.Core.Metadata
 {
     /// <summary>
     /// A search condition on members (a FilterOperation, or a FilterOperationGroup of them) that
-    /// 003's FilterBuilderConditionsControl builds and the query provider turns into MDX.
+    /// Lanvafen.AgOlap.Controls' FilterBuilderConditionsControl builds and the query provider turns into MDX.
     /// </summary>
     public abstract class FilterOperationBase
     {

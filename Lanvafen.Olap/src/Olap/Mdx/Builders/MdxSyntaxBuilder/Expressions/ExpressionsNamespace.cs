@@ -1,7 +1,7 @@
 namespace Lanvafen.Olap.Mdx.Builders.MdxSyntaxBuilder.Expressions
 {
     /// <summary>
-    /// Only makes the namespace exist: 003's NewSelectPositionsCommand imports it but uses nothing from it.
+    /// Only makes the namespace exist: Lanvafen.AgOlap.Controls' NewSelectPositionsCommand imports it but uses nothing from it.
     /// </summary>
     internal static class ExpressionsNamespace
     {
