@@ -93,17 +93,29 @@ namespace Lanvafen.AgOlap.Managers
             }, request);
         }
 
-        private void GetResponseCallbackAutoOpenFileHandler(IAsyncResult asynchronousResult)
+        /// <summary>
+        /// Ends the request's answer. An error status or a lost connection raises the finished event on the UI thread
+        /// instead and gives null.
+        /// </summary>
+        private HttpWebResponse EndGetResponse(HttpWebRequest request, IAsyncResult asynchronousResult)
         {
             try
             {
-                ((HttpWebRequest)asynchronousResult.AsyncState).EndGetResponse(asynchronousResult).Close();
+                return (HttpWebResponse)request.EndGetResponse(asynchronousResult);
             }
             catch (WebException)
             {
                 Application.Current.Dispatcher.BeginInvoke(() => OnHandlerFinishedEvent());
-                return;
+                return null;
             }
+        }
+
+        private void GetResponseCallbackAutoOpenFileHandler(IAsyncResult asynchronousResult)
+        {
+            var response = EndGetResponse((HttpWebRequest)asynchronousResult.AsyncState, asynchronousResult);
+            if (response == null)
+                return;
+            response.Close();
             // The finished event and the file's opening are marshalled to the UI thread.
             Application.Current.Dispatcher.BeginInvoke(() =>
             {
@@ -273,15 +285,9 @@ namespace Lanvafen.AgOlap.Managers
             HttpWebResponse response = null;
             if (request != null)
             {
-                try
-                {
-                    response = (HttpWebResponse)request.EndGetResponse(asynchronousResult);
-                }
-                catch (WebException)
-                {
-                    Application.Current.Dispatcher.BeginInvoke(() => OnHandlerFinishedEvent());
+                response = EndGetResponse(request, asynchronousResult);
+                if (response == null)
                     return;
-                }
             }
             if (response != null)
             {
@@ -333,15 +339,9 @@ namespace Lanvafen.AgOlap.Managers
             HttpWebResponse response = null;
             if (request != null)
             {
-                try
-                {
-                    response = (HttpWebResponse)request.EndGetResponse(asynchronousResult);
-                }
-                catch (WebException)
-                {
-                    Application.Current.Dispatcher.BeginInvoke(() => OnHandlerFinishedEvent());
+                response = EndGetResponse(request, asynchronousResult);
+                if (response == null)
                     return;
-                }
             }
             if (response != null)
             {
