@@ -1440,8 +1440,6 @@ namespace Lanvafen.Web.Olap {
                     log.Error(logData);
                 }
             }
-
-            return string.Empty;
         }
 
         private string GetCubes(Lanvafen.Olap.Core.Metadata.MetadataQuery args) {
@@ -1488,7 +1486,6 @@ namespace Lanvafen.Web.Olap {
                     log.Error(logData);
                 }
             }
-            return string.Empty;
         }
 
         private string GetDimensions(Lanvafen.Olap.Core.Metadata.MetadataQuery args) {
@@ -1511,7 +1508,6 @@ namespace Lanvafen.Web.Olap {
                     log.Error(logData);
                 }
             }
-            return string.Empty;
         }
 
         private string GetHierarchies(Lanvafen.Olap.Core.Metadata.MetadataQuery args) {
@@ -1534,7 +1530,6 @@ namespace Lanvafen.Web.Olap {
                     log.Error(logData);
                 }
             }
-            return string.Empty;
         }
 
         private string GetHierarchy(Lanvafen.Olap.Core.Metadata.MetadataQuery args) {
@@ -1558,7 +1553,6 @@ namespace Lanvafen.Web.Olap {
                     log.Error(logData);
                 }
             }
-            return string.Empty;
         }
 
         private string GetKPIs(Lanvafen.Olap.Core.Metadata.MetadataQuery args) {
@@ -1581,7 +1575,6 @@ namespace Lanvafen.Web.Olap {
                     log.Error(logData);
                 }
             }
-            return string.Empty;
         }
 
         private string GetLevelProperties(Lanvafen.Olap.Core.Metadata.MetadataQuery args) {
@@ -1613,7 +1606,6 @@ namespace Lanvafen.Web.Olap {
                     log.Error(logData);
                 }
             }
-            return string.Empty;
         }
 
         private string GetLevels(Lanvafen.Olap.Core.Metadata.MetadataQuery args) {
@@ -1637,7 +1629,6 @@ namespace Lanvafen.Web.Olap {
                     log.Error(logData);
                 }
             }
-            return string.Empty;
         }
 
         private string GetMeasureGroups(Lanvafen.Olap.Core.Metadata.MetadataQuery args) {
@@ -1662,7 +1653,6 @@ namespace Lanvafen.Web.Olap {
                     log.Error(logData);
                 }
             }
-            return string.Empty;
         }
 
         private string GetMeasures(Lanvafen.Olap.Core.Metadata.MetadataQuery args) {
@@ -1685,7 +1675,6 @@ namespace Lanvafen.Web.Olap {
                     log.Error(logData);
                 }
             }
-            return string.Empty;
         }
 
         private string GetMetaData(string schema) {
