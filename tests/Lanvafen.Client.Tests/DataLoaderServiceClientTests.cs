@@ -23,36 +23,58 @@ namespace Lanvafen.Client.Tests
         /// </summary>
         public class ClientHost : MarshalByRefObject
         {
-            public string LoadSalesMetadata()
+            /// <summary>
+            /// A null url takes the configured address.
+            /// </summary>
+            public string LoadSalesMetadata(string url)
             {
                 var args = CommandHelper.CreateGetCubeMetadataArgs("Data Source=localhost;Catalog=Sample", "Sales", MetadataQueryType.GetCubeMetadata);
-                return new OlapDataLoader().CreateLoadTask(args).Result;
+                return (url == null ? new OlapDataLoader() : new OlapDataLoader(url)).CreateLoadTask(args).Result;
             }
         }
 
-        [Fact]
-        public void OlapDataLoader_GetsTheSampleCubesMetadataFromTheSitesService()
+        private static string FreeAddress()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var address = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/DataLoaderService.svc";
             listener.Stop();
-            var config = Path.GetTempFileName();
-            File.WriteAllText(config, "<configuration><appSettings><add key='DataLoaderService.Address' value='" + address + "' /></appSettings></configuration>");
-            var domain = AppDomain.CreateDomain("client", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            return address;
+        }
+
+        private static ServiceHost OpenService(string address)
+        {
             // The site's service as its Web.config hosts it.
             var host = new ServiceHost(typeof(DataLoaderService));
             host.AddServiceEndpoint(typeof(IDataLoaderService), new BasicHttpBinding(), address);
             host.Open();
+            return host;
+        }
+
+        [Fact]
+        public void OlapDataLoader_GetsTheSampleCubesMetadataFromTheSitesService()
+        {
+            var address = FreeAddress();
+            var config = Path.GetTempFileName();
+            File.WriteAllText(config, "<configuration><appSettings><add key='DataLoaderService.Address' value='" + address + "' /></appSettings></configuration>");
+            var domain = AppDomain.CreateDomain("client", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            var host = OpenService(address);
             try
             {
                 var client = (ClientHost)domain.CreateInstanceAndUnwrap(typeof(ClientHost).Assembly.FullName, typeof(ClientHost).FullName);
 
-                var cube = CubeDefInfo.Deserialize(client.LoadSalesMetadata());
+                var cube = CubeDefInfo.Deserialize(client.LoadSalesMetadata(null));
 
                 Assert.Equal("Sales", cube.Name);
                 Assert.Equal(new[] { "Date", "Geography", "Product" }, cube.Dimensions.Select(d => d.Name).Where(n => n != "Measures").OrderBy(n => n));
                 Assert.Equal(new[] { "Order Count", "Sales Amount" }, cube.Measures.Select(m => m.Name).OrderBy(n => n));
+
+                // A loader given the service's url calls it there, not at the configured address
+                // where nothing answers any more.
+                host.Close();
+                var url = FreeAddress();
+                host = OpenService(url);
+                Assert.Equal("Sales", CubeDefInfo.Deserialize(client.LoadSalesMetadata(url)).Name);
             }
             finally
             {

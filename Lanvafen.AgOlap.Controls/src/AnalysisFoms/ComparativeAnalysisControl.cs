@@ -38,8 +38,8 @@ namespace Lanvafen.AgOlap.Controls.AnalysisFoms
         #region InitializeConboBoxs
         /// <summary>
         /// The combo boxes are cleared first, so calling Initialize again does not duplicate their
-        /// entries. Each entry carries its enum value in Data, and Build reads the choice from Data
-        /// rather than from the list position.
+        /// entries, and then show their first entries. Each entry carries its enum value in Data,
+        /// and Build reads the choice from Data rather than from the list position.
         /// </summary>
         private void InitializeConboBoxs()
         {
@@ -91,12 +91,15 @@ namespace Lanvafen.AgOlap.Controls.AnalysisFoms
             {
                 Text = Localization.StandardFormBuilder_SelectByDeviationPercent
             });
+            this.ItemsComboBox.SelectedIndex = 0;
+            this.DynamicsComboBox.SelectedIndex = 0;
+            this.SelectByComboBox.SelectedIndex = 0;
         }
         #endregion
 
         /// <summary>
-        /// Each of the three combo boxes must have a selection before this is called, because the
-        /// selected item is cast and its Data read directly. MemberCount goes through
+        /// Each of the three combo boxes has a selection from Initialize on, and the selected item
+        /// is cast and its Data read directly. MemberCount goes through
         /// Convert.ToInt32, so its value must convert to an int.
         /// </summary>
         public Lanvafen.Olap.Core.Wrappers.MdxLayoutWrapper Build()

@@ -117,10 +117,9 @@ namespace Lanvafen.AgOlap.Controls.Choices
             var visibleDimensions = new HashSet<DimensionInfo>();
             foreach (var dimension in CubeInfo.Dimensions)
             {
-                // A dimension is kept when its own caption or any hierarchy caption matches. Level
-                // captions are not checked here, so a dimension whose only match is a level is not
-                // loaded by the step below.
-                if (!show(dimension.Caption) && !dimension.Hierarchies.Any(h => show(h.Caption)))
+                // A dimension is kept when its own caption or any hierarchy or level caption
+                // matches.
+                if (!show(dimension.Caption) && !dimension.Hierarchies.Any(h => show(h.Caption) || h.Levels.Any(l => show(l.Caption))))
                 {
                     continue;
                 }
@@ -130,9 +129,14 @@ namespace Lanvafen.AgOlap.Controls.Choices
             // load all
             foreach (var viewItem in _treeView.Items.Cast<OlapTreeViewItem>().Where(i => visibleDimensions.Contains<InfoBase>(i.OlapInfo)))
             {
-                // Children of the matching dimensions must be loaded before the walk below,
-                // because EnumerateItems only sees items already in the tree.
+                // Children of the matching dimensions, and their hierarchies' levels, must be
+                // loaded before the walk below, because EnumerateItems only sees items already in
+                // the tree.
                 CubeBrowserBuilder.EnsureLoaded(viewItem);
+                foreach (var childItem in EnumerateItems(viewItem.Items))
+                {
+                    CubeBrowserBuilder.EnsureLoaded(childItem);
+                }
             }
 
             // hide all

@@ -190,8 +190,9 @@ namespace Lanvafen.AgOlap.Controls.General
         }
 
         /// <summary>
-        /// Enter commits and Escape restores the current caption. The listed keys are marked
-        /// handled so the tree does not also act on them. All other keys reach the text box.
+        /// Enter commits and Escape restores the current caption; F2 and Delete keep their meaning
+        /// in the text box alone. The listed keys are marked handled so the tree does not also act
+        /// on them. All other keys reach the text box.
         /// </summary>
         private void EditBoxOnKeyDown(object sender, KeyEventArgs e)
         {
@@ -206,10 +207,8 @@ namespace Lanvafen.AgOlap.Controls.General
                     CancelEdit(true);
                     break;
                 case Key.F2:
-                    _folderTreeControl.OnDeleteRequestInt(Folder);
                     break;
                 case Key.Delete:
-                    _folderTreeControl.OnDeleteRequestInt(Folder);
                     break;
                 default:
                     e.Handled = false;

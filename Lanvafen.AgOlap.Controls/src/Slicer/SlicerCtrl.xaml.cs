@@ -266,7 +266,10 @@ namespace Lanvafen.AgOlap.Controls.Slicer
             if (_olapConfiguration == null)
                 return;
             if (clearSelection)
-                _selectedItems.Clear();
+            {
+                ClearSelectedItems();
+                ResultSet = string.Empty;
+            }
             // Only the handler is detached, so late page loads from a discarded collection cannot
             // change IsWaiting.
             ResetSourceCollection();
@@ -632,7 +635,7 @@ namespace Lanvafen.AgOlap.Controls.Slicer
                 case SlicerActionType.SortingDescending:
                 case SlicerActionType.SortingDefault:
                     // The sort order is part of each page query, so the source is rebuilt. The
-                    // default clearSelection also empties _selectedItems.
+                    // default clearSelection also unticks the selected items and empties ResultSet.
                     _slicerCurrentSortingType = mode;
                     UpdateSlicer(true);
                     break;
@@ -727,7 +730,8 @@ namespace Lanvafen.AgOlap.Controls.Slicer
         /// <summary>
         /// While a load is in flight, later calls return at once and their callback never runs.
         /// Properties are fetched once per configuration; Initialize() sets them to null to force a
-        /// new load.
+        /// new load. The callback runs on the caller's synchronization context, since it updates
+        /// ItemsHost.
         /// </summary>
         private void EnsureLevelPropertiesLoaded(Action invokeWhenReady)
         {
@@ -750,7 +754,7 @@ namespace Lanvafen.AgOlap.Controls.Slicer
                     _levelProperties = LoadProperties(t.Status == TaskStatus.RanToCompletion ? t.Result : null);
                     _propertiesLoading = false;
                     invokeWhenReady();
-                }, TaskContinuationOptions.ExecuteSynchronously);
+                }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         #endregion
@@ -1202,7 +1206,9 @@ namespace Lanvafen.AgOlap.Controls.Slicer
         {
             if (_levelProperties != null)
             {
-                _levelProperties.Clear();
+                // The shared DefaultProperties list is let go, not emptied.
+                if (_levelProperties != DefaultProperties)
+                    _levelProperties.Clear();
                 _levelProperties = null;
             }
             if (m_ContextMenu != null)

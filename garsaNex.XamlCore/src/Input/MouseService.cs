@@ -172,10 +172,11 @@ namespace garsaNex.XamlCore.Input
             private static void OnMouseMove(object sender, MouseEventArgs mouseEventArgs)
             {
                 var instance = Instance;
+                // Set first, since setting HostPoint raises MouseMove.
+                instance.LastElement = mouseEventArgs.OriginalSource as UIElement;
                 // Positions from every popup are converted to host coordinates, so all roots
                 // share one coordinate space.
                 instance.HostPoint = mouseEventArgs.GetPosition(UIHelper.Host);
-                instance.LastElement = mouseEventArgs.OriginalSource as UIElement;
             }
         }
     }

@@ -78,6 +78,7 @@ namespace Lanvafen.Analytics.Solutions.DynamicPivotGrid.Server.Storage
                 .Where(report => report != null)
                 .Select(fileDescription => new ReportDescription
                     {
+                        Id = fileDescription.ContentFileName,
                         Caption = fileDescription.Description.Name,
                         UserName = fileDescription.User,
                         IsPublic = fileDescription.Description.IsSystem,

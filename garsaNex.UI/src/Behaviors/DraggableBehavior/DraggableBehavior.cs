@@ -333,6 +333,7 @@ namespace garsaNex.Behaviors.DraggableBehavior {
     /// <param name="handler">Event handler to attach.</param>
     public static void AddDragEnterHandler(DependencyObject depObj, RoutedEventHandler handler) {
       EventManager.AddHandler((UIElement) depObj, DragEnterEvent, handler, false);
+      TrackMouseInside((UIElement) depObj);
     }
 
     /// <summary>
@@ -342,6 +343,7 @@ namespace garsaNex.Behaviors.DraggableBehavior {
     /// <param name="handler">Event handler to attach.</param>
     public static void AddDragLeaveHandler(DependencyObject depObj, RoutedEventHandler handler) {
       EventManager.AddHandler((UIElement) depObj, DragLeaveEvent, handler, false);
+      TrackMouseInside((UIElement) depObj);
     }
 
     /// <summary>
@@ -1089,6 +1091,17 @@ namespace garsaNex.Behaviors.DraggableBehavior {
     }
 
     private static readonly List<UIElement> MouseInside = new List<UIElement>();
+
+    /// <summary>
+    /// An element that listens for DragEnter or DragLeave is followed into and out of MouseInside,
+    /// once however many handlers it has.
+    /// </summary>
+    private static void TrackMouseInside(UIElement element) {
+      element.MouseEnter -= OnMouseEnter;
+      element.MouseEnter += OnMouseEnter;
+      element.MouseLeave -= OnMouseLeave;
+      element.MouseLeave += OnMouseLeave;
+    }
 
     /// <summary>
     /// MouseInside is kept up to date even when no drag is running, so that the elements already

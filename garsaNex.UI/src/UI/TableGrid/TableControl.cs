@@ -205,6 +205,7 @@ namespace garsaNex.UI.TableGrid
 
                 _linesPool = new PanelUIElementPool<Line>(_host, CreateLine, l => { });
                 _cellPresenterPool = new PanelUIElementPool<ContentPresenter>(_host, CreateCellPresenter, c => { });
+                _cells.ForEach(c => _host.Children.Add(c.Content));
             }
 
             UpdateTable();
@@ -238,7 +239,8 @@ namespace garsaNex.UI.TableGrid
                        };
             _cells.Add(cell);
 
-            // Before the template is applied there is no host, so the content is only recorded.
+            // Before the template is applied there is no host, so the content is only recorded
+            // until OnApplyTemplate adds it.
             _host.Do(h => h.Children.Add(content));
         }
 
@@ -504,11 +506,14 @@ namespace garsaNex.UI.TableGrid
         /// <summary>
         /// Building a new Table discards every width and height set through SetColumnWidth and
         /// SetRowHeight. This runs on every ColumnCount or RowCount change and on template
-        /// application.
+        /// application, and then lays out the visible lines, the cells and the size anew.
         /// </summary>
         private void UpdateTable()
         {
             _table = new Table(ColumnCount, RowCount, 80, 24);
+            _isSizeDirty = true;
+            UpdateViewport();
+            UpdateSize();
         }
 
         private void UpdateVerticalLine(Line verticalLine, float offset)

@@ -6,7 +6,7 @@ namespace Lanvafen.AgOlap.DataLoaderServiceReference
 {
     /// <summary>
     /// The client of the site's DataLoaderService.svc (basicHttpBinding), with the event-based
-    /// calls of a generated proxy. Its address is the appSettings value
+    /// calls of a generated proxy. Its address is the one given, else the appSettings value
     /// "DataLoaderService.Address" of the host's config, else the site on 127.0.0.1:16356.
     /// </summary>
     public class DataLoaderServiceClient : ClientBase<IDataLoaderService>
@@ -17,8 +17,8 @@ namespace Lanvafen.AgOlap.DataLoaderServiceReference
 
         public event EventHandler<PerformOlapServiceActionCompletedEventArgs> PerformOlapServiceActionCompleted;
 
-        public DataLoaderServiceClient()
-            : base(CreateBinding(), new EndpointAddress(ConfigurationManager.AppSettings[AddressSetting] ?? DefaultAddress))
+        public DataLoaderServiceClient(string address)
+            : base(CreateBinding(), new EndpointAddress(address ?? ConfigurationManager.AppSettings[AddressSetting] ?? DefaultAddress))
         {
         }
 

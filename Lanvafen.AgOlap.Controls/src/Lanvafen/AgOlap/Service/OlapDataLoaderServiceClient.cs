@@ -20,9 +20,9 @@ namespace Lanvafen.AgOlap.Service
 
         public event EventHandler<PerformOlapServiceActionCompletedEventArgs> PerformOlapServiceActionCompleted;
 
-        public OlapDataLoaderServiceClient(string sessionId)
+        public OlapDataLoaderServiceClient(string sessionId, string address)
         {
-            _client = new DataLoaderServiceClient();
+            _client = new DataLoaderServiceClient(address);
             // Added before InnerChannel is used on the next line, because endpoint behaviors are
             // applied when the channel is created.
             _client.Endpoint.Behaviors.Add(new EndpointBehavior(sessionId));

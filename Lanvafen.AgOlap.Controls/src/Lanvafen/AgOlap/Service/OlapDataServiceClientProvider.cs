@@ -14,12 +14,22 @@ namespace Lanvafen.AgOlap.Service
 
         private IOlapDataLoaderServiceClient _dataLoader;
 
+        private readonly string _address;
+
         static OlapDataServiceClientProvider()
         {
             // The dummy resolver stays in place until a caller assigns another.
             ConnectionStringResolver = DummyConnectionStringResolver.Instance;
         }
         public static IConnectionStringResolver ConnectionStringResolver { get; set; }
+
+        /// <summary>
+        /// Its client calls the service at this address; null keeps the configured one.
+        /// </summary>
+        public OlapDataServiceClientProvider(string address = null)
+        {
+            _address = address;
+        }
 
         /// <summary>
         /// The client is created on first request and reused by this provider afterwards.
@@ -30,7 +40,7 @@ namespace Lanvafen.AgOlap.Service
         }
         private OlapDataLoaderServiceClient CreateClient()
         {
-            return new OlapDataLoaderServiceClient(Id);
+            return new OlapDataLoaderServiceClient(Id, _address);
         }
     }
 }

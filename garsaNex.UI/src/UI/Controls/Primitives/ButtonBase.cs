@@ -212,6 +212,7 @@ namespace garsaNex.UI.Controls.Primitives
 				return;
 
 			ReleaseMouseCapture();
+			this._isMouseCaptured = false;
 
 			// A release outside the control cancels the click.
 			var clientBoxContainsPosition = UIHelper.GetClientBox(this).Contains(e.GetPosition(this));
