@@ -70,7 +70,7 @@ namespace Lanvafen.AgOlap.Controls
                     OnCacheLoaded(settings);
                     break;
                 case UserSettingsStorageMode.Async:
-                    storage.LoadAsync((b, s) => OnCacheLoaded(s));
+                    storage.LoadAsync((b, s) => OnCacheLoaded(s), e => OnCacheLoaded(null));
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -102,7 +102,7 @@ namespace Lanvafen.AgOlap.Controls
                     OnCacheSaved();
                     break;
                 case UserSettingsStorageMode.Async:
-                    storage.SaveAsync(_dynamicPivotGridSettingsCache, b => OnCacheSaved());
+                    storage.SaveAsync(_dynamicPivotGridSettingsCache, b => OnCacheSaved(), e => OnCacheSaved());
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();

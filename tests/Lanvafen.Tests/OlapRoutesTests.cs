@@ -261,6 +261,10 @@ namespace Lanvafen.Tests
             var malformed = Post("api/olap/select", Connection + ", 'query': 'SELECT {[Measures].[Sales Amount] ON 0 FROM [Sales]'");
             Assert.Equal(HttpStatusCode.InternalServerError, malformed.StatusCode);
             Assert.StartsWith("Parser:", malformed.Content.ReadAsStringAsync().Result);
+
+            var malformedSet = Post("api/olap/getHierarchiesForCustomCalculationSet", Connection + @", 'cubeName': '[Sales]', 'name': '[Years]',
+                'expression': '[Date].[Calendar].[Year].Members *'");
+            Assert.Equal(HttpStatusCode.InternalServerError, malformedSet.StatusCode);
         }
     }
 }

@@ -321,6 +321,7 @@ namespace Lanvafen.AgOlap.Controls.General
                 return;
             }
             _hasCapture = false;
+            ReleaseMouseCapture();
 
             _folderTreeControl.ShowContextMenu(this);
 

@@ -671,6 +671,7 @@ namespace Lanvafen.Analytics.PivotGrid.Controllers
             {
                 MappedDiagnosticsContext.Set("Execution time", (DateTime.Now - start).ToString());
                 Log.Error(exception, exception.Message);
+                throw;
             }
 
             return hierarchies;

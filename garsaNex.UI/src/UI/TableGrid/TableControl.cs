@@ -124,6 +124,7 @@ namespace garsaNex.UI.TableGrid
         public TableControl()
         {
             DefaultStyleKey = typeof(TableControl);
+            _table = new Table(ColumnCount, RowCount, 80, 24);
         }
 
         public double ActualTableHeight
