@@ -652,7 +652,7 @@ namespace Lanvafen.Analytics.PivotGrid.Controllers
         {
             var start = DateTime.Now;
             MappedDiagnosticsContext.Set("Query", query);
-            var hierarchies = new List<string>();
+            List<string> hierarchies;
             try
             {
                 var adomdConnection = this.GetAdomdConnection(connection);
